@@ -1,0 +1,261 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using DG.Tweening;
+using OTTUtils_1_0;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace OTT_Jianyijian_1_0
+{
+    /// <summary>
+    /// Runs five questions in shuffled order. Each shows a sum with its answer hidden and offers
+    /// three numbered choices, one of which matches daan_index.
+    /// </summary>
+    public class JianYiJian_Controller : MonoBehaviour
+    {
+        public List<int> xuanxiang_index_list = new List<int>();
+        public List<string> tigan_str_list = new List<string>();
+        public List<int> daan_index_list = new List<int>();
+        public int ti_index;
+        public int daan_index;
+        public AudioSource _audio;
+        public AudioClip _clip_good;
+        public AudioClip _clip_bad;
+        public AudioClip _clip_ber;
+        public AudioClip _clip_da;
+        public AudioClip _clip_nizhenbang;
+        public AudioClip _clip_zaishishi;
+        public Text daan_Text;
+        public Transform tigan_parent;
+        public Transform xuanxiang_Group;
+        public GameObject zhezhaoPanel;
+        public RowMajorNavi rowMajorNavi;
+        Transform shou_image_new;
+        public List<int> random_index_list_Now = new List<int>();
+        public List<Transform> shou_pos_list = new List<Transform>();
+        public int false_click = 0;
+        // Use this for initialization
+        void Start()
+        {
+            //通过注册机接口，绑定需要的课件组件，由课件组件实现导航功能，如：WASD方向键、鼠标移动、键盘
+            Navigator.Do("AttachCursorNavi", rowMajorNavi);
+            //销毁节点
+            Navigator.Register("progressbar").Do("DoClearAll");
+            // ti_index must be 0 to 4 when Start runs, since InitView uses it to index
+            // random_index_list_Now.
+            Navigator.Register("progressbar").Do("DoShowStar", ti_index);
+            daan_Text.gameObject.SetActive(false);
+            rowMajorNavi.enabled = false;
+            rowMajorNavi.HideCursor();
+
+            
+            
+            InitData();
+            InitView();
+            //点击语音播放按钮后的回调事件
+            Navigator.Set("dialog_ok", delegate
+            {
+                // Input stays disabled after Start until DelayQiPao re-enables it, so questions
+                // only begin once this callback fires.
+                rowMajorNavi.enabled = false;
+                StartCoroutine(DelayQiPao());
+            });
+        }
+
+        public void InitData()
+        {
+            random_index_list_Now.Clear();
+            List<int> curently_index_list = new List<int>();
+            for(int i = 0; i < 5; i++)
+            {
+                curently_index_list.Add(i);
+            }
+            // Randomises the order of questions 0 to 4. tigan_str_list and daan_index_list must
+            // hold at least five entries.
+            random_index_list_Now = curently_index_list.OrderBy(r => UnityEngine.Random.value).ToList();
+        }
+
+        public void InitView()
+        {
+            daan_Text.gameObject.SetActive(false);
+            daan_Text.text = "?";
+            //设置提干内容
+            for (int i=0;i<5;i++)
+            {
+                // Every question string needs at least five comma-separated parts, one per child
+                // of tigan_parent.
+                tigan_parent.GetChild(i).GetComponent<Text>().text = tigan_str_list[random_index_list_Now[ti_index]].Split(',')[i];
+            }
+            //设置答案
+            daan_index = daan_index_list[random_index_list_Now[ti_index]];
+
+            //设置迷惑选项
+            xuanxiang_index_list.Clear();
+            List<int> linshi_1=new List<int>();
+            for (int d = 0; d < 21; d++)
+            {
+                linshi_1.Add(d);
+            }
+            // Distractors are drawn from 0 to 20 with the answer removed, so all three choices
+            // differ. For example, answer 12 leaves 20 candidates, the shuffle might pick 4 and
+            // 19, and the shown order could be 19, 12, 4.
+            linshi_1.Remove(daan_index);
+            List<int> linshi_a = new List<int>();
+            linshi_a = linshi_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int>linshi_2=new List<int>();
+            for (int j = 0; j < 2; j++)
+            {
+                linshi_2.Add(linshi_a[j]);
+            }
+            linshi_2.Add(daan_index);
+            xuanxiang_index_list = linshi_2.OrderBy(r => UnityEngine.Random.value).ToList();
+
+
+            for (int i=0;i<3;i++)
+            {
+                // The label is two levels below each group child. BtnClick gets the middle object
+                // and reads its GetChild(0).
+                xuanxiang_Group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = xuanxiang_index_list[i].ToString();
+            }
+
+            Navigator.Register("progressbar").Do("DoShowStar", ti_index);
+            
+            
+        }
+
+        IEnumerator DelayQiPao()
+        {
+          
+            
+            daan_Text.gameObject.SetActive(true);
+            _audio.clip = _clip_ber;
+            _audio.Play();
+            yield return new WaitForSeconds(0.5f);
+            zhezhaoPanel.SetActive(false);
+            rowMajorNavi.enabled = true;
+            rowMajorNavi.SetPos(shou_pos_list[0]);
+            // Cleared at the start of every question, so the error threshold applies to one
+            // question at a time.
+            false_click = 0;
+            
+        }
+
+        IEnumerator DoTrue(GameObject _obj)
+        {
+            _audio.clip = _clip_good;
+            _audio.Play();
+            rowMajorNavi.enabled = false;
+            
+            
+            
+            yield return new WaitForSeconds(1);
+            
+            daan_Text.text = daan_index.ToString();
+            // Disabling and re-enabling the text re-runs its OnEnable, replaying anything that
+            // starts when it appears.
+            daan_Text.gameObject.SetActive(false);
+            daan_Text.gameObject.SetActive(true);
+            _audio.clip = _clip_ber;
+            _audio.Play();
+           
+            yield return new WaitForSeconds(1);
+          
+            zhezhaoPanel.SetActive(true);
+            
+            // WaitForSeconds(0) still defers the rest of the coroutine to a later frame.
+            yield return new WaitForSeconds(0);
+            
+            // The clicked object is the button, so the highlight Image is taken from its parent.
+            _obj.transform.parent.GetComponent<Image>().enabled = true;
+            
+            yield return new WaitForSeconds(1);
+            ti_index++;
+            Debug.LogError(ti_index+"--后");
+            // Five questions make a run, the length of the order built in InitData.
+            if (ti_index < 5)
+            {
+                InitView();
+                StartCoroutine(DelayQiPao());
+               
+            }
+            else
+            {
+                Navigator.Do("answer", () =>
+                {
+                    StartCoroutine(DelayNext());
+                });
+            }
+            
+            
+            
+        }
+
+        IEnumerator DelayNext()
+        {
+         
+            yield return new WaitForSeconds(1);
+            Navigator.Next();
+        }
+
+        IEnumerator DoFalse(GameObject _obj)
+        {
+          
+            false_click += 1;
+            zhezhaoPanel.SetActive(true);
+            _audio.clip = _clip_bad;
+            _audio.Play();
+            _obj.transform.GetComponent<Animator>().SetTrigger("doudong");
+            
+            yield return new WaitForSeconds(1);
+            // The help dialog appears from the fourth miss on a question onward. The first three
+            // only shake the choice.
+            if (false_click > 3)
+            {
+                Navigator.Do("error", () =>
+                {
+                    zhezhaoPanel.SetActive(false);
+                    rowMajorNavi.enabled = true;
+                    Debug.Log("error au end");
+                });
+            }
+            else
+            {
+                zhezhaoPanel.SetActive(false);
+                rowMajorNavi.enabled = true;
+            }
+
+            
+        }
+
+        public void BtnClick(GameObject _obj)
+        {
+
+            // Navigation stays off and zhezhaoPanel stays shown until DoTrue or DoFalse finishes
+            // its feedback.
+            rowMajorNavi.enabled = false;
+            zhezhaoPanel.SetActive(true);
+            // InitView writes each label from an int, so parsing yields the number shown.
+            if (int.Parse(_obj.transform.GetChild(0).GetComponent<Text>().text) == daan_index)
+            {
+                StartCoroutine(DoTrue(_obj));
+            }
+            else
+            {
+                StartCoroutine(DoFalse(_obj));
+            }
+        }
+
+        public void TweenMove(Transform trans, Vector3 v3, float _time)
+        {
+            var tween = trans.DOMove(v3, _time);
+            tween.SetEase(Ease.InQuad);
+            tween.SetLoops(1);
+            tween.onComplete = () =>
+            {
+            };
+        }
+    }
+
+}

@@ -1,0 +1,29 @@
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using DG.Tweening;
+
+namespace RootScene
+{
+    public static class AwaitExtensions
+    {
+        /// <summary>
+        /// Lets a tween be awaited. The task completes only through onComplete, so a tween killed
+        /// before finishing leaves the await pending.
+        /// </summary>
+        public static TaskAwaiter<Tween> GetAwaiter(this Tween self)
+        {
+            var taskSource = new TaskCompletionSource<Tween>();
+            // 添加Tween的结束事件
+            TweenCallback setResult = null;
+            setResult = () =>
+            {
+                // 回调完成后，清除结束事件
+                self.onComplete -= setResult;
+                taskSource.SetResult(self);
+            };
+            self.onComplete += setResult;
+
+            return taskSource.Task.GetAwaiter();
+        }
+    }
+}
