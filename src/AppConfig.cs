@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FenlaBex.Tools;
+using static FenlaBex.Tools;
 
 public static class AppConfig {
     //-----------------------------------------------------------------------

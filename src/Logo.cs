@@ -6,7 +6,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static Game;
 
 /// <summary>
 /// Startup screen: the main scene opens only after the logo sound, the essential download and any

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UniRx;
 
 using FenlaBex;
-using OTTUtils;
+using OTTUtils_1_0;
 
 //闯关切换场景用
 public static class Navigator

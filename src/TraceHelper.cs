@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
 using FenlaBex;
-using FenlaBex.Ame;
 
 public static class TraceHelper
 {
@@ -116,7 +115,7 @@ public static class TraceHelper
                 s_tb_is_sending = true;
                 s_tb_last_send_time = AudioSettings.dspTime;
             }
-            NetworkHelper.GetResponse(NetworkHelper.CreateRequest("https://telemetry.example:4430/tracer/v1/upload2_h", "POST"), buy)
+            NetworkHelper.GetResponse(NetworkHelper.CreateRequest("https://telemetry.example:4430/tracer/v1/upload2_h", "POST"), buy, "application/json", true)
             .Last().Select(data => data as NetworkHelper.ResponseData).Do(data => {
                 if(data.status_code != 200)
                 {
@@ -151,7 +150,7 @@ public static class TraceHelper
         AddTrace(null);
     }
 
-    public static void Trace(string tags, Dictionary<string, object> param)
+    public static void Trace(string tags, Dictionary<string, object> param = null)
     {
         try{
 			var json = ( param == null ) ? "null" : LitJson.JsonMapper.ToJson( param );

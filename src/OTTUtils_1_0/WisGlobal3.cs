@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UniRx;
-using TW1;
-using Unity_Tools;
 using UnityEngine.Video;
 
 namespace OTTUtils_1_0 {
@@ -38,7 +36,7 @@ namespace OTTUtils_1_0 {
 		/// On failure the callback still fires with null, so callers waiting on it are not left
 		/// hanging.
 		/// </summary>
-		public static object WisDo(string key, object arg, Action<object> cb) {
+		public static object WisDo(string key, object arg = null, Action<object> cb = null) {
 			try {
 				return GetInstance()._impl.WisDo(key, arg, cb);
 			} catch (Exception e) {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UniRx;
-using TW1;
-using Unity_Tools;
 using DG.Tweening;
 using EventSystem = UnityEngine.EventSystems.EventSystem;
 
@@ -318,7 +316,7 @@ namespace OTTUtils_1_0 {
 			}
 			{ // hide all popups
 				// Hidden in reverse, closing the most recent popup first.
-				foreach (var popup in PopupManager.GetPopups().Reverse()) {
+				foreach (var popup in Enumerable.Reverse(PopupManager.GetPopups())) {
 					PopupManager.HidePopup(popup, "reset");
 				}
 				var pm = PopupManager.GetInstance();

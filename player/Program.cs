@@ -1,0 +1,107 @@
+// The start: sets up the stand-ins, registers the prefabs and scenes, boots the first scene and
+// runs frames on virtual time, reading the remote's keys from standard input and printing what
+// happens and what the screen shows.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using OTTUtils_1_0;
+
+public static class Player
+{
+    /// Fresh engine and backend stand-ins, the player's scenes, and the data kept in data_dir.
+    public static void Setup(string data_dir, Action<string> output)
+    {
+        Directory.CreateDirectory(data_dir);
+        Application.DataRoot = data_dir;
+        PlayerPrefs.File = Path.Combine(data_dir, "prefs.txt");
+        Engine.Output = output;
+        Engine.Reset();
+        StandIn.Backend.StateFile = Path.Combine(data_dir, "backend.json");
+        StandIn.Backend.Reset();
+        StandIn.Backend.Start(Path.Combine(AppContext.BaseDirectory, "Resources"));
+        Scenes.Register();
+    }
+
+    public static void Boot(string scene = "Logo") => Engine.Boot(scene, typeof(Loader).Assembly);
+
+    static readonly (string name, KeyCode key)[] s_keys =
+    {
+        ("up", KeyCode.UpArrow), ("down", KeyCode.DownArrow), ("left", KeyCode.LeftArrow), ("right", KeyCode.RightArrow),
+        ("ok", KeyCode.Return), ("enter", KeyCode.Return), ("back", KeyCode.Escape),
+    };
+    const string c_help = "keys: up down left right ok back; commands: wait SECONDS, screen, quit";
+
+    static int Main(string[] args)
+    {
+        string scene = "Logo", data = Path.Combine(Path.GetTempPath(), "ott-player");
+        var backend = new System.Collections.Generic.List<Action>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data") data = args[++i];
+            else if (args[i] == "--refuse-downloads") backend.Add(() => StandIn.Backend.RefuseDownloads = true);
+            else if (args[i] == "--new-version") { var notice = args[++i]; backend.Add(() => StandIn.Backend.NewVersionNotice = notice); }
+            else scene = args[i];
+        }
+        Setup(data, line => Console.WriteLine($"[{Time.time,8:F2}] {line}"));
+        backend.ForEach(a => a());
+        Console.WriteLine(c_help);
+        Boot(scene);
+        Run(120, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "RootScene");
+        Run(1);
+        PrintScreen();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            var key = s_keys.FirstOrDefault(k => k.name == words[0]);
+            if (key.name != null)
+            {
+                Input.Press(key.key);
+                Run(1);
+            }
+            else if (words[0] == "wait" && words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s)) Run(s);
+            else if (words[0] == "quit") break;
+            else if (words[0] != "screen") { Console.WriteLine(c_help); continue; }
+            PrintScreen();
+        }
+        return 0;
+    }
+
+    static System.Collections.Generic.Dictionary<Text, string> s_shown = new System.Collections.Generic.Dictionary<Text, string>();
+
+    /// Frames for the given time or until the condition holds, printing each text that appears
+    /// or changes on screen.
+    static void Run(float seconds, Func<bool> until = null)
+    {
+        for (int i = 0; i < Math.Round(seconds / Engine.DeltaTime) && !Engine.QuitRequested && !(until?.Invoke() ?? false); i++)
+        {
+            Engine.Frame();
+            var shown = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0).ToDictionary(t => t, t => t.text);
+            foreach (var kv in shown.Where(kv => !s_shown.TryGetValue(kv.Key, out var old) || old != kv.Value))
+                Console.WriteLine($"[{Time.time,8:F2}] text {PathOf(kv.Key.transform)}: {kv.Value.Replace("\n", " ")}");
+            s_shown = shown;
+        }
+    }
+
+    /// The active texts in hierarchy order and the object under the cursor.
+    public static void PrintScreen()
+    {
+        Console.WriteLine($"[{Time.time,8:F2}] == screen: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
+            Console.WriteLine($"           text {PathOf(t.transform)}: {t.text.Replace("\n", " ")}");
+        Console.WriteLine($"           focus: {PathOf(Focus()?.transform)}");
+    }
+
+    /// What the remote's cursor is on: the topmost graphic under it.
+    public static GameObject Focus()
+    {
+        var mih = WisGlobal3.WisGet("MultiInputHelper") as MultiInputHelper;
+        return mih == null ? null : EventSystem.RaycastTop(mih.GetPos());
+    }
+
+    public static string PathOf(Transform t) => t == null ? "(none)" : t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+}

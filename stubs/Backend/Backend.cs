@@ -1,0 +1,200 @@
+// Stand-in for the app's backend (accounts, free games, version, promotion, bundle files) and its
+// telemetry endpoint: a small
+// HTTP server on 127.0.0.1 that answers the calls CacheHelper makes, with JSON, and serves the
+// bundles as zip files made from the resource folder. Start() points UnityWebRequest.Server at it.
+// Its state (accounts and sessions) is in memory, and kept in StateFile when that is set.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+namespace StandIn
+{
+    public static class Backend
+    {
+        public class Account
+        {
+            public int account_id { get; set; }
+            public bool is_paid { get; set; }
+            public bool is_trial { get; set; } = true;
+            public bool show_promotion { get; set; }
+            public List<int> perms { get; set; } = new List<int>();
+            public string product { get; set; }
+            public string expire { get; set; }
+        }
+        class State
+        {
+            public Dictionary<int, Account> accounts { get; set; } = new Dictionary<int, Account>();
+            public Dictionary<string, int> sessions { get; set; } = new Dictionary<string, int>();
+        }
+
+        static HttpListener s_listener;
+        static State s_state = new State();
+        static readonly object s_lock = new object();
+
+        public static string Address { get; private set; }
+        /// The folder whose subfolders become the res bundles (Common -> res/common.ab).
+        public static string ResourceDir { get; set; }
+        public static string StateFile { get; set; }
+        /// Downloads are answered 503 while this is set.
+        public static bool RefuseDownloads { get; set; }
+        /// The notice of a newer version, or null when this one is the newest.
+        public static string NewVersionNotice { get; set; }
+        public static List<int> TrialUnits { get; set; } = new List<int>();
+        public static List<int> LoginUnits { get; set; } = new List<int>();
+        /// Every request path served, in order.
+        public static readonly List<string> Requests = new List<string>();
+        /// The telemetry uploads received (their JSON bodies).
+        public static readonly List<string> Traces = new List<string>();
+
+        public static void Start(string resource_dir)
+        {
+            ResourceDir = resource_dir;
+            if (s_listener == null)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Address = "http://127.0.0.1:" + port;
+                s_listener = new HttpListener();
+                s_listener.Prefixes.Add(Address + "/");
+                s_listener.Start();
+                new Thread(Serve) { IsBackground = true, Name = "backend stand-in" }.Start();
+            }
+            UnityEngine.Networking.UnityWebRequest.Server = Address;
+        }
+
+        /// Back to a fresh backend: settings and, unless kept in StateFile, the accounts.
+        public static void Reset()
+        {
+            lock (s_lock)
+            {
+                RefuseDownloads = false; NewVersionNotice = null;
+                TrialUnits = new List<int>(); LoginUnits = new List<int>();
+                Requests.Clear(); Traces.Clear();
+                s_state = StateFile != null && File.Exists(StateFile) ? JsonSerializer.Deserialize<State>(File.ReadAllText(StateFile)) : new State();
+            }
+        }
+
+        /// A new account with a signed-in session; returns the session token.
+        public static string OpenSession(Account account)
+        {
+            lock (s_lock)
+            {
+                if (account.account_id == 0) account.account_id = 10000 + s_state.accounts.Count + 1;
+                s_state.accounts[account.account_id] = account;
+                var token = Guid.NewGuid().ToString("N");
+                s_state.sessions[token] = account.account_id;
+                Save();
+                return token;
+            }
+        }
+        public static Account GetAccount(int account_id) { lock (s_lock) return s_state.accounts.TryGetValue(account_id, out var a) ? a : null; }
+
+        static void Save()
+        {
+            if (StateFile != null) File.WriteAllText(StateFile, JsonSerializer.Serialize(s_state));
+        }
+
+        static void Serve()
+        {
+            while (s_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = s_listener.GetContext(); } catch (HttpListenerException) { return; }
+                try { Handle(ctx); }
+                catch (Exception e) { Reply(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); }
+            }
+        }
+
+        static void Handle(HttpListenerContext ctx)
+        {
+            var path = ctx.Request.Url.AbsolutePath;
+            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            lock (s_lock) Requests.Add(path);
+            const string api = "/ott/v1/";
+            if (path == "/tracer/v1/upload2_h")
+            {
+                lock (s_lock) Traces.Add(body);
+                Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes("{}"));
+                return;
+            }
+            if (!path.StartsWith(api)) { Reply(ctx, 404, "text/plain", new byte[0]); return; }
+            var name = path.Substring(api.Length);
+            if (name.StartsWith("bundles/"))
+            {
+                if (RefuseDownloads) { Reply(ctx, 503, "text/plain", Encoding.UTF8.GetBytes("refused")); return; }
+                var bundle = Bundle(name.Substring("bundles/".Length));
+                if (bundle == null) Reply(ctx, 404, "text/plain", new byte[0]);
+                else Reply(ctx, 200, "application/octet-stream", bundle);
+                return;
+            }
+            var req = string.IsNullOrEmpty(body) ? new JsonObject() : JsonNode.Parse(body).AsObject();
+            JsonNode answer;
+            lock (s_lock) answer = Api(name, req);
+            if (answer == null) Reply(ctx, 401, "application/json", Encoding.UTF8.GetBytes("{\"error\":\"unauthorized\"}"));
+            else Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(answer.ToJsonString()));
+        }
+
+        /// The JSON answer to an API call, or null for 401 (no such session).
+        static JsonNode Api(string name, JsonObject req)
+        {
+            Account Session()
+            {
+                var token = (string)req["session_token"];
+                return token != null && s_state.sessions.TryGetValue(token, out var id) ? s_state.accounts[id] : null;
+            }
+            switch (name)
+            {
+                case "free_games":
+                    return new JsonObject { ["trial_units"] = ToNode(TrialUnits), ["login_units"] = ToNode(LoginUnits) };
+                case "check_version":
+                    return new JsonObject { ["notice"] = NewVersionNotice };
+                case "promotion":
+                    return new JsonObject { ["bundle"] = null };
+                case "relogin":
+                    { var a = Session(); return a == null ? null : new JsonObject { ["account_id"] = a.account_id }; }
+                case "account_info":
+                    { var a = Session(); return a == null ? null : ToNode(a); }
+            }
+            return new JsonObject { ["error"] = "unknown call " + name };
+        }
+        static JsonNode ToNode(object o) => JsonSerializer.SerializeToNode(o);
+
+        /// res/NAME.ab: a zip of ResourceDir/NAME (any case); scene/NAME.scene: an empty zip.
+        static byte[] Bundle(string asset)
+        {
+            var ms = new MemoryStream();
+            using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+            {
+                var file = Path.GetFileName(asset);
+                if (asset.Contains("/res/") && file.EndsWith(".ab"))
+                {
+                    var dir = !Directory.Exists(ResourceDir) ? null : Directory.GetDirectories(ResourceDir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), Path.GetFileNameWithoutExtension(file), StringComparison.OrdinalIgnoreCase));
+                    if (dir != null)
+                        foreach (var f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                            zip.CreateEntryFromFile(f, Path.GetRelativePath(ResourceDir, f).Replace('\\', '/'));
+                }
+                else if (!(asset.Contains("/scene/") && file.EndsWith(".scene"))) return null;
+            }
+            return ms.ToArray();
+        }
+
+        static void Reply(HttpListenerContext ctx, int status, string type, byte[] data)
+        {
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = type;
+            ctx.Response.ContentLength64 = data.Length;
+            ctx.Response.OutputStream.Write(data, 0, data.Length);
+            ctx.Response.Close();
+        }
+    }
+}

@@ -1,0 +1,310 @@
+// Stand-in for UnityEngine.UI and UnityEngine.EventSystems: graphics with a colour and a rect,
+// buttons, and the EventSystem whose input module raycasts the pointer (from its input override)
+// into the topmost active graphic and sends it pointer down, up and click. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public Material material;
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
+        public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) => color = c;
+        public virtual void SetNativeSize() { }
+        public void SetAllDirty() { }
+    }
+    public abstract class MaskableGraphic : Graphic { public bool maskable = true; }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public Sprite sprite;
+        public Sprite overrideSprite { get => sprite; set => sprite = value; }
+        public Type type;
+        public FillMethod fillMethod;
+        public float fillAmount = 1;
+        public bool preserveAspect, fillClockwise = true;
+        public int fillOrigin;
+    }
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public class Font : Object { }
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public Font font;
+        public int fontSize = 14;
+        public TextAnchor alignment;
+        public bool supportRichText = true;
+        public float preferredWidth => m_Text.Length * fontSize;
+    }
+
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    {
+        [SerializeField] bool m_Interactable = true;
+        public Graphic targetGraphic;
+        public Transition transition = Transition.ColorTint;
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool IsInteractable() => m_Interactable && isActiveAndEnabled && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        public virtual void Select() { if (EventSystem.current) EventSystem.current.SetSelectedGameObject(gameObject); }
+        public virtual void OnPointerDown(PointerEventData e) { }
+        public virtual void OnPointerUp(PointerEventData e) { }
+        public virtual void OnPointerEnter(PointerEventData e) { }
+        public virtual void OnPointerExit(PointerEventData e) { }
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public virtual void OnPointerClick(PointerEventData e)
+        {
+            if (!IsInteractable()) return;
+            Engine.Output("click: " + name);
+            m_OnClick.Invoke();
+        }
+        public virtual void OnSubmit(BaseEventData e) => OnPointerClick(null);
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        [SerializeField] bool m_IsOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
+        public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
+        public void OnPointerClick(PointerEventData e) { if (IsInteractable()) isOn = !isOn; }
+    }
+    public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content, viewport;
+        public bool horizontal = true, vertical = true;
+        public Vector2 normalizedPosition { get; set; }
+        public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition = new Vector2(value, normalizedPosition.y); }
+        public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition = new Vector2(normalizedPosition.x, value); }
+        public Vector2 velocity { get; set; }
+        public void StopMovement() => velocity = Vector2.zero;
+    }
+    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+    public class RectMask2D : UIBehaviour { }
+    public class LayoutElement : UIBehaviour { public float preferredWidth, preferredHeight; public bool ignoreLayout; }
+    public abstract class LayoutGroup : UIBehaviour { }
+    public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
+    public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
+    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
+    public class ContentSizeFitter : UIBehaviour { }
+    public class CanvasScaler : UIBehaviour { }
+    public class GraphicRaycaster : UIBehaviour { }
+    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public bool IsActive() => isActiveAndEnabled;
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData e); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData e); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData e); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData e); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData e); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData e); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData e); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData e); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData e); }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem es) { currentInputModule = es != null ? es.GetComponent<BaseInputModule>() : null; }
+        public BaseInputModule currentInputModule { get; }
+        public GameObject selectedObject { get; set; }
+        public bool used { get; private set; }
+        public void Use() => used = true;
+    }
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem es) : base(es) { }
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public InputButton button { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public GameObject rawPointerPress { get; set; }
+        public int clickCount { get; set; }
+        public int pointerId { get; set; } = -1;
+        public bool dragging { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public Camera pressEventCamera => null;
+        public Camera enterEventCamera => null;
+    }
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public Vector3 worldPosition;
+        public Vector2 screenPosition;
+        public bool isValid => gameObject != null;
+    }
+
+    /// The pointer's source: the real mouse (Input) unless an input override replaces it.
+    public class BaseInput : UIBehaviour
+    {
+        public virtual Vector2 mousePosition => Input.mousePosition;
+        public virtual bool mousePresent => Input.mousePresent;
+        public virtual bool GetMouseButton(int b) => Input.GetMouseButton(b);
+        public virtual bool GetMouseButtonDown(int b) => Input.GetMouseButtonDown(b);
+        public virtual bool GetMouseButtonUp(int b) => Input.GetMouseButtonUp(b);
+        public virtual bool GetButtonDown(string b) => Input.GetButtonDown(b);
+        public virtual float GetAxisRaw(string a) => Input.GetAxisRaw(a);
+        public virtual int touchCount => Input.touchCount;
+    }
+
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        BaseInput _default_input;
+        public BaseInput inputOverride { get; set; }
+        public BaseInput input => inputOverride != null ? inputOverride : (_default_input ??= GetComponent<BaseInput>() ?? gameObject.AddComponent<BaseInput>());
+        public abstract void Process();
+    }
+
+    /// The pointer part of Unity's standalone module: enter and exit as the pointer moves, down
+    /// on press, up and click on release over the pressed object.
+    public class StandaloneInputModule : BaseInputModule
+    {
+        GameObject _enter, _press, _click, _drag;
+        PointerEventData _data;
+        public override void Process()
+        {
+            var es = GetComponent<EventSystem>();
+            var pos = input.mousePosition;
+            var hit = EventSystem.RaycastTop(pos);
+            var d = _data ??= new PointerEventData(es);
+            d.delta = pos - d.position; d.position = pos;
+            d.pointerCurrentRaycast = new RaycastResult { gameObject = hit, screenPosition = pos };
+            if (hit != _enter)
+            {
+                if (_enter) ExecuteEvents.ExecuteHierarchy<IPointerExitHandler>(_enter, d, (h, e) => h.OnPointerExit((PointerEventData)e));
+                _enter = hit;
+                d.pointerEnter = hit;
+                if (hit) ExecuteEvents.ExecuteHierarchy<IPointerEnterHandler>(hit, d, (h, e) => h.OnPointerEnter((PointerEventData)e));
+            }
+            if (input.GetMouseButtonDown(0))
+            {
+                d.pressPosition = pos; d.pointerPressRaycast = d.pointerCurrentRaycast; d.rawPointerPress = hit;
+                _press = hit ? ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(hit, d, (h, e) => h.OnPointerDown((PointerEventData)e)) : null;
+                _click = hit ? ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit) : null;
+                d.pointerPress = _press ?? _click;
+                _drag = hit ? ExecuteEvents.GetEventHandler<IDragHandler>(hit) : null;
+                d.pointerDrag = _drag;
+                if (_drag) { d.dragging = true; ExecuteEvents.Execute<IBeginDragHandler>(_drag, d, (h, e) => h.OnBeginDrag((PointerEventData)e)); }
+            }
+            else if (_drag && input.GetMouseButton(0) && d.delta != Vector2.zero)
+                ExecuteEvents.Execute<IDragHandler>(_drag, d, (h, e) => h.OnDrag((PointerEventData)e));
+            if (input.GetMouseButtonUp(0))
+            {
+                if (_press) ExecuteEvents.Execute<IPointerUpHandler>(_press, d, (h, e) => h.OnPointerUp((PointerEventData)e));
+                if (_click && hit && ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit) == _click)
+                    ExecuteEvents.Execute<IPointerClickHandler>(_click, d, (h, e) => h.OnPointerClick((PointerEventData)e));
+                if (_drag) { d.dragging = false; ExecuteEvents.Execute<IEndDragHandler>(_drag, d, (h, e) => h.OnEndDrag((PointerEventData)e)); }
+                _press = _click = _drag = null;
+                d.pointerPress = d.pointerDrag = null;
+            }
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> s_systems = new List<EventSystem>();
+        public static EventSystem current => s_systems.LastOrDefault(s => s);
+        public bool sendNavigationEvents = true;
+        public int pixelDragThreshold = 10;
+        public GameObject currentSelectedGameObject { get; private set; }
+        public GameObject firstSelectedGameObject;
+        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
+        public void SetSelectedGameObject(GameObject go, BaseEventData d) => currentSelectedGameObject = go;
+        public bool IsPointerOverGameObject() => RaycastTop(GetComponent<BaseInputModule>()?.input.mousePosition ?? Vector2.zero) != null;
+        void OnEnable() { s_systems.Remove(this); s_systems.Add(this); }
+        void OnDisable() => s_systems.Remove(this);
+        void Update()
+        {
+            var m = GetComponent<BaseInputModule>();
+            if (m != null && m.isActiveAndEnabled && current == this) m.Process();
+        }
+
+        /// The topmost active raycast target under a screen point: canvases by sorting order,
+        /// then later in the hierarchy on top.
+        public static GameObject RaycastTop(Vector2 screen)
+        {
+            GameObject top = null;
+            var canvases = Object.FindObjectsOfType<Canvas>().Where(c => c.isActiveAndEnabled && c.GetComponentsInParent<Canvas>().Length == 1)
+                .OrderBy(c => c.sortingOrder).ToList();
+            foreach (var c in canvases)
+                foreach (var g in c.GetComponentsInChildren<UI.Graphic>())
+                {
+                    if (!g.raycastTarget || !g.isActiveAndEnabled || !(g.transform is RectTransform rt)) continue;
+                    if (g.GetComponentsInParent<CanvasGroup>().Any(cg => !cg.blocksRaycasts)) continue;
+                    var corners = new Vector3[4];
+                    rt.GetWorldCorners(corners);
+                    if (c.renderMode != RenderMode.ScreenSpaceOverlay)
+                    {
+                        var cam = c.worldCamera != null ? c.worldCamera : Camera.main;
+                        if (cam == null) continue;
+                        for (int i = 0; i < 4; i++) corners[i] = cam.WorldToScreenPoint(corners[i]);
+                    }
+                    float x0 = corners.Min(p => p.x), x1 = corners.Max(p => p.x), y0 = corners.Min(p => p.y), y1 = corners.Max(p => p.y);
+                    if (screen.x >= x0 && screen.x <= x1 && screen.y >= y0 && screen.y <= y1) top = g.gameObject;
+                }
+            return top;
+        }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T>(T handler, BaseEventData data);
+        public static GameObject GetEventHandler<T>(GameObject go) where T : IEventSystemHandler
+        {
+            for (var t = go != null ? go.transform : null; t != null; t = t.parent)
+                if (t.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
+            return null;
+        }
+        public static bool Execute<T>(GameObject go, BaseEventData d, EventFunction<T> f) where T : IEventSystemHandler
+        {
+            var hs = go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+            foreach (var h in hs) Engine.Call(() => f(h, d));
+            return hs.Count > 0;
+        }
+        public static GameObject ExecuteHierarchy<T>(GameObject go, BaseEventData d, EventFunction<T> f) where T : IEventSystemHandler
+        {
+            var target = GetEventHandler<T>(go);
+            if (target != null) Execute(target, d, f);
+            return target;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Each test starts the program afresh, as the player does: new engine, backend and data folder,
+// and the app's static state as at process start.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class Stage : IDisposable
+{
+    public readonly List<string> Lines = new List<string>();
+    public static readonly string Dir = Path.Combine(Path.GetTempPath(), "ott-tests-" + Environment.ProcessId);
+
+    public Stage()
+    {
+        if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
+        Player.Setup(Dir, Lines.Add);
+        CacheHelper.s_account_info = null;
+        CacheHelper.s_session_token = null;
+        CacheHelper.s_promotion = null;
+        CacheHelper.s_trial_units = new HashSet<int>();
+        CacheHelper.s_login_units = new HashSet<int>();
+        ((IDictionary)typeof(DownloadManager).GetField("s_dict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+    }
+
+    public static string Scene => SceneManager.GetActiveScene().name;
+    public static bool Until(Func<bool> cond, float seconds = 60) => Engine.RunUntil(cond, seconds);
+    public bool Logged(string part) => Lines.Any(l => l.Contains(part));
+    public static GameObject Popup(string name) => OTTUtils_1_0.WisGlobal3.WisGet(name) as GameObject;
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        StandIn.Backend.Reset();
+    }
+}
