@@ -15,7 +15,22 @@ public static partial class Scenes
         Engine.RegisterScene("EmptyScene", () => { });
         Engine.RegisterScene("Logo", Logo);
         Engine.RegisterScene("RootScene", RootScene);
+        RegisterN1(); RegisterN2(); RegisterN3(); RegisterW1(); RegisterW2();
+        RegisterA1(); RegisterA2(); RegisterD1(); RegisterD2(); RegisterP(); RegisterUtilities();
     }
+
+    // Each batch of games registers its scenes in its own file under player/Games/.
+    static partial void RegisterN1();
+    static partial void RegisterN2();
+    static partial void RegisterN3();
+    static partial void RegisterW1();
+    static partial void RegisterW2();
+    static partial void RegisterA1();
+    static partial void RegisterA2();
+    static partial void RegisterD1();
+    static partial void RegisterD2();
+    static partial void RegisterP();
+    static partial void RegisterUtilities();
 
     /// The global services: WisGlobal3 with WisGlobal3_OTT as its first child.
     static GameObject WisGlobal3()

@@ -47,8 +47,9 @@ namespace StandIn
         public static bool RefuseDownloads { get; set; }
         /// The notice of a newer version, or null when this one is the newest.
         public static string NewVersionNotice { get; set; }
-        public static List<int> TrialUnits { get; set; } = new List<int>();
-        public static List<int> LoginUnits { get; set; } = new List<int>();
+        /// The units free to try, and free once logged in (the first ones by default).
+        public static List<int> TrialUnits { get; set; } = new List<int> { 1, 2 };
+        public static List<int> LoginUnits { get; set; } = new List<int> { 3, 4 };
         /// Every request path served, in order.
         public static readonly List<string> Requests = new List<string>();
         /// The telemetry uploads received (their JSON bodies).
@@ -78,7 +79,7 @@ namespace StandIn
             lock (s_lock)
             {
                 RefuseDownloads = false; NewVersionNotice = null;
-                TrialUnits = new List<int>(); LoginUnits = new List<int>();
+                TrialUnits = new List<int> { 1, 2 }; LoginUnits = new List<int> { 3, 4 };
                 Requests.Clear(); Traces.Clear();
                 s_state = StateFile != null && File.Exists(StateFile) ? JsonSerializer.Deserialize<State>(File.ReadAllText(StateFile)) : new State();
             }

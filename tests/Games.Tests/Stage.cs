@@ -29,6 +29,22 @@ public class Stage : IDisposable
         ((IDictionary)typeof(DownloadManager).GetField("s_dict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
+    /// Signs in an account that the test itself paid for, starts the program to the home screen
+    /// and launches the game with the given id in contents.json, as its tile does.
+    public static Navigator.GameInfo Launch(int id)
+    {
+        var token = StandIn.Backend.OpenSession(new StandIn.Backend.Account { is_paid = true });
+        PlayerPrefs.SetString("session_token", token);
+        Player.Boot();
+        Assert.True(Until(() => Scene == "RootScene"));
+        var contents = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Common", "contents.json"));
+        var info = JsonMapper_1_0.JsonMapper.ToObject<Dictionary<string, Navigator.GameInfo>>(contents)[id.ToString()];
+        info.id = id;
+        Navigator.JumpTo(info);
+        Assert.True(Until(() => Scene == info.scene && Popup("Loading")?.activeSelf == false));
+        return info;
+    }
+
     public static string Scene => SceneManager.GetActiveScene().name;
     public static bool Until(Func<bool> cond, float seconds = 60) => Engine.RunUntil(cond, seconds);
     public bool Logged(string part) => Lines.Any(l => l.Contains(part));
