@@ -80,7 +80,7 @@ public static class Player
         for (int i = 0; i < Math.Round(seconds / Engine.DeltaTime) && !Engine.QuitRequested && !(until?.Invoke() ?? false); i++)
         {
             Engine.Frame();
-            var shown = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0).ToDictionary(t => t, t => t.text);
+            var shown = Shown().ToDictionary(t => t, t => t.text);
             foreach (var kv in shown.Where(kv => !s_shown.TryGetValue(kv.Key, out var old) || old != kv.Value))
                 Console.WriteLine($"[{Time.time,8:F2}] text {PathOf(kv.Key.transform)}: {kv.Value.Replace("\n", " ")}");
             s_shown = shown;
@@ -91,10 +91,18 @@ public static class Player
     public static void PrintScreen()
     {
         Console.WriteLine($"[{Time.time,8:F2}] == screen: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
+        foreach (var t in Shown())
             Console.WriteLine($"           text {PathOf(t.transform)}: {t.text.Replace("\n", " ")}");
         Console.WriteLine($"           focus: {PathOf(Focus()?.transform)}");
     }
+
+    /// The texts on screen: active, not empty, their middle inside the screen and their masks.
+    static System.Collections.Generic.IEnumerable<Text> Shown() => UnityEngine.Object.FindObjectsOfType<Text>().Where(t =>
+    {
+        if (t.text.Length == 0 || !(t.transform is RectTransform rt) || t.canvas == null) return false;
+        var middle = EventSystem.ScreenRect(rt, t.canvas).center;
+        return middle.x >= 0 && middle.x <= Screen.width && middle.y >= 0 && middle.y <= Screen.height && !EventSystem.Clipped(t, middle);
+    });
 
     /// What the remote's cursor is on: the topmost graphic under it.
     public static GameObject Focus()

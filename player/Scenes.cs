@@ -134,8 +134,4 @@ public static partial class Scenes
         logo._clip_gengxin = Build.Clip("gengxin", 4);
     }
 
-    static void RootScene()
-    {
-        Build.Canvas("Canvas", 0);
-    }
 }

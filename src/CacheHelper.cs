@@ -6,6 +6,8 @@ using UnityEngine;
 using UniRx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ZXing;
+using ZXing.QrCode;
 
 /// <summary>
 /// The app's calls to its backend: free games, version check, promotion, the account and the
@@ -159,6 +161,95 @@ public static class CacheHelper
                 File.WriteAllBytes(path, data.data);
                 return path;
             }));
+    }
+
+    /// <summary>
+    /// Shows the QR code of a new login through on_qrcode, then waits for a phone to scan it; emits
+    /// once signed in, and saves the session for ReLogin.
+    /// </summary>
+    public static IObservable<Unit> Login(Action<Texture2D> on_qrcode)
+    {
+        return Post("login_qr", DeviceInfo()).SelectMany(json =>
+        {
+            on_qrcode(QRCode((string)json["url"]));
+            var login_id = (string)json["login_id"];
+            return Observable.Interval(TimeSpan.FromSeconds(1))
+                .SelectMany(_ => Post("login_poll", new { login_id = login_id }))
+                .Where(poll => poll["session_token"].Type == JTokenType.String)
+                .Take(1)
+                .Select(poll =>
+                {
+                    s_session_token = (string)poll["session_token"];
+                    s_credential = new Credential { account_id = (int)poll["account_id"], session_token = s_session_token };
+                    PlayerPrefs.SetString("session_token", s_session_token);
+                    PlayerPrefs.Save();
+                    return Unit.Default;
+                });
+        });
+    }
+
+    public static void Logout()
+    {
+        if (s_session_token != null)
+        {
+            Start(Post("logout", new { session_token = s_session_token }));
+        }
+        s_session_token = null;
+        s_credential = null;
+        s_account_info = null;
+        PlayerPrefs.DeleteKey("session_token");
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// Creates an order and hands it to on_order (its QR code or the channel's data); emits once
+    /// the order is paid.
+    /// </summary>
+    public static IObservable<Unit> CreateOrder(string product, string pay_type, string channel, Action<JsonMapper_1_0.JsonData> on_order)
+    {
+        return Post("create_order", new { session_token = s_session_token, product = product, pay_type = pay_type, channel = channel }).SelectMany(json =>
+        {
+            on_order(JsonMapper_1_0.JsonMapper.ToObject<JsonMapper_1_0.JsonData>(json.ToString()));
+            var order_serial = (string)json["order_serial"];
+            return Observable.Interval(TimeSpan.FromSeconds(1))
+                .SelectMany(_ => Post("order_status", new { session_token = s_session_token, order_serial = order_serial }))
+                .Where(status => (bool)status["paid"])
+                .Take(1)
+                .Select(_ => Unit.Default);
+        });
+    }
+
+    /// <summary>
+    /// Takes part in the promotion: hands its code to on_code and emits.
+    /// </summary>
+    public static IObservable<Unit> ApplyPromotion(Action<string> on_code)
+    {
+        return Post("apply_promotion", new { session_token = s_session_token }).Select(json =>
+        {
+            on_code((string)json["code"]);
+            return Unit.Default;
+        });
+    }
+
+    /// <summary>
+    /// The promotion page an account sees: 1 (A) for even account ids, 2 (B) for odd ones.
+    /// </summary>
+    public static int Double11HuoDongAorB()
+    {
+        return s_account_info.account_id % 2 == 0 ? 1 : 2;
+    }
+
+    private static Texture2D QRCode(string text)
+    {
+        var writer = new BarcodeWriter
+        {
+            Format = BarcodeFormat.QR_CODE,
+            Options = new QrCodeEncodingOptions { Width = 256, Height = 256 },
+        };
+        var tex = new Texture2D(256, 256);
+        tex.SetPixels32(writer.Write(text));
+        tex.Apply();
+        return tex;
     }
 
     public static void LogResponseData(string name, NetworkHelper.ResponseData data)

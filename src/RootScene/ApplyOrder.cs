@@ -14,7 +14,6 @@ using System.Xml;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using LitJson.Extension;
 using UniRx;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;

@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using LitJson.Extension;
 using UniRx;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;

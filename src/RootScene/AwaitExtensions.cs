@@ -1,6 +1,9 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DG.Tweening;
+using UniRx;
+using UnityEngine;
 
 namespace RootScene
 {
@@ -24,6 +27,18 @@ namespace RootScene
             self.onComplete += setResult;
 
             return taskSource.Task.GetAwaiter();
+        }
+
+        /// <summary>
+        /// Plays the source's clip; the task completes when the clip has played to its end.
+        /// </summary>
+        public static Task WaitPlay(this AudioSource self)
+        {
+            var taskSource = new TaskCompletionSource<bool>();
+            self.Play();
+            Observable.Timer(TimeSpan.FromSeconds(self.clip != null ? self.clip.length : 0))
+                .Subscribe(_ => taskSource.SetResult(true));
+            return taskSource.Task;
         }
     }
 }

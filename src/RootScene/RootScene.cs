@@ -597,7 +597,7 @@ public class RootScene : MonoBehaviour
 
     public void NaviBack()
     {
-		if (PopupManager.CanHide())
+		if (PopupManager.CanHide(false))
 		{
 			// Back only closes a popup that allows it. With no hideable popup, Back asks whether
 			// to quit.

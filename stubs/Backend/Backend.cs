@@ -29,11 +29,28 @@ namespace StandIn
             public string product { get; set; }
             public string expire { get; set; }
         }
+        public class Order
+        {
+            public string order_serial { get; set; }
+            public long order_id { get; set; }
+            public int account_id { get; set; }
+            public string product { get; set; }
+            public long price { get; set; }
+            public bool paid { get; set; }
+        }
         class State
         {
             public Dictionary<int, Account> accounts { get; set; } = new Dictionary<int, Account>();
             public Dictionary<string, int> sessions { get; set; } = new Dictionary<string, int>();
+            /// QR logins: the session token once a phone has scanned, else empty.
+            public Dictionary<string, string> logins { get; set; } = new Dictionary<string, string>();
+            public Dictionary<string, Order> orders { get; set; } = new Dictionary<string, Order>();
         }
+        static readonly Dictionary<string, (long price, string name, int days)> s_products = new Dictionary<string, (long, string, int)>
+        {
+            { "OTT4_1", (2900, "29元/一个月", 30) },
+            { "OTT4_2", (6900, "69元/三个月", 90) },
+        };
 
         static HttpListener s_listener;
         static State s_state = new State();
@@ -98,6 +115,38 @@ namespace StandIn
                 return token;
             }
         }
+        /// A phone scans the newest login QR code: a new account signs in there. Returns its id, or 0
+        /// when no login is waiting.
+        public static int ScanLogin()
+        {
+            lock (s_lock)
+            {
+                var waiting = s_state.logins.Where(kv => kv.Value == "").Select(kv => kv.Key).LastOrDefault();
+                if (waiting == null) return 0;
+                var token = OpenSession(new Account());
+                s_state.logins[waiting] = token;
+                Save();
+                return s_state.sessions[token];
+            }
+        }
+
+        /// The payment of an order arrives (only a test calls this: billing here never pays).
+        public static void PayOrder(string order_serial)
+        {
+            lock (s_lock)
+            {
+                var order = s_state.orders[order_serial];
+                var account = s_state.accounts[order.account_id];
+                order.paid = true;
+                account.is_paid = true;
+                account.is_trial = false;
+                account.product = s_products[order.product].name;
+                account.expire = DateTime.Today.AddDays(s_products[order.product].days).ToString("yyyy-MM-dd");
+                Save();
+            }
+        }
+        public static IEnumerable<Order> Orders { get { lock (s_lock) return s_state.orders.Values.ToList(); } }
+
         public static Account GetAccount(int account_id) { lock (s_lock) return s_state.accounts.TryGetValue(account_id, out var a) ? a : null; }
 
         static void Save()
@@ -165,6 +214,40 @@ namespace StandIn
                     { var a = Session(); return a == null ? null : new JsonObject { ["account_id"] = a.account_id }; }
                 case "account_info":
                     { var a = Session(); return a == null ? null : ToNode(a); }
+                case "login_qr":
+                    {
+                        var id = Guid.NewGuid().ToString("N");
+                        s_state.logins[id] = "";
+                        return new JsonObject { ["login_id"] = id, ["url"] = Address + "/ott/v1/scan?login_id=" + id };
+                    }
+                case "login_poll":
+                    {
+                        s_state.logins.TryGetValue((string)req["login_id"] ?? "", out var token);
+                        var signed_in = !string.IsNullOrEmpty(token);
+                        return new JsonObject { ["session_token"] = signed_in ? token : null, ["account_id"] = signed_in ? s_state.sessions[token] : 0 };
+                    }
+                case "logout":
+                    s_state.sessions.Remove((string)req["session_token"] ?? "");
+                    Save();
+                    return new JsonObject();
+                case "create_order":
+                    {
+                        var a = Session();
+                        if (a == null) return null;
+                        var order = new Order { order_serial = Guid.NewGuid().ToString("N"), order_id = s_state.orders.Count + 1, account_id = a.account_id,
+                            product = (string)req["product"], price = s_products[(string)req["product"]].price };
+                        s_state.orders[order.order_serial] = order;
+                        Save();
+                        return new JsonObject { ["order_serial"] = order.order_serial, ["order_id"] = order.order_id, ["price"] = order.price,
+                            ["total_price"] = order.price, ["code_url"] = Address + "/ott/v1/pay?order=" + order.order_serial };
+                    }
+                case "order_status":
+                    {
+                        var a = Session();
+                        return a == null ? null : new JsonObject { ["paid"] = s_state.orders.TryGetValue((string)req["order_serial"] ?? "", out var o) && o.paid };
+                    }
+                case "apply_promotion":
+                    { var a = Session(); return a == null ? null : new JsonObject { ["code"] = "D11-" + a.account_id }; }
             }
             return new JsonObject { ["error"] = "unknown call " + name };
         }

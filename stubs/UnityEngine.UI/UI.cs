@@ -110,7 +110,24 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour { }
     public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
     public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
+    /// Lays its active children out in rows of constraintCount cells from the top, each frame;
+    /// with a ContentSizeFitter beside it, its height fits the rows.
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public Vector2 cellSize = new Vector2(100, 100), spacing;
+        public Constraint constraint = Constraint.FixedColumnCount;
+        public int constraintCount = 2;
+        void LateUpdate()
+        {
+            var children = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
+            int cols = Math.Max(constraintCount, 1);
+            for (int i = 0; i < children.Count; i++)
+                children[i].localPosition = new Vector3((i % cols - (cols - 1) / 2f) * (cellSize.x + spacing.x), -(i / cols) * (cellSize.y + spacing.y) - cellSize.y / 2, 0);
+            if (GetComponent<ContentSizeFitter>() != null && transform is RectTransform rt)
+                rt.sizeDelta = new Vector2(rt.sizeDelta.x, (children.Count + cols - 1) / cols * (cellSize.y + spacing.y));
+        }
+    }
     public class ContentSizeFitter : UIBehaviour { }
     public class CanvasScaler : UIBehaviour { }
     public class GraphicRaycaster : UIBehaviour { }
@@ -270,18 +287,27 @@ namespace UnityEngine.EventSystems
                 {
                     if (!g.raycastTarget || !g.isActiveAndEnabled || !(g.transform is RectTransform rt)) continue;
                     if (g.GetComponentsInParent<CanvasGroup>().Any(cg => !cg.blocksRaycasts)) continue;
-                    var corners = new Vector3[4];
-                    rt.GetWorldCorners(corners);
-                    if (c.renderMode != RenderMode.ScreenSpaceOverlay)
-                    {
-                        var cam = c.worldCamera != null ? c.worldCamera : Camera.main;
-                        if (cam == null) continue;
-                        for (int i = 0; i < 4; i++) corners[i] = cam.WorldToScreenPoint(corners[i]);
-                    }
-                    float x0 = corners.Min(p => p.x), x1 = corners.Max(p => p.x), y0 = corners.Min(p => p.y), y1 = corners.Max(p => p.y);
-                    if (screen.x >= x0 && screen.x <= x1 && screen.y >= y0 && screen.y <= y1) top = g.gameObject;
+                    if (ScreenRect(rt, c).Contains(screen) && !Clipped(g, screen)) top = g.gameObject;
                 }
             return top;
+        }
+
+        /// Whether a point of a graphic is cut off by a mask above it (not Unity API: the player's
+        /// test of what is on screen).
+        public static bool Clipped(UI.Graphic g, Vector2 screen) =>
+            g.GetComponentsInParent<UIBehaviour>().Where(m => (m is UI.Mask || m is UI.RectMask2D) && m.isActiveAndEnabled && m.gameObject != g.gameObject)
+                .Any(m => !ScreenRect(m.transform as RectTransform, g.canvas).Contains(screen));
+
+        /// A rect's bounds on screen, through its canvas's camera unless the canvas is an overlay.
+        public static Rect ScreenRect(RectTransform rt, Canvas c)
+        {
+            if (rt == null) return new Rect(float.MinValue / 2, float.MinValue / 2, float.MaxValue, float.MaxValue);
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            var cam = c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera != null ? c.worldCamera : Camera.main;
+            if (cam != null) for (int i = 0; i < 4; i++) corners[i] = cam.WorldToScreenPoint(corners[i]);
+            float x0 = corners.Min(p => p.x), x1 = corners.Max(p => p.x), y0 = corners.Min(p => p.y), y1 = corners.Max(p => p.y);
+            return new Rect(x0, y0, x1 - x0 + 1e-3f, y1 - y0 + 1e-3f);
         }
     }
 

@@ -304,7 +304,7 @@ namespace UnityEngine
             || (t.IsValueType && t.Namespace == "UnityEngine")
             || (t.IsArray && Serialized(t.GetElementType()))
             || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0]))
-            || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.Namespace != "System");
+            || (!t.IsPrimitive && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.Namespace != "System");
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             for (var t = src.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
@@ -347,7 +347,7 @@ namespace UnityEngine
                     return nl;
             }
             var type = v.GetType();
-            if (type.IsValueType || type.IsEnum) return v;
+            if (type.IsPrimitive || type.IsEnum || (type.IsValueType && type.Namespace == "UnityEngine")) return v;
             var copy = Activator.CreateInstance(type, true);
             CopyFields(v, copy, map);
             return copy;

@@ -138,6 +138,12 @@ namespace UnityEngine
         public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
         public void SetPixels(Color[] c) => _pixels = c.Select(x => (Color32)x).ToArray();
         public Color[] GetPixels() => _pixels.Select(x => (Color)x).ToArray();
+        public Color[] GetPixels(int x, int y, int w, int h)
+        {
+            var c = new Color[w * h];
+            for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) c[j * w + i] = _pixels[(y + j) * width + x + i];
+            return c;
+        }
         public Color GetPixel(int x, int y) => _pixels[y * width + x];
         public void SetPixel(int x, int y, Color c) => _pixels[y * width + x] = c;
         public void Apply() { }
@@ -243,6 +249,7 @@ namespace UnityEngine.U2D
     public static class SpriteAtlasManager
     {
         public static event Action<string, Action<SpriteAtlas>> atlasRequested;
+        public static event Action<SpriteAtlas> atlasRegistered;
         /// The engine's request for a late-bound atlas (the player calls it).
         public static void Request(string tag, Action<SpriteAtlas> cb) => atlasRequested?.Invoke(tag, cb);
     }

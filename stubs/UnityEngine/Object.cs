@@ -137,9 +137,11 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _transform.Walk()
-            .Where(t => includeInactive || t.gameObject.activeInHierarchy)
+        /// This object always, then its children, skipping inactive ones unless includeInactive.
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Below(_transform, includeInactive)
             .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+        static IEnumerable<Transform> Below(Transform t, bool inactive) =>
+            new[] { t }.Concat(t._children.ToList().Where(c => inactive || c.gameObject.activeSelf).SelectMany(c => Below(c, inactive)));
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {

@@ -212,3 +212,11 @@ namespace UnityEngine
         public static int graphicsMemorySize => 0;
     }
 }
+
+namespace UnityEngine.Assertions
+{
+    /// Stand-in for Unity's assertions: RootScene imports the namespace and calls nothing in it.
+    public static class Assert
+    {
+    }
+}

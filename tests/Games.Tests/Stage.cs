@@ -27,6 +27,10 @@ public class Stage : IDisposable
         CacheHelper.s_trial_units = new HashSet<int>();
         CacheHelper.s_login_units = new HashSet<int>();
         ((IDictionary)typeof(DownloadManager).GetField("s_dict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        foreach (var f in new[] { "s_game_info", "s_game_list_orig", "s_game_list", "s_promotion_bundle" })
+            typeof(RootScene.RootScene).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(RootScene.RootScene).GetField("s_last_sel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        typeof(OTTUtils_1_0.Promotion).GetField("s_is_first", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
     }
 
     /// Signs in an account that the test itself paid for, starts the program to the home screen
