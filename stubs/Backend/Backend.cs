@@ -1,5 +1,5 @@
-// Stand-in for the app's backend (accounts, free games, version, promotion, bundle files) and its
-// telemetry endpoint: a small
+// Stand-in for the app's backend (accounts, free games, version, promotion, bundle files, images),
+// its telemetry endpoint and the version register: a small
 // HTTP server on 127.0.0.1 that answers the calls CacheHelper makes, with JSON, and serves the
 // bundles as zip files made from the resource folder. Start() points UnityWebRequest.Server at it.
 // Its state (accounts and sessions) is in memory, and kept in StateFile when that is set.
@@ -45,6 +45,8 @@ namespace StandIn
         public static string StateFile { get; set; }
         /// Downloads are answered 503 while this is set.
         public static bool RefuseDownloads { get; set; }
+        /// The version register (auth/app/version/register) is answered 403 while this is set.
+        public static bool RefuseVersionRegister { get; set; }
         /// The notice of a newer version, or null when this one is the newest.
         public static string NewVersionNotice { get; set; }
         /// The units free to try, and free once logged in (the first ones by default).
@@ -54,6 +56,10 @@ namespace StandIn
         public static readonly List<string> Requests = new List<string>();
         /// The telemetry uploads received (their JSON bodies).
         public static readonly List<string> Traces = new List<string>();
+        /// The version registrations received (their JSON bodies).
+        public static readonly List<string> Versions = new List<string>();
+        /// The image served at images/NAME: a 3x2 PNG.
+        static readonly byte[] c_image = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAIAAAASFvFNAAAAEElEQVR4nGP438AAQQxwFgBf0gj7joAKVQAAAABJRU5ErkJggg==");
 
         public static void Start(string resource_dir)
         {
@@ -78,9 +84,9 @@ namespace StandIn
         {
             lock (s_lock)
             {
-                RefuseDownloads = false; NewVersionNotice = null;
+                RefuseDownloads = false; RefuseVersionRegister = false; NewVersionNotice = null;
                 TrialUnits = new List<int> { 1, 2 }; LoginUnits = new List<int> { 3, 4 };
-                Requests.Clear(); Traces.Clear();
+                Requests.Clear(); Traces.Clear(); Versions.Clear();
                 s_state = StateFile != null && File.Exists(StateFile) ? JsonSerializer.Deserialize<State>(File.ReadAllText(StateFile)) : new State();
             }
         }
@@ -128,6 +134,13 @@ namespace StandIn
                 Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes("{}"));
                 return;
             }
+            if (path == "/auth/app/version/register")
+            {
+                lock (s_lock) Versions.Add(body);
+                if (RefuseVersionRegister) Reply(ctx, 403, "application/json", Encoding.UTF8.GetBytes("{\"error\":\"refused\"}"));
+                else Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes("{\"registered\":true}"));
+                return;
+            }
             if (!path.StartsWith(api)) { Reply(ctx, 404, "text/plain", new byte[0]); return; }
             var name = path.Substring(api.Length);
             if (name.StartsWith("bundles/"))
@@ -138,6 +151,7 @@ namespace StandIn
                 else Reply(ctx, 200, "application/octet-stream", bundle);
                 return;
             }
+            if (name.StartsWith("images/")) { Reply(ctx, 200, "image/png", c_image); return; }
             var req = string.IsNullOrEmpty(body) ? new JsonObject() : JsonNode.Parse(body).AsObject();
             JsonNode answer;
             lock (s_lock) answer = Api(name, req);

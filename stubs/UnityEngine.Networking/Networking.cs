@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.Networking: UnityWebRequest over .NET's HttpClient. The request is sent
-// when SendWebRequest is called and its handlers and isDone are served on the next frame. The
-// setting UnityWebRequest.Server (environment OTT_SERVER, e.g. http://127.0.0.1:5000) sends every
-// request, whatever host the code names, to that address instead: the player and the tests point
-// it at the backend stand-in.
+// when SendWebRequest is called and its handlers and isDone are served on the next frame (or when
+// the operation's isDone is read before then). The setting UnityWebRequest.Server (environment
+// OTT_SERVER, e.g. http://127.0.0.1:5000) sends every request, whatever host the code names, to
+// that address instead: the player and the tests point it at the backend stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,8 +78,11 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e is OperationCanceledException ? "Request timeout" : e.Message;
             }
-            Engine.After(0, () =>
+            // Served on the next frame, or when the operation's isDone is read first: the transfer
+            // is over, as a busy wait sees it with Unity's transfer thread.
+            Action serve = () =>
             {
+                if (isDone) return;
                 if (body != null)
                 {
                     downloadedBytes = (ulong)body.Length;
@@ -87,7 +90,9 @@ namespace UnityEngine.Networking
                 }
                 isDone = true;
                 op.Finish();
-            });
+            };
+            op._poll = serve;
+            Engine.After(0, serve);
             return op;
         }
         public void Abort() { isNetworkError = true; error = "Request aborted"; }

@@ -423,7 +423,9 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         bool _done;
-        public bool isDone => _done;
+        /// Asked when isDone is read before the end is served (a web request's transfer that is over).
+        internal Action _poll;
+        public bool isDone { get { if (!_done) _poll?.Invoke(); return _done; } }
         public float progress => _done ? 1 : 0;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }

@@ -141,7 +141,18 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) => _pixels[y * width + x];
         public void SetPixel(int x, int y, Color c) => _pixels[y * width + x] = c;
         public void Apply() { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
+        /// Takes a PNG's size from its header (the pixels stay blank).
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                width = System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(16));
+                height = System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(20));
+                _pixels = new Color32[width * height];
+            }
+            return true;
+        }
         public byte[] EncodeToPNG() => new byte[0];
     }
     public class Sprite : Object
