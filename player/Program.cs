@@ -32,7 +32,7 @@ public static class Player
         ("up", KeyCode.UpArrow), ("down", KeyCode.DownArrow), ("left", KeyCode.LeftArrow), ("right", KeyCode.RightArrow),
         ("ok", KeyCode.Return), ("enter", KeyCode.Return), ("back", KeyCode.Escape),
     };
-    const string c_help = "keys: up down left right ok back; commands: wait SECONDS, screen, quit";
+    const string c_help = "keys: up down left right ok back; commands: scan (a phone scans the login QR code), wait SECONDS, screen, quit";
 
     static int Main(string[] args)
     {
@@ -65,6 +65,12 @@ public static class Player
             }
             else if (words[0] == "wait" && words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s)) Run(s);
             else if (words[0] == "quit") break;
+            else if (words[0] == "scan")
+            {
+                var account = StandIn.Backend.ScanLogin();
+                Console.WriteLine(account == 0 ? "no login QR code is waiting" : $"account {account} signed in on the phone");
+                Run(2);
+            }
             else if (words[0] != "screen") { Console.WriteLine(c_help); continue; }
             PrintScreen();
         }
