@@ -78,8 +78,11 @@ public static partial class Scenes
         Build.Add<RawImage>(Build.Node(login, "RawImage", 0, 0, 400, 400));
         var tip = Panel(subviews, "Tip");
         Build.Text(tip, "Text", "", 0, 100);
-        Build.Add<RowMajorNavi>(tip)._auto_navi = true;
-        Build.Add<Popup>(tip)._defaultButton = Choice(tip, "Button", "", 0, -150, root, "ClickTipOK").transform;
+        var tip_button = Choice(tip, "Button", "", 0, -150, root, "ClickTipOK").transform;
+        var tip_navi = Build.Add<RowMajorNavi>(tip);
+        tip_navi._auto_navi = false;
+        tip_navi._targets = new List<Transform> { tip_button };
+        tip.GetComponent<Popup>()._defaultButton = tip_button;
         Build.Text(Panel(subviews, "帮助"), "Text", "用遥控器的方向键选择，按确认键进入，按返回键返回");
         var agreement = Panel(subviews, "用户协议");
         var xieyi = Build.Text(agreement, "xieyi_text", "用户协议", 0, 0, 1600, 17659);

@@ -108,7 +108,8 @@ namespace UniRx
         }
 
         /// An async operation's progress, then its end.
-        public static IObservable<float> ToObservable(this AsyncOperation op) => FromCoroutine<float>((o, ct) => Progress(op, o, ct));
+        public static IObservable<float> ToObservable(this AsyncOperation op) =>
+            op == null ? throw new ArgumentNullException(nameof(op)) : FromCoroutine<float>((o, ct) => Progress(op, o, ct));
         static IEnumerator Progress(AsyncOperation op, IObserver<float> o, CancellationToken ct)
         {
             while (!op.isDone && !ct.IsCancellationRequested) { o.OnNext(op.progress); yield return null; }

@@ -14,7 +14,13 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public static string Server = Environment.GetEnvironmentVariable("OTT_SERVER");
-        static readonly HttpClient s_client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        // No proxy, and no Nagle delay on the small requests to the local backend stand-in.
+        static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { UseProxy = false, ConnectCallback = async (ctx, ct) =>
+        {
+            var socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp) { NoDelay = true };
+            await socket.ConnectAsync(ctx.DnsEndPoint, ct);
+            return new System.Net.Sockets.NetworkStream(socket, true);
+        } }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();

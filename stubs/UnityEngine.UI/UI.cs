@@ -221,8 +221,10 @@ namespace UnityEngine.EventSystems
         {
             var es = GetComponent<EventSystem>();
             var pos = input.mousePosition;
-            var hit = EventSystem.RaycastTop(pos);
             var d = _data ??= new PointerEventData(es);
+            // The raycast is made again when the pointer moves or a button changes.
+            bool pressed = input.GetMouseButtonDown(0), released = input.GetMouseButtonUp(0);
+            var hit = pos != d.position || pressed || released || (_enter && !_enter.activeInHierarchy) ? EventSystem.RaycastTop(pos) : _enter;
             d.delta = pos - d.position; d.position = pos;
             d.pointerCurrentRaycast = new RaycastResult { gameObject = hit, screenPosition = pos };
             if (hit != _enter)
@@ -232,7 +234,7 @@ namespace UnityEngine.EventSystems
                 d.pointerEnter = hit;
                 if (hit) ExecuteEvents.ExecuteHierarchy<IPointerEnterHandler>(hit, d, (h, e) => h.OnPointerEnter((PointerEventData)e));
             }
-            if (input.GetMouseButtonDown(0))
+            if (pressed)
             {
                 d.pressPosition = pos; d.pointerPressRaycast = d.pointerCurrentRaycast; d.rawPointerPress = hit;
                 _press = hit ? ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(hit, d, (h, e) => h.OnPointerDown((PointerEventData)e)) : null;
@@ -244,7 +246,7 @@ namespace UnityEngine.EventSystems
             }
             else if (_drag && input.GetMouseButton(0) && d.delta != Vector2.zero)
                 ExecuteEvents.Execute<IDragHandler>(_drag, d, (h, e) => h.OnDrag((PointerEventData)e));
-            if (input.GetMouseButtonUp(0))
+            if (released)
             {
                 if (_press) ExecuteEvents.Execute<IPointerUpHandler>(_press, d, (h, e) => h.OnPointerUp((PointerEventData)e));
                 if (_click && hit && ExecuteEvents.GetEventHandler<IPointerClickHandler>(hit) == _click)

@@ -17,12 +17,11 @@ public class HomeTests
         Engine.Run(0.5f);
         var home = Object.FindObjectOfType<RootScene.RootScene>();
         Assert.True(home.transform.Find("subviews/Promotion(Clone)/ad1").gameObject.activeSelf);
-        Press(KeyCode.Escape);
-        Press(KeyCode.RightArrow);
-        Press(KeyCode.LeftArrow);
+        Stage.Press(KeyCode.Escape);
+        Stage.Press(KeyCode.RightArrow);
+        Stage.Press(KeyCode.LeftArrow);
         return home;
     }
-    static void Press(KeyCode key) { Input.Press(key); Engine.Run(0.5f); }
     static Transform Tile(RootScene.RootScene home, int i) => home._unit_container.GetChild(i);
     static bool Focused(Transform t) => Player.Focus() != null && Player.Focus().transform.IsChildOf(t);
     static bool Shown(RootScene.RootScene home, string popup) => home.transform.Find("subviews/" + popup).gameObject.activeSelf;
@@ -39,13 +38,13 @@ public class HomeTests
                 home._unit_container.Cast<Transform>().Take(4).Select(t => t.Find("Button/title").GetComponent<Text>().text));
             Assert.True(Focused(Tile(home, 0)));
 
-            Press(KeyCode.RightArrow);
+            Stage.Press(KeyCode.RightArrow);
             Assert.True(Focused(Tile(home, 1)));
             Assert.Equal("game_2", AudioSource.Played.Last());
-            for (int i = 0; i < 3; i++) Press(KeyCode.DownArrow);
+            for (int i = 0; i < 3; i++) Stage.Press(KeyCode.DownArrow);
             Assert.True(Focused(Tile(home, 16)));
             Assert.True(home._unit_container.localPosition.y > 0);
-            for (int i = 0; i < 4; i++) Press(KeyCode.UpArrow);
+            for (int i = 0; i < 4; i++) Stage.Press(KeyCode.UpArrow);
             Assert.True(Focused(home.transform.Find("subviews/toolbar")));
         }
     }
@@ -58,13 +57,13 @@ public class HomeTests
             StandIn.Backend.TrialUnits = new List<int> { 1 };
             StandIn.Backend.LoginUnits = new List<int> { 2 };
             var home = Home();
-            Press(KeyCode.RightArrow);
-            Press(KeyCode.Return);
+            Stage.Press(KeyCode.RightArrow);
+            Stage.Press(KeyCode.Return);
             Assert.True(Shown(home, "登录解锁更多课程"));
             Assert.Equal("need_login", AudioSource.Played.Last());
-            Press(KeyCode.Escape);
-            Press(KeyCode.RightArrow);
-            Press(KeyCode.Return);
+            Stage.Press(KeyCode.Escape);
+            Stage.Press(KeyCode.RightArrow);
+            Stage.Press(KeyCode.Return);
             Assert.True(Shown(home, "购买解锁更多课程"));
             Assert.Equal("need_buy", AudioSource.Played.Last());
             Assert.True(Tile(home, 2).Find("Button/suo").gameObject.activeSelf);
@@ -81,7 +80,7 @@ public class HomeTests
         {
             var home = Home();
             StandIn.Backend.RefuseDownloads = true;
-            Press(KeyCode.Return);
+            Stage.Press(KeyCode.Return);
             Assert.True(Stage.Until(() => Stage.Popup("Error").activeSelf));
             Assert.True(Stage.Until(() => !Stage.Popup("Error").activeSelf && Stage.Scene == "RootScene" && Object.FindObjectOfType<RootScene.RootScene>() != null));
             Assert.True(stage.Logged("LoadScene \"OTT_Bangmangzhaoshiwu_1_0\" failed"));
@@ -94,16 +93,16 @@ public class HomeTests
         using (new Stage())
         {
             var home = Home();
-            Press(KeyCode.Escape);
+            Stage.Press(KeyCode.Escape);
             Assert.True(Shown(home, "确认退出程序"));
             Assert.Equal("quit_confirm", AudioSource.Played.Last());
-            Press(KeyCode.Return);
+            Stage.Press(KeyCode.Return);
             Assert.False(Shown(home, "确认退出程序"));
             Assert.False(Engine.QuitRequested);
 
-            Press(KeyCode.Escape);
-            Press(KeyCode.LeftArrow);
-            Press(KeyCode.Return);
+            Stage.Press(KeyCode.Escape);
+            Stage.Press(KeyCode.LeftArrow);
+            Stage.Press(KeyCode.Return);
             Assert.Equal("bye", AudioSource.Played.Last());
             Assert.True(Stage.Until(() => Engine.QuitRequested, 2));
         }

@@ -50,6 +50,26 @@ public class Stage : IDisposable
     }
 
     public static string Scene => SceneManager.GetActiveScene().name;
+
+    /// A key of the remote, then half a second.
+    public static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        Engine.Run(0.5f);
+    }
+
+    /// The remote's arrows toward the object until the cursor is on it, then OK.
+    public static void Click(Transform t)
+    {
+        var mih = OTTUtils_1_0.WisGlobal3.WisGet("MultiInputHelper") as OTTUtils_1_0.MultiInputHelper;
+        for (int i = 0; i < 30 && !(Player.Focus() != null && Player.Focus().transform.IsChildOf(t)); i++)
+        {
+            var d = (Vector2)OTTUtils_1_0.MultiInputHelper.GetScreenPos(t) - mih.GetPos();
+            Press(Mathf.Abs(d.y) > Mathf.Abs(d.x) ? (d.y > 0 ? KeyCode.UpArrow : KeyCode.DownArrow) : (d.x > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow));
+        }
+        Assert.True(Player.Focus() != null && Player.Focus().transform.IsChildOf(t), "the cursor can't reach " + t.name);
+        Press(KeyCode.Return);
+    }
     public static bool Until(Func<bool> cond, float seconds = 60) => Engine.RunUntil(cond, seconds);
     public bool Logged(string part) => Lines.Any(l => l.Contains(part));
     public static GameObject Popup(string name) => OTTUtils_1_0.WisGlobal3.WisGet(name) as GameObject;
