@@ -6,7 +6,6 @@ using DG.Tweening;
 using UniRx;
 using OTT_Bangmangzhaoshuitong_1_0;
 using System.Linq;
-using OTT_Bangmangzhaoshuyuka_1_0;
 using OTTUtils_1_0;
 ////////////////
 //棒棒找数字1//

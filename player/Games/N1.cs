@@ -1,0 +1,61 @@
+// The scenes of batch N1 (issue 6): each game's controller with the objects and wired fields it
+// uses, its answer buttons wired to BtnClick(button) as the Unity scene does, blank art, clips.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using OTTUtils_1_0;
+
+public static partial class Scenes
+{
+    static partial void RegisterN1()
+    {
+        Engine.RegisterScene("OTT_Bangmangzhaoshuitong_1_0", BMZST);
+    }
+
+    /// The controller on its own object, with its AudioSource and every _clip_* field a 1 s clip.
+    static T N1Controller<T>(Transform canvas) where T : MonoBehaviour
+    {
+        var c = new GameObject(typeof(T).Name).AddComponent<T>();
+        typeof(T).GetField("_audio").SetValue(c, Build.Audio(c.transform));
+        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith("_clip_")))
+            f.SetValue(c, Build.Clip(f.Name.Substring(6), 1));
+        return c;
+    }
+
+    /// A row of n option holders (a highlight Image, off) under group, each holding a button that
+    /// shakes (Animator) and calls target.BtnClick(button); a RowMajorNavi on the group over them.
+    static List<Transform> N1Options(Transform group, int n, MonoBehaviour target, string method = "BtnClick")
+    {
+        var buttons = new List<Transform>();
+        for (int i = 0; i < n; i++)
+        {
+            var holder = Build.Image(group, "xuanxiang" + i, (i - (n - 1) / 2f) * 300, 0, 260, 220);
+            holder.enabled = false;
+            var b = Build.Button(holder.transform, "btn", 0, 0, 240, 200);
+            Build.Add<Animator>(b.transform);
+            b.onClick.AddPersistentListener(target, method, b.gameObject);
+            buttons.Add(b.transform);
+        }
+        Build.Add<RowMajorNavi>(group)._targets = buttons;
+        return buttons;
+    }
+
+    static GameObject N1Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
+
+    static void BMZST()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Bangmangzhaoshuitong_1_0.BMZST_Controller>(canvas);
+        c.qipao_UI = Build.Image(canvas, "qipao_UI", 0, 250, 600, 200, false).gameObject;
+        Build.Text(Build.Node(c.qipao_UI.transform, "kuang"), "tigan", "", -100);
+        c.daan_Text = Build.Text(c.qipao_UI.transform, "daan_Text", "?", 150);
+        Build.Add<Animator>(c.daan_Text.transform);
+        c._gou_anim = Build.Add<Animator>(Build.Image(canvas, "gou", -600, 0, 300, 300).transform);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c);
+        foreach (var b in c.shou_pos_list) Build.Text(b, "Text");
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+}

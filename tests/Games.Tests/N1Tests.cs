@@ -1,0 +1,64 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class N1Tests
+{
+    [Fact]
+    public void Bangmangzhaoshuitong_PicksFiveSums_FourWrongPicksBringTheHelp()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(2);
+            var c = Object.FindObjectOfType<OTT_Bangmangzhaoshuitong_1_0.BMZST_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var sum = c.qipao_UI.GetComponentInChildren<Text>().text.TrimEnd('=').Split('+').Sum(int.Parse).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == sum);
+                for (int wrong = 1; q == 0 && wrong <= 4; wrong++)
+                {
+                    var other = c.shou_pos_list.First(b => b != right);
+                    Pick(other);
+                    Ready(c.zhezhaoPanel, 0);
+                    Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal(wrong, AudioSource.Played.Count(n => n == "bad"));
+                    Assert.Equal(wrong == 4, AudioSource.Played.Contains("game_2"));
+                }
+                Pick(right);
+                Assert.Equal(sum, c.daan_Text.text);
+            }
+            Won();
+        }
+    }
+
+    static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
+
+    /// Waits for the question to take input, with q stars done.
+    static void Ready(GameObject mask, int q)
+    {
+        Assert.True(Stage.Until(() => !mask.activeSelf));
+        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
+        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
+    }
+
+    /// Moves the cursor right until it is on the target, then clicks it.
+    static void Pick(Transform target)
+    {
+        for (int i = 0; i < 6 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
+    }
+
+    static void Key(KeyCode k)
+    {
+        Input.Press(k);
+        Engine.Run(0.1f);
+    }
+
+    static void Won()
+    {
+        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+        Assert.Empty(Engine.Errors);
+    }
+}
