@@ -11,6 +11,7 @@ public static partial class Scenes
     static partial void RegisterN1()
     {
         Engine.RegisterScene("OTT_Bangmangzhaoshuitong_1_0", BMZST);
+        Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
     }
 
     /// The controller on its own object, with its AudioSource and every _clip_* field a 1 s clip.
@@ -25,7 +26,7 @@ public static partial class Scenes
 
     /// A row of n option holders (a highlight Image, off) under group, each holding a button that
     /// shakes (Animator) and calls target.BtnClick(button); a RowMajorNavi on the group over them.
-    static List<Transform> N1Options(Transform group, int n, MonoBehaviour target, string method = "BtnClick")
+    static List<Transform> N1Options(Transform group, int n, MonoBehaviour target, bool labels = false, string method = "BtnClick")
     {
         var buttons = new List<Transform>();
         for (int i = 0; i < n; i++)
@@ -35,6 +36,7 @@ public static partial class Scenes
             var b = Build.Button(holder.transform, "btn", 0, 0, 240, 200);
             Build.Add<Animator>(b.transform);
             b.onClick.AddPersistentListener(target, method, b.gameObject);
+            if (labels) Build.Text(b.transform, "Text");
             buttons.Add(b.transform);
         }
         Build.Add<RowMajorNavi>(group)._targets = buttons;
@@ -53,8 +55,21 @@ public static partial class Scenes
         Build.Add<Animator>(c.daan_Text.transform);
         c._gou_anim = Build.Add<Animator>(Build.Image(canvas, "gou", -600, 0, 300, 300).transform);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
-        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c);
-        foreach (var b in c.shou_pos_list) Build.Text(b, "Text");
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    static void CFM()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Caifengmi_1_0.CFM_Controller>(canvas);
+        var qiqiu = Build.Image(canvas, "qiqiu", 0, 250, 300, 300).transform;
+        c.daan_Text = Build.Text(qiqiu, "daan_Text");
+        Build.Image(qiqiu, "liekai", active: false);
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 600, 600, false).gameObject;
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }

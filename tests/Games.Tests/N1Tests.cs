@@ -33,6 +33,33 @@ public class N1Tests
         }
     }
 
+    [Fact]
+    public void Caifengmi_PicksTheSumOfTheBalloon_AWrongOneShakes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(3);
+            var c = Object.FindObjectOfType<OTT_Caifengmi_1_0.CFM_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var n = c.daan_Text.text;
+                var right = c.shou_pos_list.First(b => Label(b).Split('+').Sum(int.Parse).ToString() == n);
+                if (q == 0)
+                {
+                    var other = c.shou_pos_list.First(b => b != right);
+                    Pick(other);
+                    Ready(c.zhezhaoPanel, 0);
+                    Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                    Assert.Equal(n, c.daan_Text.text);
+                }
+                Pick(right);
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Waits for the question to take input, with q stars done.
