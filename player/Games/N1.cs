@@ -12,6 +12,8 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Bangmangzhaoshuitong_1_0", BMZST);
         Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
+        Engine.RegisterScene("OTT_Jianyijian_1_0", () => N1Equations<OTT_Jianyijian_1_0.JianYiJian_Controller>("-", new[] { 15, 9, 18, 7, 20 }, new[] { 3, 4, 7, 7, 6 }));
+        Engine.RegisterScene("OTT_Jiayijia_1_0", () => N1Equations<OTT_Jiayijia_1_0.JiaYiJia_Controller>("+", new[] { 3, 8, 6, 10, 0 }, new[] { 4, 9, 6, 10, 9 }));
     }
 
     /// The controller on its own object, with its AudioSource and every _clip_* field a 1 s clip.
@@ -71,6 +73,23 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    /// JianYiJian and JiaYiJia: five equations "a,op,b,=," (the fifth part is the answer's box,
+    /// where daan_Text shows) with their answers, and three options.
+    static void N1Equations<T>(string op, int[] a, int[] b) where T : MonoBehaviour
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        dynamic c = N1Controller<T>(canvas);
+        c.tigan_str_list = a.Select((x, i) => x + "," + op + "," + b[i] + ",=,").ToList();
+        c.daan_index_list = a.Select((x, i) => op == "+" ? x + b[i] : x - b[i]).ToList();
+        c.tigan_parent = Build.Node(canvas, "tigan_parent", 0, 250, 1000, 120);
+        for (int i = 0; i < 5; i++) Build.Text(c.tigan_parent, "tigan" + i, "", -400 + 200 * i, 0, 180, 120);
+        c.daan_Text = Build.Text(canvas, "daan_Text", "?", 400, 250, 180, 120);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c, true);
+        c.rowMajorNavi = ((Transform)c.xuanxiang_Group).GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }
 }

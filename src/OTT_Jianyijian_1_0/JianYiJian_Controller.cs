@@ -118,6 +118,7 @@ namespace OTT_Jianyijian_1_0
                 // The label is two levels below each group child. BtnClick gets the middle object
                 // and reads its GetChild(0).
                 xuanxiang_Group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = xuanxiang_index_list[i].ToString();
+                xuanxiang_Group.GetChild(i).GetComponent<Image>().enabled = false;
             }
 
             Navigator.Register("progressbar").Do("DoShowStar", ti_index);

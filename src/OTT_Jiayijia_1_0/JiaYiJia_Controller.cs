@@ -118,6 +118,7 @@ namespace OTT_Jiayijia_1_0
                 // BtnClick reads the label at the clicked object's GetChild(0). So the clicked
                 // object must be GetChild(i).GetChild(0), with its label beneath it.
                 xuanxiang_Group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = xuanxiang_index_list[i].ToString();
+                xuanxiang_Group.GetChild(i).GetComponent<Image>().enabled = false;
             }
 
             Navigator.Register("progressbar").Do("DoShowStar", ti_index);

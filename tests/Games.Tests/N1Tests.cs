@@ -60,6 +60,51 @@ public class N1Tests
         }
     }
 
+    [Fact]
+    public void Jianyijian_AnswersFiveSubtractions_AWrongOneShakes_OnlyTheRightSlotLights()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(5);
+            Equations(Object.FindObjectOfType<OTT_Jianyijian_1_0.JianYiJian_Controller>());
+        }
+    }
+
+    [Fact]
+    public void Jiayijia_AnswersFiveAdditions_AWrongOneShakes_OnlyTheRightSlotLights()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(6);
+            Equations(Object.FindObjectOfType<OTT_Jiayijia_1_0.JiaYiJia_Controller>());
+        }
+    }
+
+    static void Equations(dynamic c)
+    {
+        for (int q = 0; q < 5; q++)
+        {
+            Ready(c.zhezhaoPanel, q);
+            var t = ((Transform)c.tigan_parent).Cast<Transform>().Select(x => x.GetComponent<Text>().text).ToArray();
+            int a = int.Parse(t[0]), b = int.Parse(t[2]);
+            var n = (t[1] == "+" ? a + b : a - b).ToString();
+            var options = (System.Collections.Generic.List<Transform>)c.shou_pos_list;
+            var right = options.First(x => Label(x) == n);
+            Assert.DoesNotContain(options, x => x.parent.GetComponent<Image>().enabled);
+            if (q == 0)
+            {
+                var other = options.First(x => x != right);
+                Pick(other);
+                Ready(c.zhezhaoPanel, 0);
+                Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                Assert.Equal("bad", AudioSource.Played.Last());
+            }
+            Pick(right);
+            Assert.True(Stage.Until(() => c.daan_Text.text == n && right.parent.GetComponent<Image>().enabled));
+        }
+        Won();
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Waits for the question to take input, with q stars done.
