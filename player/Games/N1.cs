@@ -11,6 +11,7 @@ public static partial class Scenes
     static partial void RegisterN1()
     {
         Engine.RegisterScene("OTT_Bangmangzhaoshuitong_1_0", BMZST);
+        Engine.RegisterScene("OTT_Bangmangzhaoshiwu_1_0", BMZSW);
         Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
         Engine.RegisterScene("OTT_Jianyijian_1_0", () => N1Equations<OTT_Jianyijian_1_0.JianYiJian_Controller>("-", new[] { 15, 9, 18, 7, 20 }, new[] { 3, 4, 7, 7, 6 }));
         Engine.RegisterScene("OTT_Jiayijia_1_0", () => N1Equations<OTT_Jiayijia_1_0.JiaYiJia_Controller>("+", new[] { 3, 8, 6, 10, 0 }, new[] { 4, 9, 6, 10, 9 }));
@@ -90,6 +91,29 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c, true);
         c.rowMajorNavi = ((Transform)c.xuanxiang_Group).GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    static void BMZSW()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>(canvas);
+        for (int i = 1; i <= 5; i++) c.xiangjiao_sprite_list.Add(new Sprite("xiangjiao" + i));
+        c.qipao_obj = Build.Image(canvas, "qipao_obj", 0, 250, 800, 300, false).gameObject;
+        c.qipao_UI = Build.Node(c.qipao_obj.transform, "qipao_UI", 0, 0, 800, 300, false).gameObject;
+        var tu = Build.Node(c.qipao_UI.transform, "tu", 0, 0, 800, 300);
+        var zi = Build.Node(c.qipao_UI.transform, "zi", 0, 0, 800, 300, false);
+        for (int i = 0; i < 3; i++)
+        {
+            if (i < 2) Build.Image(tu, "xiangjiao" + i, -250 + 250 * i, 0, 200, 200);
+            else Build.Text(tu, "Text", "", 250, 0, 200, 200);
+            Build.Text(zi, "Text" + i, "", -250 + 250 * i, 0, 200, 200);
+        }
+        c.hou_anim = Build.Add<Animator>(Build.Image(canvas, "hou", -600, 0, 300, 300).transform);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
+        foreach (var b in c.shou_pos_list) { Build.Image(b, "kuang", 0, 0, 220, 180); Build.Image(b, "xiangjiao", 0, 0, 200, 160); }
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }
 }

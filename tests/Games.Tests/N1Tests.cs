@@ -34,6 +34,33 @@ public class N1Tests
     }
 
     [Fact]
+    public void Bangmangzhaoshiwu_PicksThePictureOfTheSum_AWrongOneShakes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(1);
+            var c = Object.FindObjectOfType<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var n = c.qipao_UI.transform.GetChild(0).GetComponentsInChildren<Image>().Sum(i => int.Parse(i.sprite.name.Substring(9)));
+                var right = c.shou_pos_list.First(b => b.GetChild(1).GetComponent<Image>().sprite.name == "xiangjiao" + n);
+                if (q == 0)
+                {
+                    var other = c.shou_pos_list.First(b => b != right);
+                    Pick(other);
+                    Ready(c.zhezhaoPanel, 0);
+                    Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("false", c.hou_anim.LastTrigger);
+                }
+                Pick(right);
+                Assert.Equal(n.ToString(), c.qipao_UI.GetComponentInChildren<Text>().text);
+            }
+            Won();
+        }
+    }
+
+    [Fact]
     public void Caifengmi_PicksTheSumOfTheBalloon_AWrongOneShakes()
     {
         using (var stage = new Stage())
