@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Bangmangzhaoshuitong_1_0", BMZST);
         Engine.RegisterScene("OTT_Bangmangzhaoshiwu_1_0", BMZSW);
         Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
+        Engine.RegisterScene("OTT_Fenxiangshiwu_1_0", FXSW);
         Engine.RegisterScene("OTT_Jianyijian_1_0", () => N1Equations<OTT_Jianyijian_1_0.JianYiJian_Controller>("-", new[] { 15, 9, 18, 7, 20 }, new[] { 3, 4, 7, 7, 6 }));
         Engine.RegisterScene("OTT_Jiayijia_1_0", () => N1Equations<OTT_Jiayijia_1_0.JiaYiJia_Controller>("+", new[] { 3, 8, 6, 10, 0 }, new[] { 4, 9, 6, 10, 9 }));
     }
@@ -113,6 +114,34 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
         foreach (var b in c.shou_pos_list) { Build.Image(b, "kuang", 0, 0, 220, 180); Build.Image(b, "xiangjiao", 0, 0, 200, 160); }
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    /// Five food items in a row under a new "food" node.
+    static Transform N1Food(Transform parent)
+    {
+        var food = Build.Node(parent, "food", 0, 0, 250, 60);
+        for (int i = 0; i < 5; i++) Build.Image(food, "shiwu" + i, -100 + 50 * i, 0, 40, 40);
+        return food;
+    }
+
+    static void FXSW()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Fenxiangshiwu_1_0.FXSW_Controller>(canvas);
+        c.tigan_Group = Build.Node(canvas, "tigan_Group", 0, 200, 1500, 300);
+        for (int i = 0; i < 3; i++)
+        {
+            var pan = Build.Image(c.tigan_Group, "panzi" + i, new[] { 0, -500, 500 }[i], i == 0 ? 100 : -100, 300, 120).transform;
+            N1Food(pan);
+            Build.Image(pan, "wenhao", 0, 0, 60, 60, false);
+        }
+        c.texiao = Build.Node(canvas, "texiao");
+        for (int i = 0; i < 2; i++) Build.Image(c.texiao, "texiao" + i, i == 0 ? -500 : 500, 100, 300, 300, false);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
+        foreach (var b in c.shou_pos_list) N1Food(b);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }

@@ -88,6 +88,34 @@ public class N1Tests
     }
 
     [Fact]
+    public void Fenxiangshiwu_PicksTheCountForTheEmptyPlate_AWrongOneShakes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(4);
+            var c = Object.FindObjectOfType<OTT_Fenxiangshiwu_1_0.FXSW_Controller>();
+            System.Func<Transform, int> count = t => t.GetChild(0).Cast<Transform>().Count(x => x.gameObject.activeSelf);
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var full = c.tigan_Group.GetChild(c.tigan_Group.GetChild(1).GetChild(1).gameObject.activeSelf ? 2 : 1);
+                var n = count(c.tigan_Group.GetChild(0)) - count(full);
+                var right = c.shou_pos_list.First(b => count(b) == n);
+                if (q == 0)
+                {
+                    var other = c.shou_pos_list.First(b => b != right);
+                    Pick(other);
+                    Ready(c.zhezhaoPanel, 0);
+                    Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                }
+                Pick(right);
+            }
+            Won();
+        }
+    }
+
+    [Fact]
     public void Jianyijian_AnswersFiveSubtractions_AWrongOneShakes_OnlyTheRightSlotLights()
     {
         using (var stage = new Stage())
