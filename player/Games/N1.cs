@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Bangmangzhaoshiwu_1_0", BMZSW);
         Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
         Engine.RegisterScene("OTT_Fenxiangshiwu_1_0", FXSW);
+        Engine.RegisterScene("OTT_Shuziwanjuche_1_0", SZWJC);
         Engine.RegisterScene("OTT_Jianyijian_1_0", () => N1Equations<OTT_Jianyijian_1_0.JianYiJian_Controller>("-", new[] { 15, 9, 18, 7, 20 }, new[] { 3, 4, 7, 7, 6 }));
         Engine.RegisterScene("OTT_Jiayijia_1_0", () => N1Equations<OTT_Jiayijia_1_0.JiaYiJia_Controller>("+", new[] { 3, 8, 6, 10, 0 }, new[] { 4, 9, 6, 10, 9 }));
     }
@@ -142,6 +143,29 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
         foreach (var b in c.shou_pos_list) N1Food(b);
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    static void SZWJC()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Shuziwanjuche_1_0.SZWJC_Controller>(canvas);
+        c.kache_start_pos = Build.Node(canvas, "kache_start_pos", 0, 200);
+        c.kache_end_pos = Build.Node(canvas, "kache_end_pos", 1500, 200);
+        c.kache_Parent = Build.Image(canvas, "kache_Parent", 0, 200, 1500, 250).transform;
+        c.tigan_parent = Build.Node(c.kache_Parent, "tigan_parent", 0, 0, 1500, 250).gameObject;
+        var t = new Text[6];
+        for (int i = 0; i < 6; i++) t[i] = Build.Text(c.tigan_parent.transform, new[] { "left_text", "left_hao", "middle_text", "right_hao", "right_text", "daan_Text" }[i], "", -625 + 250 * i, 0, 200, 120);
+        c.left_text = t[0]; c.left_hao = t[1]; c.middle_text = t[2]; c.right_hao = t[3]; c.right_text = t[4]; c.daan_Text = t[5];
+        Build.Add<Animator>(c.daan_Text.transform);
+        c.xigua_start_pos = Build.Node(canvas, "xigua_start_pos", 600, 0);
+        c.xigua_end_pos = Build.Node(canvas, "xigua_end_pos", 600, 200);
+        c.xigua = Build.Image(canvas, "xigua", 600, 0, 150, 150, false).gameObject;
+        Build.Text(c.xigua.transform, "Text");
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 600, 600, false).gameObject;
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }

@@ -160,6 +160,34 @@ public class N1Tests
         Won();
     }
 
+    [Fact]
+    public void Shuziwanjuche_SolvesFiveSumsOnTheTrucks_AWrongOneShakes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(8);
+            var c = Object.FindObjectOfType<OTT_Shuziwanjuche_1_0.SZWJC_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                System.Func<Text, int> sign = h => h.text == "+" ? 1 : -1;
+                var n = (int.Parse(c.left_text.text) + sign(c.left_hao) * int.Parse(c.middle_text.text) + sign(c.right_hao) * int.Parse(c.right_text.text)).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == n);
+                if (q == 0)
+                {
+                    var other = c.shou_pos_list.First(b => b != right);
+                    Pick(other);
+                    Ready(c.zhezhaoPanel, 0);
+                    Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("?", c.daan_Text.text);
+                }
+                Pick(right);
+                Assert.Equal(n, c.daan_Text.text);
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Waits for the question to take input, with q stars done.
