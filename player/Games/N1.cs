@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Bangmangzhaoshiwu_1_0", BMZSW);
         Engine.RegisterScene("OTT_Caifengmi_1_0", CFM);
         Engine.RegisterScene("OTT_Fenxiangshiwu_1_0", FXSW);
+        Engine.RegisterScene("OTT_Saipaozhunbei_1_0", SPZB);
         Engine.RegisterScene("OTT_Shuziwanjuche_1_0", SZWJC);
         Engine.RegisterScene("OTT_Jianyijian_1_0", () => N1Equations<OTT_Jianyijian_1_0.JianYiJian_Controller>("-", new[] { 15, 9, 18, 7, 20 }, new[] { 3, 4, 7, 7, 6 }));
         Engine.RegisterScene("OTT_Jiayijia_1_0", () => N1Equations<OTT_Jiayijia_1_0.JiaYiJia_Controller>("+", new[] { 3, 8, 6, 10, 0 }, new[] { 4, 9, 6, 10, 9 }));
@@ -166,6 +167,33 @@ public static partial class Scenes
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 600, 600, false).gameObject;
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
+        c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
+        c.zhezhaoPanel = N1Mask(canvas);
+    }
+
+    static void SPZB()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N1Controller<OTT_Saipaozhunbei_1_0.SPZB_Controller>(canvas);
+        c.paodao_Group = Build.Node(canvas, "paodao_Group", 0, 200, 1500, 200);
+        c.quan_group = Build.Node(canvas, "quan_group", 0, -300, 1200, 220);
+        c.dongwu_group = Build.Node(canvas, "dongwu_group", 0, -100, 1200, 220);
+        for (int i = 0; i < 5; i++)
+        {
+            var paodao = Build.Image(c.paodao_Group, "paodao" + i, -600 + 300 * i, 0, 260, 200).transform;
+            Build.Text(Build.Image(Build.Node(paodao, "pos", 0, 0, 240, 200), "di", 0, 0, 240, 200).transform, "Text");
+            Build.Image(Build.Node(paodao, "guang"), "guang", 0, 0, 260, 200, false);
+        }
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
+        c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c);
+        for (int i = 0; i < 4; i++)
+        {
+            c.xuanxiang_Group.GetChild(i).name = i.ToString();
+            Build.Text(Build.Image(c.shou_pos_list[i], "di", 0, 0, 240, 200).transform, "Text");
+            Build.Image(c.quan_group, "quan" + i, -450 + 300 * i, 0, 280, 240, false);
+            Build.Add<Animator>(Build.Image(c.dongwu_group, "dongwu" + i, -450 + 300 * i, 0, 200, 160).transform);
+        }
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 600, 600, false).gameObject;
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
         c.zhezhaoPanel = N1Mask(canvas);
     }

@@ -161,6 +161,35 @@ public class N1Tests
     }
 
     [Fact]
+    public void Saipaozhunbei_FillsTheTrackWithTheNextNumbers_AWrongOneShakes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(7);
+            var c = Object.FindObjectOfType<OTT_Saipaozhunbei_1_0.SPZB_Controller>();
+            for (int q = 0; q < 5; q++)
+                for (int k = 1; k <= 4; k++)
+                {
+                    Ready(c.zhezhaoPanel, q);
+                    Assert.True(c.paodao_Group.GetChild(k).GetChild(1).GetChild(0).gameObject.activeSelf);
+                    var n = int.Parse(c.paodao_Group.GetComponentInChildren<Text>().text) + k;
+                    var right = c.shou_pos_list.First(b => Label(b) == n.ToString());
+                    if (q == 0 && k == 1)
+                    {
+                        var other = c.shou_pos_list.First(b => Label(b) == (n + 1).ToString());
+                        Pick(other);
+                        Ready(c.zhezhaoPanel, 0);
+                        Assert.Equal("doudong", c.dongwu_group.GetChild(int.Parse(other.parent.name)).GetComponent<Animator>().LastTrigger);
+                        Assert.Equal("zaishishi", AudioSource.Played.Last());
+                        Assert.True(c.paodao_Group.GetChild(1).GetChild(1).GetChild(0).gameObject.activeSelf);
+                    }
+                    Pick(right);
+                }
+            Won();
+        }
+    }
+
+    [Fact]
     public void Shuziwanjuche_SolvesFiveSumsOnTheTrucks_AWrongOneShakes()
     {
         using (var stage = new Stage())
