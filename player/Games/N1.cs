@@ -21,7 +21,7 @@ public static partial class Scenes
     }
 
     /// The controller on its own object, with its AudioSource and every _clip_* field a 1 s clip.
-    static T N1Controller<T>(Transform canvas) where T : MonoBehaviour
+    static T N1Controller<T>() where T : MonoBehaviour
     {
         var c = new GameObject(typeof(T).Name).AddComponent<T>();
         typeof(T).GetField("_audio").SetValue(c, Build.Audio(c.transform));
@@ -54,7 +54,7 @@ public static partial class Scenes
     static void BMZST()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Bangmangzhaoshuitong_1_0.BMZST_Controller>(canvas);
+        var c = N1Controller<OTT_Bangmangzhaoshuitong_1_0.BMZST_Controller>();
         c.qipao_UI = Build.Image(canvas, "qipao_UI", 0, 250, 600, 200, false).gameObject;
         Build.Text(Build.Node(c.qipao_UI.transform, "kuang"), "tigan", "", -100);
         c.daan_Text = Build.Text(c.qipao_UI.transform, "daan_Text", "?", 150);
@@ -69,7 +69,7 @@ public static partial class Scenes
     static void CFM()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Caifengmi_1_0.CFM_Controller>(canvas);
+        var c = N1Controller<OTT_Caifengmi_1_0.CFM_Controller>();
         var qiqiu = Build.Image(canvas, "qiqiu", 0, 250, 300, 300).transform;
         c.daan_Text = Build.Text(qiqiu, "daan_Text");
         Build.Image(qiqiu, "liekai", active: false);
@@ -85,7 +85,7 @@ public static partial class Scenes
     static void N1Equations<T>(string op, int[] a, int[] b) where T : MonoBehaviour
     {
         var canvas = Build.Canvas("Canvas", 0);
-        dynamic c = N1Controller<T>(canvas);
+        dynamic c = N1Controller<T>();
         c.tigan_str_list = a.Select((x, i) => x + "," + op + "," + b[i] + ",=,").ToList();
         c.daan_index_list = a.Select((x, i) => op == "+" ? x + b[i] : x - b[i]).ToList();
         c.tigan_parent = Build.Node(canvas, "tigan_parent", 0, 250, 1000, 120);
@@ -100,7 +100,7 @@ public static partial class Scenes
     static void BMZSW()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>(canvas);
+        var c = N1Controller<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>();
         for (int i = 1; i <= 5; i++) c.xiangjiao_sprite_list.Add(new Sprite("xiangjiao" + i));
         c.qipao_obj = Build.Image(canvas, "qipao_obj", 0, 250, 800, 300, false).gameObject;
         c.qipao_UI = Build.Node(c.qipao_obj.transform, "qipao_UI", 0, 0, 800, 300, false).gameObject;
@@ -131,7 +131,7 @@ public static partial class Scenes
     static void FXSW()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Fenxiangshiwu_1_0.FXSW_Controller>(canvas);
+        var c = N1Controller<OTT_Fenxiangshiwu_1_0.FXSW_Controller>();
         c.tigan_Group = Build.Node(canvas, "tigan_Group", 0, 200, 1500, 300);
         for (int i = 0; i < 3; i++)
         {
@@ -151,7 +151,7 @@ public static partial class Scenes
     static void SZWJC()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Shuziwanjuche_1_0.SZWJC_Controller>(canvas);
+        var c = N1Controller<OTT_Shuziwanjuche_1_0.SZWJC_Controller>();
         c.kache_start_pos = Build.Node(canvas, "kache_start_pos", 0, 200);
         c.kache_end_pos = Build.Node(canvas, "kache_end_pos", 1500, 200);
         c.kache_Parent = Build.Image(canvas, "kache_Parent", 0, 200, 1500, 250).transform;
@@ -174,7 +174,7 @@ public static partial class Scenes
     static void SPZB()
     {
         var canvas = Build.Canvas("Canvas", 0);
-        var c = N1Controller<OTT_Saipaozhunbei_1_0.SPZB_Controller>(canvas);
+        var c = N1Controller<OTT_Saipaozhunbei_1_0.SPZB_Controller>();
         c.paodao_Group = Build.Node(canvas, "paodao_Group", 0, 200, 1500, 200);
         c.quan_group = Build.Node(canvas, "quan_group", 0, -300, 1200, 220);
         c.dongwu_group = Build.Node(canvas, "dongwu_group", 0, -100, 1200, 220);
