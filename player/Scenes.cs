@@ -56,9 +56,18 @@ public static partial class Scenes
         pb._audio = Build.Audio(jdt);
         pb._clip_tan = Build.Clip("tan", 0.5f);
         Build.Button(canvas1, "playagain", 860, 440, 120, 120, active: false);
-        var adaptors = Build.Node(canvas1, "Adaptors", active: false);
+        var adaptors = Build.Node(canvas1, "Adaptors", 700, 440, active: false);
+        Build.Add<Button>(adaptors);
+        Build.Add<Toggle>(adaptors);
+        Build.Add<EmbeddedWebServer>(adaptors);
+        Build.Add<QRCodePanel>(adaptors);
         Build.Add<ParentPanel>(adaptors);
-        Build.Add<PlayMode>(adaptors);
+        Build.Add<OTTUtils_1_0.PlayMode>(adaptors);
+        Build.Add<RawImage>(Build.Node(Build.Node(adaptors, "qrcode"), "code")).raycastTarget = false;
+        Build.Node(adaptors, "tip");
+        Build.Text(adaptors, "ip");
+        Build.Node(adaptors, "scan");
+        Build.Node(adaptors, "switch_ip");
 
         var popups = Build.Canvas("Popups", 100, ott);
         Build.Text(Build.Image(popups, "Error", 0, 0, 1920, 1080, false).transform, "Text", "加载失败，请检查网络");
