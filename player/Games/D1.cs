@@ -1,0 +1,69 @@
+// The scenes of batch D1 (issue 13): each game's controller with the objects and wired fields it
+// uses, its answer buttons wired as the Unity scene does, blank art, clips with a length. The
+// two-player parts come from the WisGlobal3 prefab's Canvas1/Adaptors.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using OTTUtils_1_0;
+
+public static partial class Scenes
+{
+    static partial void RegisterD1()
+    {
+        Engine.RegisterScene("OTT_Banyungong_1_0", BYG);
+    }
+
+    /// The controller on its own object with a RowMajorNavi, its AudioSources and every _clip_*
+    /// field a 1 s clip.
+    static T D1Controller<T>(Transform canvas) where T : MonoBehaviour
+    {
+        var c = new GameObject(typeof(T).Name).AddComponent<T>();
+        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
+            f.SetValue(c, Build.Audio(c.transform));
+        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith("_clip_")))
+            f.SetValue(c, Build.Clip(f.Name.Substring(6), 1));
+        typeof(T).GetField("rowMajorNavi").SetValue(c, Build.Add<RowMajorNavi>(canvas));
+        return c;
+    }
+
+    /// Clips named by what they say, 1 s each.
+    static List<AudioClip> D1Clips(IEnumerable<string> names) => names.Select(n => Build.Clip(n, 1)).ToList();
+
+    /// n holders (a highlight Image, off, with an Animator) in a row under group, each holding a
+    /// card button that calls target.method(card) with a Text on it.
+    static List<Transform> D1Cards(Transform group, int n, MonoBehaviour target, string method, float dx = 400)
+    {
+        var cards = new List<Transform>();
+        for (int i = 0; i < n; i++)
+        {
+            var holder = Build.Image(group, "xuanxiang" + i, (i - (n - 1) / 2f) * dx, 0, 300, 260);
+            holder.enabled = false;
+            Build.Add<Animator>(holder.transform);
+            var b = Build.Button(holder.transform, "card", 0, 0, 240, 200);
+            b.onClick.AddPersistentListener(target, method, b.gameObject);
+            Build.Text(b.transform, "Text");
+            cards.Add(b.transform);
+        }
+        return cards;
+    }
+
+    static GameObject D1Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
+
+    static void BYG()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<OTT_Banyungong_1_0.BYG_Controller>(canvas);
+        c._clip_tigan_list = D1Clips(Enumerable.Range(1, 20).Select(i => i.ToString()));
+        c.che_start_pos = Build.Node(canvas, "che_start_pos", -600, 150);
+        c.che_end_pos = Build.Node(canvas, "che_end_pos", 1200, 150);
+        c.che_Image = Build.Image(canvas, "che_Image", -600, 150, 500, 300).transform;
+        c.kache_Anim = Build.Add<Animator>(c.che_Image);
+        var slot = Build.Image(c.che_Image, "card_slot", 0, 50, 240, 200);
+        Build.Text(Build.Image(slot.transform, "card", 0, 0, 240, 200, false).transform, "Text");
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+}

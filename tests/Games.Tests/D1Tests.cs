@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class D1Tests
+{
+    [Fact]
+    public void Banyungong_LoadsTheSpokenNumbersCard_FourWrongPicksBringTheHelp()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(57);
+            var c = Object.FindObjectOfType<OTT_Banyungong_1_0.BYG_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var said = AudioSource.Played.Last(n => n.All(char.IsDigit));
+                var right = c.shou_pos_list.First(b => Label(b) == said);
+                if (q == 0) FourWrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel);
+                Pick(right);
+            }
+            Won();
+        }
+    }
+
+    static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
+
+    /// Four wrong picks: each shakes its card with the bad sound, the fourth brings the help.
+    static void FourWrong(Transform wrong, GameObject mask)
+    {
+        for (int n = 1; n <= 4; n++)
+        {
+            Pick(wrong);
+            Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
+            Assert.True(Stage.Until(() => !mask.activeSelf));
+            Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
+            Assert.Equal(n == 4, AudioSource.Played.Any(s => s.StartsWith("game_")));
+        }
+    }
+
+    /// Waits for the question to take input, with q stars done.
+    static void Ready(GameObject mask, int q)
+    {
+        Assert.True(Stage.Until(() => !mask.activeSelf));
+        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
+        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
+    }
+
+    /// Moves the cursor right until it is on the target, then clicks it.
+    static void Pick(Transform target)
+    {
+        for (int i = 0; i < 6 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
+    }
+
+    static void Key(KeyCode k)
+    {
+        Input.Press(k);
+        Engine.Run(0.1f);
+    }
+
+    static void Won()
+    {
+        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+        Assert.Empty(Engine.Errors);
+    }
+}
