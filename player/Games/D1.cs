@@ -12,6 +12,7 @@ public static partial class Scenes
     static partial void RegisterD1()
     {
         Engine.RegisterScene("OTT_Banyungong_1_0", BYG);
+        Engine.RegisterScene("OTT_Huishouwanjuche_1_0", HSWJC);
     }
 
     /// The controller on its own object with a RowMajorNavi, its AudioSources and every _clip_*
@@ -61,6 +62,24 @@ public static partial class Scenes
         c.kache_Anim = Build.Add<Animator>(c.che_Image);
         var slot = Build.Image(c.che_Image, "card_slot", 0, 50, 240, 200);
         Build.Text(Build.Image(slot.transform, "card", 0, 0, 240, 200, false).transform, "Text");
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void HSWJC()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<OTT_Huishouwanjuche_1_0.HSWJC_Controller>(canvas);
+        c.che_start_pos = Build.Node(canvas, "che_start_pos", -500, 150);
+        c.che_end_pos = Build.Node(canvas, "che_end_pos", 1200, 150);
+        var che = Build.Image(canvas, "che_Image", -500, 150, 600, 300);
+        che.sprite = new Sprite("wanjuche1");
+        c.che_Image = che.transform;
+        var tigan = Build.Add<OTT_Huishouwanjuche_1_0.Tigan_Weizhi_Controller>(Build.Node(c.che_Image, "tigan"));
+        Build.Text(Build.Image(tigan.transform, "tigan_bg", 0, 0, 300, 100).transform, "Text");
+        c.daan_text = Build.Text(canvas, "daan_text", "?", 400, 150);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;

@@ -18,8 +18,31 @@ public class D1Tests
                 Ready(c.zhezhaoPanel, q);
                 var said = AudioSource.Played.Last(n => n.All(char.IsDigit));
                 var right = c.shou_pos_list.First(b => Label(b) == said);
-                if (q == 0) FourWrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel);
+                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 4);
                 Pick(right);
+            }
+            Won();
+        }
+    }
+
+    [Fact]
+    public void Huishouwanjuche_AnswersFiveCarryAndBorrowSums()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(58);
+            var c = Object.FindObjectOfType<OTT_Huishouwanjuche_1_0.HSWJC_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var sum = Label(c.che_Image).TrimEnd('=');
+                var ab = sum.Split('+', '-').Select(int.Parse).ToArray();
+                var answer = (sum.Contains('+') ? ab[0] + ab[1] : ab[0] - ab[1]).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == answer);
+                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
+                Assert.Equal(sum + "=", Label(c.che_Image));
+                Pick(right);
+                Assert.True(Stage.Until(() => c.daan_text.text == answer));
             }
             Won();
         }
@@ -27,10 +50,10 @@ public class D1Tests
 
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
-    /// Four wrong picks: each shakes its card with the bad sound, the fourth brings the help.
-    static void FourWrong(Transform wrong, GameObject mask)
+    /// Wrong picks: each shakes its card with the bad sound, the fourth brings the help.
+    static void Wrong(Transform wrong, GameObject mask, int times)
     {
-        for (int n = 1; n <= 4; n++)
+        for (int n = 1; n <= times; n++)
         {
             Pick(wrong);
             Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
@@ -51,7 +74,7 @@ public class D1Tests
     /// Moves the cursor right until it is on the target, then clicks it.
     static void Pick(Transform target)
     {
-        for (int i = 0; i < 6 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
         Key(KeyCode.Return);
     }
 
