@@ -13,6 +13,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Banyungong_1_0", BYG);
         Engine.RegisterScene("OTT_Huishouwanjuche_1_0", HSWJC);
+        Engine.RegisterScene("OTT_Yunshidazhan_1_0", YSDZ);
     }
 
     /// The controller on its own object with a RowMajorNavi, its AudioSources and every _clip_*
@@ -49,6 +50,16 @@ public static partial class Scenes
         return cards;
     }
 
+    /// The truck at its start, with a board (an Image) holding a card with a Text; its start and
+    /// end positions.
+    static (Transform, Transform, Transform) D1Truck(Transform canvas)
+    {
+        var che = Build.Image(canvas, "che_Image", -500, 150, 600, 300).transform;
+        var board = Build.Image(che, "board", 0, 50, 300, 200);
+        Build.Text(Build.Image(board.transform, "card", 0, 0, 300, 200).transform, "Text");
+        return (che, Build.Node(canvas, "che_start_pos", -500, 150), Build.Node(canvas, "che_end_pos", 1200, 150));
+    }
+
     static GameObject D1Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
 
     static void BYG()
@@ -56,12 +67,8 @@ public static partial class Scenes
         var canvas = Build.Canvas("Canvas", 0);
         var c = D1Controller<OTT_Banyungong_1_0.BYG_Controller>(canvas);
         c._clip_tigan_list = D1Clips(Enumerable.Range(1, 20).Select(i => i.ToString()));
-        c.che_start_pos = Build.Node(canvas, "che_start_pos", -600, 150);
-        c.che_end_pos = Build.Node(canvas, "che_end_pos", 1200, 150);
-        c.che_Image = Build.Image(canvas, "che_Image", -600, 150, 500, 300).transform;
+        (c.che_Image, c.che_start_pos, c.che_end_pos) = D1Truck(canvas);
         c.kache_Anim = Build.Add<Animator>(c.che_Image);
-        var slot = Build.Image(c.che_Image, "card_slot", 0, 50, 240, 200);
-        Build.Text(Build.Image(slot.transform, "card", 0, 0, 240, 200, false).transform, "Text");
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
@@ -80,6 +87,17 @@ public static partial class Scenes
         var tigan = Build.Add<OTT_Huishouwanjuche_1_0.Tigan_Weizhi_Controller>(Build.Node(c.che_Image, "tigan"));
         Build.Text(Build.Image(tigan.transform, "tigan_bg", 0, 0, 300, 100).transform, "Text");
         c.daan_text = Build.Text(canvas, "daan_text", "?", 400, 150);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void YSDZ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<OTT_Yunshidazhan_1_0.YSDZ_Controller>(canvas);
+        (c.che_Image, c.che_start_pos, c.che_end_pos) = D1Truck(canvas);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;

@@ -48,6 +48,29 @@ public class D1Tests
         }
     }
 
+    [Fact]
+    public void Yunshidazhan_LoadsTheDifferenceOfFiveBoards()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(61);
+            var c = Object.FindObjectOfType<OTT_Yunshidazhan_1_0.YSDZ_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var board = Label(c.che_Image);
+                var lr = board.TrimEnd('=', '?').Split('-').Select(int.Parse).ToArray();
+                var answer = (lr[0] - lr[1]).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == answer);
+                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
+                Assert.Equal(board, Label(c.che_Image));
+                Pick(right);
+                Assert.True(Stage.Until(() => Label(c.che_Image) == board.TrimEnd('?') + answer));
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Wrong picks: each shakes its card with the bad sound, the fourth brings the help.
@@ -56,8 +79,8 @@ public class D1Tests
         for (int n = 1; n <= times; n++)
         {
             Pick(wrong);
-            Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
             Assert.True(Stage.Until(() => !mask.activeSelf));
+            Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
             Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
             Assert.Equal(n == 4, AudioSource.Played.Any(s => s.StartsWith("game_")));
         }
