@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Banyungong_1_0", BYG);
         Engine.RegisterScene("OTT_Huishouwanjuche_1_0", HSWJC);
         Engine.RegisterScene("OTT_Yunshidazhan_1_0", YSDZ);
+        Engine.RegisterScene("OTT_Miludefangzi_1_0", MLDFZ);
     }
 
     /// The controller on its own object with a RowMajorNavi, its AudioSources and every _clip_*
@@ -101,6 +102,37 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void MLDFZ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<OTT_Miludefangzi_1_0.MLDFZ_Controller>(canvas);
+        var tigan = Build.Image(canvas, "tigan_image", 0, 250, 600, 300);
+        c.tigan_image = tigan.transform;
+        var clue = Build.Node(c.tigan_image, "tigan", 0, 0, 500, 250, false);
+        Build.Add<Animator>(clue);
+        Build.Image(clue, "fangzi", 0, 0, 300, 200);
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -250, 1400, 500);
+        c.texiao = Build.Node(canvas, "texiao", 0, 0, 1920, 1080, false).gameObject;
+        for (int i = 0; i < 6; i++)
+        {
+            var slot = Build.Button(c.xuanxiang_Group, i.ToString(), (i % 3 - 1) * 400, i < 3 ? -100 : 100, 300, 180);
+            slot.onClick.AddPersistentListener(c, "XuanXiangBtnClick", slot.gameObject);
+            var house = Build.Image(slot.transform, "fangzi", 0, 0, 280, 160).sprite;
+            house.name = "fangzi" + i;
+            c.sprite_tigan_list.Add(house);
+            c.fangzi_name_list.Add(house.name);
+            c.index_tigan_list.Add(i);
+            c.shou_pos_list.Add(slot.transform);
+            Build.Image(c.texiao.transform, "texiao" + i, 0, 0, 800, 600, false);
+        }
+        c.sprite_tigan_list.RemoveAt(5);
+        c.index_tigan_list.RemoveAt(5);
+        c._clip_tigan_list = D1Clips(Enumerable.Range(0, 5).Select(i => "tigan" + i));
+        c.qian_index_list = new List<int> { 0, 1, 2 };
+        c.hou_index_list = new List<int> { 3, 4, 5 };
         c.zhezhaoPanel = D1Mask(canvas);
     }
 }

@@ -71,6 +71,34 @@ public class D1Tests
         }
     }
 
+    [Fact]
+    public void Miludefangzi_FindsTheHouseOfFiveClues()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(59);
+            var c = Object.FindObjectOfType<OTT_Miludefangzi_1_0.MLDFZ_Controller>();
+            var clue = c.tigan_image.GetChild(0);
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var house = clue.GetChild(0).GetComponent<Image>().sprite.name;
+                var lit = c.shou_pos_list.Where(s => s.GetComponent<Image>().enabled).ToList();
+                Assert.Equal(3, lit.Count);
+                var right = lit.Single(s => s.GetChild(0).GetComponent<Image>().sprite.name == house);
+                if (q == 0)
+                {
+                    Pick(lit.First(s => s != right));
+                    Assert.True(Stage.Until(() => clue.GetComponent<Animator>().LastTrigger == "doudong" && !c.zhezhaoPanel.activeSelf));
+                    Assert.Equal(house, clue.GetChild(0).GetComponent<Image>().sprite.name);
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => right.GetChild(0).gameObject.activeSelf));
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Wrong picks: each shakes its card with the bad sound, the fourth brings the help.
