@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Huishouwanjuche_1_0", HSWJC);
         Engine.RegisterScene("OTT_Yunshidazhan_1_0", YSDZ);
         Engine.RegisterScene("OTT_Miludefangzi_1_0", MLDFZ);
+        Engine.RegisterScene("OTT_Shuzziwawaji_1_0", SZWWJ);
     }
 
     /// The controller on its own object with a RowMajorNavi, its AudioSources and every _clip_*
@@ -133,6 +134,40 @@ public static partial class Scenes
         c._clip_tigan_list = D1Clips(Enumerable.Range(0, 5).Select(i => "tigan" + i));
         c.qian_index_list = new List<int> { 0, 1, 2 };
         c.hou_index_list = new List<int> { 3, 4, 5 };
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void SZWWJ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>(canvas);
+        c.jiashu_text = Build.Text(canvas, "jiashu_text", "", 300, 250, 100);
+        Build.Text(canvas, "jian", "-", 400, 250, 100);
+        c.beijiashu_text = Build.Text(canvas, "beijiashu_text", "", 500, 250, 100);
+        Build.Text(canvas, "dengyu", "=", 600, 250, 100);
+        c.he_text = Build.Text(canvas, "he_text", "?", 700, 250, 100);
+        c._ma_anim = Build.Add<Animator>(Build.Image(canvas, "ma", 750, -250, 300, 400).transform);
+        c.wawa_sprite_list = Enumerable.Range(1, 5).Select(i => new Sprite("wawa" + i)).ToList();
+        c.wawaParent = Build.Node(canvas, "wawaParent", 0, -250, 1200, 300);
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Build.Node(c.wawaParent, "wawa" + i, (i - 1) * 400, 0, 300, 300);
+            var toy = Build.Button(slot, "wawa", 0, 0, 200, 200);
+            toy.onClick.AddPersistentListener(c, "BtnClick", toy.gameObject);
+            Build.Add<Animator>(toy.transform);
+            Build.Add<OTT_Shuzziwawaji_1_0.Text_pos>(Build.Text(toy.transform, "Text", "", 0, 0, 100).transform);
+            Build.Node(slot, "jiazi_pos", 0, 150);
+            c.shou_pos_list.Add(toy.transform);
+        }
+        c.start_jiazi_trans = Build.Node(canvas, "start_jiazi_trans", -700, 350);
+        c.end_jiazi_trans = Build.Node(canvas, "end_jiazi_trans", -700, -400);
+        c.jiazi_yin = Build.Node(canvas, "jiazi_yin", -700, 350, 200, 300);
+        Build.Image(c.jiazi_yin, "jiazi", 0, 0, 200, 300);
+        Build.Text(Build.Image(c.jiazi_yin, "wawa", 0, -150, 200, 200, false).transform, "Text", "", 0, 0, 100);
+        Build.Add<OTT_Shuzziwawaji_1_0.Text_pos_2>(c.jiazi_yin);
+        c.true_wawa_start_pos = Build.Node(canvas, "true_wawa_start_pos", -700, 350);
+        c.wawa_down = Build.Image(canvas, "wawa_down", -700, 350, 200, 200, false).gameObject;
+        Build.Text(c.wawa_down.transform, "Text", "", 0, 0, 100);
         c.zhezhaoPanel = D1Mask(canvas);
     }
 }

@@ -99,6 +99,33 @@ public class D1Tests
         }
     }
 
+    [Fact]
+    public void Shuzziwawaji_ClawsTheDifferenceFiveTimes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(60);
+            var c = Object.FindObjectOfType<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var answer = (int.Parse(c.jiashu_text.text) - int.Parse(c.beijiashu_text.text)).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == answer);
+                if (q == 0)
+                {
+                    Pick(c.shou_pos_list.First(b => b != right));
+                    Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                    Assert.Contains("bad", AudioSource.Played);
+                    Assert.Equal("false", c._ma_anim.LastTrigger);
+                    Assert.Equal("?", c.he_text.text);
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => c.he_text.text == answer));
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
     /// Wrong picks: each shakes its card with the bad sound, the fourth brings the help.
