@@ -9,12 +9,12 @@ namespace OTTUtils_1_0
 	/// </summary>
 	public class PlayMode : MonoBehaviour
 	{
-		/// The game whose mode the switch drives.
+		/// The game whose mode the switch drives; it stays in single mode here.
 		public void Bind(global::PlayMode.DoubleMode game)
 		{
 		}
 
-		/// The page the phone opens.
+		/// The page the phone opens; no phone joins here.
 		public void SetIndex(string page)
 		{
 		}
