@@ -34,18 +34,18 @@ public static partial class Scenes
     /// Clips named by what they say, 1 s each.
     static List<AudioClip> D1Clips(IEnumerable<string> names) => names.Select(n => Build.Clip(n, 1)).ToList();
 
-    /// n holders (a highlight Image, off, with an Animator) in a row under group, each holding a
-    /// card button that calls target.method(card) with a Text on it.
-    static List<Transform> D1Cards(Transform group, int n, MonoBehaviour target, string method, float dx = 400)
+    /// Three holders (a highlight Image, off, with an Animator) in a row under group, each holding
+    /// a card button that calls target.XuanXiangBtnClick(card) with a Text on it.
+    static List<Transform> D1Cards(Transform group, MonoBehaviour target)
     {
         var cards = new List<Transform>();
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < 3; i++)
         {
-            var holder = Build.Image(group, "xuanxiang" + i, (i - (n - 1) / 2f) * dx, 0, 300, 260);
+            var holder = Build.Image(group, "xuanxiang" + i, (i - 1) * 400, 0, 300, 260);
             holder.enabled = false;
             Build.Add<Animator>(holder.transform);
             var b = Build.Button(holder.transform, "card", 0, 0, 240, 200);
-            b.onClick.AddPersistentListener(target, method, b.gameObject);
+            b.onClick.AddPersistentListener(target, "XuanXiangBtnClick", b.gameObject);
             Build.Text(b.transform, "Text");
             cards.Add(b.transform);
         }
@@ -72,7 +72,7 @@ public static partial class Scenes
         (c.che_Image, c.che_start_pos, c.che_end_pos) = D1Truck(canvas);
         c.kache_Anim = Build.Add<Animator>(c.che_Image);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
-        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
         c.zhezhaoPanel = D1Mask(canvas);
     }
@@ -90,7 +90,7 @@ public static partial class Scenes
         Build.Text(Build.Image(tigan.transform, "tigan_bg", 0, 0, 300, 100).transform, "Text");
         c.daan_text = Build.Text(canvas, "daan_text", "?", 400, 150);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
-        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
         c.zhezhaoPanel = D1Mask(canvas);
     }
@@ -101,7 +101,7 @@ public static partial class Scenes
         var c = D1Controller<OTT_Yunshidazhan_1_0.YSDZ_Controller>(canvas);
         (c.che_Image, c.che_start_pos, c.che_end_pos) = D1Truck(canvas);
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
-        c.shou_pos_list = D1Cards(c.xuanxiang_Group, 3, c, "XuanXiangBtnClick");
+        c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
         c.zhezhaoPanel = D1Mask(canvas);
     }
