@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Navigator;
-using Template;
+using static Navigator;
 using UnityEngine;
 using UnityEngine.UI;
 using FenlaBex;
@@ -60,10 +59,10 @@ namespace YL_Maxiaocongchuangguan_1_0
         // Start is called before the first frame update
         void Start()
         {
-            Navigator.Navigator.Do("AttachCursorNavi", this.rowMajorNavi, (Action)null);
+            Navigator.Do("AttachCursorNavi", this.rowMajorNavi, (Action)null);
 
-            Navigator.Navigator.Register("progressbar").Do("DoClearAll");
-            Navigator.Navigator.Register("progressbar").Do("DoShowStar",ti_index);
+            Navigator.Register("progressbar").Do("DoClearAll");
+            Navigator.Register("progressbar").Do("DoShowStar",ti_index);
             
             rowMajorNavi.enabled = false;
             rowMajorNavi.HideCursor(0);
@@ -71,7 +70,7 @@ namespace YL_Maxiaocongchuangguan_1_0
             // This prepares the first question without dropping its panel. The drop starts only
             // when "dialog_ok" fires.
             AgainBtnClick();
-            Navigator.Navigator.Set("dialog_ok", () =>
+            Navigator.Set("dialog_ok", () =>
             {
                 rowMajorNavi.enabled = false;
                 StartCoroutine(DelayLuoXia());
@@ -158,7 +157,7 @@ namespace YL_Maxiaocongchuangguan_1_0
             {
                 xuanxiang_group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = testList4[i].ToString();
             }
-            Navigator.Navigator.Register("progressbar").Do("DoShowStar",ti_index);
+            Navigator.Register("progressbar").Do("DoShowStar",ti_index);
 
             // The miss count restarts with every question.
             false_click = 0;
@@ -204,7 +203,7 @@ namespace YL_Maxiaocongchuangguan_1_0
 
         public void AgainBtnClick()
         {
-            Navigator.Navigator.Register("progressbar").Do("DoClearAll");
+            Navigator.Register("progressbar").Do("DoClearAll");
             ti_index = 0;
             // This stops only this component's coroutines. Running DOTween tweens keep going.
             StopAllCoroutines();
@@ -300,7 +299,7 @@ namespace YL_Maxiaocongchuangguan_1_0
             {
 				// After the fifth question, "answer" runs, and the next page is requested 1 s
 				// after its callback.
-				Navigator.Navigator.Do("answer",()=>{
+				Navigator.Do("answer",()=>{
 					StartCoroutine(DelayNext());
 					});
             }
@@ -309,7 +308,7 @@ namespace YL_Maxiaocongchuangguan_1_0
         IEnumerator DelayNext()
         {
             yield return new WaitForSeconds(1);
-            Navigator.Navigator.Next();
+            Navigator.Next();
         }
 
         IEnumerator GoFalse(GameObject _obj)
@@ -326,7 +325,7 @@ namespace YL_Maxiaocongchuangguan_1_0
 			//提示报错次数
         	if(false_click>3)
         	{ 
-        		Navigator.Navigator.Do("error",()=>{
+        		Navigator.Do("error",()=>{
                     zhezhaoPanel.SetActive(false);
                     rowMajorNavi.enabled = true;
                     

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using OTTUtils_1_0;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class N3Tests
+{
+    [Fact]
+    public void Maxiaocongchuangguan_FiveSubtractionsOpenTheGates()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(17);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Maxiaocongchuangguan_1_0.MXCCG_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel);
+                var ab = c.tigan_text.text.TrimEnd('=').Split('-').Select(int.Parse).ToArray();
+                var options = c.xuanxiang_group.Cast<Transform>().Select(o => o.GetChild(0)).ToList();
+                if (q == 0)
+                {
+                    Click(options.First(o => o.GetComponentInChildren<Text>().text != (ab[0] - ab[1]).ToString()));
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "zaishishi"));
+                    Ready(c.zhezhaoPanel);
+                    Assert.Equal("?", c.daan_text.text);
+                }
+                Click(options.First(o => o.GetComponentInChildren<Text>().text == (ab[0] - ab[1]).ToString()));
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
+    static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
+    static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
+    static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
+    static bool Shown(string popup) => Stage.Popup(popup).activeSelf;
+    static void Ready(GameObject mask) => Assert.True(Stage.Until(() => !mask.activeSelf && Mih._cursor.gameObject.activeSelf));
+
+    /// Moves the cursor right until it is over t, then presses OK.
+    static void Click(Transform t)
+    {
+        for (int i = 0; i < 20 && !(Under && Under.transform.IsChildOf(t)); i++) { Input.Press(KeyCode.RightArrow); Engine.Run(0.1f); }
+        Assert.True(Under.transform.IsChildOf(t));
+        Input.Press(KeyCode.Return);
+        Engine.Run(0.1f);
+    }
+}
