@@ -10,6 +10,7 @@ public static partial class Scenes
     static partial void RegisterN3()
     {
         Engine.RegisterScene("YL_Maxiaocongchuangguan_1_0", MXCCG);
+        Engine.RegisterScene("YL_PlantTheSeed_1_0", PlantTheSeed);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -66,5 +67,40 @@ public static partial class Scenes
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
         c.zhezhaoPanel = N3Mask(canvas);
+    }
+
+    static void PlantTheSeed()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("GameCtrl").AddComponent<YL_PlantTheSeed_1_0.GameCtrl>();
+        var am = c.audioManager = N3World("AudioManager").AddComponent<YL_PlantTheSeed_1_0.AudioManager>();
+        am.audioSource = Build.Audio(am.transform);
+        am.clipRight = Build.Clip("right", 1); am.clipYe = Build.Clip("ye", 1); am.clipWrong = Build.Clip("wrong", 1); am.clipAgain = Build.Clip("again", 1);
+        c.pitArr = new[] { 3, 4, 5, 6, 10 }.Select(n =>
+        {
+            var pit = N3World("pit" + n);
+            pit.AddComponent<YL_PlantTheSeed_1_0.PitAttribute>().pitNumber = n;
+            for (int i = 0; i < n; i++) N3World("slot" + i, pit.transform);
+            pit.SetActive(false);
+            return pit.transform;
+        }).ToArray();
+        c.seedArr = new[] { 2, 5, 10 }.Select(n =>
+        {
+            var seed = N3World("seed" + n, N3World("seeds" + n).transform);
+            seed.AddComponent<YL_PlantTheSeed_1_0.SeedAttribute>().seedNumber = n;
+            N3World("seed", seed.transform).SetActive(false);
+            return seed.transform.parent;
+        }).ToArray();
+        c.operationArr = Enumerable.Range(0, 3).Select(i =>
+        {
+            var b = Build.Button(canvas, "operation" + i, -400 + 400 * i, -350, 200, 150);
+            Build.Text(b.transform, "Text");
+            b.onClick.AddPersistentListener(c, "OnClickOperationButton", b.transform);
+            return b.transform;
+        }).ToArray();
+        c.anim = N3Anim(N3World("chong").transform);
+        c.texiao = Build.Node(canvas, "texiao", active: false);
+        c.shou_pos_list = c.operationArr.ToList();
+        c.rowMajorNavi = N3Navi(canvas, c.operationArr);
     }
 }

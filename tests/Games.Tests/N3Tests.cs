@@ -34,6 +34,32 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void PlantTheSeed_PicksTheTotalOfSeedsInThePits()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(18);
+            var c = UnityEngine.Object.FindObjectOfType<YL_PlantTheSeed_1_0.GameCtrl>();
+            for (int q = 0; q < 5; q++)
+            {
+                Assert.True(Stage.Until(() => c.rowMajorNavi.enabled && Mih._cursor.gameObject.activeSelf));
+                var pit = c.pitArr.Single(p => p.gameObject.activeSelf);
+                var sum = (pit.childCount * pit.GetComponentInChildren<YL_PlantTheSeed_1_0.SeedAttribute>().seedNumber).ToString();
+                if (q == 0)
+                {
+                    Click(c.operationArr.First(o => o.GetComponentInChildren<Text>().text != sum));
+                    Assert.True(Stage.Until(() => c.rowMajorNavi.enabled));
+                    Assert.Equal("again", AudioSource.Played.Last());
+                    Assert.True(pit.gameObject.activeSelf);
+                }
+                Click(c.operationArr.First(o => o.GetComponentInChildren<Text>().text == sum));
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
