@@ -11,6 +11,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("YL_Maxiaocongchuangguan_1_0", MXCCG);
         Engine.RegisterScene("YL_PlantTheSeed_1_0", PlantTheSeed);
+        Engine.RegisterScene("YL_TakeTheLift_1_0", TakeTheLift);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -102,5 +103,29 @@ public static partial class Scenes
         c.texiao = Build.Node(canvas, "texiao", active: false);
         c.shou_pos_list = c.operationArr.ToList();
         c.rowMajorNavi = N3Navi(canvas, c.operationArr);
+    }
+
+    static void TakeTheLift()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("InitGame").AddComponent<YL_TakeTheLift_1_0.DRALEMEX_InitGame>();
+        var am = c.audioManager = N3World("AudioManager").AddComponent<YL_TakeTheLift_1_0.DRALEMEX_AudioManager>();
+        am.audioSource = Build.Audio(am.transform);
+        am.clipRight = Build.Clip("right", 1); am.clipWrong = Build.Clip("wrong", 1); am.clipBer = Build.Clip("ber", 1); am._clip_diantisheng = Build.Clip("diantisheng", 1);
+        am._clip_tigan_list = Enumerable.Range(1, 10).Select(n => Build.Clip(n.ToString(), 1)).ToList();
+        c.button_DoorArr = c.button_DoorClick = new[] { "LiftDoor_Left", "LiftDoor_Right" }.Select((n, i) =>
+        {
+            var b = Build.Button(canvas, n, -500 + 1000 * i, -100, 400, 600);
+            Build.Node(b.transform, "door0", -100, 0);
+            Build.Node(b.transform, "door1", 100, 0);
+            return b;
+        }).ToArray();
+        c.showNumber = Build.Text(Build.Node(Build.Node(canvas, "board", 0, 400), "number_bg"), "showNumber");
+        c.bubble = Build.Image(canvas, "bubble", 0, 300, 300, 200, false).gameObject;
+        c.player = N3World("player");
+        N3Anim(c.player.transform);
+        c.player.AddComponent<UnityEngine.Rendering.SortingGroup>();
+        c.shou_pos_list = c.button_DoorClick.Select(b => b.transform).ToList();
+        c.rowMajorNavi = N3Navi(canvas, c.shou_pos_list.ToArray());
     }
 }

@@ -62,7 +62,7 @@ namespace UnityEngine.UI
         public bool IsInteractable() => m_Interactable && isActiveAndEnabled && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public virtual void Select() { if (EventSystem.current) EventSystem.current.SetSelectedGameObject(gameObject); }
-        public virtual void OnPointerDown(PointerEventData e) { }
+        public virtual void OnPointerDown(PointerEventData e) { if (IsInteractable() && EventSystem.current) EventSystem.current.SetSelectedGameObject(gameObject, e); }
         public virtual void OnPointerUp(PointerEventData e) { }
         public virtual void OnPointerEnter(PointerEventData e) { }
         public virtual void OnPointerExit(PointerEventData e) { }

@@ -60,6 +60,32 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void TakeTheLift_OddNumbersTakeTheLeftLiftEvenTheRight()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(20);
+            var c = UnityEngine.Object.FindObjectOfType<YL_TakeTheLift_1_0.DRALEMEX_InitGame>();
+            for (int q = 0; q < 5; q++)
+            {
+                Assert.True(Stage.Until(() => c.rowMajorNavi.enabled && Mih._cursor.gameObject.activeSelf));
+                var n = int.Parse(c.showNumber.text);
+                if (q == 0)
+                {
+                    Click(c.button_DoorClick[n % 2].transform);
+                    Assert.True(Stage.Until(() => c.rowMajorNavi.enabled));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(n.ToString(), c.showNumber.text);
+                }
+                Click(c.button_DoorClick[1 - n % 2].transform);
+                Assert.True(Stage.Until(() => AudioSource.Played.Last() == n.ToString()));
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
