@@ -12,6 +12,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Maxiaocongchuangguan_1_0", MXCCG);
         Engine.RegisterScene("YL_PlantTheSeed_1_0", PlantTheSeed);
         Engine.RegisterScene("YL_TakeTheLift_1_0", TakeTheLift);
+        Engine.RegisterScene("YL_Xiuguandao_1_0", Xiuguandao);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -127,5 +128,38 @@ public static partial class Scenes
         c.player.AddComponent<UnityEngine.Rendering.SortingGroup>();
         c.shou_pos_list = c.button_DoorClick.Select(b => b.transform).ToList();
         c.rowMajorNavi = N3Navi(canvas, c.shou_pos_list.ToArray());
+    }
+
+    static void Xiuguandao()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("XGD_Controller").AddComponent<YL_Xiuguandao_1_0.XGD_Controller>();
+        c.tigan_list_obj = Build.Node(canvas, "tigan_list", 0, 400, 1500, 100).gameObject;
+        c.guandao_list_obj = Build.Node(canvas, "guandao_list", 0, 150, 1500, 100).gameObject;
+        c.yinying_list_obj = Build.Node(canvas, "yinying_list", 0, 150, 1500, 100).gameObject;
+        for (int i = 0; i < 5; i++)
+        {
+            N3Anim(Build.Text(Build.Node(c.tigan_list_obj.transform, "tigan" + i, -600 + 300 * i, 0), "Text").transform);
+            Build.Image(c.guandao_list_obj.transform, "guandao" + i, -600 + 300 * i, 0, 300, 100, false);
+            Build.Image(c.yinying_list_obj.transform, "yinying" + i, -600 + 300 * i, 0, 300, 100);
+        }
+        c.xuanxiang_group = Build.Node(canvas, "xuanxiang_group", 0, -250, 1200, 300);
+        var buttons = new List<Transform>();
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Build.Button(Build.Node(c.xuanxiang_group, "xuanxiang" + i, -400 + 400 * i, 0, 300, 300), "clock", 0, 0, 300, 300);
+            N3Anim(b.transform);
+            for (int j = 0; j < 13; j++) Build.Image(b.transform, "clock" + j, 0, 0, 300, 300, false);
+            b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
+            buttons.Add(b.transform);
+        }
+        c._shijian_clip_list = Enumerable.Range(1, 12).Select(n => Build.Clip(n + "_shi", 1)).ToList();
+        c._audio = Build.Audio(c.transform);
+        N3Clips(c, "dudu", "zhengque", "kecha", "zuizhong_zhengque", "bing", "ber", "dianliu", "guangdang");
+        c.youxiang_obj = N3World("youxiang");
+        N3Anim(c.youxiang_obj.transform);
+        c.shou_pos_list = buttons;
+        c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
+        c.zhezhaoPanel = N3Mask(canvas);
     }
 }

@@ -86,6 +86,34 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void Xiuguandao_PicksTheClockShowingTheHour()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(22);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Xiuguandao_1_0.XGD_Controller>();
+            var clocks = c.xuanxiang_group.Cast<Transform>().Select(o => o.GetChild(0)).ToList();
+            Func<Transform, string> face = o => o.Cast<Transform>().Single(f => f.gameObject.activeSelf).GetComponent<Image>().sprite.name;
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel);
+                var label = c.tigan_list_obj.GetComponentsInChildren<Text>().Last().text;
+                var hour = "clock" + label.Split(' ')[0];
+                if (q == 0)
+                {
+                    Click(clocks.First(o => face(o) != hour));
+                    Assert.Equal("dudu", AudioSource.Played.Last());
+                    Ready(c.zhezhaoPanel);
+                    Assert.Single(c.tigan_list_obj.GetComponentsInChildren<Text>());
+                }
+                Click(clocks.First(o => face(o) == hour));
+                Assert.True(Stage.Until(() => Stars == q + 1 || AudioSource.Played.Last() == "dianliu"));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
