@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_PlantTheSeed_1_0", PlantTheSeed);
         Engine.RegisterScene("YL_TakeTheLift_1_0", TakeTheLift);
         Engine.RegisterScene("YL_Xiuguandao_1_0", Xiuguandao);
+        Engine.RegisterScene("YL_Xiaoxiaojianyanyuan_1_0", Xiaoxiaojianyanyuan);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -36,6 +37,33 @@ public static partial class Scenes
     {
         foreach (var n in names) c.GetType().GetField("_clip_" + n).SetValue(c, Build.Clip(n, 1));
     }
+    /// A scene's own five-star progress bar.
+    static JinDuTiao_Controller N3Stars(Transform canvas)
+    {
+        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "jindulan", 0, 480, 600, 80));
+        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
+        for (int i = 0; i < 5; i++)
+        {
+            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
+            Build.Image(star, "done", active: false);
+            Build.Image(star, "current", active: false);
+        }
+        return bar;
+    }
+    /// Three option buttons under group (option i, child 0 the Button with an Animator, its child 0 a Text), calling method(button).
+    static List<Transform> N3Options(Transform group, MonoBehaviour c, string method)
+    {
+        var buttons = new List<Transform>();
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Build.Button(Build.Node(group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200), "Button", 0, 0, 200, 200);
+            N3Anim(b.transform);
+            Build.Text(b.transform, "Text");
+            b.onClick.AddPersistentListener(c, method, b.gameObject);
+            buttons.Add(b.transform);
+        }
+        return buttons;
+    }
     static GameObject N3Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
 
     static void MXCCG()
@@ -48,15 +76,7 @@ public static partial class Scenes
         c.tigan_text = Build.Text(c.chutiPanel.transform, "tigan_text", "", -100, 0);
         c.daan_text = Build.Text(c.chutiPanel.transform, "daan_text", "", 200, 0);
         c.xuanxiang_group = Build.Node(canvas, "xuanxiang_group", 0, -300, 1200, 200, false);
-        var buttons = new List<Transform>();
-        for (int i = 0; i < 3; i++)
-        {
-            var b = Build.Button(Build.Node(c.xuanxiang_group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200), "Button", 0, 0, 200, 200);
-            N3Anim(b.transform);
-            Build.Text(b.transform, "Text");
-            b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
-            buttons.Add(b.transform);
-        }
+        var buttons = N3Options(c.xuanxiang_group, c, "BtnClick");
         c.shimen1 = N3World("shimen1").transform;
         c.shimen2 = N3World("shimen2").transform;
         c.trans_ma = N3World("ma").transform;
@@ -158,6 +178,39 @@ public static partial class Scenes
         N3Clips(c, "dudu", "zhengque", "kecha", "zuizhong_zhengque", "bing", "ber", "dianliu", "guangdang");
         c.youxiang_obj = N3World("youxiang");
         N3Anim(c.youxiang_obj.transform);
+        c.shou_pos_list = buttons;
+        c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
+        c.zhezhaoPanel = N3Mask(canvas);
+    }
+
+    static void Xiaoxiaojianyanyuan()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("XXJYY_Controller").AddComponent<YL_Xiaoxiaojianyanyuan_1_0.XXJYY_Controller>();
+        c.wanju_sprite_list = Enumerable.Range(0, 5).Select(i => new Sprite("wanju" + i)).ToList();
+        c.prefab_obj_list = Enumerable.Range(0, 5).Select(i => Build.Prefab(() =>
+        {
+            var box = Build.Node(null, "box" + i, 0, 0, 400, 400);
+            var slots = Build.Node(box, "slots");
+            for (int j = 0; j < 4; j++) Build.Image(Build.Node(slots, "slot" + j, -150 + 100 * j, 0), "wanju");
+            Build.Text(Build.Node(box, "label", 0, 150, 100, 60, false), "Text");
+            Build.Node(box, "lid");
+            Build.Image(box, "stamp", 0, 0, 100, 100, false);
+            return box.gameObject;
+        })).ToList();
+        c.liwustartPos = Build.Node(canvas, "liwustartPos", -1200, 100);
+        c.luwumiddlePos = Build.Node(canvas, "luwumiddlePos", 0, 100);
+        c.liwuendPos = Build.Node(canvas, "liwuendPos", 1200, 100);
+        c.cardstartPos = Build.Node(canvas, "cardstartPos", 0, 300);
+        c.cardendPos = Build.Node(canvas, "cardendPos", 0, 600);
+        c.chuansongdai_UI = Build.Node(canvas, "chuansongdai_UI", 0, 100, 1920, 400).gameObject;
+        c.cardSelf = Build.Image(canvas, "cardSelf", 0, 600).gameObject;
+        c.yanwu_texiao = Build.Node(canvas, "yanwu_texiao", active: false).gameObject;
+        c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -350, 1200, 200);
+        var buttons = N3Options(c.xuanxiang_Group, c, "BtnClick");
+        c._audio = Build.Audio(c.transform);
+        N3Clips(c, "kecha", "good", "bad", "zhenbang", "zaishishi", "chuansongdai", "shaushua");
+        c.jindulanController = N3Stars(canvas);
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
         c.zhezhaoPanel = N3Mask(canvas);

@@ -114,6 +114,32 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void Xiaoxiaojianyanyuan_CountsTheToysInTheBox()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(21);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Xiaoxiaojianyanyuan_1_0.XXJYY_Controller>();
+            var options = c.xuanxiang_Group.Cast<Transform>().Select(o => o.GetChild(0)).ToList();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel);
+                var toys = c.chuansongdai_UI.transform.GetChild(0).GetChild(0).Cast<Transform>().Count(t => t.gameObject.activeSelf).ToString();
+                if (q == 0)
+                {
+                    Click(options.First(o => o.GetComponentInChildren<Text>().text != toys));
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "zaishishi"));
+                    Ready(c.zhezhaoPanel);
+                    Assert.Equal(0, c.ti_index);
+                }
+                Click(options.First(o => o.GetComponentInChildren<Text>().text == toys));
+                Assert.True(Stage.Until(() => c.jindulanController.index == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
