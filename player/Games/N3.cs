@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_TakeTheLift_1_0", TakeTheLift);
         Engine.RegisterScene("YL_Xiuguandao_1_0", Xiuguandao);
         Engine.RegisterScene("YL_Xiaoxiaojianyanyuan_1_0", Xiaoxiaojianyanyuan);
+        Engine.RegisterScene("YL_Yuzhoushijianzhan_1_0", Yuzhoushijianzhan);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -212,6 +213,33 @@ public static partial class Scenes
         N3Clips(c, "kecha", "good", "bad", "zhenbang", "zaishishi", "chuansongdai", "shaushua");
         c.jindulanController = N3Stars(canvas);
         c.shou_pos_list = buttons;
+        c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
+        c.zhezhaoPanel = N3Mask(canvas);
+    }
+
+    static void Yuzhoushijianzhan()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("YZSJZ_Controller").AddComponent<YL_Yuzhoushijianzhan_1_0.YZSJZ_Controller>();
+        c.naozhong_sprite_list = Enumerable.Range(0, 6).Select(i => new Sprite("naozhong" + i)).ToList();
+        c.kapianParent = Build.Node(canvas, "kapianParent", 0, -50, 1200, 800);
+        var buttons = new List<Transform>();
+        for (int i = 0; i < 6; i++)
+        {
+            var card = Build.Node(c.kapianParent, "kapian" + i, -400 + 400 * (i % 3), 200 - 400 * (i / 3), 300, 350);
+            var b = Build.Button(card, "fanpai", 0, 0, 300, 350);
+            var face = Build.Image(Build.Node(b.transform, "face", 0, 0, 300, 350), "naozhong", 0, 0, 300, 350);
+            face.raycastTarget = false;
+            N3Anim(face.transform);
+            Build.Image(card, "matched", 0, 0, 300, 350, false);
+            b.onClick.AddPersistentListener(c, "GuiLvFanPaiBtnClick", b.gameObject);
+            buttons.Add(b.transform);
+            if (i == 2) buttons.Add(null);
+        }
+        c._audio = Build.Audio(c.transform);
+        N3Clips(c, "ber", "kecha", "good", "bad", "da", "zhenbang", "zaishishi");
+        c.jindulanController = N3Stars(canvas);
+        c.shou_pos_list = buttons.Take(1).ToList();
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
         c.zhezhaoPanel = N3Mask(canvas);
     }

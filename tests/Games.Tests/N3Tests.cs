@@ -140,11 +140,44 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void Yuzhoushijianzhan_MatchesThePairsOfClocks()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(23);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Yuzhoushijianzhan_1_0.YZSJZ_Controller>();
+            var cards = c.kapianParent.Cast<Transform>().Select(k => k.GetChild(0)).ToList();
+            Func<Transform, string> face = k => k.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name;
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi);
+                if (q == 0)
+                {
+                    Click(cards[0]);
+                    Click(cards.First(k => face(k) != face(cards[0])));
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "zaishishi"));
+                    Ready(c.zhezhaoPanel);
+                    Assert.True(cards.All(k => k.gameObject.activeSelf));
+                }
+                foreach (var pair in cards.GroupBy(face))
+                {
+                    Ready(c.zhezhaoPanel);
+                    Click(pair.First());
+                    Click(pair.Last());
+                    Assert.True(Stage.Until(() => !pair.First().gameObject.activeSelf));
+                }
+                Assert.True(Stage.Until(() => c.jindulanController.index == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
     static bool Shown(string popup) => Stage.Popup(popup).activeSelf;
-    static void Ready(GameObject mask) => Assert.True(Stage.Until(() => !mask.activeSelf && Mih._cursor.gameObject.activeSelf));
+    static void Ready(GameObject mask, Behaviour navi = null) => Assert.True(Stage.Until(() => !mask.activeSelf && (navi == null || navi.enabled) && Mih._cursor.gameObject.activeSelf));
 
     /// Moves the cursor right until it is over t, then presses OK.
     static void Click(Transform t)
