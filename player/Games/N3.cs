@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Xiuguandao_1_0", Xiuguandao);
         Engine.RegisterScene("YL_Xiaoxiaojianyanyuan_1_0", Xiaoxiaojianyanyuan);
         Engine.RegisterScene("YL_Yuzhoushijianzhan_1_0", Yuzhoushijianzhan);
+        Engine.RegisterScene("YL_ZhaiGuoZi_1_0", ZhaiGuoZi);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -242,5 +243,39 @@ public static partial class Scenes
         c.shou_pos_list = buttons.Take(1).ToList();
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
         c.zhezhaoPanel = N3Mask(canvas);
+    }
+
+    static void ZhaiGuoZi()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("GameCtrl").AddComponent<YL_ZhaiGuoZi_1_0.GameCtrl>();
+        var am = c.audioManager = N3World("AudioManager").AddComponent<YL_ZhaiGuoZi_1_0.AudioManager>();
+        am.audioSource = Build.Audio(am.transform);
+        foreach (var n in new[] { "True", "Good", "False", "Again", "Ber", "InToBasket", "Walk" })
+            typeof(YL_ZhaiGuoZi_1_0.AudioManager).GetField("clip" + n).SetValue(am, Build.Clip(n.ToLower(), 1));
+        am.clipNumber = Enumerable.Range(1, 13).Select(n => Build.Clip(n.ToString(), 1)).ToArray();
+        c.treeParent = Build.Node(canvas, "treeParent", 0, 0, 1920, 1080);
+        for (int i = 0; i < 3; i++)
+        {
+            var tree = Build.Node(c.treeParent, "tree" + i, -2600, 0, 500, 600, false);
+            Build.Add<YL_ZhaiGuoZi_1_0.ClickTree>(tree).gameCtrl = c;
+            N3Anim(Build.Node(tree, "fruit", 0, 0, 60, 60, false));
+            var slots = Build.Node(tree, "slots");
+            for (int j = 0; j < 13; j++) Build.Node(slots, "slot" + j, -180 + 30 * j, 100);
+        }
+        var buttons = new[] { "LeftBtnClick", "RightBtnClick" }.Select((m, i) =>
+        {
+            var b = Build.Button(canvas, m, i == 0 ? -468 : 350, 31, 500, 600);
+            b.onClick.AddPersistentListener(c, m);
+            return b.transform;
+        }).ToList();
+        c.textNumber = Build.Text(canvas, "textNumber", "", 0, 450);
+        c.animator = N3Anim(N3World("tuiche").transform);
+        c.target = N3World("basket").transform;
+        c.texiao = Build.Node(canvas, "texiao");
+        for (int i = 0; i < 2; i++) Build.Node(c.texiao, "yanhua" + i, active: false);
+        c.bubble = Build.Node(canvas, "bubble", active: false).gameObject;
+        c.shou_pos_list = buttons;
+        c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
     }
 }

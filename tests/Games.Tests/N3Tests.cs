@@ -173,6 +173,35 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void ZhaiGuoZi_TapsTheTreeWithTheNumberOfFruits()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(24);
+            var c = UnityEngine.Object.FindObjectOfType<YL_ZhaiGuoZi_1_0.GameCtrl>();
+            var buttons = c.shou_pos_list;
+            for (int q = 0; q < 5; q++)
+            {
+                Assert.True(Stage.Until(() => c.rowMajorNavi.enabled && Mih._cursor.gameObject.activeSelf && c.textNumber.gameObject.activeSelf));
+                var fruits = c.treeParent.Cast<Transform>().Where(t => t.gameObject.activeSelf).OrderBy(t => t.localPosition.x)
+                    .Select(t => t.GetChild(1).Cast<Transform>().Count(s => s.childCount > 0).ToString()).ToList();
+                var n = c.textNumber.text;
+                if (q == 0)
+                {
+                    Click(buttons[fruits.IndexOf(n) ^ 1]);
+                    Assert.True(Stage.Until(() => c.rowMajorNavi.enabled));
+                    Assert.Equal("again", AudioSource.Played.Last());
+                    Assert.Equal(n, c.textNumber.text);
+                    Engine.Run(1);
+                }
+                Click(buttons[fruits.IndexOf(n)]);
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
