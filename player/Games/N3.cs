@@ -16,6 +16,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Xiaoxiaojianyanyuan_1_0", Xiaoxiaojianyanyuan);
         Engine.RegisterScene("YL_Yuzhoushijianzhan_1_0", Yuzhoushijianzhan);
         Engine.RegisterScene("YL_ZhaiGuoZi_1_0", ZhaiGuoZi);
+        Engine.RegisterScene("YL_Shouyintai_1_0", Shouyintai);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -277,5 +278,55 @@ public static partial class Scenes
         c.bubble = Build.Node(canvas, "bubble", active: false).gameObject;
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
+    }
+
+    static void Shouyintai()
+    {
+        var canvas = Build.Canvas("Canvas_Main", 0);
+        var c = Build.Add<YL_Shouyintai_1_0.SYT_Controller>(canvas);
+        int[] notes = { 1, 5, 10, 20, 50 };
+        c.qian_sprite_list = c.xuanxiang_sprite_list = notes.Select(n => new Sprite(n + "yuan")).ToList();
+        c.qian_index_list = notes.ToList();
+        c.shangpin_sprite_list = Enumerable.Range(0, 7).Select(i => new Sprite("shangpin" + i)).ToList();
+        c.shangpin_qian_list = new List<int> { 6, 16, 25, 35, 55, 70, 11 };
+        c.tiganPanel_trans = Build.Node(canvas, "tiganPanel", 0, 300, 600, 400);
+        Build.Node(c.tiganPanel_trans, "bg");
+        var shangpin = Build.Node(Build.Node(Build.Node(c.tiganPanel_trans, "shangpin_parent"), "shangpin_pos"), "shangpin");
+        Build.Image(shangpin, "shangpin_img");
+        Build.Text(Build.Node(shangpin, "price"), "tag");
+        Build.Text(shangpin.GetChild(1), "Text", "", 0, -50);
+        c.showqian_text = Build.Text(canvas, "showqian_text", "", 400, 300);
+        c.showyuan_text = Build.Text(canvas, "showyuan_text", "", 500, 300);
+        c.xuanxiang_Parent = Build.Node(canvas, "xuanxiang_Parent", 0, -100, 1500, 200);
+        var targets = new List<Transform>();
+        for (int i = 0; i < 5; i++)
+        {
+            var b = Build.Button(Build.Node(c.xuanxiang_Parent, "xuanxiang" + i, -600 + 300 * i, 0, 250, 150), "qian", 0, 0, 250, 150);
+            b.onClick.AddPersistentListener(c, "XuanXiangBtnClick", b.gameObject);
+            targets.Add(b.transform);
+        }
+        targets.Add(null);
+        var chouti = Build.Image(canvas, "chouti", 0, -380, 1200, 250).transform;
+        c.chouti_start_pos = Build.Node(canvas, "chouti_start_pos", 0, -380);
+        c.chouti_end_pos = Build.Node(canvas, "chouti_end_pos", 0, -700);
+        c.qianParent = Build.Node(chouti, "qianParent", -200, 0, 800, 250);
+        for (int i = 0; i < 3; i++)
+        {
+            var note = Build.Button(Build.Node(c.qianParent, "slot" + i, -250 + 250 * i, 0, 250, 150), "note", 0, 0, 250, 150, false);
+            note.onClick.AddPersistentListener(Build.Add<YL_Shouyintai_1_0.SYT_QIAN_Click>(note.transform), "BtnClick");
+            targets.Add(note.transform);
+        }
+        foreach (var m in new[] { "EnsureBtnClick", "ResetBtnClick" })
+        {
+            var b = Build.Button(canvas, m, m == "EnsureBtnClick" ? 500 : 750, -380, 200, 120);
+            b.onClick.AddPersistentListener(c, m);
+            targets.Add(b.transform);
+        }
+        c._audio = Build.Audio(c.transform);
+        N3Clips(c, "kecha", "good", "bad", "zaishishi", "zhenbang", "ber", "da", "guanchouti", "ding");
+        c.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
+        c.shou_pos_list = targets.Take(1).ToList();
+        c.rowMajorNavi = N3Navi(canvas, targets.ToArray());
+        c.zhezhaoPanel = N3Mask(canvas);
     }
 }

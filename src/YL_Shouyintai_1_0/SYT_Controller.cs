@@ -127,12 +127,13 @@ namespace YL_Shouyintai_1_0 {
                 _audio.Play();
                 qian_clik++;
                 qian_index += int.Parse(_obj.name);
-                // qian_clik has just been incremented, so this fills slots 0, 1 and 2 in order;
+                // Fills the first empty slot (a note taken back leaves its slot empty);
                 // qianParent needs three children, each with one child.
-                qianParent.GetChild(qian_clik-1).GetChild(0).gameObject.SetActive(true);
-                qianParent.GetChild(qian_clik-1).GetChild(0).name = _obj.name;
-                qianParent.GetChild(qian_clik-1).GetChild(0).GetComponent<Image>().sprite = _obj.GetComponent<Image>().sprite;
-                qianParent.GetChild(qian_clik-1).GetChild(0).GetComponent<Image>().SetNativeSize();
+                var slot = qianParent.Cast<Transform>().First(t => !t.GetChild(0).gameObject.activeSelf);
+                slot.GetChild(0).gameObject.SetActive(true);
+                slot.GetChild(0).name = _obj.name;
+                slot.GetChild(0).GetComponent<Image>().sprite = _obj.GetComponent<Image>().sprite;
+                slot.GetChild(0).GetComponent<Image>().SetNativeSize();
                 // Picking the third note submits the sum at once.
                 if (qian_clik ==3 )
                 {

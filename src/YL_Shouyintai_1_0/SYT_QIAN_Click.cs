@@ -18,8 +18,7 @@ namespace YL_Shouyintai_1_0 {
             sqrmb_Controller._audio.Play();
             sqrmb_Controller.qian_clik--;
             sqrmb_Controller.qian_index-=int.Parse(transform.name);
-            // Destroys the parent object, not only this one.
-            UnityEngine.Object.Destroy(transform.parent.gameObject);
+            gameObject.SetActive(false);
         }
     }
 }

@@ -202,6 +202,44 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void Shouyintai_PaysThePriceWithNotes_ANoteTakenBackLeavesItsSlotForTheNext()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(19);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Shouyintai_1_0.SYT_Controller>();
+            var notes = c.xuanxiang_Parent.Cast<Transform>().Select(o => o.GetChild(0)).ToDictionary(o => int.Parse(o.GetComponent<Image>().sprite.name.Replace("yuan", "")));
+            var price = c.tiganPanel_trans.GetComponentsInChildren<Text>().Last();
+            var ensure = c.rowMajorNavi._targets.Last(t => t && t.name == "EnsureBtnClick");
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi);
+                int left = int.Parse(price.text), paid = 0;
+                if (q == 0)
+                {
+                    Click(notes[50]);
+                    Click(c.qianParent.GetChild(0).GetChild(0));
+                    Assert.False(c.qianParent.GetChild(0).GetChild(0).gameObject.activeSelf);
+                    Click(notes[left == 1 ? 5 : 1]);
+                    Click(ensure);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                    Ready(c.zhezhaoPanel, c.rowMajorNavi);
+                    Assert.Equal(left.ToString(), price.text);
+                }
+                for (; left > 0; paid++)
+                {
+                    var n = notes.Keys.Where(k => k <= left).Max();
+                    Click(notes[n]);
+                    left -= n;
+                }
+                if (paid < 3) Click(ensure);
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
