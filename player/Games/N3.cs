@@ -17,6 +17,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Yuzhoushijianzhan_1_0", Yuzhoushijianzhan);
         Engine.RegisterScene("YL_ZhaiGuoZi_1_0", ZhaiGuoZi);
         Engine.RegisterScene("YL_Shouyintai_1_0", Shouyintai);
+        Engine.RegisterScene("YL_Zizhucanting_1_0", Zizhucanting);
     }
 
     /// A RowMajorNavi over the given targets, one row each (null splits rows).
@@ -327,6 +328,43 @@ public static partial class Scenes
         c.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
         c.shou_pos_list = targets.Take(1).ToList();
         c.rowMajorNavi = N3Navi(canvas, targets.ToArray());
+        c.zhezhaoPanel = N3Mask(canvas);
+    }
+
+    static void Zizhucanting()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = N3World("ZZCT_Controller").AddComponent<YL_Zizhucanting_1_0.ZZCT_Controller>();
+        c._audio_again = Build.Audio(Build.Node(canvas, "audio_again"));
+        c._audio_xiaoma = Build.Audio(Build.Node(canvas, "audio_xiaoma"));
+        c._audio_fankui = Build.Audio(Build.Node(canvas, "audio_fankui"));
+        c.points_list = new List<Transform> { Build.Node(canvas, "point0", -2000), Build.Node(canvas, "point1"), Build.Node(canvas, "point2", 2000) };
+        c.canzhuoParent = Build.Node(canvas, "canzhuoParent", 0, 0, 1800, 300);
+        for (int i = 0; i < 5; i++)
+        {
+            var b = Build.Button(Build.Node(c.canzhuoParent, "canzhuo" + i, -700 + 350 * i, 0, 300, 300), "panzi", 0, 0, 300, 300);
+            var dish = Build.Image(b.transform, "big_panzi", 0, 0, 250, 250);
+            dish.raycastTarget = false;
+            N3Anim(Build.Image(dish.transform, "small_panzi", 0, 0, 150, 150, false).transform).GetComponent<Image>().raycastTarget = false;
+            Build.Node(b.transform, "tishi", active: false);
+            b.onClick.AddPersistentListener(c, "CanZhuoBtnClick", i);
+            c.shou_pos_list.Add(b.transform);
+        }
+        c.canpanStartPos = Build.Node(canvas, "canpanStartPos", 0, -350);
+        c.canpanEndPos = Build.Node(canvas, "canpanEndPos", 0, -700);
+        c.canpanParent = Build.Node(canvas, "canpanParent", 0, -350, 1000, 200);
+        for (int i = 0; i < 5; i++) Build.Image(c.canpanParent, "canpan" + i, -400 + 200 * i, 0, 150, 150).raycastTarget = false;
+        c.moveParent = Build.Node(canvas, "moveParent");
+        c.chuansongdai = Build.Node(canvas, "chuansongdai").gameObject;
+        c._clip_lefttoright = Enumerable.Range(1, 5).Select(n => Build.Clip("left" + n, 2)).ToList();
+        c._clip_righttoleft = Enumerable.Range(1, 5).Select(n => Build.Clip("right" + n, 2)).ToList();
+        c.big_panzi_sprite_list = Enumerable.Range(0, 6).Select(i => new Sprite("big_panzi" + i)).ToList();
+        c.small_panzi_sprite_list = Enumerable.Range(0, 6).Select(i => new Sprite("small_panzi" + i)).ToList();
+        c._clip_list = new List<AudioClip> { Build.Clip("zaishishi", 1), Build.Clip("zhenbang", 1) };
+        N3Clips(c, "good", "bad", "kecha", "chuansongdai");
+        c.maxiaocong_anim = N3Anim(N3World("maxiaocong").transform);
+        c.rowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "RowMajorNavi"));
+        c.rowMajorNavi._targets = new List<Transform>();
         c.zhezhaoPanel = N3Mask(canvas);
     }
 }

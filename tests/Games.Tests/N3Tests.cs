@@ -240,6 +240,32 @@ public class N3Tests
         }
     }
 
+    [Fact]
+    public void Zizhucanting_PicksTheNthDishFromTheLeft()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(25);
+            var c = UnityEngine.Object.FindObjectOfType<YL_Zizhucanting_1_0.ZZCT_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi);
+                var said = AudioSource.Played.Last(n => n.StartsWith("left"));
+                var plate = c.shou_pos_list[int.Parse(said.Substring(4)) - 1];
+                if (q == 0)
+                {
+                    Click(c.shou_pos_list.First(p => p != plate));
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "zaishishi"));
+                    Ready(c.zhezhaoPanel, c.rowMajorNavi);
+                    Assert.Equal(0, c.ti_index);
+                }
+                Click(plate);
+                Assert.True(Stage.Until(() => Stars == q + 1 || Shown("GameReplayPanel")));
+            }
+            Assert.True(Stage.Until(() => Shown("GameReplayPanel")));
+        }
+    }
+
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
     static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static int Stars => ((JinDuTiao_Controller)WisGlobal3.WisGet("progressbar")).index;
