@@ -20,7 +20,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Zizhucanting_1_0", Zizhucanting);
     }
 
-    /// A RowMajorNavi over the given targets, one row each (null splits rows).
+    /// A RowMajorNavi over the given targets in one row (a null starts a new row).
     static RowMajorNavi N3Navi(Transform canvas, params Transform[] targets)
     {
         var navi = Build.Add<RowMajorNavi>(Build.Node(canvas, "RowMajorNavi"));
