@@ -137,7 +137,7 @@ public class D1Tests
             Assert.True(Stage.Until(() => !mask.activeSelf));
             Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
             Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
-            Assert.Equal(n == 4, AudioSource.Played.Any(s => s.StartsWith("game_")));
+            Assert.Equal(n == 4, AudioSource.Played.Any(s => s.StartsWith("error_")));
         }
     }
 

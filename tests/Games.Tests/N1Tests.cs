@@ -24,7 +24,7 @@ public class N1Tests
                     Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal(wrong, AudioSource.Played.Count(n => n == "bad"));
-                    Assert.Equal(wrong == 4, AudioSource.Played.Contains("game_2"));
+                    Assert.Equal(wrong == 4, AudioSource.Played.Contains("error_2"));
                 }
                 Pick(right);
                 Assert.Equal(sum, c.daan_Text.text);

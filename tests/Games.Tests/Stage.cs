@@ -33,20 +33,23 @@ public class Stage : IDisposable
         typeof(OTTUtils_1_0.Promotion).GetField("s_is_first", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
     }
 
-    /// Signs in an account that the test itself paid for, starts the program to the home screen
-    /// and launches the game with the given id in contents.json, as its tile does.
+    /// Signs in an account that the test itself paid for, starts the program to the home screen,
+    /// closes its first promotion and launches the game with the given id by its tile.
     public static Navigator.GameInfo Launch(int id)
     {
         var token = StandIn.Backend.OpenSession(new StandIn.Backend.Account { is_paid = true });
         PlayerPrefs.SetString("session_token", token);
         Player.Boot();
         Assert.True(Until(() => Scene == "RootScene"));
-        var contents = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Common", "contents.json"));
-        var info = JsonMapper_1_0.JsonMapper.ToObject<Dictionary<string, Navigator.GameInfo>>(contents)[id.ToString()];
-        info.id = id;
-        Navigator.JumpTo(info);
-        Assert.True(Until(() => Scene == info.scene && Popup("Loading")?.activeSelf == false));
-        return info;
+        Engine.Run(0.5f);
+        Press(KeyCode.Escape);
+        var home = UnityEngine.Object.FindObjectOfType<RootScene.RootScene>();
+        var info = Navigator._cur_game;
+        Click(home._unit_container.Cast<Transform>().First(t => t.Find("Button/icon").GetComponent<UnityEngine.UI.Image>().sprite.name == "game_" + id).Find("Button"));
+        Assert.True(Until(() => Navigator._cur_game != info && Scene == Navigator._cur_game.scene));
+        Engine.Run(1);
+        Assert.True(Until(() => Popup("Loading")?.activeSelf == false));
+        return Navigator._cur_game;
     }
 
     public static string Scene => SceneManager.GetActiveScene().name;
