@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using OTTUtils_1_0;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class N2Tests
+{
+    [Fact]
+    public void Yanlidabipin_FindsEachShownPicture_AWrongOneShakes()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(10);
+            var g = UnityEngine.Object.FindObjectOfType<OTT_Yanlidabipin_1_0.YLDBP_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                var want = g.tigan_parent.GetChild(0).GetComponent<Image>().sprite.name;
+                if (i == 0)
+                {
+                    var wrong = g.shou_pos_list.First(t => t.GetComponent<Image>().sprite.name != want);
+                    Click(wrong);
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("doudong", wrong.GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                    Assert.Equal(want, g.tigan_parent.GetChild(0).GetComponent<Image>().sprite.name);
+                }
+                Click(g.shou_pos_list.First(t => t.GetComponent<Image>().sprite.name == want));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
+
+    /// Moves the cursor to the target with the arrow keys, then presses OK.
+    static void Click(Transform target)
+    {
+        var cursor = (Transform)WisGlobal3.WisGet("Cursor");
+        for (int i = 0; i < 12; i++)
+        {
+            Vector2 d = MultiInputHelper.GetScreenPos(target) - MultiInputHelper.GetScreenPos(cursor);
+            if (d.magnitude < 1) break;
+            Input.Press(Math.Abs(d.y) > Math.Abs(d.x) ? (d.y > 0 ? KeyCode.UpArrow : KeyCode.DownArrow) : (d.x > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow));
+            Stage.Until(() => !Input.Busy);
+        }
+        Input.Press(KeyCode.Return);
+        Engine.Run(0.1f);
+    }
+}
