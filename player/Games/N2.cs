@@ -9,6 +9,7 @@ public static partial class Scenes
     static partial void RegisterN2()
     {
         Engine.RegisterScene("OTT_Yanlidabipin_1_0", Yldbp);
+        Engine.RegisterScene("OTT_Zhaixigua_1_0", Zxg);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -52,6 +53,33 @@ public static partial class Scenes
             g.shou_pos_list.Add(b.transform);
         }
         g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Zxg()
+    {
+        var g = Game<OTT_Zhaixigua_1_0.ZXG_Controller>(out var canvas, out var navi);
+        g.tigan_parent = Build.Node(canvas, "tigan_parent", 0, 250, 1000, 150).gameObject;
+        g.left_text = Build.Text(g.tigan_parent.transform, "left_text", "", -300, 0, 200);
+        g.right_text = Build.Text(g.tigan_parent.transform, "right_text", "", 0, 0, 200);
+        g.daan_Text = Build.Text(g.tigan_parent.transform, "daan_Text", "", 300, 0, 200);
+        Build.Add<Animator>(g.daan_Text.transform);
+        g.xigua = Build.Image(canvas, "xigua", 0, 0, 150, 150).gameObject;
+        Build.Text(g.xigua.transform, "Text");
+        g.xigua_start_pos = Build.Node(canvas, "xigua_start_pos", 0, 0);
+        g.xigua_end_pos = Build.Node(canvas, "xigua_end_pos", 500, -50);
+        g.kache_Parent = Build.Node(canvas, "kache_Parent", 500, -50, 400, 200);
+        g.kache_start_pos = Build.Node(canvas, "kache_start_pos", 500, -50);
+        g.kache_end_pos = Build.Node(canvas, "kache_end_pos", 1400, -50);
+        g.xiaoqu_anim = Build.Add<Animator>(Build.Image(canvas, "xiaoqu", -700, 0, 200, 300).transform);
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -350, 1600, 200);
+        for (int i = 0; i < 4; i++)
+        {
+            var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 200, 200).transform;
+            Build.Text(Option(slot, "shuzi", 0, 0, g, navi).transform, "Text");
+            g.shou_pos_list.Add(slot);
+        }
         g.zhezhaoPanel = Mask(canvas);
         g.rowMajorNavi = navi;
     }

@@ -35,6 +35,34 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Zhaixigua_PicksEachSum_AWrongOneShakes()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(11);
+            var g = UnityEngine.Object.FindObjectOfType<OTT_Zhaixigua_1_0.ZXG_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                var want = (int.Parse(g.left_text.text) + int.Parse(g.right_text.text)).ToString();
+                Transform Pick(bool right) => g.xuanxiang_Group.Cast<Transform>().Select(t => t.GetChild(0)).First(t => (t.GetComponentInChildren<Text>().text == want) == right);
+                if (i == 0)
+                {
+                    Click(Pick(false));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("doudong", Pick(false).GetComponent<Animator>().LastTrigger);
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                    Assert.Equal("?", g.daan_Text.text);
+                }
+                Click(Pick(true));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
 
     /// Moves the cursor to the target with the arrow keys, then presses OK.
