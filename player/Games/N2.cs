@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Yanlidabipin_1_0", Yldbp);
         Engine.RegisterScene("OTT_Zhaixigua_1_0", Zxg);
+        Engine.RegisterScene("OTT_Xiaoqucunqianguan_1_0", Xqcqg);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -78,6 +79,38 @@ public static partial class Scenes
         {
             var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 200, 200).transform;
             Build.Text(Option(slot, "shuzi", 0, 0, g, navi).transform, "Text");
+            g.shou_pos_list.Add(slot);
+        }
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Xqcqg()
+    {
+        var g = Game<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>(out var canvas, out var navi);
+        var values = new[] { "yijiao", "wuyuan", "shiyuan", "ershiyuan", "wushiyuan", "yiyuan", "wujiao" };
+        foreach (var v in values)
+        {
+            g.qian_sprite_list.Add(new Sprite(v));
+            g._clip_tigan_list.Add(Build.Clip("tigan_" + v, 1));
+        }
+        foreach (var kind in new[] { "_yingbi", "_zhibi" })
+        {
+            g.yiyuan_sprite_list.Add(new Sprite("yiyuan" + kind));
+            g.wujiao_sprite_list.Add(new Sprite("wujiao" + kind));
+        }
+        g.tigan_parent = Build.Image(canvas, "tigan_parent", 0, 250, 400, 150).gameObject;
+        g.xigua = Build.Node(canvas, "xigua", 0, 0, 150, 150).gameObject;
+        Build.Image(g.xigua.transform, "qian");
+        g.xigua_start_pos = Build.Node(canvas, "xigua_start_pos", 0, 0);
+        g.xigua_end_pos = Build.Node(canvas, "xigua_end_pos", 600, 0);
+        g.dalmerix_anim = Build.Add<Animator>(Build.Image(canvas, "dalmerix", -700, 0, 200, 300).transform);
+        g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -250, 1200, 200);
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200).transform;
+            Option(slot, "qian", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
         g.zhezhaoPanel = Mask(canvas);

@@ -1,6 +1,5 @@
 using System.Collections;
 using UniRx;
-using RootScene;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

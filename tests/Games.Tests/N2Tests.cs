@@ -63,6 +63,37 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Xiaoqucunqianguan_PicksEachSpokenValue_ReplaysIt_AWrongOneShakes()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(9);
+            var g = UnityEngine.Object.FindObjectOfType<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                var want = AudioSource.Played.Last(n => n.StartsWith("tigan_")).Substring(6);
+                Transform Pick(bool right) => g.xuanxiang_Group.Cast<Transform>().Select(t => t.GetChild(0)).First(t => (t.GetComponent<Image>().sprite.name.Split('_')[0] == want) == right);
+                if (i == 0)
+                {
+                    int n = AudioSource.Played.Count;
+                    Click(((Button)WisGlobal3.WisGet("replay")).transform);
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("tigan_" + want, AudioSource.Played.Skip(n).Last());
+                    Click(Pick(false));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("doudong", Pick(false).GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                }
+                Click(Pick(true));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
 
     /// Moves the cursor to the target with the arrow keys, then presses OK.
