@@ -11,6 +11,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Yanlidabipin_1_0", Yldbp);
         Engine.RegisterScene("OTT_Zhaixigua_1_0", Zxg);
         Engine.RegisterScene("OTT_Xiaoqucunqianguan_1_0", Xqcqg);
+        Engine.RegisterScene("ZZJJ", Zzjj);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -112,6 +113,26 @@ public static partial class Scenes
             var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200).transform;
             Option(slot, "qian", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
+        }
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Zzjj()
+    {
+        var g = Game<ZZJJ_Controller>(out var canvas, out var navi);
+        var daan = Build.Image(canvas, "daan", 0, 250, 300, 200).transform;
+        g.daan_Text = Build.Text(daan, "daan_Text", "", 0, 0, 200);
+        Build.Image(daan, "dui", 100, 0, 80, 80);
+        g.xiaoqu_anim = Build.Add<Animator>(Build.Image(canvas, "xiaoqu", -700, 200, 200, 300).transform);
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -250, 1600, 200);
+        for (int i = 0; i < 4; i++)
+        {
+            g.sprite_tu_list.Add(new Sprite("tu" + i));
+            var b = Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 300, 200), "suanshi", 0, 0, g, navi);
+            Build.Text(b.transform, "Text", "", 0, 0, 300);
+            Build.Image(b.transform, "tu", 0, 60, 100, 60);
+            g.shou_pos_list.Add(b.transform);
         }
         g.zhezhaoPanel = Mask(canvas);
         g.rowMajorNavi = navi;

@@ -94,6 +94,34 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Zzjj_PicksEachSumEqualToTheNumber_TheFourthWrongBringsHelp()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(16);
+            var g = UnityEngine.Object.FindObjectOfType<ZZJJ_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text) == int.Parse(g.daan_Text.text)) == right);
+                for (int k = 1; i == 0 && k <= 4; k++)
+                {
+                    Click(Pick(false));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("doudong", Pick(false).GetComponent<Animator>().LastTrigger);
+                    Assert.Equal(k < 4 ? new[] { "bad", "zaishishi" } : new[] { "zaishishi", "game_16" }, AudioSource.Played.TakeLast(2));
+                }
+                Click(Pick(true));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
+
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
 
     /// Moves the cursor to the target with the arrow keys, then presses OK.
