@@ -12,6 +12,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Zhaixigua_1_0", Zxg);
         Engine.RegisterScene("OTT_Xiaoqucunqianguan_1_0", Xqcqg);
         Engine.RegisterScene("ZZJJ", Zzjj);
+        Engine.RegisterScene("FKGSC", Fkgsc);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -132,6 +133,29 @@ public static partial class Scenes
             var b = Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 300, 200), "suanshi", 0, 0, g, navi);
             Build.Text(b.transform, "Text", "", 0, 0, 300);
             Build.Image(b.transform, "tu", 0, 60, 100, 60);
+            g.shou_pos_list.Add(b.transform);
+        }
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Fkgsc()
+    {
+        var g = Game<FKGSC_Controller>(out var canvas, out var navi);
+        g.cheStartPos = Build.Node(canvas, "cheStartPos", -600, 250);
+        g.cheEndPos = Build.Node(canvas, "cheEndPos", 600, 250);
+        g.tigan_parent = Build.Node(canvas, "tigan_parent", -600, 250, 400, 100).gameObject;
+        Build.Text(g.tigan_parent.transform, "suanshi", "", -100, 0, 200);
+        Build.Text(g.tigan_parent.transform, "daan", "", 100, 0, 200);
+        var che = Build.Image(canvas, "che", 0, 100, 400, 200).transform;
+        g._che_Anim = Build.Add<Animator>(che);
+        Build.Node(che, "che_body");
+        Build.Add<SpriteRenderer>(Build.Node(che, "ren"));
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 200);
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200), "shuzi", 0, 0, g, navi);
+            Build.Text(b.transform, "Text", "", 0, 0, 200);
             g.shou_pos_list.Add(b.transform);
         }
         g.zhezhaoPanel = Mask(canvas);

@@ -120,6 +120,34 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Fkgsc_PicksEachDifference_AWrongOneShakes()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(13);
+            var g = UnityEngine.Object.FindObjectOfType<FKGSC_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                var want = Eval(g.tigan_parent.transform.GetChild(0).GetComponent<Text>().text).ToString();
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (t.GetComponentInChildren<Text>().text == want) == right);
+                if (i == 0)
+                {
+                    Click(Pick(false));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal("doudong", Pick(false).GetComponent<Animator>().LastTrigger);
+                    Assert.Equal("bad", AudioSource.Played.Last());
+                    Assert.False(g.tigan_parent.transform.GetChild(1).gameObject.activeSelf);
+                }
+                Click(Pick(true));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
 
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");

@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.SpriteRenderer: the renderer of a 2D sprite in the scene, which can be
+// switched off. Nothing is drawn.
+namespace UnityEngine
+{
+    public class SpriteRenderer : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+}
