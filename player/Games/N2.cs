@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Xiaoqucunqianguan_1_0", Xqcqg);
         Engine.RegisterScene("ZZJJ", Zzjj);
         Engine.RegisterScene("FKGSC", Fkgsc);
+        Engine.RegisterScene("DQQ", Dqq);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -158,6 +159,40 @@ public static partial class Scenes
             Build.Text(b.transform, "Text", "", 0, 0, 200);
             g.shou_pos_list.Add(b.transform);
         }
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Dqq()
+    {
+        var g = Game<DQQ_Controller>(out var canvas, out var navi);
+        GameObject Ma(string name, float x)
+        {
+            var m = Build.Node(canvas, name, x, 150, 200, 200);
+            Build.Add<Animator>(Build.Image(m, "ma").transform);
+            return m.gameObject;
+        }
+        Transform Qiuqian(string name, float x)
+        {
+            var b = Option(canvas, name, x, -100, g, navi).transform;
+            b.tag = "xiaoban";
+            Build.Add<BoxCollider>(b);
+            Build.Text(b, "Text", "", 0, 0, 200);
+            g.shou_pos_list.Add(b);
+            return b;
+        }
+        g.left_qiuqian = Qiuqian("left_qiuqian", -400);
+        g.right_qiuqian = Qiuqian("right_qiuqian", 400);
+        g.left_Ma = Ma("left_Ma", -400);
+        g.right_Ma = Ma("right_Ma", 400);
+        g.drag_Ma = Ma("drag_Ma", 0);
+        g.qipao_UI = Build.Image(canvas, "qipao_UI", 0, 300, 200, 150, false).gameObject;
+        Build.Text(g.qipao_UI.transform, "Text", "", 0, 0, 200);
+        g.daan_Text = Build.Text(canvas, "daan_Text", "", 0, 150, 200);
+        Build.Node(canvas, "moveParent");
+        g.ma_ui_Drag = Build.Node(Build.Node(canvas, "ma_slot", 0, -350, 150, 150), "ma_ui_Drag", 0, 0, 150, 150);
+        Build.Text(g.ma_ui_Drag, "Text", "", 0, 0, 150);
+        Build.Add<DQQ_Drag>(g.ma_ui_Drag).bcd_controller = g;
         g.zhezhaoPanel = Mask(canvas);
         g.rowMajorNavi = navi;
     }

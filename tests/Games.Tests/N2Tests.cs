@@ -148,6 +148,32 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Dqq_PutsTheHorseOnTheSwingOfItsNumber_AWrongOneIsTold()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(12);
+            var g = UnityEngine.Object.FindObjectOfType<DQQ_Controller>();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                Assert.Equal(i, Bar.index);
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text).ToString() == g.daan_Text.text) == right);
+                if (i == 0)
+                {
+                    Click(Pick(false));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                    Assert.Equal("false", g.drag_Ma.GetComponentInChildren<Animator>().LastTrigger);
+                }
+                Click(Pick(true));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
 
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
