@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("ZZJJ", Zzjj);
         Engine.RegisterScene("FKGSC", Fkgsc);
         Engine.RegisterScene("DQQ", Dqq);
+        Engine.RegisterScene("SJFC", Sjfc);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -38,6 +39,20 @@ public static partial class Scenes
         b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
         navi._targets.Add(b.transform);
         return b;
+    }
+
+    /// The scene's own progress bar: five stars, each with its done and current marks.
+    static JinDuTiao_Controller Stars(Transform canvas)
+    {
+        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "JinDuTiao", 0, 480, 600, 80));
+        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
+        for (int i = 0; i < 5; i++)
+        {
+            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
+            Build.Image(star, "done", active: false);
+            Build.Image(star, "current", active: false);
+        }
+        return bar;
     }
 
     static GameObject Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
@@ -193,6 +208,32 @@ public static partial class Scenes
         g.ma_ui_Drag = Build.Node(Build.Node(canvas, "ma_slot", 0, -350, 150, 150), "ma_ui_Drag", 0, 0, 150, 150);
         Build.Text(g.ma_ui_Drag, "Text", "", 0, 0, 150);
         Build.Add<DQQ_Drag>(g.ma_ui_Drag).bcd_controller = g;
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Sjfc()
+    {
+        var g = Game<SJFC_Controller>(out var canvas, out var navi);
+        for (int i = 0; i < 20; i++)
+            g._sprite_list.Add(new Sprite("tu" + i));
+        g._lunzi_anim = Build.Add<Animator>(Build.Image(canvas, "lunzi", 0, 200, 1600, 300).transform);
+        g.guangquan = Build.Node(canvas, "guangquan", active: false).gameObject;
+        g.motianlun_Group = Build.Node(canvas, "motianlun_Group", 0, 200, 1800, 200);
+        g.guangbiao_Group = Build.Node(canvas, "guangbiao_Group", 0, 200, 1800, 200);
+        for (int i = 0; i < 6; i++)
+        {
+            Build.Image(Build.Image(Build.Node(g.motianlun_Group, "keng" + i, -750 + 300 * i, 0, 200, 200), "kuang", 0, 0, 200, 200).transform, "tu", 0, 0, 200, 200);
+            Build.Image(Build.Node(g.guangbiao_Group, "guangbiao" + i, -750 + 300 * i, 0, 200, 200), "guang", 0, 0, 220, 220, false).raycastTarget = false;
+        }
+        g.drag_Group = Build.Node(canvas, "drag_Group", 0, -300, 1200, 200);
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Build.Node(g.drag_Group, "drag" + i, -400 + 400 * i, 0, 200, 200);
+            Option(slot, "tu", 0, 0, g, navi);
+            g.shou_pos_list.Add(slot);
+        }
+        g.jindulanController = Stars(canvas);
         g.zhezhaoPanel = Mask(canvas);
         g.rowMajorNavi = navi;
     }

@@ -174,6 +174,42 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Sjfc_FillsTheWheelsHolesInTurn_AWrongFillComesBack()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(14);
+            var g = UnityEngine.Object.FindObjectOfType<SJFC_Controller>();
+            Image Tu(int k) => g.motianlun_Group.GetChild(k).GetChild(0).GetChild(0).GetComponent<Image>();
+            var pieces = g.drag_Group.Cast<Transform>().Where(t => t.childCount > 0).Select(t => t.GetChild(0));
+            bool mistake = true;
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled && !g.zhezhaoPanel.activeSelf));
+                Assert.Equal(i, g.jindulanController.index);
+                int j = Enumerable.Range(0, 6).First(k => Tu(k).gameObject.activeSelf);
+                int begin = int.Parse(Tu(j).sprite.name.Substring(2)) - j;
+                for (int n = 0; n < 3; n++)
+                {
+                    int hole = Enumerable.Range(0, 6).First(k => g.guangbiao_Group.GetChild(k).GetChild(0).gameObject.activeSelf);
+                    var right = pieces.FirstOrDefault(t => t.GetComponent<Image>().sprite.name == "tu" + (begin + hole));
+                    Click(mistake && n == 0 ? pieces.First(t => t != right) : right ?? pieces.First());
+                }
+                if (mistake)
+                {
+                    mistake = false;
+                    Assert.True(Stage.Until(() => !g.zhezhaoPanel.activeSelf));
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                    Assert.All(g.drag_Group.Cast<Transform>(), t => Assert.Equal(1, t.childCount));
+                    i--;
+                }
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
 
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
