@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("FKGSC", Fkgsc);
         Engine.RegisterScene("DQQ", Dqq);
         Engine.RegisterScene("SJFC", Sjfc);
+        Engine.RegisterScene("ZPY", Zpy);
     }
 
     /// The game's canvas and its controller, with its AudioSources, its clips (named after the
@@ -233,6 +234,48 @@ public static partial class Scenes
             Option(slot, "tu", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
+        g.jindulanController = Stars(canvas);
+        g.zhezhaoPanel = Mask(canvas);
+        g.rowMajorNavi = navi;
+    }
+
+    static void Zpy()
+    {
+        var g = Game<ZPY_Controller>(out var canvas, out var navi);
+        for (int v = 1; v <= 10; v++)
+        {
+            var name = "shuzi" + v;
+            g._shuzi_obj_list.Add(Build.Prefab(() =>
+            {
+                var go = new GameObject(name);
+                go.AddComponent<SpriteRenderer>().sprite = new Sprite(name);
+                go.AddComponent<Animator>();
+                go.AddComponent<FenlaBex.Follower>();
+                return go;
+            }));
+        }
+        g.yinying_Group = Build.Node(canvas, "yinying_Group", 0, 200, 1200, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Add<BoxCollider>(Build.Node(Build.Node(g.yinying_Group, "yinying" + i, -400 + 400 * i, 0, 200, 200), "kong", 0, 0, 200, 200));
+        g.guangbiao_Group = Build.Node(canvas, "guangbiao_Group", 0, 200, 1200, 200);
+        for (int i = 0; i < 2; i++)
+            Build.Image(Build.Node(g.guangbiao_Group, "guangbiao" + i, -400 + 800 * i, 0, 200, 200), "guang", 0, 0, 220, 220, false).raycastTarget = false;
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1600, 200);
+        for (int i = 0; i < 4; i++)
+        {
+            var slot = Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 200, 200);
+            Option(slot, "shuzi", 0, 0, g, navi);
+            g.shou_pos_list.Add(slot);
+        }
+        g.shuzi_yinying_Parent = Build.Node(canvas, "shuzi_yinying_Parent", 0, 0, 1920, 1080);
+        g.shuzi_xuanxiang_Parent = Build.Node(canvas, "shuzi_xuanxiang_Parent", 0, 0, 1920, 1080);
+        var ensure = Build.Button(canvas, "ensureBtn", 800, -450, active: false);
+        ensure.onClick.AddPersistentListener(g, "EnsureBtnClick");
+        g.ensureBtn = ensure.gameObject;
+        var next = Build.Button(canvas, "nextBtn", 800, -450, active: false);
+        next.onClick.AddPersistentListener(g, "NextBtnClick");
+        g.nextBtn = next.gameObject;
+        g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
         g.jindulanController = Stars(canvas);
         g.zhezhaoPanel = Mask(canvas);
         g.rowMajorNavi = navi;

@@ -5,5 +5,6 @@ namespace UnityEngine
     public class SpriteRenderer : Component
     {
         public bool enabled { get; set; } = true;
+        public Sprite sprite;
     }
 }

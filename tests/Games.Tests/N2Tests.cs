@@ -210,6 +210,39 @@ public class N2Tests
         }
     }
 
+    [Fact]
+    public void Zpy_FillsTheNeighboursOfTheShownNumber_SwappedIsWrong()
+    {
+        using (new Stage())
+        {
+            Stage.Launch(15);
+            var g = UnityEngine.Object.FindObjectOfType<ZPY_Controller>();
+            int Shown(Transform parent, Transform at) => int.Parse(parent.Cast<Transform>().OrderBy(v => (v.position - at.position).magnitude).First().GetComponent<SpriteRenderer>().sprite.name.Substring(5));
+            Transform Piece(int n) => g.xuanxiang_Group.Cast<Transform>().Where(t => t.childCount > 0).Select(t => t.GetChild(0)).First(t => Shown(g.shuzi_xuanxiang_Parent, t) == n);
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(Stage.Until(() => g.rowMajorNavi.enabled && !g.zhezhaoPanel.activeSelf));
+                Assert.Equal(i, g.jindulanController.index);
+                int mid = Shown(g.shuzi_yinying_Parent, g.yinying_Group.GetChild(1));
+                if (i == 0)
+                {
+                    Click(Piece(mid + 1));
+                    Click(Piece(mid - 1));
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled && !g.zhezhaoPanel.activeSelf));
+                    Engine.Run(0.1f);
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                    Assert.Equal(0, g.yinying_Group.GetChild(0).GetChild(0).childCount);
+                }
+                Assert.True(g.guangbiao_Group.GetChild(0).GetChild(0).gameObject.activeSelf);
+                Click(Piece(mid - 1));
+                Assert.True(g.guangbiao_Group.GetChild(1).GetChild(0).gameObject.activeSelf);
+                Click(Piece(mid + 1));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
 
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
