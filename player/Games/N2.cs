@@ -18,68 +18,28 @@ public static partial class Scenes
         Engine.RegisterScene("ZPY", Zpy);
     }
 
-    /// The game's canvas and its controller, with its AudioSources, its clips (named after the
-    /// field, 1 s long) and its navi.
-    static T Game<T>(out Transform canvas, out RowMajorNavi navi) where T : MonoBehaviour
-    {
-        canvas = Build.Canvas("Canvas", 0);
-        var c = new GameObject(typeof(T).Name).AddComponent<T>();
-        navi = Build.Add<RowMajorNavi>(c.transform);
-        navi._targets = new List<Transform>();
-        foreach (var f in typeof(T).GetFields())
-            if (f.FieldType == typeof(AudioSource)) f.SetValue(c, Build.Audio(c.transform));
-            else if (f.FieldType == typeof(AudioClip)) f.SetValue(c, Build.Clip(f.Name.Replace("_clip_", ""), 1));
-        return c;
-    }
-
-    /// An option: a Button calling the controller's BtnClick with itself, an Animator, in the navi.
-    static Button Option(Transform parent, string name, float x, float y, MonoBehaviour c, RowMajorNavi navi)
-    {
-        var b = Build.Button(parent, name, x, y, 200, 200);
-        Build.Add<Animator>(b.transform);
-        b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
-        navi._targets.Add(b.transform);
-        return b;
-    }
-
-    /// The scene's own progress bar: five stars, each with its done and current marks.
-    static JinDuTiao_Controller Stars(Transform canvas)
-    {
-        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "JinDuTiao", 0, 480, 600, 80));
-        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
-        for (int i = 0; i < 5; i++)
-        {
-            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
-            Build.Image(star, "done", active: false);
-            Build.Image(star, "current", active: false);
-        }
-        return bar;
-    }
-
-    static GameObject Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
-
     static void Yldbp()
     {
-        var g = Game<OTT_Yanlidabipin_1_0.YLDBP_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<OTT_Yanlidabipin_1_0.YLDBP_Controller>(out var canvas, out var navi);
         g.tigan_parent = Build.Node(canvas, "tigan_parent", 0, 380, 200, 150);
         Build.Image(g.tigan_parent, "tu", 0, 0, 150, 150);
         for (int i = 0; i < 6; i++)
         {
             var sprite = new Sprite("wu" + i);
             g.xuanxiang_sprite_list.Add(sprite);
-            var b = Option(canvas, "xuanxiang" + i, -500 + 500 * (i % 3), 150 - 400 * (i / 3), g, navi);
+            var b = N2Part.Option(canvas, "xuanxiang" + i, -500 + 500 * (i % 3), 150 - 400 * (i / 3), g, navi);
             b.image.sprite = new Sprite("wu" + i);
             Build.Image(b.transform, "tu", 0, 0, 200, 200, false).sprite = sprite;
             g.shou_pos_list.Add(b.transform);
         }
         g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Zxg()
     {
-        var g = Game<OTT_Zhaixigua_1_0.ZXG_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<OTT_Zhaixigua_1_0.ZXG_Controller>(out var canvas, out var navi);
         g.tigan_parent = Build.Node(canvas, "tigan_parent", 0, 250, 1000, 150).gameObject;
         g.left_text = Build.Text(g.tigan_parent.transform, "left_text", "", -300, 0, 200);
         g.right_text = Build.Text(g.tigan_parent.transform, "right_text", "", 0, 0, 200);
@@ -97,16 +57,16 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++)
         {
             var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 200, 200).transform;
-            Build.Text(Option(slot, "shuzi", 0, 0, g, navi).transform, "Text");
+            Build.Text(N2Part.Option(slot, "shuzi", 0, 0, g, navi).transform, "Text");
             g.shou_pos_list.Add(slot);
         }
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Xqcqg()
     {
-        var g = Game<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>(out var canvas, out var navi);
         var values = new[] { "yijiao", "wuyuan", "shiyuan", "ershiyuan", "wushiyuan", "yiyuan", "wujiao" };
         foreach (var v in values)
         {
@@ -129,16 +89,16 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             var slot = Build.Image(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200).transform;
-            Option(slot, "qian", 0, 0, g, navi);
+            N2Part.Option(slot, "qian", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Zzjj()
     {
-        var g = Game<ZZJJ_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<ZZJJ_Controller>(out var canvas, out var navi);
         var daan = Build.Image(canvas, "daan", 0, 250, 300, 200).transform;
         g.daan_Text = Build.Text(daan, "daan_Text", "", 0, 0, 200);
         Build.Image(daan, "dui", 100, 0, 80, 80);
@@ -147,18 +107,18 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++)
         {
             g.sprite_tu_list.Add(new Sprite("tu" + i));
-            var b = Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 300, 200), "suanshi", 0, 0, g, navi);
+            var b = N2Part.Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 300, 200), "suanshi", 0, 0, g, navi);
             Build.Text(b.transform, "Text", "", 0, 0, 300);
             Build.Image(b.transform, "tu", 0, 60, 100, 60);
             g.shou_pos_list.Add(b.transform);
         }
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Fkgsc()
     {
-        var g = Game<FKGSC_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<FKGSC_Controller>(out var canvas, out var navi);
         g.cheStartPos = Build.Node(canvas, "cheStartPos", -600, 250);
         g.cheEndPos = Build.Node(canvas, "cheEndPos", 600, 250);
         g.tigan_parent = Build.Node(canvas, "tigan_parent", -600, 250, 400, 100).gameObject;
@@ -171,17 +131,17 @@ public static partial class Scenes
         g.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 200);
         for (int i = 0; i < 3; i++)
         {
-            var b = Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200), "shuzi", 0, 0, g, navi);
+            var b = N2Part.Option(Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -400 + 400 * i, 0, 200, 200), "shuzi", 0, 0, g, navi);
             Build.Text(b.transform, "Text", "", 0, 0, 200);
             g.shou_pos_list.Add(b.transform);
         }
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Dqq()
     {
-        var g = Game<DQQ_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<DQQ_Controller>(out var canvas, out var navi);
         GameObject Ma(string name, float x)
         {
             var m = Build.Node(canvas, name, x, 150, 200, 200);
@@ -190,7 +150,7 @@ public static partial class Scenes
         }
         Transform Qiuqian(string name, float x)
         {
-            var b = Option(canvas, name, x, -100, g, navi).transform;
+            var b = N2Part.Option(canvas, name, x, -100, g, navi).transform;
             b.tag = "xiaoban";
             Build.Add<BoxCollider>(b);
             Build.Text(b, "Text", "", 0, 0, 200);
@@ -209,13 +169,13 @@ public static partial class Scenes
         g.ma_ui_Drag = Build.Node(Build.Node(canvas, "ma_slot", 0, -350, 150, 150), "ma_ui_Drag", 0, 0, 150, 150);
         Build.Text(g.ma_ui_Drag, "Text", "", 0, 0, 150);
         Build.Add<DQQ_Drag>(g.ma_ui_Drag).bcd_controller = g;
-        g.zhezhaoPanel = Mask(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Sjfc()
     {
-        var g = Game<SJFC_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<SJFC_Controller>(out var canvas, out var navi);
         for (int i = 0; i < 20; i++)
             g._sprite_list.Add(new Sprite("tu" + i));
         g._lunzi_anim = Build.Add<Animator>(Build.Image(canvas, "lunzi", 0, 200, 1600, 300).transform);
@@ -231,17 +191,17 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             var slot = Build.Node(g.drag_Group, "drag" + i, -400 + 400 * i, 0, 200, 200);
-            Option(slot, "tu", 0, 0, g, navi);
+            N2Part.Option(slot, "tu", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
-        g.jindulanController = Stars(canvas);
-        g.zhezhaoPanel = Mask(canvas);
+        g.jindulanController = N2Part.Stars(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
     static void Zpy()
     {
-        var g = Game<ZPY_Controller>(out var canvas, out var navi);
+        var g = N2Part.Game<ZPY_Controller>(out var canvas, out var navi);
         for (int v = 1; v <= 10; v++)
         {
             var name = "shuzi" + v;
@@ -264,7 +224,7 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++)
         {
             var slot = Build.Node(g.xuanxiang_Group, "xuanxiang" + i, -600 + 400 * i, 0, 200, 200);
-            Option(slot, "shuzi", 0, 0, g, navi);
+            N2Part.Option(slot, "shuzi", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
         g.shuzi_yinying_Parent = Build.Node(canvas, "shuzi_yinying_Parent", 0, 0, 1920, 1080);
@@ -276,8 +236,52 @@ public static partial class Scenes
         next.onClick.AddPersistentListener(g, "NextBtnClick");
         g.nextBtn = next.gameObject;
         g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
-        g.jindulanController = Stars(canvas);
-        g.zhezhaoPanel = Mask(canvas);
+        g.jindulanController = N2Part.Stars(canvas);
+        g.zhezhaoPanel = N2Part.Mask(canvas);
         g.rowMajorNavi = navi;
     }
+}
+
+/// The parts that the batch's scenes share.
+static class N2Part
+{
+    /// The game's canvas and its controller, with its AudioSources, its clips (named after the
+    /// field, 1 s long) and its navi.
+    public static T Game<T>(out Transform canvas, out RowMajorNavi navi) where T : MonoBehaviour
+    {
+        canvas = Build.Canvas("Canvas", 0);
+        var c = new GameObject(typeof(T).Name).AddComponent<T>();
+        navi = Build.Add<RowMajorNavi>(c.transform);
+        navi._targets = new List<Transform>();
+        foreach (var f in typeof(T).GetFields())
+            if (f.FieldType == typeof(AudioSource)) f.SetValue(c, Build.Audio(c.transform));
+            else if (f.FieldType == typeof(AudioClip)) f.SetValue(c, Build.Clip(f.Name.Replace("_clip_", ""), 1));
+        return c;
+    }
+
+    /// An option: a Button calling the controller's BtnClick with itself, an Animator, in the navi.
+    public static Button Option(Transform parent, string name, float x, float y, MonoBehaviour c, RowMajorNavi navi)
+    {
+        var b = Build.Button(parent, name, x, y, 200, 200);
+        Build.Add<Animator>(b.transform);
+        b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
+        navi._targets.Add(b.transform);
+        return b;
+    }
+
+    /// The scene's own progress bar: five stars, each with its done and current marks.
+    public static JinDuTiao_Controller Stars(Transform canvas)
+    {
+        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "JinDuTiao", 0, 480, 600, 80));
+        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
+        for (int i = 0; i < 5; i++)
+        {
+            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
+            Build.Image(star, "done", active: false);
+            Build.Image(star, "current", active: false);
+        }
+        return bar;
+    }
+
+    public static GameObject Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
 }

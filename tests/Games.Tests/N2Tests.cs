@@ -105,7 +105,8 @@ public class N2Tests
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                 Assert.Equal(i, Bar.index);
-                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text) == int.Parse(g.daan_Text.text)) == right);
+                var want = int.Parse(g.daan_Text.text);
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text) == want) == right);
                 for (int k = 1; i == 0 && k <= 4; k++)
                 {
                     Click(Pick(false));
@@ -159,7 +160,8 @@ public class N2Tests
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                 Assert.Equal(i, Bar.index);
-                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text).ToString() == g.daan_Text.text) == right);
+                var want = g.daan_Text.text;
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text).ToString() == want) == right);
                 if (i == 0)
                 {
                     Click(Pick(false));
