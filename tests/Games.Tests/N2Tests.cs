@@ -12,8 +12,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(10);
-            var g = UnityEngine.Object.FindObjectOfType<OTT_Yanlidabipin_1_0.YLDBP_Controller>();
+            var g = Play<OTT_Yanlidabipin_1_0.YLDBP_Controller>(10);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -40,8 +39,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(11);
-            var g = UnityEngine.Object.FindObjectOfType<OTT_Zhaixigua_1_0.ZXG_Controller>();
+            var g = Play<OTT_Zhaixigua_1_0.ZXG_Controller>(11);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -68,8 +66,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(9);
-            var g = UnityEngine.Object.FindObjectOfType<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>();
+            var g = Play<OTT_Xiaoqucunqianguan_1_0.XQCQG_Controller>(9);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -99,8 +96,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(16);
-            var g = UnityEngine.Object.FindObjectOfType<ZZJJ_Controller>();
+            var g = Play<ZZJJ_Controller>(16);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -126,8 +122,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(13);
-            var g = UnityEngine.Object.FindObjectOfType<FKGSC_Controller>();
+            var g = Play<FKGSC_Controller>(13);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -154,8 +149,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(12);
-            var g = UnityEngine.Object.FindObjectOfType<DQQ_Controller>();
+            var g = Play<DQQ_Controller>(12);
             for (int i = 0; i < 5; i++)
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
@@ -181,8 +175,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(14);
-            var g = UnityEngine.Object.FindObjectOfType<SJFC_Controller>();
+            var g = Play<SJFC_Controller>(14);
             Image Tu(int k) => g.motianlun_Group.GetChild(k).GetChild(0).GetChild(0).GetComponent<Image>();
             var pieces = g.drag_Group.Cast<Transform>().Where(t => t.childCount > 0).Select(t => t.GetChild(0));
             bool mistake = true;
@@ -217,8 +210,7 @@ public class N2Tests
     {
         using (new Stage())
         {
-            Stage.Launch(15);
-            var g = UnityEngine.Object.FindObjectOfType<ZPY_Controller>();
+            var g = Play<ZPY_Controller>(15);
             int Shown(Transform parent, Transform at) => int.Parse(parent.Cast<Transform>().OrderBy(v => (v.position - at.position).magnitude).First().GetComponent<SpriteRenderer>().sprite.name.Substring(5));
             Transform Piece(int n) => g.xuanxiang_Group.Cast<Transform>().Where(t => t.childCount > 0).Select(t => t.GetChild(0)).First(t => Shown(g.shuzi_xuanxiang_Parent, t) == n);
             for (int i = 0; i < 5; i++)
@@ -246,6 +238,15 @@ public class N2Tests
     }
 
     static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
+
+    /// Launches the game, then lets the loading screen of the jump before it finish too.
+    static T Play<T>(int id) where T : UnityEngine.Object
+    {
+        Stage.Launch(id);
+        Engine.Run(1);
+        Assert.False(Stage.Popup("Loading").activeSelf);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
 
     static JinDuTiao_Controller Bar => (JinDuTiao_Controller)WisGlobal3.WisGet("progressbar");
 
