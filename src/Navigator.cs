@@ -219,6 +219,10 @@ public static class Navigator
         else
             WisGlobal3.WisSet(key, value);
     }
+    public static void Set(string key, Action value)
+    {
+        Set(key, (object)value);
+    }
     public static void Do(string key, Action cb)
     {
         if(key == "error"){

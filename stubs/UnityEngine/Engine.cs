@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -36,6 +37,7 @@ namespace UnityEngine
         /// Hooks run each frame after coroutines: the Rx frame scheduler and the tweens.
         internal static event Action s_frame_hooks;
         internal static event Action s_reset_hooks;
+        static FrameContext s_context = new FrameContext();
 
         internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; public Action call; }
 
@@ -49,6 +51,7 @@ namespace UnityEngine
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); AudioSource.s_played.Clear(); AssetBundle.UnloadAllAssetBundles(true);
             Random.InitState(int.TryParse(Environment.GetEnvironmentVariable("OTT_SEED"), out var seed) ? seed : 0);
             SceneManager.sceneLoaded = null;
+            s_context = new FrameContext();
             s_reset_hooks?.Invoke();
         }
 
@@ -115,6 +118,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            SynchronizationContext.SetSynchronizationContext(s_context);
             Time.Advance();
             Input.NextFrame();
             if (s_pending_scene != null) { var s = s_pending_scene; s_pending_scene = null; LoadScene(s); }
@@ -134,6 +138,7 @@ namespace UnityEngine
             }
             foreach (var c in s_coroutines.ToList()) c.Step();
             s_coroutines.RemoveAll(c => c._done);
+            s_context.Run();
             Call(() => s_frame_hooks?.Invoke());
             foreach (var mb in s_behaviours.ToList())
                 if (mb._started && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
@@ -351,6 +356,27 @@ namespace UnityEngine
             var copy = Activator.CreateInstance(type, true);
             CopyFields(v, copy, map);
             return copy;
+        }
+    }
+
+    /// Unity's UnitySynchronizationContext: what is posted to the main thread (await
+    /// continuations) runs in the next frame, after the coroutines.
+    sealed class FrameContext : SynchronizationContext
+    {
+        readonly Queue<(SendOrPostCallback, object)> _queue = new Queue<(SendOrPostCallback, object)>();
+        public override void Post(SendOrPostCallback d, object state) { lock (_queue) _queue.Enqueue((d, state)); }
+        public override void Send(SendOrPostCallback d, object state) => d(state);
+        public override SynchronizationContext CreateCopy() => this;
+        internal void Run()
+        {
+            int n;
+            lock (_queue) n = _queue.Count;
+            for (int i = 0; i < n; i++)
+            {
+                (SendOrPostCallback d, object state) w;
+                lock (_queue) w = _queue.Dequeue();
+                Engine.Call(() => w.d(w.state));
+            }
         }
     }
 

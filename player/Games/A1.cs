@@ -1,0 +1,57 @@
+// The scenes of games batch A1 (the async style): each game's GameLogic with the objects and
+// fields it uses.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using OTTUtils_1_0;
+
+public static partial class Scenes
+{
+    static partial void RegisterA1()
+    {
+        Engine.RegisterScene("OTT_Shiwukeyizhemefen_1_0", Shiwukeyizhemefen);
+    }
+
+    static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
+
+    static RowMajorNavi Rmn(Transform parent, bool auto_navi = true)
+    {
+        var rmn = Build.Add<RowMajorNavi>(Build.Node(parent, "rmn"));
+        rmn._auto_navi = auto_navi;
+        return rmn;
+    }
+
+    static void Shiwukeyizhemefen()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Shiwukeyizhemefen_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        g.right = Sound(t, "right", 1);
+        g.tip = Sound(t, "tip", 2);
+        g.add = Sound(t, "add", 0.3f);
+        g.小趣分给了小狗 = Sound(t, "小趣分给了小狗", 1.5f);
+        g.个桃子_分给了小猪 = Sound(t, "个桃子_分给了小猪", 1.5f);
+        g.个桃子_共分给小动物们 = Sound(t, "个桃子_共分给小动物们", 1.5f);
+        g.个桃子_列成算式就是 = Sound(t, "个桃子_列成算式就是", 1.5f);
+        g.加 = Sound(t, "加", 0.5f);
+        g.等于 = Sound(t, "等于", 0.5f);
+        g.number = Enumerable.Range(0, 10).Select(i => Sound(t, i.ToString(), 0.5f)).ToList();
+        g.qusetion = Build.Text(c, "qusetion", "", 0, 450);
+        foreach (var (side, x) in new[] { ("L", -500), ("R", 500) })
+        {
+            var content = Build.Node(c, "content" + side, x, 150, 600, 300);
+            for (int i = 0; i < 9; i++)
+                Build.Image(content, "peach" + i, -200 + 100 * (i % 5), 60 - 120 * (i / 5), 80, 80, false);
+            var anim = Build.Add<Animator>(Build.Image(c, side == "L" ? "dog" : "pig", x, -150, 200, 200).transform);
+            var count = Build.Text(c, "count" + side, "0", x, -300);
+            var btn = Build.Button(c, "btn" + side, x, -420).transform;
+            if (side == "L") { g.contentL = content; g.animL = anim; g.countL = count; g.btnL = btn; }
+            else { g.contentR = content; g.animR = anim; g.countR = count; g.btnR = btn; }
+        }
+        g.result = Build.Node(c, "result", 0, 0, 1600, 400, false);
+        Build.Text(g.result, "formula", "", 0, 100);
+        Build.Text(g.result, "text", "", 0, -50, 1600, 200);
+        g.rmn = Rmn(c);
+    }
+}
