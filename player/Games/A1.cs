@@ -11,6 +11,7 @@ public static partial class Scenes
     static partial void RegisterA1()
     {
         Engine.RegisterScene("OTT_Shiwukeyizhemefen_1_0", Shiwukeyizhemefen);
+        Engine.RegisterScene("OTT_Panduanxingzhuang_1_0", Panduanxingzhuang);
     }
 
     static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
@@ -53,5 +54,27 @@ public static partial class Scenes
         Build.Text(g.result, "formula", "", 0, 100);
         Build.Text(g.result, "text", "", 0, -50, 1600, 200);
         g.rmn = Rmn(c);
+    }
+
+    static void Panduanxingzhuang()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Panduanxingzhuang_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        g.cfx = Sound(t, "cfx", 2);
+        g.zfx = Sound(t, "zfx", 2);
+        g.qt = Sound(t, "qt", 2);
+        g.right = Sound(t, "right", 1);
+        g.wrong = Sound(t, "wrong", 1);
+        g.content = Build.Node(c, "content", 0, 100, 600, 400);
+        List<GameObject> Shapes(string name) => Enumerable.Range(0, 2).Select(i => Build.Image(g.content, name + i, 0, 0, 400, 300, false).gameObject).ToList();
+        g.cfxsps = Shapes("cfx");
+        g.zfxsps = Shapes("zfx");
+        g.qtsps = Shapes("qt");
+        g.sfx = Build.Image(c, "sfx", 0, 400, 200, 100, false).gameObject;
+        g.sfx_right = Build.Image(c, "sfx_right", 0, 400, 200, 100, false).gameObject;
+        g.yes = Build.Button(c, "yes", -250, -350);
+        g.no = Build.Button(c, "no", 250, -350);
+        g.rmn = Rmn(c, false);
     }
 }

@@ -32,6 +32,38 @@ public class A1Tests
         }
     }
 
+    [Fact]
+    public void Panduanxingzhuang_SaysYesOnlyToTheNamedShape_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(48);
+            var g = Object.FindObjectOfType<OTT_Panduanxingzhuang_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && g.yes.interactable));
+                var shape = Shown(g.content);
+                bool match = shape.StartsWith(AudioSource.Played.Last(n => n is "cfx" or "zfx" or "qt"));
+                if (round == 0)
+                {
+                    if (match) Press(KeyCode.RightArrow);
+                    Press(KeyCode.Return);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.yes.interactable));
+                    Assert.Equal(shape, Shown(g.content));
+                    Press(match ? KeyCode.LeftArrow : KeyCode.RightArrow);
+                }
+                else if (!match) Press(KeyCode.RightArrow);
+                Press(KeyCode.Return);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    static string Shown(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild).Single(c => c.gameObject.activeSelf).name;
+
     static void Press(KeyCode key)
     {
         Input.Press(key);
