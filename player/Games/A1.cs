@@ -12,6 +12,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Shiwukeyizhemefen_1_0", Shiwukeyizhemefen);
         Engine.RegisterScene("OTT_Panduanxingzhuang_1_0", Panduanxingzhuang);
+        Engine.RegisterScene("OTT_Shuzilankuang_1_0", Shuzilankuang);
     }
 
     static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
@@ -21,6 +22,15 @@ public static partial class Scenes
         var rmn = Build.Add<RowMajorNavi>(Build.Node(parent, "rmn"));
         rmn._auto_navi = auto_navi;
         return rmn;
+    }
+
+    /// A row of option buttons, each with a Text child.
+    static Transform Options(Transform parent, string name, int n, float y = -350, float w = 300)
+    {
+        var content = Build.Node(parent, name, 0, y, 1600, 200);
+        for (int i = 0; i < n; i++)
+            Build.Text(Build.Button(content, "option" + i, (i - (n - 1) / 2f) * 400, 0, w, 120).transform, "Text");
+        return content;
     }
 
     static void Shiwukeyizhemefen()
@@ -76,5 +86,21 @@ public static partial class Scenes
         g.yes = Build.Button(c, "yes", -250, -350);
         g.no = Build.Button(c, "no", 250, -350);
         g.rmn = Rmn(c, false);
+    }
+
+    static void Shuzilankuang()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Shuzilankuang_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        g.right = Sound(t, "right", 1);
+        g.wrong = Sound(t, "wrong", 1);
+        g.toulan = Sound(t, "toulan", 1);
+        g.cheer = Sound(t, "cheer", 2);
+        var texts = new[] { "num0", "op0", "num1", "op1", "num2", "answer" }.Select((n, i) => Build.Text(c, n, "", -500 + 200 * i, 300, 150)).ToArray();
+        (g.num0, g.op0, g.num1, g.op1, g.num2, g.answer) = (texts[0], texts[1], texts[2], texts[3], texts[4], texts[5]);
+        g.anim = Build.Add<Animator>(Build.Image(c, "basket", 0, 0, 300, 300).transform);
+        g.content = Options(c, "content", 3);
+        g.rmn = Rmn(c);
     }
 }

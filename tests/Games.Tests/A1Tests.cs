@@ -62,6 +62,47 @@ public class A1Tests
         }
     }
 
+    [Fact]
+    public void Shuzilankuang_PicksTheResultOfTheSum_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(50);
+            var g = Object.FindObjectOfType<OTT_Shuzilankuang_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && g.content.gameObject.activeSelf));
+                int sum = int.Parse(g.num0.text) + (g.op0.text == "+" ? 1 : -1) * int.Parse(g.num1.text) + (g.op1.text == "+" ? 1 : -1) * int.Parse(g.num2.text);
+                int right = Labels(g.content).IndexOf(sum.ToString()), col = 0;
+                if (round == 0)
+                {
+                    var asked = g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text;
+                    col = Move(col, (right + 1) % 3);
+                    Press(KeyCode.Return);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.rmn.enabled && g.content.gameObject.activeSelf));
+                    Assert.Equal(asked, g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text);
+                }
+                Move(col, right);
+                Press(KeyCode.Return);
+                Assert.Equal("right", AudioSource.Played.Last());
+                Assert.Equal(sum.ToString(), g.answer.text);
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    static System.Collections.Generic.List<string> Labels(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponentInChildren<Text>().text).ToList();
+
+    /// Moves the cursor along a row from one column to another.
+    static int Move(int from, int to)
+    {
+        for (; from < to; from++) Press(KeyCode.RightArrow);
+        for (; from > to; from--) Press(KeyCode.LeftArrow);
+        return to;
+    }
+
     static string Shown(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild).Single(c => c.gameObject.activeSelf).name;
 
     static void Press(KeyCode key)
