@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Shiwukeyizhemefen_1_0", Shiwukeyizhemefen);
         Engine.RegisterScene("OTT_Panduanxingzhuang_1_0", Panduanxingzhuang);
         Engine.RegisterScene("OTT_Shuzilankuang_1_0", Shuzilankuang);
+        Engine.RegisterScene("OTT_Chitanglidexiaoyazi_1_0", Chitanglidexiaoyazi);
     }
 
     static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
@@ -102,5 +103,24 @@ public static partial class Scenes
         g.anim = Build.Add<Animator>(Build.Image(c, "basket", 0, 0, 300, 300).transform);
         g.content = Options(c, "content", 3);
         g.rmn = Rmn(c);
+    }
+
+    static void Chitanglidexiaoyazi()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Chitanglidexiaoyazi_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        g.right = Sound(g.transform, "right", 1);
+        g.wrong = Sound(g.transform, "wrong", 1);
+        g.target = Build.Image(c, "target", 0, 150, 800, 400);
+        g.ops = new List<string> { "2+3=5", "4+1=5", "6-2=4", "3+3=6", "7-3=4", "5-1=4" };
+        g.gos = g.ops.Select((op, i) => Build.Image(g.target.transform, "ducks" + i, 0, 0, 800, 400, false).gameObject).ToList();
+        g.aus = g.ops.Select(op => Sound(g.transform, op, 3)).ToList();
+        g.content = Options(c, "content", 3);
+        foreach (Transform b in g.content)
+        {
+            Build.Image(b, "dui", 100, 0, 60, 60, false);
+            Build.Add<Animator>(b);
+        }
+        g.rmn = Rmn(c, false);
     }
 }

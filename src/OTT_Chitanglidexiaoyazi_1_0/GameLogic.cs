@@ -177,7 +177,7 @@ namespace OTT_Chitanglidexiaoyazi_1_0
             await Replay(pick.au);
             SetNavi(true);
             rmn.Reload();
-            rmn.SetPos(1);
+            rmn.SetPos(1, 0);
         }
         private async Task DoResult(bool isright)
         {

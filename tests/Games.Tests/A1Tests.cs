@@ -93,6 +93,35 @@ public class A1Tests
         }
     }
 
+    [Fact]
+    public void Chitanglidexiaoyazi_PicksTheEquationTheDucksTell_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(46);
+            var g = Object.FindObjectOfType<OTT_Chitanglidexiaoyazi_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled));
+                var said = AudioSource.Played.Last(g.ops.Contains);
+                int right = Labels(g.content).IndexOf(said), col = 0;
+                if (round == 0)
+                {
+                    col = Move(col, (right + 1) % 3);
+                    Press(KeyCode.Return);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.content.GetChild(0).GetComponent<Button>().interactable));
+                    Assert.Equal(right, Labels(g.content).IndexOf(said));
+                }
+                Move(col, right);
+                Press(KeyCode.Return);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static System.Collections.Generic.List<string> Labels(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponentInChildren<Text>().text).ToList();
 
     /// Moves the cursor along a row from one column to another.
