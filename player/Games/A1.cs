@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Panduanxingzhuang_1_0", Panduanxingzhuang);
         Engine.RegisterScene("OTT_Shuzilankuang_1_0", Shuzilankuang);
         Engine.RegisterScene("OTT_Chitanglidexiaoyazi_1_0", Chitanglidexiaoyazi);
+        Engine.RegisterScene("OTT_Changduanliangyiliang_1_0", Changduanliangyiliang);
     }
 
     static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
@@ -122,5 +123,21 @@ public static partial class Scenes
             Build.Add<Animator>(b);
         }
         g.rmn = Rmn(c, false);
+    }
+
+    static void Changduanliangyiliang()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Changduanliangyiliang_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        g.right = Sound(g.transform, "right", 1);
+        g.wrong = Sound(g.transform, "wrong", 1);
+        g.values = new List<string> { "3厘米", "5厘米", "6厘米", "8厘米", "10厘米", "12厘米" };
+        var things = new[] { "eraser", "crayon", "pencil", "brush", "ruler", "book" };
+        g.sps = g.values.Select((v, i) => Build.Image(c, things[i] + "_" + v, 0, 150, 800, 400, false).gameObject).ToList();
+        g.content = Options(c, "content", 3);
+        foreach (Transform b in g.content)
+            Build.Add<Animator>(b);
+        g.rmn = Rmn(c);
+        g.rmn._targets = g.content.Cast<Transform>().ToList();
     }
 }

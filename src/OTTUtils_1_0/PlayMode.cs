@@ -8,5 +8,11 @@ namespace OTTUtils_1_0
 	/// </summary>
 	public class PlayMode : MonoBehaviour
 	{
+		/// <summary>
+		/// A game that a paired phone could drive; nothing drives it on this build.
+		/// </summary>
+		public interface DoubleMode
+		{
+		}
 	}
 }

@@ -7,7 +7,7 @@ using DG.Tweening;
 using LitJson;
 using Newtonsoft.Json;
 using OTTUtils_1_0;
-using OTTUtils_1_0.EmbeddedWebServer;
+using static OTTUtils_1_0.EmbeddedWebServer;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;

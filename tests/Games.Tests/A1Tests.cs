@@ -122,6 +122,35 @@ public class A1Tests
         }
     }
 
+    [Fact]
+    public void Changduanliangyiliang_PicksTheLengthOfThePicture_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(45);
+            var g = Object.FindObjectOfType<OTT_Changduanliangyiliang_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled));
+                var shown = g.sps.Single(s => s.activeSelf).name;
+                int right = Labels(g.content).FindIndex(l => shown.EndsWith("_" + l)), col = 0;
+                if (round == 0)
+                {
+                    col = Move(col, (right + 1) % 3);
+                    Press(KeyCode.Return);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.content.GetChild(0).GetComponent<Button>().interactable));
+                    Assert.Equal(shown, g.sps.Single(s => s.activeSelf).name);
+                }
+                Move(col, right);
+                Press(KeyCode.Return);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static System.Collections.Generic.List<string> Labels(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponentInChildren<Text>().text).ToList();
 
     /// Moves the cursor along a row from one column to another.
