@@ -51,7 +51,7 @@ namespace UnityEngine
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); AudioSource.s_played.Clear(); AssetBundle.UnloadAllAssetBundles(true);
             Random.InitState(int.TryParse(Environment.GetEnvironmentVariable("OTT_SEED"), out var seed) ? seed : 0);
             SceneManager.sceneLoaded = null;
-            s_context = new FrameContext();
+            SynchronizationContext.SetSynchronizationContext(s_context = new FrameContext());
             s_reset_hooks?.Invoke();
         }
 
