@@ -26,12 +26,12 @@ public static partial class Scenes
         return rmn;
     }
 
-    /// A row of option buttons, each with a Text child.
-    static Transform Options(Transform parent, string name, int n, float y = -350, float w = 300)
+    /// A row of three option buttons, each with a Text child.
+    static Transform Options(Transform parent)
     {
-        var content = Build.Node(parent, name, 0, y, 1600, 200);
-        for (int i = 0; i < n; i++)
-            Build.Text(Build.Button(content, "option" + i, (i - (n - 1) / 2f) * 400, 0, w, 120).transform, "Text");
+        var content = Build.Node(parent, "content", 0, -350, 1600, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Text(Build.Button(content, "option" + i, (i - 1) * 400, 0, 300, 120).transform, "Text");
         return content;
     }
 
@@ -102,7 +102,7 @@ public static partial class Scenes
         var texts = new[] { "num0", "op0", "num1", "op1", "num2", "answer" }.Select((n, i) => Build.Text(c, n, "", -500 + 200 * i, 300, 150)).ToArray();
         (g.num0, g.op0, g.num1, g.op1, g.num2, g.answer) = (texts[0], texts[1], texts[2], texts[3], texts[4], texts[5]);
         g.anim = Build.Add<Animator>(Build.Image(c, "basket", 0, 0, 300, 300).transform);
-        g.content = Options(c, "content", 3);
+        g.content = Options(c);
         g.rmn = Rmn(c);
     }
 
@@ -114,9 +114,9 @@ public static partial class Scenes
         g.wrong = Sound(g.transform, "wrong", 1);
         g.target = Build.Image(c, "target", 0, 150, 800, 400);
         g.ops = new List<string> { "2+3=5", "4+1=5", "6-2=4", "3+3=6", "7-3=4", "5-1=4" };
-        g.gos = g.ops.Select((op, i) => Build.Image(g.target.transform, "ducks" + i, 0, 0, 800, 400, false).gameObject).ToList();
+        g.gos = g.ops.Select((_, i) => Build.Image(g.target.transform, "ducks" + i, 0, 0, 800, 400, false).gameObject).ToList();
         g.aus = g.ops.Select(op => Sound(g.transform, op, 3)).ToList();
-        g.content = Options(c, "content", 3);
+        g.content = Options(c);
         foreach (Transform b in g.content)
         {
             Build.Image(b, "dui", 100, 0, 60, 60, false);
@@ -134,7 +134,7 @@ public static partial class Scenes
         g.values = new List<string> { "3厘米", "5厘米", "6厘米", "8厘米", "10厘米", "12厘米" };
         var things = new[] { "eraser", "crayon", "pencil", "brush", "ruler", "book" };
         g.sps = g.values.Select((v, i) => Build.Image(c, things[i] + "_" + v, 0, 150, 800, 400, false).gameObject).ToList();
-        g.content = Options(c, "content", 3);
+        g.content = Options(c);
         foreach (Transform b in g.content)
             Build.Add<Animator>(b);
         g.rmn = Rmn(c);

@@ -8,7 +8,7 @@ public class A1Tests
     [Fact]
     public void Shiwukeyizhemefen_SharesEachPlateBetweenDogAndPig_ToTheWinScreen()
     {
-        using (var stage = new Stage())
+        using (new Stage())
         {
             Stage.Launch(49);
             var g = Object.FindObjectOfType<OTT_Shiwukeyizhemefen_1_0.GameLogic>();
@@ -35,7 +35,7 @@ public class A1Tests
     [Fact]
     public void Panduanxingzhuang_SaysYesOnlyToTheNamedShape_AWrongTryKeepsTheQuestion()
     {
-        using (var stage = new Stage())
+        using (new Stage())
         {
             Stage.Launch(48);
             var g = Object.FindObjectOfType<OTT_Panduanxingzhuang_1_0.GameLogic>();
@@ -65,7 +65,7 @@ public class A1Tests
     [Fact]
     public void Shuzilankuang_PicksTheResultOfTheSum_AWrongTryKeepsTheQuestion()
     {
-        using (var stage = new Stage())
+        using (new Stage())
         {
             Stage.Launch(50);
             var g = Object.FindObjectOfType<OTT_Shuzilankuang_1_0.GameLogic>();
@@ -96,7 +96,7 @@ public class A1Tests
     [Fact]
     public void Chitanglidexiaoyazi_PicksTheEquationTheDucksTell_AWrongTryKeepsTheQuestion()
     {
-        using (var stage = new Stage())
+        using (new Stage())
         {
             Stage.Launch(46);
             var g = Object.FindObjectOfType<OTT_Chitanglidexiaoyazi_1_0.GameLogic>();
@@ -125,7 +125,7 @@ public class A1Tests
     [Fact]
     public void Changduanliangyiliang_PicksTheLengthOfThePicture_AWrongTryKeepsTheQuestion()
     {
-        using (var stage = new Stage())
+        using (new Stage())
         {
             Stage.Launch(45);
             var g = Object.FindObjectOfType<OTT_Changduanliangyiliang_1_0.GameLogic>();
