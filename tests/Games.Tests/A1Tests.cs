@@ -8,7 +8,7 @@ public class A1Tests
     [Fact]
     public void Shiwukeyizhemefen_SharesEachPlateBetweenDogAndPig_ToTheWinScreen()
     {
-        using (new Stage())
+        using (var stage = new Stage())
         {
             Stage.Launch(49);
             var g = Object.FindObjectOfType<OTT_Shiwukeyizhemefen_1_0.GameLogic>();
@@ -28,14 +28,14 @@ public class A1Tests
                 Assert.Equal(round - 1, Object.FindObjectOfType<JinDuTiao_Controller>().index);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-            Assert.Empty(Engine.Errors);
+            Assert.False(stage.Logged("exception:"));
         }
     }
 
     [Fact]
     public void Panduanxingzhuang_SaysYesOnlyToTheNamedShape_AWrongTryKeepsTheQuestion()
     {
-        using (new Stage())
+        using (var stage = new Stage())
         {
             Stage.Launch(48);
             var g = Object.FindObjectOfType<OTT_Panduanxingzhuang_1_0.GameLogic>();
@@ -58,14 +58,14 @@ public class A1Tests
                 Assert.Equal("right", AudioSource.Played.Last());
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-            Assert.Empty(Engine.Errors);
+            Assert.False(stage.Logged("exception:"));
         }
     }
 
     [Fact]
     public void Shuzilankuang_PicksTheResultOfTheSum_AWrongTryKeepsTheQuestion()
     {
-        using (new Stage())
+        using (var stage = new Stage())
         {
             Stage.Launch(50);
             var g = Object.FindObjectOfType<OTT_Shuzilankuang_1_0.GameLogic>();
@@ -89,14 +89,14 @@ public class A1Tests
                 Assert.Equal(sum.ToString(), g.answer.text);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-            Assert.Empty(Engine.Errors);
+            Assert.False(stage.Logged("exception:"));
         }
     }
 
     [Fact]
     public void Chitanglidexiaoyazi_PicksTheEquationTheDucksTell_AWrongTryKeepsTheQuestion()
     {
-        using (new Stage())
+        using (var stage = new Stage())
         {
             Stage.Launch(46);
             var g = Object.FindObjectOfType<OTT_Chitanglidexiaoyazi_1_0.GameLogic>();
@@ -118,14 +118,14 @@ public class A1Tests
                 Assert.Equal("right", AudioSource.Played.Last());
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-            Assert.Empty(Engine.Errors);
+            Assert.False(stage.Logged("exception:"));
         }
     }
 
     [Fact]
     public void Changduanliangyiliang_PicksTheLengthOfThePicture_AWrongTryKeepsTheQuestion()
     {
-        using (new Stage())
+        using (var stage = new Stage())
         {
             Stage.Launch(45);
             var g = Object.FindObjectOfType<OTT_Changduanliangyiliang_1_0.GameLogic>();
@@ -147,7 +147,7 @@ public class A1Tests
                 Assert.Equal("right", AudioSource.Played.Last());
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-            Assert.Empty(Engine.Errors);
+            Assert.False(stage.Logged("exception:"));
         }
     }
 
