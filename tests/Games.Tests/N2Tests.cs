@@ -108,7 +108,7 @@ public class N2Tests
                     Click(Pick(false));
                     Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                     Assert.Equal("doudong", Pick(false).GetComponent<Animator>().LastTrigger);
-                    Assert.Equal(k < 4 ? new[] { "bad", "zaishishi" } : new[] { "zaishishi", "game_16" }, AudioSource.Played.TakeLast(2));
+                    Assert.Equal(k < 4 ? new[] { "bad", "zaishishi" } : new[] { "zaishishi", "error_16" }, AudioSource.Played.TakeLast(2));
                 }
                 Click(Pick(true));
             }
