@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Shuzilankuang_1_0", Shuzilankuang);
         Engine.RegisterScene("OTT_Chitanglidexiaoyazi_1_0", Chitanglidexiaoyazi);
         Engine.RegisterScene("OTT_Changduanliangyiliang_1_0", Changduanliangyiliang);
+        Engine.RegisterScene("OTT_Lajifenlei_1_0", Lajifenlei);
     }
 
     static AudioSource Sound(Transform parent, string clip, float seconds) => Build.Audio(Build.Node(parent, clip), Build.Clip(clip, seconds));
@@ -139,5 +140,22 @@ public static partial class Scenes
             Build.Add<Animator>(b);
         g.rmn = Rmn(c);
         g.rmn._targets = g.content.Cast<Transform>().ToList();
+    }
+
+    static void Lajifenlei()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Lajifenlei_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        g.right = Sound(g.transform, "right", 1);
+        g.wrong = Sound(g.transform, "wrong", 1);
+        var items = new[] { "果皮", "电池", "报纸", "塑料瓶", "菜叶", "药瓶" };
+        g.aus = items.Select(n => Sound(g.transform, n, 2)).ToList();
+        g.sps = items.Select(n => new Sprite(n)).ToList();
+        g.anim = Build.Add<Animator>(Build.Image(c, "bin", 0, 150, 400, 400).transform);
+        g.mouth = Build.Node(c, "mouth", 0, 250);
+        g.content = Build.Node(c, "content", 0, -350, 1600, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Add<Animator>(Build.Button(g.content, "option" + i, (i - 1) * 400, 0, 200, 200).transform);
+        g.rmn = Rmn(c, false);
     }
 }

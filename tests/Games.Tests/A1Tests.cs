@@ -151,6 +151,37 @@ public class A1Tests
         }
     }
 
+    [Fact]
+    public void Lajifenlei_PicksThePictureOfTheItemSaid_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(47);
+            var g = Object.FindObjectOfType<OTT_Lajifenlei_1_0.GameLogic>();
+            var option0 = g.content.GetChild(0).GetComponent<Button>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && option0.interactable));
+                var said = AudioSource.Played.Last(n => g.sps.Any(s => s.name == n));
+                var pictures = Enumerable.Range(0, 3).Select(i => g.content.GetChild(i).GetComponent<Image>().sprite.name).ToList();
+                int right = pictures.IndexOf(said), col = 0;
+                if (round == 0)
+                {
+                    col = Move(col, (right + 1) % 3);
+                    Press(KeyCode.Return);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => option0.interactable));
+                    Assert.Equal(said, g.content.GetChild(right).GetComponent<Image>().sprite.name);
+                }
+                Move(col, right);
+                Press(KeyCode.Return);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
+
     static System.Collections.Generic.List<string> Labels(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponentInChildren<Text>().text).ToList();
 
     /// Moves the cursor along a row from one column to another.
