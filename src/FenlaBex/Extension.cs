@@ -65,9 +65,10 @@ namespace FenlaBex.Extension
         }
 
         /// <summary>
-        /// Plays the source's clip; awaiting the result waits until it has stopped playing.
+        /// Plays the source's clip; awaiting the result waits until it has stopped playing. Generic,
+        /// so that where RootScene is imported too its AwaitExtensions.WaitPlay is the one taken.
         /// </summary>
-        public static IObservable<Unit> WaitPlay(this AudioSource self)
+        public static IObservable<Unit> WaitPlay<T>(this T self) where T : AudioSource
         {
             self.Play();
             return Observable.EveryUpdate().First(_ => !self.isPlaying).AsUnitObservable();
