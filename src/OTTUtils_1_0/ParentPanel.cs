@@ -8,5 +8,6 @@ namespace OTTUtils_1_0
 	/// </summary>
 	public class ParentPanel : MonoBehaviour
 	{
+		public EmbeddedWebServer _ews;
 	}
 }

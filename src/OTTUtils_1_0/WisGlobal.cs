@@ -6,13 +6,6 @@ namespace OTTUtils_1_0
 	/// Both interfaces declare the same three members, so one class can implement both with a
 	/// single set.
 	/// </summary>
-	public interface IWisGlobal2
-	{
-		object WisDo(string key, object arg, Action<object> cb);
-
-		object WisGet(string key);
-		object WisSet(string key, object value);
-	}
 	public interface IWisGlobal3
 	{
 		object WisSet(string key, object value);

@@ -41,7 +41,7 @@ namespace OTTUtils_1_0 {
             }
         }
         /// 执行操作。返回的对象视具体情况而定。当操作执行完成或失败后，调用 cb.
-        public static object WisDo(string key, object arg, Action<object> cb) {
+        public static object WisDo(string key, object arg = null, Action<object> cb = null) {
             try {
                 return GetInstance()._global.WisDo(key, arg, cb);
             } catch (Exception e) {
