@@ -252,9 +252,8 @@ namespace OTT_FenXiangWanJu_1_0
 
         void SyncRMN()
         {
-            // Targets are collected only while the list is empty. They point at the options of the
-            // first question, which Ask later destroys.
-            if (_rmn._targets.Count == 0)
+            // Targets are collected again each time, since Ask destroys and remakes the options.
+            _rmn._targets.Clear();
             {
                 foreach (Transform c in _options)
                 {

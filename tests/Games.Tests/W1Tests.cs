@@ -1,0 +1,61 @@
+using System.Linq;
+using OTTUtils_1_0;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class W1Tests
+{
+    [Fact]
+    public void FenXiangWanJu_PicksTheMissingPart_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(29);
+            var g = Object.FindObjectOfType<OTT_FenXiangWanJu_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int missing = int.Parse(g._total.text) - g._left.Cast<Transform>().Count(b => b.localScale.x > 0.5f);
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name != "blocks" + missing));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(0, W1.Stars);
+                    Assert.True(options.All(o => o));
+                }
+                W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+}
+
+static class W1
+{
+    public static RowMajorNavi Rmn => Object.FindObjectOfType<WisGlobal2_OTT>()._rmn;
+    public static int Stars => Navigator.Get<JinDuTiao_Controller>("ProgressBar").index;
+
+    public static void WaitForInput() => Assert.True(Stage.Until(() => Rmn.enabled));
+
+    /// Moves the cursor right until it is over the target, then clicks it.
+    public static void Click(Transform target)
+    {
+        var mih = (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
+        System.Func<bool> over = () => EventSystem.RaycastTop(mih.GetPos())?.transform.IsChildOf(target) == true;
+        for (int i = 0; i < 10 && !over(); i++)
+        {
+            Input.Press(KeyCode.RightArrow);
+            Engine.Run(0.1f);
+        }
+        Assert.True(over());
+        Input.Press(KeyCode.Return);
+        Engine.Run(0.1f);
+    }
+
+    public static void WaitForWin() => Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+}
