@@ -12,6 +12,7 @@ public static partial class Scenes
     static partial void RegisterW1()
     {
         Engine.RegisterScene("OTT_FenXiangWanJu_1_0", FenXiangWanJu);
+        Engine.RegisterScene("OTT_JiNianPin_1_0", JiNianPin);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -62,6 +63,34 @@ public static partial class Scenes
             Build.Image(o, "blocks", 0, 0, 260, 180).raycastTarget = false;
             return o.gameObject;
         });
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void JiNianPin()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_JiNianPin_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._sprite_goods = Sprites("gift", 6);
+        g._value_cashes = new[] { 1, 5, 10, 20 };
+        g._sprite_cashes = g._value_cashes.Select(v => new Sprite("cash" + v)).ToArray();
+        g._options = Build.Node(canvas, "options", 0, -250, 1600, 300);
+        for (int i = 0; i < 4; i++)
+        {
+            var o = Build.Button(g._options, "option" + i, -540 + 360 * i, 0, 300, 300).transform;
+            Build.Image(o, "goods", 0, 40, 200, 200);
+            var tag = Build.Image(o, "tag", 0, -110, 160, 60).transform;
+            Build.Image(tag, "bg", 0, 0, 160, 60);
+            Build.Text(tag, "price", "", 0, 0, 160, 60);
+        }
+        g._wallet = Build.Node(canvas, "wallet", -400, 200, 600, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Image(Build.Node(g._wallet, "cash" + i, -200 + 200 * i, 0, 180, 100), "cash", 0, 0, 180, 100);
+        g._target = Build.Node(canvas, "target", 400, 200, 300, 300);
+        Build.Image(g._target, "gift", 0, 0, 300, 300);
+        g._particle = Build.Node(canvas, "particle", active: false).gameObject;
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);

@@ -24,10 +24,36 @@ public class W1Tests
                     W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name != "blocks" + missing));
                     Engine.Run(1);
                     Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.Equal(0, W1.Stars);
+                    Assert.True(W1.Stars < 1);
                     Assert.True(options.All(o => o));
                 }
                 W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(31);
+            var g = Object.FindObjectOfType<OTT_JiNianPin_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var sum = g._wallet.Cast<Transform>().Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+                    Engine.Run(1.5f);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
                 Assert.True(Stage.Until(() => W1.Stars == q + 1));
             }
             W1.WaitForWin();
