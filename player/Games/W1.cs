@@ -13,6 +13,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_FenXiangWanJu_1_0", FenXiangWanJu);
         Engine.RegisterScene("OTT_JiNianPin_1_0", JiNianPin);
+        Engine.RegisterScene("OTT_HuanRanYiXinDeZhong_1_0", HuanRanYiXinDeZhong);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -92,6 +93,26 @@ public static partial class Scenes
         Build.Image(g._target, "gift", 0, 0, 300, 300);
         g._particle = Build.Node(canvas, "particle", active: false).gameObject;
         g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void HuanRanYiXinDeZhong()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._text_quests = new[] { "03:00", "07:30", "10:20", "05:40", "12:10", "08:50" };
+        g._audio_quests = g._text_quests.Select(t => Build.Clip("quest_" + t, 2)).ToArray();
+        g._actor = Build.Add<Animator>(Build.Image(canvas, "owl", -600, 100, 300, 400).transform);
+        g._clock = Build.Image(canvas, "clock", 0, 150, 400, 400).transform;
+        Build.Image(g._clock, "hour", 0, 0, 20, 120);
+        Build.Image(g._clock, "minute", 0, 0, 12, 180);
+        g._options = Build.Node(canvas, "options", 0, -300, 1600, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Text(Build.Button(g._options, "option" + i, -450 + 450 * i, 0, 360, 160).transform, "Text", "", 0, 0, 360, 160);
+        g.effect = Build.Node(canvas, "effect", active: false).gameObject;
+        g._ae_owl = Build.Clip("owl", 1);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

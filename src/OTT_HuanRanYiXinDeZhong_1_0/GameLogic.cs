@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
 using System.Collections.Generic;
 using System.Linq;

@@ -59,6 +59,34 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void HuanRanYiXinDeZhong_ReadsTheClock_AWrongTimeShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(30);
+            var g = Object.FindObjectOfType<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
+                int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
+                var time = $"{(h == 0 ? 12 : h):d2}:{m:d2}";
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != time));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == time));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
