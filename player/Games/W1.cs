@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_FenXiangWanJu_1_0", FenXiangWanJu);
         Engine.RegisterScene("OTT_JiNianPin_1_0", JiNianPin);
         Engine.RegisterScene("OTT_HuanRanYiXinDeZhong_1_0", HuanRanYiXinDeZhong);
+        Engine.RegisterScene("OTT_CeLiangZhongLiang_1_0", CeLiangZhongLiang);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -115,5 +116,33 @@ public static partial class Scenes
         g._ae_owl = Build.Clip("owl", 1);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void CeLiangZhongLiang()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_CeLiangZhongLiang_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._prefab_image = Build.Prefab(() => Build.Image(null, "item", 0, 0, 60, 60).gameObject);
+        g._sprite_objects = Enumerable.Range(0, 4).Select(k => new Sprite("w" + (1 << k))).ToArray();
+        Action<Transform> items = t =>
+        {
+            var c = Build.Add<OTT_CeLiangZhongLiang_1_0.CustomLayoutGroup>(Build.Node(t, "items", 0, 0, 240, 200));
+            c._cellSize = new Vector2(60, 60);
+            c._spacing = new Vector2(10, 10);
+        };
+        g._lever = Build.Image(canvas, "lever", 0, 200, 1000, 40).transform;
+        g._tray = new[] { -400, 400 }.Select(x => Build.Image(g._lever, "tray", x, -150, 300, 240).transform).ToArray();
+        foreach (var t in g._tray)
+            items(Build.Node(t, "plate"));
+        g._options = Build.Node(canvas, "options", 0, -300, 1600, 300);
+        for (int i = 0; i < 3; i++)
+            items(Build.Button(g._options, "option" + i, -450 + 450 * i, 0, 300, 240).transform);
+        g._particle = Build.Node(canvas, "particle", active: false).gameObject;
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+        g._audio_wrong = Build.Clip("audio_wrong", 1);
+        g._audio_finish = Build.Clip("audio_finish", 1);
     }
 }

@@ -87,6 +87,35 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void CeLiangZhongLiang_BalancesTheScale_AWrongPickTiltsItAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(26);
+            var g = Object.FindObjectOfType<OTT_CeLiangZhongLiang_1_0.GameLogic>();
+            System.Func<Transform, int> weight = items => items.childCount * int.Parse(items.GetChild(0).GetComponent<Image>().sprite.name.Substring(1));
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int left = weight(g._tray[0].GetChild(0).GetChild(0));
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => weight(o.GetChild(0)) != left));
+                    Engine.Run(1);
+                    Assert.NotEqual(0, g._lever.localEulerAngles.z);
+                    Engine.Run(2);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(0, W1.Stars);
+                }
+                W1.Click(options.First(o => weight(o.GetChild(0)) == left));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
