@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_JiNianPin_1_0", JiNianPin);
         Engine.RegisterScene("OTT_HuanRanYiXinDeZhong_1_0", HuanRanYiXinDeZhong);
         Engine.RegisterScene("OTT_CeLiangZhongLiang_1_0", CeLiangZhongLiang);
+        Engine.RegisterScene("OTT_OTT_ZhengLiCeLiangGongJu_1_0", ZhengLiCeLiangGongJu);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -144,5 +145,24 @@ public static partial class Scenes
         g._ae_wrong = Build.Clip("wrong", 1);
         g._audio_wrong = Build.Clip("audio_wrong", 1);
         g._audio_finish = Build.Clip("audio_finish", 1);
+    }
+
+    static void ZhengLiCeLiangGongJu()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        var kinds = new[] { "length", "weight", "time" };
+        g._sprite_objects = kinds.Select(k => new OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic.SpriteList { list = Sprites(k + "_tool", 3) }).ToArray();
+        g._audio_quests = kinds.Select(k => Build.Clip("quest_" + k, 2)).ToArray();
+        g._options = Build.Node(canvas, "options", 0, -250, 1600, 300);
+        for (int i = 0; i < 3; i++)
+            Build.Image(Build.Button(g._options, "option" + i, -450 + 450 * i, 0, 300, 300).transform, "tool", 0, 0, 240, 240);
+        g._box = Build.Add<Animator>(Build.Image(canvas, "box", 0, 250, 400, 300).transform);
+        g._target = Build.Node(g._box.transform, "target");
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_close = Build.Clip("close", 0.5f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
     }
 }
