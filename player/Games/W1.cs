@@ -16,6 +16,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_HuanRanYiXinDeZhong_1_0", HuanRanYiXinDeZhong);
         Engine.RegisterScene("OTT_CeLiangZhongLiang_1_0", CeLiangZhongLiang);
         Engine.RegisterScene("OTT_OTT_ZhengLiCeLiangGongJu_1_0", ZhengLiCeLiangGongJu);
+        Engine.RegisterScene("OTT_JuYuanTongXingZheng_1_0", JuYuanTongXingZheng);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -162,6 +163,33 @@ public static partial class Scenes
         g._target = Build.Node(g._box.transform, "target");
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_close = Build.Clip("close", 0.5f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void JuYuanTongXingZheng()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        g._sprite_box = new Sprite("box");
+        g._sprite_objects = Sprites("obj", 9);
+        var rights = new[] { 1, 2, 5, 4, 8, 6 };
+        g._text_quests = rights.Select(r => "obj" + r).ToArray();
+        g._audio_quests = rights.Select(r => Build.Clip("quest_obj" + r, 2)).ToArray();
+        g._prefab_option = Build.Prefab(() =>
+        {
+            var o = Build.Button(null, "option", 0, 0, 300, 300).transform;
+            Build.Image(Build.Image(o, "box", 0, 0, 280, 280).transform, "object", 0, 0, 200, 200);
+            return o.gameObject;
+        });
+        g._options = Row(canvas, "options", -300);
+        g._car = Build.Image(canvas, "car", 0, 200, 600, 300).transform;
+        g._blank = Build.Node(g._car, "blank", 0, 100, 300, 200);
+        Build.Image(g._blank, "seat", 0, 0, 300, 50);
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_car = Build.Clip("car", 1);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

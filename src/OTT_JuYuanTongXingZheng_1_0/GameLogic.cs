@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using DG.Tweening;
 using FenlaBex;
 using OTTUtils_1_0;
-using Navigator;
+using static Navigator;
 using Wis = OTTUtils_1_0.WisGlobal2;
 using JsonUtility = UnityEngine.JsonUtility;
 using Random = UnityEngine.Random;

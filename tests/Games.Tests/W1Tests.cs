@@ -143,6 +143,33 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void JuYuanTongXingZheng_PicksTheSpokenObject_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(32);
+            var g = Object.FindObjectOfType<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var obj = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
+                var options = g._options.Cast<Transform>().ToList();
+                System.Func<Transform, bool> right = o => o.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name == obj;
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => !right(o)));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
