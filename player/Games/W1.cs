@@ -17,6 +17,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_CeLiangZhongLiang_1_0", CeLiangZhongLiang);
         Engine.RegisterScene("OTT_OTT_ZhengLiCeLiangGongJu_1_0", ZhengLiCeLiangGongJu);
         Engine.RegisterScene("OTT_JuYuanTongXingZheng_1_0", JuYuanTongXingZheng);
+        Engine.RegisterScene("OTT_Menpai_1_0", Menpai);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -190,6 +191,39 @@ public static partial class Scenes
         Build.Image(g._blank, "seat", 0, 0, 300, 50);
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_car = Build.Clip("car", 1);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static GameObject FramePrefab() => Build.Prefab(() => Build.Image(null, "frame", 0, 0, 320, 320).gameObject);
+
+    static void Menpai()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_Menpai_1_0.Menpai_Controller>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        var frame = FramePrefab();
+        g._prefab_houses = Enumerable.Range(0, 4).Select(i => Build.Prefab(() =>
+        {
+            var h = Build.Image(null, "house" + i, 0, 0, 300, 360).transform;
+            Build.Text(Build.Image(Build.Node(h, "door"), "plate", 0, 0, 160, 80).transform, "number", "", 0, 0, 160, 80);
+            Build.Add<FrameFocus>(Build.Node(h, "focus"))._prefab = frame;
+            return h.gameObject;
+        })).ToArray();
+        g._houses = Row(canvas, "houses", 150);
+        g._prefab_option = Build.Prefab(() =>
+        {
+            var o = Build.Button(null, "option", 0, 0, 200, 200).transform;
+            Build.Image(o, "bg", 0, 0, 200, 200);
+            Build.Text(o, "label", "", 0, 0, 200, 200);
+            return o.gameObject;
+        });
+        g._options = Row(canvas, "options", -300);
+        g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
+        g.effect = Build.Node(canvas, "effect", active: false).gameObject;
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_kacha = Build.Clip("kacha", 0.3f);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

@@ -170,6 +170,36 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void Menpai_FillsTheNeighbourNumbers_AWrongPairShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(33);
+            var g = Object.FindObjectOfType<OTT_Menpai_1_0.Menpai_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int n = int.Parse(g._houses.GetChild(1).GetComponentInChildren<Text>().text);
+                System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+                if (q == 0)
+                {
+                    W1.Click(option(n - 1));
+                    W1.WaitForInput();
+                    W1.Click(g._options.Cast<Transform>().First(o => System.Math.Abs(int.Parse(o.GetComponentInChildren<Text>().text) - n) != 1));
+                    W1.WaitForInput();
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(0, W1.Stars);
+                }
+                W1.Click(option(n + 1));
+                W1.WaitForInput();
+                W1.Click(option(n - 1));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
