@@ -18,6 +18,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_OTT_ZhengLiCeLiangGongJu_1_0", ZhengLiCeLiangGongJu);
         Engine.RegisterScene("OTT_JuYuanTongXingZheng_1_0", JuYuanTongXingZheng);
         Engine.RegisterScene("OTT_Menpai_1_0", Menpai);
+        Engine.RegisterScene("OTT_DaWuTai_1_0", DaWuTai);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -224,6 +225,45 @@ public static partial class Scenes
         g.effect = Build.Node(canvas, "effect", active: false).gameObject;
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_kacha = Build.Clip("kacha", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static GameObject[] Particles(Transform canvas, int n) => Enumerable.Range(0, n).Select(i => Build.Node(canvas, "particle" + i, active: false).gameObject).ToArray();
+
+    static void DaWuTai()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_DaWuTai_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        var frame = FramePrefab();
+        g._blanks = Build.Node(canvas, "blanks", 0, 200, 1800, 300);
+        for (int i = 0; i < 5; i++)
+        {
+            var b = Build.Node(g._blanks, "blank" + i, -720 + 360 * i, 0, 320, 300);
+            Build.Image(b, "stage", 0, 0, 320, 300);
+            Build.Text(b, "equation", "", 0, 0, 300, 80);
+            Build.Add<FrameFocus>(Build.Node(b, "focus"))._prefab = frame;
+        }
+        g._sprite_stages = Sprites("stage", 3);
+        g._prefab_option = Build.Prefab(() =>
+        {
+            var o = Build.Node(null, "option", 0, 0, 300, 200);
+            Build.Button(o, "button", 0, 0, 300, 200);
+            Build.Image(o, "kk", 0, 40, 260, 80).raycastTarget = false;
+            Build.Text(o, "num1", "", -80, 40, 80, 80);
+            Build.Image(o, "plus", 0, 40, 60, 60).raycastTarget = false;
+            Build.Text(o, "num2", "", 80, 40, 80, 80);
+            Build.Text(o, "sum", "", 0, -50, 120, 80);
+            return o.gameObject;
+        });
+        g._options = Row(canvas, "options", -300);
+        g._tips = Build.Text(canvas, "tips", "请用手机选题", 0, 450, active: false).gameObject;
+        g._particles = Particles(canvas, 6);
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_kacha = Build.Clip("kacha", 0.3f);
+        g._ae_win = Build.Clip("win", 2);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

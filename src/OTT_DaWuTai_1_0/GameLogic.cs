@@ -5,8 +5,8 @@ using FenlaBex;
 using System.Linq;
 using DG.Tweening;
 using OTTUtils_1_0;
-using Navigator;
-using OTTUtils_1_0.WisGlobal2_OTT;
+using static Navigator;
+using static OTTUtils_1_0.WisGlobal2_OTT;
 using UnityEngine.Events;
 using JsonMapper = JsonMapper_1_0.JsonMapper;
 

@@ -200,6 +200,34 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void DaWuTai_FillsTheMarkedEquation_AWrongTileShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(27);
+            var g = Object.FindObjectOfType<OTT_DaWuTai_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var blank = g._blanks.Cast<Transform>().Single(b => b.GetComponentInChildren<FrameFocus>().Show);
+                var ab = blank.GetComponentInChildren<Text>().text.Split(' ');
+                var options = g._options.Cast<Transform>().ToList();
+                System.Func<Transform, bool> right = o => o.GetComponentsInChildren<Text>().Select(t => t.text).Take(2).SequenceEqual(new[] { ab[0], ab[2] });
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => !right(o)));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(blank.GetComponentInChildren<FrameFocus>().Show);
+                }
+                W1.Click(options.First(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
