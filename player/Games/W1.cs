@@ -19,6 +19,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_JuYuanTongXingZheng_1_0", JuYuanTongXingZheng);
         Engine.RegisterScene("OTT_Menpai_1_0", Menpai);
         Engine.RegisterScene("OTT_DaWuTai_1_0", DaWuTai);
+        Engine.RegisterScene("OTT_FaSheHuoJian_1_0", FaSheHuoJian);
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
@@ -264,6 +265,42 @@ public static partial class Scenes
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_kacha = Build.Clip("kacha", 0.3f);
         g._ae_win = Build.Clip("win", 2);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void FaSheHuoJian()
+    {
+        var canvas = Wis2Scene();
+        var g = Logic<OTT_FaSheHuoJian_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        var frame = FramePrefab();
+        g._platform = Build.Image(canvas, "platform", -600, -100, 400, 200).transform;
+        g._helicopter = Build.Image(Build.Node(canvas, "rocket", -600, 100, 300, 300), "helicopter", 0, 0, 300, 300).transform;
+        Build.Add<Animator>(g._helicopter).enabled = false;
+        g._blanks = Build.Node(canvas, "blanks", 200, 150, 1200, 300);
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Build.Node(g._blanks, "blank" + i, -400 + 400 * i, 0, 240, 240);
+            Build.Text(Build.Image(b, "empty", 0, 0, 240, 240).transform, "Text", "?", 0, 0, 200, 200);
+            Build.Text(Build.Image(b, "filled", 0, 0, 240, 240, false).transform, "Text", "", 0, 0, 200, 200);
+            Build.Add<FrameFocus>(Build.Node(b, "focus"))._prefab = frame;
+            Build.Image(b, "mark", 0, 0, 240, 240);
+        }
+        g._prefab_option = Build.Prefab(() =>
+        {
+            var o = Build.Button(null, "option", 0, 0, 200, 200).transform;
+            Build.Image(o, "bg", 0, 0, 200, 200);
+            Build.Text(Build.Image(o, "num", 0, 0, 160, 160).transform, "Text", "", 0, 0, 160, 160);
+            return o.gameObject;
+        });
+        g._options = Row(canvas, "options", -350);
+        g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
+        g._particles = Particles(canvas, 4);
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_kacha = Build.Clip("kacha", 0.3f);
+        g._ae_fly = Build.Clip("fly", 2);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

@@ -5,7 +5,7 @@ using DG.Tweening;
 using JsonMapper = JsonMapper_1_0.JsonMapper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
 using FenlaBex;
 using UnityEngine;

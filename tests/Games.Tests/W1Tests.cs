@@ -228,6 +228,45 @@ public class W1Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void FaSheHuoJian_FillsBothBlanks_AWrongSumShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(28);
+            var g = Object.FindObjectOfType<OTT_FaSheHuoJian_1_0.GameLogic>();
+            System.Func<int[], int> missing = b => b[0] == 0 ? b[1] + b[2] : b[0] - b[1] - b[2];
+            System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+            for (int q = 0; q < 5; q++)
+            {
+                for (int tries = q == 0 ? 2 : 1; tries > 0; tries--)
+                {
+                    W1.WaitForInput();
+                    var blanks = g._blanks.Cast<Transform>().ToList();
+                    var b = blanks.Select(t => int.TryParse(t.GetComponentInChildren<Text>().text, out var v) ? v : 0).ToArray();
+                    int f = blanks.FindIndex(t => t.GetComponentInChildren<FrameFocus>().Show);
+                    var first = g._options.Cast<Transform>().Select(o => int.Parse(o.GetComponentInChildren<Text>().text))
+                        .First(v => { var c = (int[])b.Clone(); c[f] = v; return missing(c) >= 1 && missing(c) <= 10; });
+                    W1.Click(option(first));
+                    W1.WaitForInput();
+                    b[f] = first;
+                    int second = missing(b);
+                    if (tries == 2)
+                    {
+                        W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != second.ToString()));
+                        W1.WaitForInput();
+                        Assert.Equal("wrong", AudioSource.Played.Last());
+                        Assert.True(W1.Stars < 1);
+                    }
+                    else
+                        W1.Click(option(second));
+                }
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
 
 static class W1
