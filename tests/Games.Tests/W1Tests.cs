@@ -35,7 +35,7 @@ public class W1Tests
     }
 
     [Fact]
-    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakesAndStays()
+    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakes_TheFourthBringsHelp()
     {
         using (var stage = new Stage())
         {
@@ -48,9 +48,12 @@ public class W1Tests
                 var options = g._options.Cast<Transform>().ToList();
                 if (q == 0)
                 {
-                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
-                    Engine.Run(1.5f);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    for (int wrong = 1; wrong <= 4; wrong++)
+                    {
+                        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+                        Engine.Run(2.5f);
+                        Assert.Equal(wrong < 4 ? "wrong" : "game_31", AudioSource.Played.Last());
+                    }
                     Assert.True(W1.Stars < 1);
                 }
                 W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
