@@ -23,7 +23,7 @@ public static partial class Scenes
     }
 
     /// WisGlobal2 with its WisGlobal2_OTT first child and the cursor navi; returns the game's canvas.
-    static Transform Wis2Scene()
+    static Transform W1Wis2()
     {
         var root = new GameObject("WisGlobal2");
         var ott = Build.Add<WisGlobal2_OTT>(Build.Node(root.transform, "WisGlobal2_OTT"));
@@ -38,12 +38,12 @@ public static partial class Scenes
         return Build.Canvas("Canvas", 0);
     }
 
-    static T Logic<T>() where T : Component => new GameObject(typeof(T).Namespace).AddComponent<T>();
+    static T W1Logic<T>() where T : Component => new GameObject(typeof(T).Namespace).AddComponent<T>();
 
-    static Sprite[] Sprites(string name, int n) => Enumerable.Range(0, n).Select(i => new Sprite(name + i)).ToArray();
+    static Sprite[] W1Sprites(string name, int n) => Enumerable.Range(0, n).Select(i => new Sprite(name + i)).ToArray();
 
     /// A row of options: instantiated children are laid out side by side.
-    static Transform Row(Transform parent, string name, float y, float spacing = 60)
+    static Transform W1Row(Transform parent, string name, float y, float spacing = 60)
     {
         var t = Build.Node(parent, name, 0, y, 1600, 250);
         Build.Add<HorizontalLayoutGroup>(t).spacing = spacing;
@@ -52,8 +52,8 @@ public static partial class Scenes
 
     static void FenXiangWanJu()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_FenXiangWanJu_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_FenXiangWanJu_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._total = Build.Text(canvas, "total", "", 0, 320, 200, 120);
         g._left = Build.Node(canvas, "left", -400, 60, 600, 400);
@@ -62,8 +62,8 @@ public static partial class Scenes
         g._right = Build.Node(canvas, "right", 400, 60, 600, 400);
         Build.Image(g._right, "answer", 0, 0, 400, 400);
         Build.Image(g._right, "hint", 0, 0, 200, 200);
-        g._options = Row(canvas, "options", -350);
-        g._sprite_blocks = Sprites("blocks", 10);
+        g._options = W1Row(canvas, "options", -350);
+        g._sprite_blocks = W1Sprites("blocks", 10);
         g._prefab_option = Build.Prefab(() =>
         {
             var o = Build.Button(null, "option", 0, 0, 300, 220).transform;
@@ -77,10 +77,10 @@ public static partial class Scenes
 
     static void JiNianPin()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_JiNianPin_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_JiNianPin_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
-        g._sprite_goods = Sprites("gift", 6);
+        g._sprite_goods = W1Sprites("gift", 6);
         g._value_cashes = new[] { 1, 5, 10, 20 };
         g._sprite_cashes = g._value_cashes.Select(v => new Sprite("cash" + v)).ToArray();
         g._options = Build.Node(canvas, "options", 0, -250, 1600, 300);
@@ -105,8 +105,8 @@ public static partial class Scenes
 
     static void HuanRanYiXinDeZhong()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._text_quests = new[] { "03:00", "07:30", "10:20", "05:40", "12:10", "08:50" };
         g._audio_quests = g._text_quests.Select(t => Build.Clip("quest_" + t, 2)).ToArray();
@@ -125,8 +125,8 @@ public static partial class Scenes
 
     static void CeLiangZhongLiang()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_CeLiangZhongLiang_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_CeLiangZhongLiang_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._prefab_image = Build.Prefab(() => Build.Image(null, "item", 0, 0, 60, 60).gameObject);
         g._sprite_objects = Enumerable.Range(0, 4).Select(k => new Sprite("w" + (1 << k))).ToArray();
@@ -153,11 +153,11 @@ public static partial class Scenes
 
     static void ZhengLiCeLiangGongJu()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         var kinds = new[] { "length", "weight", "time" };
-        g._sprite_objects = kinds.Select(k => new OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic.SpriteList { list = Sprites(k + "_tool", 3) }).ToArray();
+        g._sprite_objects = kinds.Select(k => new OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic.SpriteList { list = W1Sprites(k + "_tool", 3) }).ToArray();
         g._audio_quests = kinds.Select(k => Build.Clip("quest_" + k, 2)).ToArray();
         g._options = Build.Node(canvas, "options", 0, -250, 1600, 300);
         for (int i = 0; i < 3; i++)
@@ -172,12 +172,12 @@ public static partial class Scenes
 
     static void JuYuanTongXingZheng()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._ews = Build.Add<EmbeddedWebServer>(g.transform);
         g._sprite_box = new Sprite("box");
-        g._sprite_objects = Sprites("obj", 9);
+        g._sprite_objects = W1Sprites("obj", 9);
         var rights = new[] { 1, 2, 5, 4, 8, 6 };
         g._text_quests = rights.Select(r => "obj" + r).ToArray();
         g._audio_quests = rights.Select(r => Build.Clip("quest_obj" + r, 2)).ToArray();
@@ -187,7 +187,7 @@ public static partial class Scenes
             Build.Image(Build.Image(o, "box", 0, 0, 280, 280).transform, "object", 0, 0, 200, 200);
             return o.gameObject;
         });
-        g._options = Row(canvas, "options", -300);
+        g._options = W1Row(canvas, "options", -300);
         g._car = Build.Image(canvas, "car", 0, 200, 600, 300).transform;
         g._blank = Build.Node(g._car, "blank", 0, 100, 300, 200);
         Build.Image(g._blank, "seat", 0, 0, 300, 50);
@@ -197,15 +197,15 @@ public static partial class Scenes
         g._ae_wrong = Build.Clip("wrong", 1);
     }
 
-    static GameObject FramePrefab() => Build.Prefab(() => Build.Image(null, "frame", 0, 0, 320, 320).gameObject);
+    static GameObject W1Frame() => Build.Prefab(() => Build.Image(null, "frame", 0, 0, 320, 320).gameObject);
 
     static void Menpai()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_Menpai_1_0.Menpai_Controller>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_Menpai_1_0.Menpai_Controller>();
         g._audio_source = Build.Audio(g.transform);
         g._ews = Build.Add<EmbeddedWebServer>(g.transform);
-        var frame = FramePrefab();
+        var frame = W1Frame();
         g._prefab_houses = Enumerable.Range(0, 4).Select(i => Build.Prefab(() =>
         {
             var h = Build.Image(null, "house" + i, 0, 0, 300, 360).transform;
@@ -213,7 +213,7 @@ public static partial class Scenes
             Build.Add<FrameFocus>(Build.Node(h, "focus"))._prefab = frame;
             return h.gameObject;
         })).ToArray();
-        g._houses = Row(canvas, "houses", 150);
+        g._houses = W1Row(canvas, "houses", 150);
         g._prefab_option = Build.Prefab(() =>
         {
             var o = Build.Button(null, "option", 0, 0, 200, 200).transform;
@@ -221,7 +221,7 @@ public static partial class Scenes
             Build.Text(o, "label", "", 0, 0, 200, 200);
             return o.gameObject;
         });
-        g._options = Row(canvas, "options", -300);
+        g._options = W1Row(canvas, "options", -300);
         g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
         g.effect = Build.Node(canvas, "effect", active: false).gameObject;
         g._ae_ber = Build.Clip("ber", 0.3f);
@@ -230,15 +230,15 @@ public static partial class Scenes
         g._ae_wrong = Build.Clip("wrong", 1);
     }
 
-    static GameObject[] Particles(Transform canvas, int n) => Enumerable.Range(0, n).Select(i => Build.Node(canvas, "particle" + i, active: false).gameObject).ToArray();
+    static GameObject[] W1Particles(Transform canvas, int n) => Enumerable.Range(0, n).Select(i => Build.Node(canvas, "particle" + i, active: false).gameObject).ToArray();
 
     static void DaWuTai()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_DaWuTai_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_DaWuTai_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._ews = Build.Add<EmbeddedWebServer>(g.transform);
-        var frame = FramePrefab();
+        var frame = W1Frame();
         g._blanks = Build.Node(canvas, "blanks", 0, 200, 1800, 300);
         for (int i = 0; i < 5; i++)
         {
@@ -247,7 +247,7 @@ public static partial class Scenes
             Build.Text(b, "equation", "", 0, 0, 300, 80);
             Build.Add<FrameFocus>(Build.Node(b, "focus"))._prefab = frame;
         }
-        g._sprite_stages = Sprites("stage", 3);
+        g._sprite_stages = W1Sprites("stage", 3);
         g._prefab_option = Build.Prefab(() =>
         {
             var o = Build.Node(null, "option", 0, 0, 300, 200);
@@ -259,9 +259,9 @@ public static partial class Scenes
             Build.Text(o, "sum", "", 0, -50, 120, 80);
             return o.gameObject;
         });
-        g._options = Row(canvas, "options", -300);
+        g._options = W1Row(canvas, "options", -300);
         g._tips = Build.Text(canvas, "tips", "请用手机选题", 0, 450, active: false).gameObject;
-        g._particles = Particles(canvas, 6);
+        g._particles = W1Particles(canvas, 6);
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_kacha = Build.Clip("kacha", 0.3f);
         g._ae_win = Build.Clip("win", 2);
@@ -271,11 +271,11 @@ public static partial class Scenes
 
     static void FaSheHuoJian()
     {
-        var canvas = Wis2Scene();
-        var g = Logic<OTT_FaSheHuoJian_1_0.GameLogic>();
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_FaSheHuoJian_1_0.GameLogic>();
         g._audio_source = Build.Audio(g.transform);
         g._ews = Build.Add<EmbeddedWebServer>(g.transform);
-        var frame = FramePrefab();
+        var frame = W1Frame();
         g._platform = Build.Image(canvas, "platform", -600, -100, 400, 200).transform;
         g._helicopter = Build.Image(Build.Node(canvas, "rocket", -600, 100, 300, 300), "helicopter", 0, 0, 300, 300).transform;
         Build.Add<Animator>(g._helicopter).enabled = false;
@@ -295,9 +295,9 @@ public static partial class Scenes
             Build.Text(Build.Image(o, "num", 0, 0, 160, 160).transform, "Text", "", 0, 0, 160, 160);
             return o.gameObject;
         });
-        g._options = Row(canvas, "options", -350);
+        g._options = W1Row(canvas, "options", -350);
         g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
-        g._particles = Particles(canvas, 4);
+        g._particles = W1Particles(canvas, 4);
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_kacha = Build.Clip("kacha", 0.3f);
         g._ae_fly = Build.Clip("fly", 2);
