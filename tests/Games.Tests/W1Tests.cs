@@ -1,0 +1,298 @@
+using System.Linq;
+using OTTUtils_1_0;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class W1Tests
+{
+    [Fact]
+    public void FenXiangWanJu_PicksTheMissingPart_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(29);
+            var g = Object.FindObjectOfType<OTT_FenXiangWanJu_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int missing = int.Parse(g._total.text) - g._left.Cast<Transform>().Count(b => b.localScale.x > 0.5f);
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name != "blocks" + missing));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                    Assert.True(options.All(o => o));
+                }
+                W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakes_TheFourthBringsHelp()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(31);
+            var g = Object.FindObjectOfType<OTT_JiNianPin_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var sum = g._wallet.Cast<Transform>().Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    for (int wrong = 1; wrong <= 4; wrong++)
+                    {
+                        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+                        Engine.Run(2.5f);
+                        Assert.Equal(wrong < 4 ? "wrong" : "error_31", AudioSource.Played.Last());
+                    }
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void HuanRanYiXinDeZhong_ReadsTheClock_AWrongTimeShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(30);
+            var g = Object.FindObjectOfType<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
+                int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
+                var time = $"{(h == 0 ? 12 : h):d2}:{m:d2}";
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != time));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == time));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void CeLiangZhongLiang_BalancesTheScale_AWrongPickTiltsItAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(26);
+            var g = Object.FindObjectOfType<OTT_CeLiangZhongLiang_1_0.GameLogic>();
+            System.Func<Transform, int> weight = items => items.childCount * int.Parse(items.GetChild(0).GetComponent<Image>().sprite.name.Substring(1));
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int left = weight(g._tray[0].GetChild(0).GetChild(0));
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => weight(o.GetChild(0)) != left));
+                    Engine.Run(1);
+                    Assert.NotEqual(0, g._lever.localEulerAngles.z);
+                    Engine.Run(2);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(0, W1.Stars);
+                }
+                W1.Click(options.First(o => weight(o.GetChild(0)) == left));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void ZhengLiCeLiangGongJu_PacksTheNamedKindOfTool_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(34);
+            var g = Object.FindObjectOfType<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var kind = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
+                var options = g._options.Cast<Transform>().ToList();
+                System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name.StartsWith(kind);
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => !right(o)));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void JuYuanTongXingZheng_PicksTheSpokenObject_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(32);
+            var g = Object.FindObjectOfType<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var obj = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
+                var options = g._options.Cast<Transform>().ToList();
+                System.Func<Transform, bool> right = o => o.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name == obj;
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => !right(o)));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void Menpai_FillsTheNeighbourNumbers_AWrongPairShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(33);
+            var g = Object.FindObjectOfType<OTT_Menpai_1_0.Menpai_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                int n = int.Parse(g._houses.GetChild(1).GetComponentInChildren<Text>().text);
+                System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+                if (q == 0)
+                {
+                    W1.Click(option(n - 1));
+                    W1.WaitForInput();
+                    W1.Click(g._options.Cast<Transform>().First(o => System.Math.Abs(int.Parse(o.GetComponentInChildren<Text>().text) - n) != 1));
+                    W1.WaitForInput();
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.Equal(0, W1.Stars);
+                }
+                W1.Click(option(n + 1));
+                W1.WaitForInput();
+                W1.Click(option(n - 1));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void DaWuTai_FillsTheMarkedEquation_AWrongTileShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(27);
+            var g = Object.FindObjectOfType<OTT_DaWuTai_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var blank = g._blanks.Cast<Transform>().Single(b => b.GetComponentInChildren<FrameFocus>().Show);
+                var ab = blank.GetComponentInChildren<Text>().text.Split(' ');
+                var options = g._options.Cast<Transform>().ToList();
+                System.Func<Transform, bool> right = o => o.GetComponentsInChildren<Text>().Select(t => t.text).Take(2).SequenceEqual(new[] { ab[0], ab[2] });
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => !right(o)));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(blank.GetComponentInChildren<FrameFocus>().Show);
+                }
+                W1.Click(options.First(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+
+    [Fact]
+    public void FaSheHuoJian_FillsBothBlanks_AWrongSumShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(28);
+            var g = Object.FindObjectOfType<OTT_FaSheHuoJian_1_0.GameLogic>();
+            System.Func<int[], int> missing = b => b[0] == 0 ? b[1] + b[2] : b[0] - b[1] - b[2];
+            System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+            for (int q = 0; q < 5; q++)
+            {
+                for (int tries = q == 0 ? 2 : 1; tries > 0; tries--)
+                {
+                    W1.WaitForInput();
+                    var blanks = g._blanks.Cast<Transform>().ToList();
+                    var b = blanks.Select(t => int.TryParse(t.GetComponentInChildren<Text>().text, out var v) ? v : 0).ToArray();
+                    int f = blanks.FindIndex(t => t.GetComponentInChildren<FrameFocus>().Show);
+                    var first = g._options.Cast<Transform>().Select(o => int.Parse(o.GetComponentInChildren<Text>().text))
+                        .First(v => { var c = (int[])b.Clone(); c[f] = v; return missing(c) >= 1 && missing(c) <= 10; });
+                    W1.Click(option(first));
+                    W1.WaitForInput();
+                    b[f] = first;
+                    int second = missing(b);
+                    if (tries == 2)
+                    {
+                        W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != second.ToString()));
+                        W1.WaitForInput();
+                        Assert.Equal("wrong", AudioSource.Played.Last());
+                        Assert.True(W1.Stars < 1);
+                    }
+                    else
+                        W1.Click(option(second));
+                }
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
+}
+
+static class W1
+{
+    public static RowMajorNavi Rmn => Object.FindObjectOfType<WisGlobal2_OTT>()._rmn;
+    public static int Stars => Navigator.Get<JinDuTiao_Controller>("ProgressBar").index;
+
+    public static void WaitForInput() => Assert.True(Stage.Until(() => Rmn.enabled));
+
+    /// Moves the cursor right until it is over the target, then clicks it.
+    public static void Click(Transform target)
+    {
+        var mih = (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
+        System.Func<bool> over = () => EventSystem.RaycastTop(mih.GetPos())?.transform.IsChildOf(target) == true;
+        for (int i = 0; i < 10 && !over(); i++)
+        {
+            Input.Press(KeyCode.RightArrow);
+            Engine.Run(0.1f);
+        }
+        Assert.True(over());
+        Input.Press(KeyCode.Return);
+        Engine.Run(0.1f);
+    }
+
+    public static void WaitForWin() => Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+}
