@@ -45,11 +45,18 @@ public static class Player
             else if (args[i] == "--new-version") { var notice = args[++i]; backend.Add(() => StandIn.Backend.NewVersionNotice = notice); }
             else scene = args[i];
         }
+        // A game opens from its tile, behind the home screen's login and purchase checks.
+        var contents = File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Common", "contents.json"));
+        if (JsonMapper_1_0.JsonMapper.ToObject<System.Collections.Generic.Dictionary<string, Navigator.GameInfo>>(contents).Values.Any(g => g.scene == scene))
+        {
+            Console.Error.WriteLine(scene + " is a game: games start from the home screen");
+            return 2;
+        }
         Setup(data, line => Console.WriteLine($"[{Time.time,8:F2}] {line}"));
         backend.ForEach(a => a());
         Console.WriteLine(c_help);
         Boot(scene);
-        Run(120, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "RootScene");
+        Run(120, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == (scene == "Logo" ? "RootScene" : scene));
         Run(1);
         PrintScreen();
         string line;

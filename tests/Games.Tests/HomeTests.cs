@@ -74,6 +74,55 @@ public class HomeTests
     }
 
     [Fact]
+    public void APlayableTile_ShowsLoading_DownloadsItsScene_LoadsItAndStartsTheGame()
+    {
+        using (var stage = new Stage())
+        {
+            var home = Home();
+            bool loading = false;
+            Input.Press(KeyCode.Return);
+            Assert.True(Stage.Until(() => (loading |= Stage.Popup("Loading").activeSelf) && Stage.Scene == "OTT_Bangmangzhaoshiwu_1_0"));
+            Assert.True(Stage.Until(() => !Stage.Popup("Loading").activeSelf));
+            Assert.Contains("/ott/v1/bundles/OTT4/v1.0.1/scene/OTT_Bangmangzhaoshiwu_1_0.scene", StandIn.Backend.Requests);
+            Assert.True(stage.Logged("Trace: 'game_start'"));
+            Assert.True(Stage.Until(() => Object.FindObjectOfType<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>()?.zhezhaoPanel.activeSelf == false));
+        }
+    }
+
+    [Fact]
+    public void TheEndOfAGame_WinsThenOffersReplay_LeftPlaysAgain_RightGoesHome_BackAsksToLeave()
+    {
+        using (var stage = new Stage())
+        {
+            Home();
+            Stage.Press(KeyCode.Return);
+            Assert.True(Stage.Until(() => Stage.Scene == "OTT_Bangmangzhaoshiwu_1_0" && !Stage.Popup("Loading").activeSelf));
+            Navigator.Next();
+            Engine.Run(0.1f);
+            Assert.True(Stage.Popup("Mask").activeSelf);
+            Assert.NotNull(GameObject.Find("GameWin(Clone)"));
+            var replay = Stage.Popup("GameReplayPanel").transform;
+            Assert.True(Stage.Until(() => replay.gameObject.activeSelf, 3));
+            Stage.Click(replay.Find("ButtonLeft"));
+            Assert.True(Stage.Until(() => stage.Lines.Count(l => l == "scene: OTT_Bangmangzhaoshiwu_1_0") == 2 && !Stage.Popup("Loading").activeSelf));
+
+            Navigator.Next();
+            Assert.True(Stage.Until(() => replay.gameObject.activeSelf, 3));
+            Stage.Click(replay.Find("ButtonRight"));
+            Assert.True(Stage.Until(() => Stage.Scene == "RootScene" && !Stage.Popup("Loading").activeSelf));
+
+            Stage.Press(KeyCode.Return);
+            Assert.True(Stage.Until(() => Stage.Scene == "OTT_Bangmangzhaoshiwu_1_0" && !Stage.Popup("Loading").activeSelf));
+            Engine.Run(1);
+            Stage.Press(KeyCode.Escape);
+            var leave = Stage.Popup("GamePanel").transform;
+            Assert.True(leave.gameObject.activeSelf);
+            Stage.Click(leave.Find("ButtonRight"));
+            Assert.True(Stage.Until(() => Stage.Scene == "RootScene" && !Stage.Popup("Loading").activeSelf));
+        }
+    }
+
+    [Fact]
     public void AGameWhoseDownloadFails_ShowsTheErrorThenGoesHome()
     {
         using (var stage = new Stage())
