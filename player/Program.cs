@@ -106,7 +106,8 @@ public static class Player
         Console.WriteLine($"[{Time.time,8:F2}] == screen: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
         foreach (var t in Shown())
             Console.WriteLine($"           text {PathOf(t.transform)}: {t.text.Replace("\n", " ")}");
-        Console.WriteLine($"           focus: {PathOf(Focus()?.transform)}");
+        var sprite = Focus()?.GetComponent<Image>()?.sprite;
+        Console.WriteLine($"           focus: {PathOf(Focus()?.transform)}" + (sprite != null ? $" (picture {sprite.name})" : ""));
     }
 
     /// The texts on screen: active, not empty, their middle inside the screen and their masks.
