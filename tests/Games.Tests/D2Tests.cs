@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class D2Tests
+{
+    [Fact]
+    public void Zizhilajixiang_OpensTheLidOfFiveMixedSums_FourWrongLidsBringTheHelp()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(62);
+            var c = Object.FindObjectOfType<OTT_Zizhilajixiang_1_0.ZZLJT_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, q);
+                var sum = Label(c.che_Image).TrimEnd('=', '?');
+                var answer = Eval(sum).ToString();
+                var right = c.shou_pos_list.First(b => Label(b) == answer);
+                if (q == 0)
+                {
+                    var wrong = c.shou_pos_list.First(b => b != right);
+                    for (int n = 1; n <= 4; n++)
+                    {
+                        Pick(wrong);
+                        Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                        Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
+                        Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
+                        Assert.Equal(n == 4, AudioSource.Played.Contains("error_62"));
+                    }
+                    Assert.Equal(sum + "=?", Label(c.che_Image));
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => Label(c.che_Image) == sum + "=" + answer));
+            }
+            Won();
+        }
+    }
+
+    static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
+
+    /// Left to right, as "3+5-2" reads.
+    static int Eval(string sum)
+    {
+        var n = sum.Split('+', '-').Select(int.Parse).ToArray();
+        var ops = sum.Where(ch => ch == '+' || ch == '-').ToArray();
+        int v = n[0];
+        for (int i = 0; i < ops.Length; i++) v += ops[i] == '+' ? n[i + 1] : -n[i + 1];
+        return v;
+    }
+
+    /// Waits for the question to take input, with q stars done.
+    static void Ready(GameObject mask, int q)
+    {
+        Assert.True(Stage.Until(() => !mask.activeSelf));
+        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
+        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
+    }
+
+    /// Moves the cursor right until it is on the target, then clicks it.
+    static void Pick(Transform target)
+    {
+        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
+    }
+
+    static void Key(KeyCode k)
+    {
+        Input.Press(k);
+        Engine.Run(0.1f);
+    }
+
+    static void Won()
+    {
+        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+        Assert.Empty(Engine.Errors);
+    }
+}
