@@ -15,7 +15,7 @@ public class D2Tests
             var c = Object.FindObjectOfType<OTT_Zizhilajixiang_1_0.ZZLJT_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
                 var sum = Label(c.che_Image).TrimEnd('=', '?');
                 var answer = Eval(sum).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == answer);
@@ -39,6 +39,32 @@ public class D2Tests
         }
     }
 
+    [Fact]
+    public void Shougemaizi_HarvestsThePlotOfFiveSums()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(64);
+            var c = Object.FindObjectOfType<YL_Shougemaizi_1_0.SGMZ_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
+                var number = Label(c.liandao_daan.transform);
+                var right = c.shou_pos_list.First(b => Eval(Label(b)).ToString() == number);
+                if (q == 0)
+                {
+                    Pick(c.shou_pos_list.First(b => b != right));
+                    Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                    Assert.Contains("bad", AudioSource.Played);
+                    Assert.Equal(number, Label(c.liandao_daan.transform));
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => right.parent.GetChild(2).gameObject.activeSelf));
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
 
     /// Left to right, as "3+5-2" reads.
@@ -52,9 +78,9 @@ public class D2Tests
     }
 
     /// Waits for the question to take input, with q stars done.
-    static void Ready(GameObject mask, int q)
+    static void Ready(GameObject mask, Behaviour navi, int q)
     {
-        Assert.True(Stage.Until(() => !mask.activeSelf));
+        Assert.True(Stage.Until(() => !mask.activeSelf && navi.enabled));
         var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
         Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
     }
