@@ -12,6 +12,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Zizhilajixiang_1_0", ZZLJT);
         Engine.RegisterScene("YL_Shougemaizi_1_0", SGMZ);
+        Engine.RegisterScene("YL_Xiaochouxiazi_1_0", XCXZ);
     }
 
     static List<Sprite> D2Sprites(string name, int n) => Enumerable.Range(1, n).Select(i => new Sprite(name + i)).ToList();
@@ -52,6 +53,35 @@ public static partial class Scenes
             Build.Text(sign.transform, "Text");
             c.shou_pos_list.Add(sign.transform);
             Build.Image(c.texiao.transform, "texiao" + i, 0, 0, 500, 250, false);
+        }
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void XCXZ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<YL_Xiaochouxiazi_1_0.XCXZ_Controller>(canvas);
+        c.tuxing_name_list = new List<string> { "yuanxing", "fangxing", "sanjiaoxing", "changfangxing", "tuoyuanxing", "lingxing" };
+        c._sprite_tigan_list = c.tuxing_name_list.Select(n => new Sprite(n)).ToList();
+        c._clip_tigan_list = D1Clips(c.tuxing_name_list);
+        Transform Group(string name) => Build.Node(canvas, name, 0, -100, 1600, 300);
+        c.xiangzi_Group = Group("xiangzi_Group");
+        c.xiaochou_Group = Group("xiaochou_Group");
+        c.texiao_lizi = Group("texiao_lizi");
+        c.texiao_lihua = Group("texiao_lihua");
+        c.tuxing_Group = Group("tuxing_Group");
+        for (int i = 0; i < 4; i++)
+        {
+            float x = (i - 1.5f) * 400;
+            Build.Add<Animator>(Build.Image(c.xiangzi_Group, "xiangzi" + i, x, 0, 300, 300).transform);
+            var clowns = Build.Node(c.xiaochou_Group, "xiaochou" + i, x, 150, 300, 300);
+            for (int j = 0; j < 4; j++) Build.Add<Animator>(Build.Image(clowns, "xiaochou" + j, 0, 0, 200, 300, false).transform);
+            Build.Image(c.texiao_lizi, "lizi" + i, x, 0, 300, 300, false);
+            Build.Image(c.texiao_lihua, "lihua" + i, x, 150, 400, 400, false);
+            var b = Build.Button(c.tuxing_Group, i.ToString(), x, 0, 200, 200);
+            b.onClick.AddPersistentListener(c, "BtnClick", b.gameObject);
+            Build.Add<Animator>(Build.Image(b.transform, "tuxing", 0, 0, 160, 160).transform);
+            c.shou_pos_list.Add(b.transform);
         }
         c.zhezhaoPanel = D1Mask(canvas);
     }

@@ -65,6 +65,37 @@ public class D2Tests
         }
     }
 
+    [Fact]
+    public void Xiaochouxiazi_OpensTheBoxOfFiveSpokenShapes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(65);
+            var c = Object.FindObjectOfType<YL_Xiaochouxiazi_1_0.XCXZ_Controller>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
+                var said = AudioSource.Played.Last(c.tuxing_name_list.Contains);
+                string Shape(Transform b) => b.GetChild(0).GetComponent<Image>().sprite.name;
+                var right = c.shou_pos_list.First(b => Shape(b) == said);
+                var box = c.xiangzi_Group.GetChild(c.shou_pos_list.IndexOf(right)).GetComponent<Animator>();
+                if (q == 0)
+                {
+                    var wrong = c.shou_pos_list.First(b => b != right);
+                    Pick(wrong);
+                    Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                    Assert.Equal("doudong", wrong.GetChild(0).GetComponent<Animator>().LastTrigger);
+                    Assert.Contains("bad", AudioSource.Played);
+                    Assert.Equal(said, Shape(right));
+                    Assert.False(box.GetBool("kai"));
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => box.GetBool("kai")));
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
 
     /// Left to right, as "3+5-2" reads.
