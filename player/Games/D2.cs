@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Zizhilajixiang_1_0", ZZLJT);
         Engine.RegisterScene("YL_Shougemaizi_1_0", SGMZ);
         Engine.RegisterScene("YL_Xiaochouxiazi_1_0", XCXZ);
+        Engine.RegisterScene("CSTX", CSTX);
     }
 
     static List<Sprite> D2Sprites(string name, int n) => Enumerable.Range(1, n).Select(i => new Sprite(name + i)).ToList();
@@ -83,6 +84,40 @@ public static partial class Scenes
             Build.Add<Animator>(Build.Image(b.transform, "tuxing", 0, 0, 160, 160).transform);
             c.shou_pos_list.Add(b.transform);
         }
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    /// CSTX's four direction buttons (1 up, 2 down, 3 left, 4 right) and five routes of steps.
+    static readonly string[] CSTXDirs = { "shang", "xia", "zuo", "you" };
+    static readonly string[] CSTXRoutes = { "4414", "142", "33124", "41", "234" };
+
+    static void CSTX()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<CSTX_Controller>(canvas);
+        var map = Build.Image(canvas, "ditu", 0, 150, 1600, 700).transform;
+        var steps = new Vector2[] { new Vector2(0, 150), new Vector2(0, -150), new Vector2(-150, 0), new Vector2(150, 0) };
+        for (int r = 0; r < 5; r++)
+        {
+            var answers = CSTXRoutes[r].Select(ch => ch - '0').ToList();
+            var at = new Vector2(0, 0);
+            var points = new List<Transform> { Build.Node(map, "luxian" + r + "_0") };
+            foreach (var a in answers) points.Add(Build.Node(map, "luxian" + r + "_" + points.Count, (at += steps[a - 1]).x, at.y));
+            typeof(CSTX_Controller).GetField("luxian_list" + (r + 1)).SetValue(c, points);
+            typeof(CSTX_Controller).GetField("index_list" + (r + 1)).SetValue(c, answers);
+            typeof(CSTX_Controller).GetField("tigan_clip_list" + (r + 1)).SetValue(c, D1Clips(answers.Select(a => CSTXDirs[a - 1])));
+        }
+        c.qiche = Build.Image(map, "qiche", 0, 0, 120, 80).transform;
+        Build.Add<Animator>(c.qiche);
+        c.anniu_Group = Build.Node(canvas, "anniu_Group", 0, -380, 1200, 200);
+        for (int i = 0; i < 4; i++)
+        {
+            var b = Build.Button(c.anniu_Group, "anniu" + (i + 1), (i - 1.5f) * 300, 0, 200, 160);
+            b.onClick.AddPersistentListener(c, "BtnClick", i + 1);
+            Build.Image(Build.Image(b.transform, CSTXDirs[i], 0, 0, 160, 120).transform, "xuanzhong", 0, 0, 200, 160, false);
+            c.shou_pos_list.Add(b.transform);
+        }
+        c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
         c.zhezhaoPanel = D1Mask(canvas);
     }
 }

@@ -96,6 +96,39 @@ public class D2Tests
         }
     }
 
+    [Fact]
+    public void CSTX_DrivesFiveRoutesByTheSpokenDirections()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(66);
+            var c = Object.FindObjectOfType<CSTX_Controller>();
+            string Dir(Transform b) => b.GetChild(0).GetComponent<Image>().sprite.name;
+            for (int r = 0; r < 5; r++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi, r);
+                for (int n = c.index_list_Now.Count, s = 0; s < n; s++)
+                {
+                    Ready(c.zhezhaoPanel, c.rowMajorNavi, r);
+                    var said = AudioSource.Played.Last(p => c.shou_pos_list.Any(b => Dir(b) == p));
+                    var right = c.shou_pos_list.First(b => Dir(b) == said);
+                    var next = c.luxian_list_Now[s + 1];
+                    if (r == 0 && s == 0)
+                    {
+                        Pick(c.shou_pos_list.First(b => b != right));
+                        Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                        Assert.Equal("doudong", c.qiche.GetComponent<Animator>().LastTrigger);
+                        Assert.Contains("bad", AudioSource.Played);
+                        Assert.Equal(c.luxian_list_Now[0].position, c.qiche.position);
+                    }
+                    Pick(right);
+                    Assert.True(Stage.Until(() => Vector3.Distance(c.qiche.position, next.position) < 1));
+                }
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
 
     /// Left to right, as "3+5-2" reads.
