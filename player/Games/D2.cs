@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Shougemaizi_1_0", SGMZ);
         Engine.RegisterScene("YL_Xiaochouxiazi_1_0", XCXZ);
         Engine.RegisterScene("CSTX", CSTX);
+        Engine.RegisterScene("TorvoTo", BJLFMJ);
     }
 
     static List<Sprite> D2Sprites(string name, int n) => Enumerable.Range(1, n).Select(i => new Sprite(name + i)).ToList();
@@ -118,6 +119,28 @@ public static partial class Scenes
             c.shou_pos_list.Add(b.transform);
         }
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
+        c.zhezhaoPanel = D1Mask(canvas);
+    }
+
+    static void BJLFMJ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var c = D1Controller<TorvoTo.BJLFMJ_Controller>(canvas);
+        c.sprite_list = D2Sprites("qiu", 5);
+        c.sprite_buy_list = D2Sprites("dongwu", 5);
+        c._clip_toptolow = D1Clips(Enumerable.Range(1, 5).Select(n => "toptolow_" + n));
+        c._clip_lowtotop = D1Clips(Enumerable.Range(1, 5).Select(n => "lowtotop_" + (6 - n)));
+        c.bingjilin_panel = Build.Node(canvas, "bingjilin_panel", -300, 0, 400, 900);
+        var stack = Build.Node(c.bingjilin_panel, "qiu", 0, 0, 400, 900);
+        for (int i = 0; i < 5; i++)
+        {
+            var b = Build.Button(stack, "qiu" + i, 0, 300 - 150 * i, 300, 140);
+            b.onClick.AddPersistentListener(c, "BiJiLinBtnClick", i);
+            Build.Image(Build.Node(Build.Node(b.transform, "mask", 0, 0, 300, 140), "tu", 0, 0, 300, 140), "Image", 0, 0, 300, 140).raycastTarget = false;
+            c.shou_pos_list.Add(b.transform);
+        }
+        c.bingjilin = Build.Image(canvas, "bingjilin", 400, 0, 400, 400, false).gameObject;
+        c.xiaoqu_bance_Anim = Build.Add<Animator>(Build.Image(canvas, "xiaoqu", 400, -300, 300, 300).transform);
         c.zhezhaoPanel = D1Mask(canvas);
     }
 }

@@ -516,18 +516,26 @@ namespace TorvoTo
             //萌新模式下触发复听按钮
             switch(nandu)
             {
-                // nandu 1 and 2 continue only up to 3 questions. Only nandu 3 goes to 5 and then
-                // raises the answer dialog.
+                // nandu 1 and 2 ask 3 questions and nandu 3 asks 5; after the last one the answer
+                // dialog is raised.
                 case 1:
                     if (ti_index < 3)
                     {
                         StartCoroutine(DelayAudioNum());
+                    }
+                    else
+                    {
+                        Navigator.Do("answer", new Action(() => StartCoroutine(DelayNext())));
                     }
                     break;
                 case 2:
                     if (ti_index < 3)
                     {
                         StartCoroutine(DelayAudioNum());
+                    }
+                    else
+                    {
+                        Navigator.Do("answer", new Action(() => StartCoroutine(DelayNext())));
                     }
                     break;
                 case 3:

@@ -129,6 +129,34 @@ public class D2Tests
         }
     }
 
+    [Fact]
+    public void TorvoTo_PicksTheScoopCountedFromTheBottomThrice()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(63);
+            var c = Object.FindObjectOfType<TorvoTo.BJLFMJ_Controller>();
+            var bottom_up = c.shou_pos_list.OrderBy(b => b.position.y).ToList();
+            for (int q = 0; q < 3; q++)
+            {
+                Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
+                var said = AudioSource.Played.Last(p => p.StartsWith("lowtotop_"));
+                var right = bottom_up[int.Parse(said.Substring(9)) - 1];
+                if (q == 0)
+                {
+                    Pick(c.shou_pos_list.First(b => b != right));
+                    Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+                    Assert.Equal("false", c.xiaoqu_bance_Anim.LastTrigger);
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                }
+                Pick(right);
+                Assert.True(Stage.Until(() => c.bingjilin.activeSelf));
+                Assert.Equal("true", c.xiaoqu_bance_Anim.LastTrigger);
+            }
+            Won();
+        }
+    }
+
     static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
 
     /// Left to right, as "3+5-2" reads.
