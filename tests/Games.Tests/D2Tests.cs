@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -181,6 +180,7 @@ public class D2Tests
     static void Pick(Transform target)
     {
         for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        Assert.True(Player.Focus()?.transform.IsChildOf(target) == true, "the cursor can't reach " + target.name);
         Key(KeyCode.Return);
     }
 
