@@ -1,0 +1,40 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PTests
+{
+    [Fact]
+    public void Zhuawawa_PaysTheCoinOfTheHeardFinalThenClawsItsToy_TenTimes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(69);
+            var c = Object.FindObjectOfType<PY_Zhuawawa_1_0.ZWW_Controller>();
+            for (int round = 0; round < 10; round++)
+            {
+                Assert.True(Stage.Until(() => c.rowMajorNavi.enabled && c.rowMajorNavi._targets[0].IsChildOf(c.jinbi_group)));
+                var heard = PinyinDB_1_0.PinyinDB.PinyinToUnicode(AudioSource.Played.Last());
+                var coins = c.rowMajorNavi._targets.Take(4).ToList();
+                var coin = coins.Single(t => heard.EndsWith(Label(t)));
+                if (round == 0)
+                {
+                    Stage.Click(coins.First(t => t != coin));
+                    Assert.True(Stage.Until(() => c.rowMajorNavi.enabled));
+                    Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
+                    Assert.Equal(coins, c.rowMajorNavi._targets.Take(4));
+                }
+                var final = Label(coin);
+                Stage.Click(coin);
+                Assert.True(Stage.Until(() => c.rowMajorNavi.enabled && c.rowMajorNavi._targets[0].IsChildOf(c.wawa_group)));
+                Stage.Click(c.rowMajorNavi._targets.Take(4).Single(t => heard == string.Concat(t.GetChild(0).GetComponentsInChildren<Text>().Select(x => x.text)).Replace("_", final)));
+                Assert.True(Stage.Until(() => AudioSource.Played.Last() == "nizhenbang"));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    static string Label(Transform t) => t.GetComponentInChildren<Text>().text;
+}
