@@ -11,6 +11,7 @@ public static partial class Scenes
     static partial void RegisterP()
     {
         Engine.RegisterScene("PY_Zhuawawa_1_0", Zhuawawa);
+        Engine.RegisterScene("OTT_PICKPINENUTS_1_0", PickPineNuts);
     }
 
     /// Every AudioClip field of c whose name starts with prefix: a clip of that length named after the rest.
@@ -66,5 +67,29 @@ public static partial class Scenes
         c.wawa_luoxia = Build.Image(canvas, "wawa_luoxia", 0, 380, 200, 200, false).transform;
         c.zhezhaoPanel = Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
         c.rowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "rmn"));
+    }
+
+    static void PickPineNuts()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_PICKPINENUTS_1_0.JSZ_GameLogic>(Build.Node(canvas, "JSZ_GameLogic"));
+        g.audioSource = Build.Audio(g.transform);
+        PClips(g, "clip_");
+        g.doublePlayer = Build.Add<OTT_PICKPINENUTS_1_0.JSZ_DoublePlayers>(Build.Node(canvas, "DoublePlayers"));
+        g.doublePlayer.rowMajorNavi = Build.Add<RowMajorNavi>(g.doublePlayer.transform);
+        g.item = Build.Prefab(() =>
+        {
+            var nut = Build.Button(null, "nut").gameObject;
+            Build.Add<Animator>(nut.transform);
+            Build.Add<OTT_PICKPINENUTS_1_0.JSZ_Attribute>(nut.transform);
+            Build.Text(nut.transform, "Text", "", 0, 0, 120);
+            return nut;
+        }).transform;
+        g.itemParents = Enumerable.Range(0, 7).Select(i => Build.Node(canvas, "item" + i, i < 4 ? (i - 1.5f) * 400 : (i - 5) * 400, i < 4 ? 100 : -250)).ToArray();
+        g.xq = Build.Add<Animator>(new GameObject("xq").transform).transform;
+        var body = new GameObject("body").transform;
+        body.SetParent(g.xq, false);
+        for (int i = 0; i < 9; i++)
+            new GameObject("part" + i).transform.SetParent(body, false);
     }
 }

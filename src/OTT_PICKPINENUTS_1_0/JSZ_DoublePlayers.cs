@@ -42,7 +42,7 @@ namespace OTT_PICKPINENUTS_1_0
             {
                 rowMajorNavi._targets.Add(btns[k].transform);
             }
-            rowMajorNavi.SuperAutoNavi(col: 100f);
+            rowMajorNavi.SuperAutoNavi(100f);
             // The cursor starts on the first button passed in, or on replay if the list was empty.
             rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
         }

@@ -223,10 +223,10 @@ public class JSZ_GameLogic : MonoBehaviour
         /// </summary>
         private void OnPlayGame()
         {
-            // Only PlayType.One starts a prompt. Any other value leaves the round idle.
+            // Only PlayType.Own starts a prompt. Any other value leaves the round idle.
             switch (playType)
             {               
-                case PlayType.One:
+                case PlayType.Own:
                     var sequence = DOTween.Sequence();
                     sequence.AppendCallback(() =>
                     {
@@ -451,7 +451,7 @@ public class JSZ_GameLogic : MonoBehaviour
             doublePlayer.SetTargetGroup(buttons, 2);
             // This runs after SetTargetGroup's own SuperAutoNavi call with col 100, so col 10 is
             // the value last applied.
-            doublePlayer.rowMajorNavi.SuperAutoNavi(col: 10f);
+            doublePlayer.rowMajorNavi.SuperAutoNavi(10f);
         }
 
         private void ChangePlayType(PlayType pt)

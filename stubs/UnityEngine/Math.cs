@@ -137,6 +137,8 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
         public override string ToString() => eulerAngles.ToString();
+        /// The obsolete Euler taking radians.
+        public static Quaternion EulerAngles(Vector3 e) => Euler(e * Mathf.Rad2Deg);
     }
 
     public struct Color

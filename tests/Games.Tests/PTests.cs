@@ -36,5 +36,35 @@ public class PTests
         }
     }
 
+    [Fact]
+    public void PickPineNuts_PicksTheNutOfTheHeardLetter_ThreeRoundsOfSeven()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(67);
+            var g = Object.FindObjectOfType<OTT_PICKPINENUTS_1_0.JSZ_GameLogic>();
+            var navi = g.doublePlayer.rowMajorNavi;
+            for (int pick = 0; pick < 21; pick++)
+            {
+                Assert.True(Stage.Until(() => navi.enabled));
+                var heard = AudioSource.Played.Last();
+                var nuts = navi._targets.Where(t => t.GetComponent<Button>().enabled && t.GetComponentInChildren<Text>()).ToList();
+                Assert.Equal(7 - pick % 7, nuts.Count);
+                var nut = nuts.Single(t => "PY_" + Label(t) == heard);
+                if (pick == 0)
+                {
+                    Stage.Click(nuts.First(t => t != nut));
+                    Assert.Contains("Wrong", AudioSource.Played);
+                    Assert.True(Stage.Until(() => navi.enabled));
+                    Assert.Equal(heard, AudioSource.Played.Last());
+                }
+                Stage.Click(nut);
+                Assert.True(Stage.Until(() => !nut));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static string Label(Transform t) => t.GetComponentInChildren<Text>().text;
 }
