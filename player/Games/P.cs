@@ -12,6 +12,8 @@ public static partial class Scenes
     {
         Engine.RegisterScene("PY_Zhuawawa_1_0", Zhuawawa);
         Engine.RegisterScene("OTT_PICKPINENUTS_1_0", PickPineNuts);
+        Engine.RegisterScene("OTT_GameSelect_1_0", GameSelect);
+        Engine.RegisterResource("PinyinCamera/PY03/Prefabs/OYCAMERA_M3.prefab", PinyinCamera);
     }
 
     /// Every AudioClip field of c whose name starts with prefix: a clip of that length named after the rest.
@@ -91,5 +93,53 @@ public static partial class Scenes
         body.SetParent(g.xq, false);
         for (int i = 0; i < 9; i++)
             new GameObject("part" + i).transform.SetParent(body, false);
+    }
+
+    static void GameSelect()
+    {
+        var s = Build.Add<OTT_GameSelect_1_0.OYCAMERA_GameSelect>(new GameObject("GameSelect").transform);
+        (s.m_ParfabPath, s.m_ParfabNameTip, s.m_CSHName) = ("Prefabs/", "OYCAMERA_", "M3");
+    }
+
+    /// The pinyin camera game that GameSelect loads for lesson M3: a syllable with a blank, three
+    /// answer buttons calling DoButton(i), the camera's feedback (Fankui1) and a progress slider.
+    static GameObject PinyinCamera()
+    {
+        var canvas = Build.Canvas("OYCAMERA_M3", 0);
+        var g = Build.Add<OTTpinyin_PinyinCamera_1_0.OYCAMERA_GameLogic>(Build.Node(canvas, "GameLogic"));
+        Build.Audio(g.transform);
+        PClips(g, "m_Au_");
+        g.m_Text = Build.Text(canvas, "Text", "", 0, 200);
+        g.m_HzText = Build.Text(canvas, "HzText", "", 0, 300);
+        g.m_JinduSlider = Build.Add<Slider>(Build.Node(canvas, "JinduSlider", 0, 480, 800, 40));
+        g.ButtonsObjs = new GameObject[3];
+        g.m_ButtonTexts = new Text[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Build.Button(canvas, "Button" + i, (i - 1) * 400, -300);
+            b.onClick.AddPersistentListener(g, "DoButton", i);
+            g.ButtonsObjs[i] = b.gameObject;
+            g.m_ButtonTexts[i] = Build.Text(b.transform, "Text", "", 0, 0, 200);
+        }
+        g.m_RowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "rmn"));
+        g.m_Tar1Names = new[] { "b", "m", "t", "p", "d" };
+        g.m_Tar2Names = new[] { "a", "i", "u", "o", "e" };
+        var words = new[] { ("八", "b,a", "ba"), ("马", "m,a", "ma"), ("爱", "a ,i", "ai"), ("兔", "t,u", "tu") };
+        g.m_TargetKU = words.Select((w, i) => new OTTpinyin_PinyinCamera_1_0.OYCAMERA_GameLogic.Targets { m_ID = i, m_TargetName = w.Item1, m_PinyinName = w.Item2, m_PinyinAudio = Build.Clip(w.Item3, 1) }).ToArray();
+        var camera = new GameObject("Fankui");
+        camera.transform.SetParent(canvas, false);
+        var f = Build.Add<OTTpinyin_PinyinCamera_1_0.OYCAMERA_Fankui1>(camera.transform);
+        Build.Audio(camera.transform);
+        g.m_FankuiOBJ = camera;
+        GameObject Part(string name, bool active) { var o = new GameObject(name); o.transform.SetParent(camera.transform, false); o.SetActive(active); return o; }
+        f.ZaopianAnima = Part("ZaopianAnima", false);
+        Build.Add<SpriteRenderer>(f.ZaopianAnima.transform);
+        f.ZaopianObj = Part("ZaopianObj", false);
+        f.m_SPRender = Build.Add<SpriteRenderer>(f.ZaopianObj.transform);
+        f.m_CameraTouch = Part("CameraTouch", true);
+        f.m_ZaopianSprite = words.Select(w => new Sprite("zaopian_" + w.Item3)).ToArray();
+        f.m_KuaimenClip = Build.Clip("kuaimen", 0.5f);
+        f.m_PinyinClips = words.Select(w => Build.Clip(w.Item3, 1)).ToArray();
+        return canvas.gameObject;
     }
 }

@@ -242,6 +242,7 @@ namespace OTTpinyin_PinyinCamera_1_0
             {
                 //[ai]
                 NowTR = 1;
+                m_TrueAns = _Now.m_TargetIndexs[1];
                 //不会走下面
             }
             // NowTR 0 blanks the initial and the correct button shows s1[0]; NowTR 1 blanks the

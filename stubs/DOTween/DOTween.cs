@@ -511,5 +511,9 @@ namespace DG.Tweening
             DOTween.Float(g, () => g.alpha, a => g.alpha = a, endValue, duration);
         public static Tweener DOFade(this AudioSource s, float endValue, float duration) =>
             DOTween.Float(s, () => s.volume, v => s.volume = v, endValue, duration);
+        public static Tweener DOColor(this SpriteRenderer r, Color endValue, float duration) =>
+            DOTween.Col(r, () => r.color, c => r.color = c, endValue, duration);
+        public static Tweener DOValue(this Slider s, float endValue, float duration, bool snapping = false) =>
+            DOTween.Float(s, () => s.value, v => s.value = Snap(v, snapping), endValue, duration);
     }
 }

@@ -67,6 +67,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerEnter(PointerEventData e) { }
         public virtual void OnPointerExit(PointerEventData e) { }
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public ColorBlock colors;
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler

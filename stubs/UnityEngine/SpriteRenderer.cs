@@ -6,5 +6,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Sprite sprite;
+        public Color color = Color.white;
+        public int sortingOrder;
     }
 }

@@ -66,5 +66,33 @@ public class PTests
         }
     }
 
+    [Fact]
+    public void PinyinCamera_FillsTheBlankOfTheHeardSyllable_ThreePhotos()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(70);
+            var g = Object.FindObjectOfType<OTTpinyin_PinyinCamera_1_0.OYCAMERA_GameLogic>();
+            for (int round = 0; round < 3; round++)
+            {
+                Assert.True(Stage.Until(() => g.CanTouch && g.m_Text.text.Contains("_")));
+                var (shown, heard) = (g.m_Text.text, AudioSource.Played.Last());
+                var right = g.ButtonsObjs.Single(b => shown.Replace("_", Label(b.transform)) == heard).transform;
+                if (round == 0)
+                {
+                    Stage.Click(g.ButtonsObjs.First(b => b.transform != right).transform);
+                    Assert.Contains("Bad", AudioSource.Played);
+                    Assert.True(Stage.Until(() => g.CanTouch));
+                    Assert.Equal(shown, g.m_Text.text);
+                }
+                Stage.Click(right);
+                Assert.Equal("Good", AudioSource.Played.Last());
+                Assert.True(Stage.Until(() => g.m_JinduSlider.value == (round + 1) * 0.1f));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static string Label(Transform t) => t.GetComponentInChildren<Text>().text;
 }
