@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("PY_Zhuawawa_1_0", Zhuawawa);
         Engine.RegisterScene("OTT_PICKPINENUTS_1_0", PickPineNuts);
         Engine.RegisterScene("OTT_GameSelect_1_0", GameSelect);
+        Engine.RegisterScene("OTTpinyin_Wajinkuang_1_0", Wajinkuang);
         Engine.RegisterResource("PinyinCamera/PY03/Prefabs/OYCAMERA_M3.prefab", PinyinCamera);
     }
 
@@ -141,5 +142,49 @@ public static partial class Scenes
         f.m_KuaimenClip = Build.Clip("kuaimen", 0.5f);
         f.m_PinyinClips = words.Select(w => Build.Clip(w.Item3, 1)).ToArray();
         return canvas.gameObject;
+    }
+
+    /// The gold miner, in world units: the claw swings below its pivot and fires down to the
+    /// nuggets laid out at 5.5 units around it.
+    static void Wajinkuang()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTTpinyin_Wajinkuang_1_0.WJK_GameLogic>(new GameObject("GameLogic").transform);
+        Build.Audio(g.transform);
+        PClips(g, "m_Au_");
+        g.m_NPCAudio = Build.Audio(new GameObject("NPC").transform);
+        g.m_AnimaNPC = Build.Add<Animator>(g.m_NPCAudio.transform);
+        g.m_TarText = Build.Text(canvas, "TarText", "", 0, 450);
+        g.m_ZSTips = Enumerable.Range(0, 6).Select(i => Build.Image(canvas, "tip" + i, -800 + 80 * i, 450, 60, 60, false).gameObject).ToArray();
+        g.m_RowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "rmn"));
+        g.m_ZhuaGouLizi = new GameObject("ZhuaGouLizi");
+        g.m_ZhuaGouLiziKaca = new GameObject("ZhuaGouLiziKaca");
+        g.m_ZhuaGouLizi.SetActive(false);
+        g.m_ZhuaGouLiziKaca.SetActive(false);
+        g.m_LineRen = Build.Add<LineRenderer>(new GameObject("Line").transform);
+        (g.m_RotSP, g.m_MoveSP) = (40, 5);
+        g.m_RotPos = Build.Node(null, "RotPos", 0, 3, 0.4f, 0.4f);
+        g.m_AnimaZhua = Build.Add<Animator>(g.m_RotPos);
+        g.m_ZhuagouTar = Build.Node(g.m_RotPos, "Zhuagou", 0, 0, 0.4f, 0.4f);
+        Build.Add<PolygonCollider2D>(g.m_ZhuagouTar);
+        g.m_Zhuagou = Build.Add<OTTpinyin_Wajinkuang_1_0.MJK_Zhuagou>(g.m_ZhuagouTar);
+        g.GoldPoss = new[] { new[] { -50, -25, 0, 25, 50 }, new[] { -60, -35, -10, 15, 40 } }.Select((angles, n) =>
+        {
+            var layout = new GameObject("GoldPos" + n).transform;
+            foreach (var a in angles)
+                Build.Node(layout, "pos" + a, 5.5f * Mathf.Sin(a * Mathf.Deg2Rad), 3 - 5.5f * Mathf.Cos(a * Mathf.Deg2Rad));
+            return layout;
+        }).ToArray();
+        g.m_GoldPar = new GameObject("GoldPar").transform;
+        g.m_GoldObj = Build.Prefab(() =>
+        {
+            var gold = Build.Node(null, "Gold", 0, 0, 1, 1);
+            Build.Add<PolygonCollider2D>(gold);
+            var looks = Build.Node(gold, "looks");
+            for (int i = 0; i < 5; i++)
+                Build.Node(looks, "look" + i, active: false);
+            Build.Add<OTTpinyin_Wajinkuang_1_0.MJK_Gold>(gold).m_ShowText = Build.Text(gold, "Text", "", 0, 0, 1, 1);
+            return gold.gameObject;
+        });
     }
 }

@@ -1,9 +1,10 @@
 // Stands in for UnityEngine.Collider, the base of the 3D physics shapes, which can be switched off.
-// No physics runs here, so no trigger or collision message is ever sent.
+// Its contacts are the trigger check of Triggers.cs; no collision message is ever sent.
 namespace UnityEngine
 {
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        static Collider() => Triggers.Start();
     }
 }

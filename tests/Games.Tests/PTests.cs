@@ -94,5 +94,43 @@ public class PTests
         }
     }
 
+    [Fact]
+    public void Wajinkuang_FiresTheClawAtTheNuggetThatEndsTheHeardSyllable_SixTimes()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(71);
+            var g = Object.FindObjectOfType<OTTpinyin_Wajinkuang_1_0.WJK_GameLogic>();
+            int Tips() => g.m_ZSTips.Count(t => t.activeSelf);
+            for (int round = 0; round < 6; round++)
+            {
+                Assert.True(Stage.Until(() => !g.IsZhua && Tips() == round && g.m_GoldPar.childCount == 5 && g.m_GoldPar.Cast<Transform>().All(t => t.localScale.x > 0.999f)));
+                var (shown, heard) = (g.m_TarText.text, PinyinDB_1_0.PinyinDB.PinyinToUnicode(AudioSource.Played.Last()));
+                var golds = g.m_GoldPar.GetComponentsInChildren<OTTpinyin_Wajinkuang_1_0.MJK_Gold>();
+                var right = golds.Single(x => shown + x.m_ShowText.text == heard).transform;
+                if (round == 0)
+                {
+                    Fire(g, golds.First(x => x.transform != right).transform);
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "BadNPC"));
+                    Assert.True(Stage.Until(() => !g.IsZhua));
+                    Assert.Equal(0, Tips());
+                    Assert.Equal(shown, g.m_TarText.text);
+                }
+                Fire(g, right);
+                Assert.True(Stage.Until(() => right.parent == g.m_ZhuagouTar));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    /// OK once the swinging claw points at the nugget.
+    static void Fire(OTTpinyin_Wajinkuang_1_0.WJK_GameLogic g, Transform gold)
+    {
+        Assert.True(Stage.Until(() => Vector3.Dot(g.m_RotPos.rotation * Vector3.down, (gold.position - g.m_RotPos.position).normalized) > 0.9994f));
+        Input.Press(KeyCode.Return);
+        Assert.True(Stage.Until(() => g.IsZhua));
+    }
+
     static string Label(Transform t) => t.GetComponentInChildren<Text>().text;
 }
