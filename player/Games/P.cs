@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_PICKPINENUTS_1_0", PickPineNuts);
         Engine.RegisterScene("OTT_GameSelect_1_0", GameSelect);
         Engine.RegisterScene("OTTpinyin_Wajinkuang_1_0", Wajinkuang);
+        Engine.RegisterScene("OTT_PQ_1_0", PQ);
         Engine.RegisterResource("PinyinCamera/PY03/Prefabs/OYCAMERA_M3.prefab", PinyinCamera);
     }
 
@@ -186,5 +187,54 @@ public static partial class Scenes
             Build.Add<OTTpinyin_Wajinkuang_1_0.MJK_Gold>(gold).m_ShowText = Build.Text(gold, "Text", "", 0, 0, 1, 1);
             return gold.gameObject;
         });
+    }
+
+    /// The runner: two 1920-wide grounds scroll left under Xiaoqu, each with its obstacles (obs),
+    /// two decor layers and its two answer slots (up, down); the finish gate comes on ground 0.
+    static void PQ()
+    {
+        var canvas = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_PQ_1_0.PQ_GameLogic>(Build.Node(canvas, "PQ_GameLogic"));
+        g.audioSource = Build.Audio(g.transform);
+        PClips(g, "clip_", 0.5f);
+        var bg = Build.Add<OTT_PQ_1_0.PQ_MoveBG1>(Build.Image(canvas, "bg", 0, 0, 3840, 1080).transform);
+        bg.speed_Move = 100;
+        g.moveBG1 = new[] { bg };
+        g.tran_Grounds = new Transform[2];
+        var arrows = new List<Button>();
+        for (int n = 0; n < 2; n++)
+        {
+            var ground = Build.Node(canvas, "ground" + n, 1920 * n, 0, 1920, 1080);
+            var move = Build.Add<OTT_PQ_1_0.PQ_MoveBG>(ground);
+            move.speed_Move = 400;
+            var obs = Build.Node(ground, "obs");
+            foreach (var name in new[] { "river", "house", "stone" })
+            {
+                var o = Build.Image(obs, name, 700, -200, 150, 150, false).transform;
+                if (name == "river") Build.Add<CapsuleCollider>(o); else Build.Add<BoxCollider>(o);
+            }
+            Build.Node(ground, "road");
+            Build.Node(ground, "decor");
+            var slots = Build.Node(ground, "btns");
+            for (int i = 0; i < 2; i++)
+            {
+                var slot = Build.Button(slots, i == 0 ? "up" : "down", 700, 250 - 200 * i, 150, 150);
+                Build.Image(slot.transform, "light", 0, 0, 150, 150, false);
+                Build.Text(Build.Node(slot.transform, "letter"), "Text", "", 0, 0, 150);
+                arrows.Add(slot);
+            }
+            if (n == 0) g.end = Build.Image(ground, "end", 700, 0, 150, 600, false).gameObject;
+            g.tran_Grounds[n] = ground;
+        }
+        (g.moveSub1, g.moveSub2) = (g.tran_Grounds[0].GetComponent<OTT_PQ_1_0.PQ_MoveBG>(), g.tran_Grounds[1].GetComponent<OTT_PQ_1_0.PQ_MoveBG>());
+        g.btn_Arrows = arrows.ToArray();
+        g.end1 = Build.Node(canvas, "End", 5000, 0, 150, 600, false).gameObject;
+        Build.Add<BoxCollider>(g.end1.transform);
+        Build.Add<PQ_End>(g.end1.transform).end = g.end.transform;
+        g.player = Build.Add<OTT_PQ_1_0.PQ_Player>(Build.Image(canvas, "xiaoqu", -700, -200, 150, 200).transform);
+        Build.Add<Animator>(g.player.transform);
+        Build.Add<CapsuleCollider>(g.player.transform);
+        g.player.effect = Build.Image(g.player.transform, "effect", 0, 0, 200, 200, false).gameObject;
+        g.slider = Build.Add<Slider>(Build.Node(canvas, "slider", 0, 480, 800, 40));
     }
 }

@@ -124,6 +124,33 @@ public class PTests
         }
     }
 
+    [Fact]
+    public void PQ_JumpsEachObstacleByTheArrowOfTheHeardLetter_ToTheFinish()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(68);
+            var g = Object.FindObjectOfType<OTT_PQ_1_0.PQ_GameLogic>();
+            for (int q = 0; q < 10; q++)
+            {
+                Transform slots = null;
+                Assert.True(Stage.Until(() => (slots = g.tran_Grounds.Select(t => t.GetChild(3)).FirstOrDefault(s => s.gameObject.activeSelf && s.GetComponentInChildren<Button>().enabled)) != null));
+                bool up = Label(slots.GetChild(0)) == AudioSource.Played.Last();
+                if (q == 0)
+                {
+                    Input.Press(up ? KeyCode.DownArrow : KeyCode.UpArrow);
+                    Assert.True(Stage.Until(() => AudioSource.Played.Last() == "Wrong"));
+                    Assert.True(Stage.Until(() => slots.GetComponentInChildren<Button>().enabled));
+                }
+                Input.Press(up ? KeyCode.UpArrow : KeyCode.DownArrow);
+                Assert.True(Stage.Until(() => g.slider.value > (q + 0.5f) * 0.1f));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.Equal(new[] { "Celebrate" }, AudioSource.Played.Intersect(new[] { "Obstacle", "Sad", "Celebrate" }));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     /// OK once the swinging claw points at the nugget.
     static void Fire(OTTpinyin_Wajinkuang_1_0.WJK_GameLogic g, Transform gold)
     {
