@@ -137,6 +137,8 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
         public override string ToString() => eulerAngles.ToString();
+        /// The obsolete Euler taking radians.
+        public static Quaternion EulerAngles(Vector3 e) => Euler(e * Mathf.Rad2Deg);
     }
 
     public struct Color
@@ -180,6 +182,7 @@ namespace UnityEngine
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
         public override string ToString() => $"(x:{x:F1}, y:{y:F1}, width:{width:F1}, height:{height:F1})";
+        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
     }
 
     public static class Mathf
