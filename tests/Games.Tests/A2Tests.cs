@@ -1,0 +1,35 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class A2Tests
+{
+    [Fact]
+    public void Yiqilaizhongshu_PlantsATreeOnThePictureOfTheSound_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(55);
+            var g = Object.FindObjectOfType<OTT_Yiqilaizhongshu_1_0.GameLogic>();
+            var option0 = g.content.GetChild(0).GetComponent<Button>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && option0.interactable));
+                var said = AudioSource.Played.Last(n => g.content.Find(n) != null);
+                var picture = g.content.Find(said);
+                if (round == 0)
+                {
+                    Stage.Click(g.content.Cast<Transform>().First(t => t != picture));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => option0.interactable));
+                }
+                Stage.Click(picture);
+                Assert.Equal("right", AudioSource.Played.Last());
+                Assert.True(Stage.Until(() => picture.GetChild(0).gameObject.activeSelf));
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
+}
