@@ -9,6 +9,7 @@ public static partial class Scenes
     static partial void RegisterA2()
     {
         Engine.RegisterScene("OTT_Yiqilaizhongshu_1_0", Yiqilaizhongshu);
+        Engine.RegisterScene("OTT_Tiaoyitiao_1_0", Tiaoyitiao);
     }
 
     static void Yiqilaizhongshu()
@@ -28,5 +29,21 @@ public static partial class Scenes
         }
         g.tree = Build.Image(c, "tree", -700, 300, 200, 200).transform;
         g.rmn = Rmn(c, false);
+    }
+
+    static void Tiaoyitiao()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Tiaoyitiao_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        (g.right, g.wrong, g.tryagain, g.goodjob) = (Sound(t, "right", 1), Sound(t, "wrong", 1), Sound(t, "tryagain", 1.5f), Sound(t, "goodjob", 1.5f));
+        g.question = Build.Text(c, "question", "", -100, 300);
+        g.answer = Build.Text(c, "answer", "", 200, 300);
+        g.anim = Build.Add<Animator>(Build.Image(c, "xiaoqu", -600, 0, 300, 400).transform);
+        g.rootanim = Build.Add<Animator>(c);
+        g.content = Options(c);
+        foreach (Transform b in g.content)
+            Build.Add<Animator>(b);
+        g.rmn = Rmn(c);
     }
 }

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using FenlaBex;
+using FenlaBex.Extension;
 
 namespace OTT_Tiaoyitiao_1_0
 {
@@ -49,15 +50,15 @@ namespace OTT_Tiaoyitiao_1_0
         {
             // The navigator starts disabled. The first question is asked only after the dialog_ok
             // callback fires.
-            Navigator.Navigator.Do("AttachCursorNavi",rmn);
-            mih = Navigator.Navigator.Get<MultiInputHelper>("MultiInputHelper");
+            Navigator.Do("AttachCursorNavi",rmn);
+            mih = Navigator.Get<MultiInputHelper>("MultiInputHelper");
             rmn.enabled     = false;
             PrepareDate();
-            Navigator.Navigator.Set("dialog_ok", () =>
+            Navigator.Set("dialog_ok", () =>
             {
                 Ask().WrapErrors();
             });
-            Navigator.Navigator.Register("progressbar").Do("DoClearAll");
+            Navigator.Register("progressbar").Do("DoClearAll");
             rmn._targets = content.FindChildren<Transform>();
             rmn.Reload();
         }
@@ -94,7 +95,7 @@ namespace OTT_Tiaoyitiao_1_0
             // Wrong attempts are counted per question, so the list is cleared for each new sum.
             record_err.Clear();
             // One star is added when each question is asked.
-            Navigator.Navigator.Register("progressbar").Do("DoAddStar");
+            Navigator.Register("progressbar").Do("DoAddStar");
             var pick = random.Pop();
             // record grows by one per asked question. Its count reaching 5 marks the final
             // question.
@@ -160,7 +161,7 @@ namespace OTT_Tiaoyitiao_1_0
                 rootanim.Play("wrong");
                 if (record.Count == 5)
                 {
-                    Navigator.Navigator.Do("answer", () => { Navigator.Navigator.Next(); });
+                    Navigator.Do("answer", () => { Navigator.Next(); });
                 }
                 else
                 {
@@ -176,7 +177,7 @@ namespace OTT_Tiaoyitiao_1_0
                 if (record_err.FindAll(e => e == false).Count > 3)
                 {
                     SetNavi(false);
-                    Navigator.Navigator.Do("error", () =>
+                    Navigator.Do("error", () =>
                     {
                         SetNavi(true);
                     });

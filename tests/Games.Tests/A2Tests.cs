@@ -32,4 +32,34 @@ public class A2Tests
             Assert.False(stage.Logged("exception:"));
         }
     }
+
+    [Fact]
+    public void Tiaoyitiao_PicksTheDifference_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(51);
+            var g = Object.FindObjectOfType<OTT_Tiaoyitiao_1_0.GameLogic>();
+            var option0 = g.content.GetChild(0).GetComponent<Button>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && option0.interactable));
+                var asked = g.question.text;
+                var n = asked.TrimEnd('=').Split('-').Select(int.Parse).ToArray();
+                var right = g.content.Cast<Transform>().Single(b => b.GetComponentInChildren<Text>().text == (n[0] - n[1]).ToString());
+                if (round == 0)
+                {
+                    Stage.Click(g.content.Cast<Transform>().First(b => b != right));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => option0.interactable));
+                    Assert.Equal(asked, g.question.text);
+                }
+                Stage.Click(right);
+                Assert.Equal("right", AudioSource.Played.Last());
+                Assert.Equal((n[0] - n[1]).ToString(), g.answer.text);
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
 }
