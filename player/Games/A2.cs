@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_Yiqilaizhongshu_1_0", Yiqilaizhongshu);
         Engine.RegisterScene("OTT_Tiaoyitiao_1_0", Tiaoyitiao);
+        Engine.RegisterScene("OTT_Xiaoqutiaofangzi_1_0", Xiaoqutiaofangzi);
     }
 
     static void Yiqilaizhongshu()
@@ -44,6 +45,25 @@ public static partial class Scenes
         g.content = Options(c);
         foreach (Transform b in g.content)
             Build.Add<Animator>(b);
+        g.rmn = Rmn(c);
+    }
+
+    static void Xiaoqutiaofangzi()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Xiaoqutiaofangzi_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        g.right = Sound(g.transform, "right", 1);
+        g.wrong = Sound(g.transform, "wrong", 1);
+        g.op = Build.Text(c, "op", "", -100, 300);
+        g.answer = Build.Text(c, "answer", "", 200, 300);
+        g.content = Build.Node(c, "content", 0, -300, 1800, 200);
+        for (int i = 0; i < 7; i++)
+            Build.Audio(Build.Button(g.content, "square" + i, -750 + 250 * i, 0, 200, 200).transform, Build.Clip("square" + i, 0.5f));
+        var root = Build.Node(c, "xiaoqu", -750, -300, 200, 300);
+        var xiaoqu = Build.Image(root, "anim", 0, 0, 200, 300);
+        xiaoqu.raycastTarget = false;
+        g.anim = Build.Add<Animator>(xiaoqu.transform);
+        g.cur = Build.Node(c, "cur").gameObject;
         g.rmn = Rmn(c);
     }
 }

@@ -9,6 +9,7 @@ namespace OTT_Xiaoqutiaofangzi_1_0
     using FenlaBex.Extension;
     using RootScene;
     using UniRx;
+    using DG.Tweening;
     using OTTUtils_1_0;
 
     /// <summary>
@@ -50,10 +51,11 @@ namespace OTT_Xiaoqutiaofangzi_1_0
             var ls = new List<Data>();
             for (var i = 0; i < 5; i++)
             {
-                // Enumerable.Range takes a start and a count, not an end. With pre_end 0 this
-                // gives squares 1..4, and with pre_end 3 it gives 0..6. The current square is then
-                // removed so every hop moves.
-                var range = new HashSet<int>(Enumerable.Range(Mathf.Max(0, pre_end - 5), Mathf.Min(pre_end + 5, 7)));
+                // Enumerable.Range takes a start and a count: the squares from pre_end-5 up to
+                // before pre_end+5, on the board's 7 squares. With pre_end 0 this gives squares
+                // 1..4, and with pre_end 3 it gives 0..6. The current square is then removed so
+                // every hop moves.
+                var range = new HashSet<int>(Enumerable.Range(Mathf.Max(0, pre_end - 5), Mathf.Min(pre_end + 5, 7) - Mathf.Max(0, pre_end - 5)));
                 range.ExceptWith(new[] { pre_end });
                 var end = range.OrderBy(_ => UnityEngine.Random.value).Take(1).ToList()[0];
 

@@ -62,4 +62,34 @@ public class A2Tests
             Assert.False(stage.Logged("exception:"));
         }
     }
+
+    [Fact]
+    public void Xiaoqutiaofangzi_HopsToTheSquareTheSumSays_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(54);
+            var g = Object.FindObjectOfType<OTT_Xiaoqutiaofangzi_1_0.GameLogic>();
+            int at = 0;
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && g.cur.activeSelf));
+                var asked = g.op.text;
+                var n = asked.TrimEnd('=').Split('+', '-').Select(int.Parse).ToArray();
+                at += asked.Contains('+') ? n[0] + n[1] : -(n[0] - n[1]);
+                var square = g.content.GetChild(at);
+                if (round == 0)
+                {
+                    Stage.Click(g.content.Cast<Transform>().First(b => b != square));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.rmn.enabled));
+                    Assert.Equal(asked, g.op.text);
+                }
+                Stage.Click(square);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
 }
