@@ -11,6 +11,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Yiqilaizhongshu_1_0", Yiqilaizhongshu);
         Engine.RegisterScene("OTT_Tiaoyitiao_1_0", Tiaoyitiao);
         Engine.RegisterScene("OTT_Xiaoqutiaofangzi_1_0", Xiaoqutiaofangzi);
+        Engine.RegisterScene("OTT_Yunsongqiqudan_1_0", Yunsongqiqudan);
     }
 
     static void Yiqilaizhongshu()
@@ -64,6 +65,29 @@ public static partial class Scenes
         xiaoqu.raycastTarget = false;
         g.anim = Build.Add<Animator>(xiaoqu.transform);
         g.cur = Build.Node(c, "cur").gameObject;
+        g.rmn = Rmn(c);
+    }
+
+    static void Yunsongqiqudan()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Yunsongqiqudan_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        (g.right, g.wrong, g.huoche_au) = (Sound(g.transform, "right", 1), Sound(g.transform, "wrong", 1), Sound(g.transform, "huoche", 5));
+        g.huoche = Build.Node(c, "huoche", 0, -63.9f, 1800, 300);
+        g.anim = Build.Add<Animator>(g.huoche);
+        g.content_huoche = Build.Node(g.huoche, "content_huoche", 0, 0, 1800, 300);
+        for (int i = 0; i < 5; i++)
+            Build.Text(Build.Image(g.content_huoche, "wagon" + i, -700 + 350 * i, 0, 300, 200).transform, "Text");
+        g.cur_huoche = Build.Node(g.huoche, "cur_huoche", 0, 0, 300, 200, false);
+        g.content_btn = Build.Node(c, "content_btn", 0, -380, 1200, 200);
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Build.Button(g.content_btn, "egg" + i, (i - 1) * 400, 0, 200, 200).transform;
+            Build.Text(b, "Text");
+            Build.Add<Animator>(b);
+        }
+        g.sprites = Enumerable.Range(0, 5).Select(i => new Sprite("egg" + i)).ToList();
+        g.sfx = Build.Node(c, "sfx", 0, 0, 100, 100, false).gameObject;
         g.rmn = Rmn(c);
     }
 }

@@ -92,4 +92,36 @@ public class A2Tests
             Assert.False(stage.Logged("exception:"));
         }
     }
+
+    [Fact]
+    public void Yunsongqiqudan_FillsTheWagonsOfTheNumberRunInOrder_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(56);
+            var g = Object.FindObjectOfType<OTT_Yunsongqiqudan_1_0.GameLogic>();
+            var wagons = g.content_huoche.Cast<Transform>().ToList();
+            for (int blank = 0; blank < 15; blank++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && g.cur_huoche.gameObject.activeSelf));
+                var shown = Enumerable.Range(0, 5).Where(i => wagons[i].gameObject.activeSelf).Select(i => (i, v: int.Parse(wagons[i].GetComponentInChildren<Text>().text))).ToList();
+                int k = wagons.FindIndex(w => Vector3.Distance(w.position, g.cur_huoche.position) < 1);
+                int value = shown[0].v + (shown[1].v - shown[0].v) / (shown[1].i - shown[0].i) * (k - shown[0].i);
+                var eggs = g.content_btn.Cast<Transform>().Where(b => b.gameObject.activeSelf).ToList();
+                var egg = eggs.Single(b => b.GetComponentInChildren<Text>().text == value.ToString());
+                if (blank == 0)
+                {
+                    Stage.Click(eggs.First(b => b != egg));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => g.rmn.enabled));
+                    Assert.False(wagons[k].gameObject.activeSelf);
+                }
+                Stage.Click(egg);
+                Assert.Equal("right", AudioSource.Played.Last());
+                Assert.True(wagons[k].gameObject.activeSelf);
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
 }
