@@ -12,6 +12,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Tiaoyitiao_1_0", Tiaoyitiao);
         Engine.RegisterScene("OTT_Xiaoqutiaofangzi_1_0", Xiaoqutiaofangzi);
         Engine.RegisterScene("OTT_Yunsongqiqudan_1_0", Yunsongqiqudan);
+        Engine.RegisterScene("OTT_Woshuonizhao_1_0", Woshuonizhao);
     }
 
     static void Yiqilaizhongshu()
@@ -89,5 +90,25 @@ public static partial class Scenes
         g.sprites = Enumerable.Range(0, 5).Select(i => new Sprite("egg" + i)).ToList();
         g.sfx = Build.Node(c, "sfx", 0, 0, 100, 100, false).gameObject;
         g.rmn = Rmn(c);
+    }
+
+    static void Woshuonizhao()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Woshuonizhao_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        (g.right, g.wrong, g.daduile, g.zaishishi) = (Sound(t, "right", 1), Sound(t, "wrong", 1), Sound(t, "daduile", 1.5f), Sound(t, "zaishishi", 1.5f));
+        (g.zft, g.cft, g.qt, g.yzhut, g.yzhuit) = (Sound(t, "正方体", 2), Sound(t, "长方体", 2), Sound(t, "球体", 2), Sound(t, "圆柱体", 2), Sound(t, "圆锥体", 2));
+        g.animator = Build.Add<Animator>(Build.Image(c, "xiaoqu", -700, 150, 300, 400).transform);
+        g.content = Build.Node(c, "content", 0, -300, 1600, 300);
+        for (int i = 0; i < 4; i++)
+        {
+            var b = Build.Button(g.content, "core" + i, -600 + 400 * i, 0, 300, 300).transform;
+            Build.Add<Animator>(b);
+            var core = Build.Add<OTT_Woshuonizhao_1_0.Core>(b);
+            GameObject Solid(string name) => Build.Image(b, name, 0, 0, 250, 250).gameObject;
+            (core.zft, core.cft, core.qt, core.yzhut, core.yzhuit, core.sfx) = (Solid("正方体"), Solid("长方体"), Solid("球体"), Solid("圆柱体"), Solid("圆锥体"), Solid("sfx"));
+        }
+        g.rmn = Rmn(c, false);
     }
 }

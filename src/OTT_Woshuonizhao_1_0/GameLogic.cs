@@ -8,7 +8,6 @@ using DG.Tweening;
 using UniRx;
 using FenlaBex;
 using FenlaBex.Extension;
-using OTT_Shebaochadai_1_0;
 using OTTUtils_1_0;
 
 namespace OTT_Woshuonizhao_1_0

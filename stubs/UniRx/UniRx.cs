@@ -199,6 +199,8 @@ namespace UniRx
         public bool IsCompleted => _subject.IsCompleted;
         public T GetResult() => _subject.GetResult();
         public void OnCompleted(Action k) => _subject.OnCompleted(k);
+        /// The awaiter awaits as itself, as UniRx's AsyncSubject does.
+        public ObservableAwaiter<T> GetAwaiter() => this;
     }
 
     public interface ISubject<T> : IObserver<T>, IObservable<T> { }

@@ -124,4 +124,33 @@ public class A2Tests
             Assert.False(stage.Logged("exception:"));
         }
     }
+
+    [Fact]
+    public void Woshuonizhao_PicksTheSolidSaid_AWrongTryKeepsTheQuestion()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(52);
+            var g = Object.FindObjectOfType<OTT_Woshuonizhao_1_0.GameLogic>();
+            var cores = g.content.Cast<Transform>().ToList();
+            var solids = new[] { "正方体", "长方体", "球体", "圆柱体", "圆锥体" };
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && cores[0].GetComponent<Button>().interactable));
+                var said = AudioSource.Played.Last(solids.Contains);
+                var core = cores.Single(b => b.Find(said).gameObject.activeSelf);
+                if (round == 0)
+                {
+                    Stage.Click(cores.First(b => b != core));
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(Stage.Until(() => cores[0].GetComponent<Button>().interactable));
+                    Assert.True(core.Find(said).gameObject.activeSelf);
+                }
+                Stage.Click(core);
+                Assert.Equal("right", AudioSource.Played.Last());
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
 }
