@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_Xiaoqutiaofangzi_1_0", Xiaoqutiaofangzi);
         Engine.RegisterScene("OTT_Yunsongqiqudan_1_0", Yunsongqiqudan);
         Engine.RegisterScene("OTT_Woshuonizhao_1_0", Woshuonizhao);
+        Engine.RegisterScene("OTT_Xiaohouchixiangjiao_1_0", Xiaohouchixiangjiao);
     }
 
     static void Yiqilaizhongshu()
@@ -109,6 +110,37 @@ public static partial class Scenes
             GameObject Solid(string name) => Build.Image(b, name, 0, 0, 250, 250).gameObject;
             (core.zft, core.cft, core.qt, core.yzhut, core.yzhuit, core.sfx) = (Solid("正方体"), Solid("长方体"), Solid("球体"), Solid("圆柱体"), Solid("圆锥体"), Solid("sfx"));
         }
+        g.rmn = Rmn(c, false);
+    }
+
+    static void Xiaohouchixiangjiao()
+    {
+        var c = Build.Canvas("Canvas", 0);
+        var g = Build.Add<OTT_Xiaohouchixiangjiao_1_0.GameLogic>(Build.Node(c, "GameLogic"));
+        var t = g.transform;
+        (g.right, g.wrong, g.goodjob, g.add, g.eat) = (Sound(t, "right", 1), Sound(t, "wrong", 1), Sound(t, "goodjob", 1.5f), Sound(t, "add", 0.3f), Sound(t, "eat", 0.3f));
+        g.number_eat = Enumerable.Range(1, 10).Select(i => Sound(t, $"我想吃{i}根香蕉", 2)).ToList();
+        g.number = Enumerable.Range(0, 11).Select(i => Build.Clip(i.ToString(), 0.5f)).ToList();
+        g.sqa = Build.Add<RootScene.SoundQueueAsync>(Build.Node(t, "sqa"));
+        g.sqa.audioSource = Build.Audio(g.sqa.transform);
+        g.sqa.audioClips = new[] { "盘子里共有", null, "根香蕉小猴吃了", null, "根还剩下", null, "根列成算式就是", null, "减", null, "等于", null }
+            .Select(n => n == null ? null : Build.Clip(n, 1)).ToList();
+        g.anim = Build.Add<Animator>(Build.Image(c, "xiaohou", -600, 150, 300, 400).transform);
+        g.mouse = Build.Node(c, "mouse", -600, 250);
+        g.pop = Build.Image(c, "pop", -200, 350, 400, 150, false).gameObject;
+        Build.Text(g.pop.transform, "Text");
+        g.result = Build.Node(c, "result", 300, 350, 800, 200, false).gameObject;
+        Build.Text(g.result.transform, "up", "", 0, 50, 800);
+        Build.Text(g.result.transform, "down", "", 0, -50, 800);
+        g.contentUp = Build.Node(c, "contentUp", 200, 50, 1000, 150);
+        g.contentDown = Build.Node(c, "contentDown", 200, -150, 1000, 150);
+        for (int i = 0; i < 10; i++)
+        {
+            Build.Image(g.contentUp, "banana" + i, -450 + 100 * i, 0, 80, 150);
+            Build.Image(g.contentDown, "drawing" + i, -450 + 100 * i, 0, 80, 150, false);
+        }
+        g.count = Build.Text(c, "count", "", 800, 50);
+        g.trigger = Build.Button(c, "trigger", 600, -380, 300, 150, false).transform;
         g.rmn = Rmn(c, false);
     }
 }

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using FenlaBex.Extension;
-using Logger = OTTUtils_1_0.Logger;
 using Debug = UnityEngine.Debug;
 
 namespace OTT_Xiaohouchixiangjiao_1_0

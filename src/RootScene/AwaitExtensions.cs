@@ -30,11 +30,13 @@ namespace RootScene
         }
 
         /// <summary>
-        /// Plays the source's clip; the task completes when the clip has played to its end.
+        /// Plays the source's clip (or the clip given, which becomes its clip); the task completes
+        /// when the clip has played to its end.
         /// </summary>
-        public static Task WaitPlay(this AudioSource self)
+        public static Task WaitPlay(this AudioSource self, AudioClip clip = null)
         {
             var taskSource = new TaskCompletionSource<bool>();
+            if (clip != null) self.clip = clip;
             self.Play();
             Observable.Timer(TimeSpan.FromSeconds(self.clip != null ? self.clip.length : 0))
                 .Subscribe(_ => taskSource.SetResult(true));

@@ -153,4 +153,28 @@ public class A2Tests
             Assert.False(stage.Logged("exception:"));
         }
     }
+
+    [Fact]
+    public void Xiaohouchixiangjiao_FeedsTheMonkeyTheBananasItAsksFor_ToTheWinScreen()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(53);
+            var g = Object.FindObjectOfType<OTT_Xiaohouchixiangjiao_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled && g.trigger.gameObject.activeSelf));
+                int sum = int.Parse(g.count.text), n = int.Parse(g.pop.GetComponentInChildren<Text>().text.Trim("我想吃根香蕉".ToCharArray()));
+                for (int k = 1; k <= n; k++)
+                {
+                    Stage.Click(g.trigger);
+                    Assert.True(Stage.Until(() => g.count.text == (sum - k).ToString()));
+                }
+                Assert.True(Stage.Until(() => g.result.activeSelf));
+                Assert.Equal($"{sum}-{n}={sum - n}", g.result.transform.GetChild(0).GetComponent<Text>().text);
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
 }
