@@ -172,6 +172,7 @@ public class A2Tests
                 }
                 Assert.True(Stage.Until(() => g.result.activeSelf));
                 Assert.Equal($"{sum}-{n}={sum - n}", g.result.transform.GetChild(0).GetComponent<Text>().text);
+                Assert.Equal(round, Object.FindObjectOfType<JinDuTiao_Controller>().index);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
