@@ -2,7 +2,6 @@
 // fields it uses.
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes
 {
