@@ -1,0 +1,36 @@
+// The scenes of batch W2: games that talk through WisGlobal2 (W1Wis2 builds it with the canvas).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using OTTUtils_1_0;
+
+public static partial class Scenes
+{
+    static partial void RegisterW2()
+    {
+        Engine.RegisterScene("OTT_XingZhuangXiaoGuai_1_0", XingZhuangXiaoGuai);
+    }
+
+    static void XingZhuangXiaoGuai()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_XingZhuangXiaoGuai_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        var shapes = new[] { "circle", "square", "triangle", "star" };
+        g._sprite_shapes = shapes.Select(s => new Sprite(s)).ToArray();
+        g._audio_shapes = shapes.Select(s => Build.Clip("shape_" + s, 1.5f)).ToArray();
+        g._prefab_actor0 = Build.Prefab(() => Build.Image(null, "monster", 0, 0, 300, 300).gameObject);
+        g._prefab_actors = shapes.Select(s => Build.Prefab(() => Build.Image(null, "monster_" + s, 0, 0, 300, 300).gameObject)).ToArray();
+        g._actor = Build.Node(canvas, "actor", 0, 200, 300, 300);
+        g._options = Build.Node(canvas, "options", 0, -300, 1600, 300);
+        for (int i = 0; i < 3; i++)
+            Build.Image(Build.Button(g._options, "option" + i, -450 + 450 * i, 0, 300, 300).transform, "shape", 0, 0, 240, 240);
+        g._particles = Build.Node(canvas, "particles", active: false).gameObject;
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_change = Build.Clip("change", 1);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+}
