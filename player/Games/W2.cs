@@ -11,6 +11,7 @@ public static partial class Scenes
     static partial void RegisterW2()
     {
         Engine.RegisterScene("OTT_XingZhuangXiaoGuai_1_0", XingZhuangXiaoGuai);
+        Engine.RegisterScene("OTT_ZhaoZuoWei_1_0", ZhaoZuoWei);
     }
 
     static void XingZhuangXiaoGuai()
@@ -30,6 +31,28 @@ public static partial class Scenes
         g._particles = Build.Node(canvas, "particles", active: false).gameObject;
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_change = Build.Clip("change", 1);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void ZhaoZuoWei()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_ZhaoZuoWei_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._sprite_tables = W1Sprites("table", 2);
+        g._actor1 = Build.Image(canvas, "actor1", -700, 300, 200, 300).transform;
+        g._ticket = Build.Image(canvas, "ticket", -400, 300, 300, 150).transform;
+        Build.Text(g._ticket, "Text", "", 0, 0, 300, 150);
+        g._actor2 = Build.Node(canvas, "actor2", 0, 0, 200, 300, false);
+        Build.Add<Animator>(g._actor2);
+        g._options = Build.Node(canvas, "seats", 200, -100, 1200, 600);
+        for (int i = 0; i < 6; i++)
+        {
+            var seat = Build.Button(g._options, "seat" + i, -400 + 400 * (i % 3), 150 - 300 * (i / 3), 300, 250).transform;
+            Build.Node(seat, "anchor");
+            Build.Add<SpriteRenderer>(Build.Node(seat, "table"));
+        }
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

@@ -32,4 +32,31 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void ZhaoZuoWei_FindsTheTicketsSeat_TheFourthWrongSeatBringsHelp()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(42);
+            var g = Object.FindObjectOfType<OTT_ZhaoZuoWei_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var rs = g._ticket.GetComponentInChildren<Text>().text.Split(' ');
+                int seat = (int.Parse(rs[0]) - 1) * 3 + int.Parse(rs[2]) - 1;
+                if (q == 0)
+                    for (int wrong = 1; wrong <= 4; wrong++)
+                    {
+                        Stage.Click(g._options.GetChild((seat + wrong) % 6));
+                        Engine.Run(2);
+                        Assert.Equal(wrong < 4 ? "wrong" : "error_42", AudioSource.Played.Last());
+                        W1.WaitForInput();
+                    }
+                Stage.Click(g._options.GetChild(seat));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
