@@ -12,6 +12,7 @@ public static partial class Scenes
     {
         Engine.RegisterScene("OTT_XingZhuangXiaoGuai_1_0", XingZhuangXiaoGuai);
         Engine.RegisterScene("OTT_ZhaoZuoWei_1_0", ZhaoZuoWei);
+        Engine.RegisterScene("OTT_ShangChe_1_0", ShangChe);
     }
 
     static void XingZhuangXiaoGuai()
@@ -53,6 +54,27 @@ public static partial class Scenes
             Build.Node(seat, "anchor");
             Build.Add<SpriteRenderer>(Build.Node(seat, "table"));
         }
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void ShangChe()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_ShangChe_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._audio_quests = new[] { "right_actor4", "left_actor4", "front_actor5", "front_actor3", "front_actor4" }.Select(q => Build.Clip("quest_" + q, 2)).ToArray();
+        g._objpool_actors = Build.Node(canvas, "pool", active: false);
+        for (int i = 0; i < 6; i++)
+            Build.Add<Animator>(Build.Image(Build.Node(Build.Node(g._objpool_actors, "actor" + i), "container"), "actor" + i, 0, 0, 160, 200).transform).GetComponent<Image>().raycastTarget = false;
+        g._platform = Build.Node(canvas, "platform", -750, -200, 200, 200);
+        g._bus = Build.Image(canvas, "bus", 200, -100, 1300, 650).transform;
+        g._bus.GetComponent<Image>().raycastTarget = false;
+        g._options = Build.Node(g._bus, "seats", 0, 0, 1300, 650);
+        for (int i = 0; i < 6; i++)
+            Build.Node(Build.Button(g._options, "seat" + i, -400 + 400 * (i % 3), 150 - 300 * (i / 3), 300, 250).transform, "slot");
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_car = Build.Clip("car", 1);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

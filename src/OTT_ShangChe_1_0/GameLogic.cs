@@ -1,9 +1,9 @@
 using System.Linq;
 using DG.Tweening;
 using JsonMapper_1_0;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
-using OTTUtils_1_0.WisGlobal2_OTT;
+using static OTTUtils_1_0.WisGlobal2_OTT;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -59,4 +59,33 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void ShangChe_SeatsEachPassengerByTheClue_AWrongSeatStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(35);
+            var g = Object.FindObjectOfType<OTT_ShangChe_1_0.GameLogic>();
+            var seats = g._options.Cast<Transform>().ToList();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var clue = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_');
+                var by = seats.Single(s => s.GetChild(0).GetComponentsInChildren<Animator>().Any(a => a.name == clue[2])).localPosition;
+                var dir = clue[1] == "right" ? Vector3.right : clue[1] == "left" ? Vector3.left : Vector3.up;
+                var seat = seats.OrderBy(s => (s.localPosition - by).magnitude).First(s => Vector3.Dot((s.localPosition - by).normalized, dir) > 0.9f);
+                if (q == 0)
+                {
+                    Stage.Click(seats.First(s => s != seat && s.GetChild(0).childCount == 0));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                Stage.Click(seat);
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
