@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_XingZhuangXiaoGuai_1_0", XingZhuangXiaoGuai);
         Engine.RegisterScene("OTT_ZhaoZuoWei_1_0", ZhaoZuoWei);
         Engine.RegisterScene("OTT_ShangChe_1_0", ShangChe);
+        Engine.RegisterScene("OTT_WanJuWangGuo_1_0", WanJuWangGuo);
     }
 
     static void XingZhuangXiaoGuai()
@@ -75,6 +76,38 @@ public static partial class Scenes
             Build.Node(Build.Button(g._options, "seat" + i, -400 + 400 * (i % 3), 150 - 300 * (i / 3), 300, 250).transform, "slot");
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_car = Build.Clip("car", 1);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void WanJuWangGuo()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_WanJuWangGuo_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        var toys = new[] { "bear", "car", "ball" };
+        g._prefab_objects = toys.Select(t => Build.Prefab(() =>
+        {
+            var img = Build.Image(null, t, 0, 0, 200, 200);
+            img.raycastTarget = false;
+            return img.gameObject;
+        })).ToArray();
+        var pairs = new[] { (0, 2), (1, 2), (2, 0), (1, 0), (2, 1), (0, 1) };
+        g._audio_questions = pairs.SelectMany(p => new[] { "left", "right" }.Select(side => Build.Clip($"quest_{toys[p.Item2]}_{side}_of_{toys[p.Item1]}", 2))).ToArray();
+        g._options = Build.Node(canvas, "options", 0, -150, 1400, 300);
+        for (int i = 0; i < 3; i++)
+        {
+            var o = Build.Node(g._options, "option" + i, -450 + 450 * i, 0, 300, 300);
+            if (i == 1)
+                Build.Image(o, "stand", 0, 0, 300, 300);
+            else
+                Build.Button(o, "bg", 0, 0, 300, 300);
+            Build.Node(o, "holder", 0, 0, 200, 200);
+        }
+        g._option = Build.Node(canvas, "option", 0, 300, 300, 300);
+        Build.Image(g._option, "bubble", 0, 0, 300, 300);
+        Build.Node(g._option, "holder", 0, 0, 200, 200);
+        g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

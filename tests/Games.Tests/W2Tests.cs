@@ -88,4 +88,30 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void WanJuWangGuo_PutsTheToyOnTheSpokenSide_AWrongSideShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(38);
+            var g = Object.FindObjectOfType<OTT_WanJuWangGuo_1_0.GameLogic>();
+            var slots = new[] { g._options.GetChild(0), g._options.GetChild(2) }.OrderBy(s => s.position.x).ToList();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var side = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_')[2] == "left" ? 0 : 1;
+                if (q == 0)
+                {
+                    W1.Click(slots[1 - side]);
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(slots[side]);
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
