@@ -14,6 +14,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_ZhaoZuoWei_1_0", ZhaoZuoWei);
         Engine.RegisterScene("OTT_ShangChe_1_0", ShangChe);
         Engine.RegisterScene("OTT_WanJuWangGuo_1_0", WanJuWangGuo);
+        Engine.RegisterScene("YL_Quchunyou_1_0", Quchunyou);
     }
 
     static void XingZhuangXiaoGuai()
@@ -110,5 +111,34 @@ public static partial class Scenes
         g._ae_ber = Build.Clip("ber", 0.3f);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void Quchunyou()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<YL_Quchunyou_1_0.QCY_Controller_OTT>();
+        g._audio_source = Build.Audio(g.transform);
+        g.xiaodongwu_Parent = Build.Node(canvas, "xiaodongwu", 300, -150, 1000, 400);
+        g.xuanxiang_Group = Build.Node(canvas, "xuanxiang", 300, 100, 1000, 100);
+        for (int i = 0; i < 2; i++)
+        {
+            var slot = Build.Node(g.xiaodongwu_Parent, "slot" + i, -250 + 500 * i, 0, 300, 300);
+            Build.Button(slot, "animal", 0, 0, 300, 300);
+            Build.Node(slot, "cursor", 0, 0, 10, 10);
+            Build.Text(Build.Image(g.xuanxiang_Group, "sign" + i, -250 + 500 * i, 0, 160, 100).transform, "Text", "", 0, 0, 160, 100);
+        }
+        g.gongjiaoche_Parent = Build.Image(canvas, "bus", -600, 200, 600, 300).transform;
+        var seats = Build.Node(g.gongjiaoche_Parent, "seats", 0, 0, 600, 300);
+        for (int i = 0; i < 5; i++)
+            Build.Node(seats, "seat" + i, -240 + 120 * i, 0, 100, 100);
+        g.end_pos = Build.Node(canvas, "end_pos", 1500, 200);
+        var animals = new[] { "bear", "rabbit", "cat", "dog", "pig", "monkey" };
+        g.dongwu_sprite_list = animals.Select(a => new Sprite(a)).ToList();
+        g._obj_dongwu_list = animals.Select(a => Build.Prefab(() => Build.Image(null, a, 0, 0, 100, 100).gameObject)).ToList();
+        g._audio_larger = Build.Clip("larger", 1.5f);
+        g._audio_smaller = Build.Clip("smaller", 1.5f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+        g._clip_che = Build.Clip("che", 1);
     }
 }

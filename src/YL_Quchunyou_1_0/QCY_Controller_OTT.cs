@@ -8,8 +8,7 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
 using FenlaBex;
-using Navigator;
-using Template;
+using static Navigator;
 using OTTUtils_1_0;
 
 namespace YL_Quchunyou_1_0

@@ -114,4 +114,30 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void Quchunyou_PicksTheLargerOrSmallerNumber_AWrongOneShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(44);
+            var g = Object.FindObjectOfType<YL_Quchunyou_1_0.QCY_Controller_OTT>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var nums = g.xuanxiang_Group.GetComponentsInChildren<Text>().Select(t => int.Parse(t.text)).ToList();
+                int right = (nums[0] > nums[1]) == (AudioSource.Played.Last(c => c == "larger" || c == "smaller") == "larger") ? 0 : 1;
+                if (q == 0)
+                {
+                    W1.Click(g.xiaodongwu_Parent.GetChild(1 - right));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(g.xiaodongwu_Parent.GetChild(right));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
