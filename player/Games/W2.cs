@@ -15,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_ShangChe_1_0", ShangChe);
         Engine.RegisterScene("OTT_WanJuWangGuo_1_0", WanJuWangGuo);
         Engine.RegisterScene("YL_Quchunyou_1_0", Quchunyou);
+        Engine.RegisterScene("OTT_ShiJianMaoMaoChong_1_0", ShiJianMaoMaoChong);
     }
 
     static void XingZhuangXiaoGuai()
@@ -140,5 +141,32 @@ public static partial class Scenes
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
         g._clip_che = Build.Clip("che", 1);
+    }
+
+    static void ShiJianMaoMaoChong()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_ShiJianMaoMaoChong_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        g._clock = Build.Image(canvas, "clock", -500, 150, 400, 400).transform;
+        Build.Image(g._clock, "hour", 0, 0, 20, 120);
+        Build.Image(g._clock, "minute", 0, 0, 12, 180);
+        g._train = Build.Node(canvas, "train", 300, 150, 900, 300);
+        g._blanks = Build.Node(g._train, "blanks", 0, 0, 600, 200);
+        for (int i = 0; i < 2; i++)
+        {
+            Build.Add<Animator>(Build.Image(g._train, "wagon" + i, -300 + 600 * i, 0, 250, 200).transform);
+            Build.Text(Build.Image(g._blanks, "blank" + i, -150 + 300 * i, 0, 200, 160).transform, "Text", "", 0, 0, 200, 160);
+        }
+        g._focus_frame = (RectTransform)Build.Node(canvas, "focus_frame");
+        Build.Add<FrameFocus>(g._focus_frame)._prefab = W1Frame();
+        g._options = Build.Node(canvas, "options", 0, -300, 1600, 200);
+        for (int i = 0; i < 4; i++)
+            Build.Text(Build.Button(g._options, "option" + i, -540 + 360 * i, 0, 300, 160).transform, "Text", "", 0, 0, 300, 160);
+        g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
+        g._ae_huoche = Build.Clip("huoche", 2);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
     }
 }

@@ -140,4 +140,36 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void ShiJianMaoMaoChong_ReadsTheHourThenTheMinute_AWrongHourShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(36);
+            var g = Object.FindObjectOfType<OTT_ShiJianMaoMaoChong_1_0.GameLogic>();
+            System.Func<string, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v);
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
+                int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
+                var hour = (h == 0 ? 12 : h).ToString("d2");
+                if (q == 0)
+                {
+                    W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != hour));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    W1.WaitForInput();
+                    Assert.Equal("", g._blanks.GetChild(0).GetComponentInChildren<Text>().text);
+                }
+                W1.Click(option(hour));
+                Assert.True(Stage.Until(() => g._blanks.GetChild(0).GetComponentInChildren<Text>().text == hour));
+                W1.WaitForInput();
+                W1.Click(option(m.ToString("d2")));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
