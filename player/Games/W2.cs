@@ -16,6 +16,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_WanJuWangGuo_1_0", WanJuWangGuo);
         Engine.RegisterScene("YL_Quchunyou_1_0", Quchunyou);
         Engine.RegisterScene("OTT_ShiJianMaoMaoChong_1_0", ShiJianMaoMaoChong);
+        Engine.RegisterScene("OTT_ZhengQueZuoZi_1_0", ZhengQueZuoZi);
     }
 
     static void XingZhuangXiaoGuai()
@@ -168,5 +169,23 @@ public static partial class Scenes
         g._ae_huoche = Build.Clip("huoche", 2);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void ZhengQueZuoZi()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_ZhengQueZuoZi_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._options = Build.Node(canvas, "options", 0, -100, 1600, 400);
+        for (int i = 0; i < 4; i++)
+            Build.Node(Build.Button(Build.Node(g._options, "option" + i, -540 + 360 * i, 0, 300, 300), "thumb", 0, 0, 300, 300).transform, "CursorPosition", 0, 0, 10, 10);
+        g._sprites = W1Sprites("card", 4);
+        g._audios = Enumerable.Range(0, 4).Select(i => Build.Clip("narration" + i, 3)).ToArray();
+        var popup = Build.Image(canvas, "popup", 0, 0, 1600, 900).transform;
+        g._popup = Build.Add<CanvasGroup>(popup);
+        g._popup_content = Build.Image(popup, "content", 0, 0, 1400, 800);
+        g._aspect_keeper = Build.Add<AspectKeeper>(g._popup_content.transform);
+        Build.Button(popup, "close", 700, 380, 120, 120);
+        g._ae_click = Build.Clip("click", 0.3f);
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 
-using Navigator;
+using static Navigator;
 
 using FenlaBex;
 

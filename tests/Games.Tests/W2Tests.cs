@@ -172,4 +172,24 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void ZhengQueZuoZi_OpensEachCardWithItsNarrationAndComesBack()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(43);
+            var g = Object.FindObjectOfType<OTT_ZhengQueZuoZi_1_0.GameLogic>();
+            for (int i = 0; i < g._options.childCount; i++)
+            {
+                W1.WaitForInput();
+                Stage.Click(g._options.GetChild(i));
+                Assert.True(Stage.Until(() => AudioSource.Played.Last() == "narration" + i));
+                Assert.Equal("card" + i, g._popup_content.sprite.name);
+                W1.WaitForInput();
+                Stage.Click(g._popup.GetComponentInChildren<Button>().transform);
+                Assert.True(Stage.Until(() => !g._popup.gameObject.activeSelf));
+            }
+        }
+    }
 }
