@@ -17,6 +17,7 @@ public static partial class Scenes
         Engine.RegisterScene("YL_Quchunyou_1_0", Quchunyou);
         Engine.RegisterScene("OTT_ShiJianMaoMaoChong_1_0", ShiJianMaoMaoChong);
         Engine.RegisterScene("OTT_ZhengQueZuoZi_1_0", ZhengQueZuoZi);
+        Engine.RegisterScene("OTT_XiaoTongHuiJia_1_0", XiaoTongHuiJia);
     }
 
     static void XingZhuangXiaoGuai()
@@ -187,5 +188,33 @@ public static partial class Scenes
         g._aspect_keeper = Build.Add<AspectKeeper>(g._popup_content.transform);
         Build.Button(popup, "close", 700, 380, 120, 120);
         g._ae_click = Build.Clip("click", 0.3f);
+    }
+
+    static void XiaoTongHuiJia()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_XiaoTongHuiJia_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._sprite_blocks = new[] { "end", "straight", "corner" }.Select(b => new Sprite("block_" + b)).ToArray();
+        g._sprite_actor = new[] { "left", "up", "right", "down" }.Select(d => new Sprite("actor_" + d)).ToArray();
+        g._prefab_block = Build.Prefab(() =>
+        {
+            var b = Build.Node(null, "block", 0, 0, 140, 140);
+            Build.Image(b, "road", 0, 0, 140, 140);
+            Build.Image(b, "home", 0, 0, 140, 140, false);
+            return b.gameObject;
+        });
+        g._map = Build.Add<GridLayoutGroup>(Build.Node(canvas, "map", 0, 380, 1400, 700));
+        g._map.cellSize = new Vector2(140, 140);
+        g._actor = Build.Node(canvas, "actor", 0, 0, 140, 140, false);
+        Build.Image(g._actor, "xiaotong", 0, 0, 120, 120);
+        g._tips = Build.Image(canvas, "tips", 0, 0, 800, 400).transform;
+        Build.Button(g._tips, "ok", 0, -120, 200, 100);
+        g._controls = Build.Node(canvas, "controls", 700, -420, 400, 200);
+        foreach (var (c, x, y) in new[] { ("up", 0, 50), ("left", -120, -50), ("right", 120, -50), ("down", 0, -50) })
+            Build.Button(g._controls, c, x, y, 100, 90);
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
     }
 }

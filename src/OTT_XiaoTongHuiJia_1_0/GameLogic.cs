@@ -7,7 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 using DG.Tweening;
-using Navigator;
+using static Navigator;
 
 using OTTUtils_1_0;
 using FenlaBex;

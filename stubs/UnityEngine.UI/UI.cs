@@ -130,8 +130,9 @@ namespace UnityEngine.UI
         public int constraintCount = 2;
         void LateUpdate()
         {
-            var children = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
+            var children = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && !Engine.s_to_destroy.Contains(c.gameObject)).ToList();
             int cols = Math.Max(constraintCount, 1);
+            if (constraint == Constraint.FixedRowCount) cols = Math.Max((children.Count + cols - 1) / cols, 1);
             for (int i = 0; i < children.Count; i++)
                 children[i].localPosition = new Vector3((i % cols - (cols - 1) / 2f) * (cellSize.x + spacing.x), -(i / cols) * (cellSize.y + spacing.y) - cellSize.y / 2, 0);
             if (GetComponent<ContentSizeFitter>() != null && transform is RectTransform rt)

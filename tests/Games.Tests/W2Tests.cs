@@ -192,4 +192,43 @@ public class W2Tests
             }
         }
     }
+
+    [Fact]
+    public void XiaoTongHuiJia_SteersHomeByTheBuiltPath_ABlockedStepShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(39);
+            var g = Object.FindObjectOfType<OTT_XiaoTongHuiJia_1_0.GameLogic>();
+            var dirs = new[] { (-1, 0), (0, -1), (1, 0), (0, 1) };
+            var keys = new[] { KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.LeftArrow };
+            System.Func<int> facing = () => System.Array.IndexOf(g._sprite_actor, g._actor.GetComponentInChildren<Image>().sprite);
+            for (int q = 0; q < 5; q++)
+            {
+                Assert.True(Stage.Until(() => W1.Stars == q && g._actor.gameObject.activeSelf));
+                Engine.Run(0.5f);
+                var cells = g._map.transform.Cast<Transform>().ToList();
+                int w = cells.Count / g._map.constraintCount, h = g._map.constraintCount;
+                int at = cells.IndexOf(cells.OrderBy(c => (c.position - g._actor.position).sqrMagnitude).First()), x = at % w, y = at / w, px = -1, py = -1;
+                System.Func<int, int, bool> road = (cx, cy) => cx >= 0 && cx < w && cy >= 0 && cy < h && cells[cy * w + cx].childCount > 0;
+                if (q == 0)
+                {
+                    int turn = Enumerable.Range(0, 4).First(t => !road(x + dirs[(facing() + t) % 4].Item1, y + dirs[(facing() + t) % 4].Item2));
+                    Stage.Press(keys[turn]);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Engine.Run(0.5f);
+                    Assert.Equal(cells[at].position, g._actor.position);
+                }
+                while (!cells[y * w + x].GetChild(1).gameObject.activeSelf)
+                {
+                    int d = Enumerable.Range(0, 4).First(k => road(x + dirs[k].Item1, y + dirs[k].Item2) && (x + dirs[k].Item1, y + dirs[k].Item2) != (px, py));
+                    Stage.Press(keys[(d - facing() + 4) % 4]);
+                    (px, py, x, y) = (x, y, x + dirs[d].Item1, y + dirs[d].Item2);
+                    Assert.Equal(cells[y * w + x].position, g._actor.position);
+                }
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
