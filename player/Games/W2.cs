@@ -18,6 +18,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_ShiJianMaoMaoChong_1_0", ShiJianMaoMaoChong);
         Engine.RegisterScene("OTT_ZhengQueZuoZi_1_0", ZhengQueZuoZi);
         Engine.RegisterScene("OTT_XiaoTongHuiJia_1_0", XiaoTongHuiJia);
+        Engine.RegisterScene("OTT_YiQiPinDa_1_0", YiQiPinDa);
     }
 
     static void XingZhuangXiaoGuai()
@@ -214,6 +215,44 @@ public static partial class Scenes
         foreach (var (c, x, y) in new[] { ("up", 0, 50), ("left", -120, -50), ("right", 120, -50), ("down", 0, -50) })
             Build.Button(g._controls, c, x, y, 100, 90);
         g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void YiQiPinDa()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_YiQiPinDa_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        g._sprite_blocks = W1Sprites("block", 6);
+        g._path_blocks = g._sprite_blocks.Select(b => b.name + ".png").ToArray();
+        g._prefab_quests = Enumerable.Range(0, 5).Select(p => Build.Prefab(() =>
+        {
+            var pic = Build.Node(null, "picture" + p, 0, 0, 400, 400);
+            for (int k = 0; k < 4; k++)
+                Build.Image(pic, "part" + k, -100 + 200 * (k % 2), 100 - 200 * (k / 2), 200, 200).sprite = g._sprite_blocks[(p + k % 3) % 6];
+            return pic.gameObject;
+        })).ToArray();
+        g._blanks = Build.Node(canvas, "blanks", -300, 150, 400, 400);
+        g._ask_bubble = Build.Node(canvas, "ask_bubble", 400, 150, 500, 500);
+        Build.Image(g._ask_bubble, "bubble", 0, 0, 500, 500);
+        g._focus_frame = (RectTransform)Build.Node(canvas, "focus_frame");
+        Build.Add<FrameFocus>(g._focus_frame)._prefab = W1Frame();
+        g._options = Build.Node(canvas, "options", 0, -330, 1600, 300);
+        Build.Image(g._options, "shelf", 0, 0, 1600, 300).raycastTarget = false;
+        var row = Build.Node(g._options, "row", 0, 0, 1600, 300);
+        for (int i = 0; i < 4; i++)
+        {
+            var o = Build.Button(row, "option" + i, -540 + 360 * i, 0, 240, 240).transform;
+            Build.Image(o, "bg", 0, 0, 220, 220);
+            Build.Image(o, "piece", 0, 0, 200, 200);
+        }
+        g._tips = Build.Text(canvas, "tips", "请用手机作答", 0, 450, active: false).gameObject;
+        g._particles = Build.Node(canvas, "particles", active: false).gameObject;
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_kacha = Build.Clip("kacha", 0.3f);
+        g._ae_win = Build.Clip("win", 2);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
     }

@@ -112,7 +112,7 @@ namespace FenlaBex
         /// <summary>
         /// DOTween's DOShakeScale with the vibrato given as a float.
         /// </summary>
-        public static Tweener DOShakeScale(this Transform t, float duration, float strength, float vibrato, float randomness)
+        public static Tweener DOShakeScale(this Transform t, float duration, float strength, float vibrato = 10, float randomness = 90)
         {
             return ShortcutExtensions.DOShakeScale(t, duration, strength, Mathf.RoundToInt(vibrato), randomness);
         }

@@ -21,7 +21,7 @@ namespace OTTUtils_1_0 {
         public GameObject _prefab_global;
 
         /// 设置变量。被设置的对象视具体情况而定。
-        public static object WisSet(string key, object value) {
+        public static object WisSet(string key, object value = null) {
             // Any failure, including no instance or no _global, is logged and returns null instead
             // of throwing to scripts.
             try {

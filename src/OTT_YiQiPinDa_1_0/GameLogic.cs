@@ -1,7 +1,7 @@
 using DG.Tweening;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
-using OTTUtils_1_0.WisGlobal2_OTT;
+using static OTTUtils_1_0.WisGlobal2_OTT;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -231,4 +231,38 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void YiQiPinDa_FillsTheFramedBlankWithItsPiece_AWrongPieceShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(41);
+            var g = Object.FindObjectOfType<OTT_YiQiPinDa_1_0.GameLogic>();
+            var options = g._options.GetChild(1).Cast<Transform>().ToList();
+            for (int q = 0; q < 5; q++)
+            {
+                for (int b = 0; b < 2; b++)
+                {
+                    W1.WaitForInput();
+                    var pic = g._blanks.GetChild(0);
+                    int k = Enumerable.Range(0, pic.childCount).OrderBy(i => (pic.GetChild(i).position - g._focus_frame.position).sqrMagnitude).First();
+                    var piece = g._ask_bubble.GetChild(1).GetChild(k).GetComponent<Image>().sprite.name;
+                    System.Func<Transform, bool> right = o => o.GetChild(1).gameObject.activeSelf && o.GetChild(1).GetComponent<Image>().sprite.name == piece;
+                    if (q + b == 0)
+                    {
+                        W1.Click(options.First(o => !right(o)));
+                        Engine.Run(1);
+                        Assert.Equal("wrong", AudioSource.Played.Last());
+                        W1.WaitForInput();
+                        Assert.False(pic.GetChild(k).gameObject.activeSelf);
+                    }
+                    W1.Click(options.First(right));
+                    Assert.True(Stage.Until(() => pic.GetChild(k).gameObject.activeSelf));
+                }
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
