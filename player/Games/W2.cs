@@ -19,6 +19,7 @@ public static partial class Scenes
         Engine.RegisterScene("OTT_ZhengQueZuoZi_1_0", ZhengQueZuoZi);
         Engine.RegisterScene("OTT_XiaoTongHuiJia_1_0", XiaoTongHuiJia);
         Engine.RegisterScene("OTT_YiQiPinDa_1_0", YiQiPinDa);
+        Engine.RegisterScene("OTT_SongGeiMaMaDeHua_1_0", SongGeiMaMaDeHua);
     }
 
     static void XingZhuangXiaoGuai()
@@ -255,5 +256,46 @@ public static partial class Scenes
         g._ae_win = Build.Clip("win", 2);
         g._ae_right = Build.Clip("right", 1);
         g._ae_wrong = Build.Clip("wrong", 1);
+    }
+
+    static void SongGeiMaMaDeHua()
+    {
+        var canvas = W1Wis2();
+        var g = W1Logic<OTT_SongGeiMaMaDeHua_1_0.GameLogic>();
+        g._audio_source = Build.Audio(g.transform);
+        g._ews = Build.Add<EmbeddedWebServer>(g.transform);
+        g._sprite_bottles = W1Sprites("bottle", 3);
+        g._sprite_flowers = W1Sprites("flower", 4);
+        g._value_cashes = new[] { 1, 5, 10, 20 };
+        g._sprite_cashes = g._value_cashes.Select(v => new Sprite("cash" + v)).ToArray();
+        g._prefab_models = Enumerable.Range(0, 3).Select(m => Build.Prefab(() =>
+        {
+            var model = Build.Node(null, "model" + m, 0, 0, 400, 500);
+            for (int k = 0; k < 4; k++)
+                Build.Image(model, "flower" + k, -150 + 100 * k, 100, 100, 150).sprite = g._sprite_flowers[(m + k) % 4];
+            Build.Image(model, "bottle", 0, -100, 200, 250).sprite = g._sprite_bottles[m];
+            return model.gameObject;
+        })).ToArray();
+        g._target = Build.Node(canvas, "target", 500, 150, 400, 500);
+        g._center = Build.Node(canvas, "center");
+        g._cashes = Build.Node(canvas, "cashes", -400, 200, 800, 200);
+        Build.Image(g._cashes, "wallet", 0, 0, 800, 200);
+        for (int i = 0; i < 3; i++)
+            Build.Image(Build.Node(g._cashes, "cash" + i, -250 + 250 * i, 0, 200, 100), "cash", 0, 0, 200, 100);
+        g._prefab_option = Build.Prefab(() =>
+        {
+            var o = Build.Button(null, "option", 0, 0, 300, 300).transform;
+            Build.Image(o, "goods", 0, 40, 200, 200);
+            var tag = Build.Image(o, "tag", 0, -110, 160, 60).transform;
+            Build.Image(tag, "bg", 0, 0, 160, 60);
+            Build.Text(tag, "price", "", 0, 0, 160, 60);
+            return o.gameObject;
+        });
+        g._options = W1Row(canvas, "options", -300);
+        g._particle = Build.Node(canvas, "particle", active: false).gameObject;
+        g._ae_ber = Build.Clip("ber", 0.3f);
+        g._ae_right = Build.Clip("right", 1);
+        g._ae_wrong = Build.Clip("wrong", 1);
+        g._audio_bonus = Build.Clip("bonus", 2);
     }
 }

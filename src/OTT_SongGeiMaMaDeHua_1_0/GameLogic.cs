@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Navigator;
+using static Navigator;
 using OTTUtils_1_0;
 using UnityEngine;
 using UnityEngine.UI;

@@ -265,4 +265,30 @@ public class W2Tests
             W1.WaitForWin();
         }
     }
+
+    [Fact]
+    public void SongGeiMaMaDeHua_BuysWhatTheCoinsPayFor_AWrongPriceShakesAndStays()
+    {
+        using (var stage = new Stage())
+        {
+            Stage.Launch(37);
+            var g = Object.FindObjectOfType<OTT_SongGeiMaMaDeHua_1_0.GameLogic>();
+            for (int q = 0; q < 5; q++)
+            {
+                W1.WaitForInput();
+                var sum = g._cashes.Cast<Transform>().Skip(1).Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
+                var options = g._options.Cast<Transform>().ToList();
+                if (q == 0)
+                {
+                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+                    Engine.Run(1);
+                    Assert.Equal("wrong", AudioSource.Played.Last());
+                    Assert.True(W1.Stars < 1);
+                }
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
+                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+            }
+            W1.WaitForWin();
+        }
+    }
 }
