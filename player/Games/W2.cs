@@ -1,6 +1,4 @@
 // The scenes of batch W2: games that talk through WisGlobal2 (W1Wis2 builds it with the canvas).
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -73,10 +71,9 @@ public static partial class Scenes
         g._audio_quests = new[] { "right_actor4", "left_actor4", "front_actor5", "front_actor3", "front_actor4" }.Select(q => Build.Clip("quest_" + q, 2)).ToArray();
         g._objpool_actors = Build.Node(canvas, "pool", active: false);
         for (int i = 0; i < 6; i++)
-            Build.Add<Animator>(Build.Image(Build.Node(Build.Node(g._objpool_actors, "actor" + i), "container"), "actor" + i, 0, 0, 160, 200).transform).GetComponent<Image>().raycastTarget = false;
+            Build.Add<Animator>(Build.Image(Build.Node(Build.Node(g._objpool_actors, "actor" + i), "container"), "actor" + i, 0, 0, 160, 200).transform);
         g._platform = Build.Node(canvas, "platform", -750, -200, 200, 200);
         g._bus = Build.Image(canvas, "bus", 200, -100, 1300, 650).transform;
-        g._bus.GetComponent<Image>().raycastTarget = false;
         g._options = Build.Node(g._bus, "seats", 0, 0, 1300, 650);
         for (int i = 0; i < 6; i++)
             Build.Node(Build.Button(g._options, "seat" + i, -400 + 400 * (i % 3), 150 - 300 * (i / 3), 300, 250).transform, "slot");
