@@ -15,13 +15,13 @@ public class D1Tests
             var c = Object.FindObjectOfType<OTT_Banyungong_1_0.BYG_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var said = AudioSource.Played.Last(n => n.All(char.IsDigit));
                 var right = c.shou_pos_list.First(b => Label(b) == said);
                 if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 4);
-                Pick(right);
+                Stage.Pick(right);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -34,17 +34,17 @@ public class D1Tests
             var c = Object.FindObjectOfType<OTT_Huishouwanjuche_1_0.HSWJC_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var sum = Label(c.che_Image).TrimEnd('=');
                 var ab = sum.Split('+', '-').Select(int.Parse).ToArray();
                 var answer = (sum.Contains('+') ? ab[0] + ab[1] : ab[0] - ab[1]).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == answer);
                 if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
                 Assert.Equal(sum + "=", Label(c.che_Image));
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => c.daan_text.text == answer));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -57,17 +57,17 @@ public class D1Tests
             var c = Object.FindObjectOfType<OTT_Yunshidazhan_1_0.YSDZ_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var board = Label(c.che_Image);
                 var lr = board.TrimEnd('=', '?').Split('-').Select(int.Parse).ToArray();
                 var answer = (lr[0] - lr[1]).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == answer);
                 if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
                 Assert.Equal(board, Label(c.che_Image));
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => Label(c.che_Image) == board.TrimEnd('?') + answer));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -81,21 +81,21 @@ public class D1Tests
             var clue = c.tigan_image.GetChild(0);
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var house = clue.GetChild(0).GetComponent<Image>().sprite.name;
                 var lit = c.shou_pos_list.Where(s => s.GetComponent<Image>().enabled).ToList();
                 Assert.Equal(3, lit.Count);
                 var right = lit.Single(s => s.GetChild(0).GetComponent<Image>().sprite.name == house);
                 if (q == 0)
                 {
-                    Pick(lit.First(s => s != right));
+                    Stage.Pick(lit.First(s => s != right));
                     Assert.True(Stage.Until(() => clue.GetComponent<Animator>().LastTrigger == "doudong" && !c.zhezhaoPanel.activeSelf));
                     Assert.Equal(house, clue.GetChild(0).GetComponent<Image>().sprite.name);
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => right.GetChild(0).gameObject.activeSelf));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -108,21 +108,21 @@ public class D1Tests
             var c = Object.FindObjectOfType<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var answer = (int.Parse(c.jiashu_text.text) - int.Parse(c.beijiashu_text.text)).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == answer);
                 if (q == 0)
                 {
-                    Pick(c.shou_pos_list.First(b => b != right));
+                    Stage.Pick(c.shou_pos_list.First(b => b != right));
                     Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                     Assert.Contains("bad", AudioSource.Played);
                     Assert.Equal("false", c._ma_anim.LastTrigger);
                     Assert.Equal("?", c.he_text.text);
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => c.he_text.text == answer));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -133,38 +133,11 @@ public class D1Tests
     {
         for (int n = 1; n <= times; n++)
         {
-            Pick(wrong);
+            Stage.Pick(wrong);
             Assert.True(Stage.Until(() => !mask.activeSelf));
             Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
             Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
             Assert.Equal(n == 4, AudioSource.Played.Any(s => s.StartsWith("error_")));
         }
-    }
-
-    /// Waits for the question to take input, with q stars done.
-    static void Ready(GameObject mask, int q)
-    {
-        Assert.True(Stage.Until(() => !mask.activeSelf));
-        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
-        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
-    }
-
-    /// Moves the cursor right until it is on the target, then clicks it.
-    static void Pick(Transform target)
-    {
-        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
-        Key(KeyCode.Return);
-    }
-
-    static void Key(KeyCode k)
-    {
-        Input.Press(k);
-        Engine.Run(0.1f);
-    }
-
-    static void Won()
-    {
-        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-        Assert.Empty(Engine.Errors);
     }
 }

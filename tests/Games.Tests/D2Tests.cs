@@ -23,7 +23,7 @@ public class D2Tests
                     var wrong = c.shou_pos_list.First(b => b != right);
                     for (int n = 1; n <= 4; n++)
                     {
-                        Pick(wrong);
+                        Stage.Pick(wrong);
                         Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                         Assert.Equal("doudong", wrong.parent.GetComponent<Animator>().LastTrigger);
                         Assert.Equal(n, AudioSource.Played.Count(s => s == "bad"));
@@ -31,10 +31,10 @@ public class D2Tests
                     }
                     Assert.Equal(sum + "=?", Label(c.che_Image));
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => Label(c.che_Image) == sum + "=" + answer));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -52,15 +52,15 @@ public class D2Tests
                 var right = c.shou_pos_list.First(b => Eval(Label(b)).ToString() == number);
                 if (q == 0)
                 {
-                    Pick(c.shou_pos_list.First(b => b != right));
+                    Stage.Pick(c.shou_pos_list.First(b => b != right));
                     Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                     Assert.Contains("bad", AudioSource.Played);
                     Assert.Equal(number, Label(c.liandao_daan.transform));
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => right.parent.GetChild(2).gameObject.activeSelf));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -81,17 +81,17 @@ public class D2Tests
                 if (q == 0)
                 {
                     var wrong = c.shou_pos_list.First(b => b != right);
-                    Pick(wrong);
+                    Stage.Pick(wrong);
                     Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                     Assert.Equal("doudong", wrong.GetChild(0).GetComponent<Animator>().LastTrigger);
                     Assert.Contains("bad", AudioSource.Played);
                     Assert.Equal(said, Shape(right));
                     Assert.False(box.GetBool("kai"));
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => box.GetBool("kai")));
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -114,17 +114,17 @@ public class D2Tests
                     var next = c.luxian_list_Now[s + 1];
                     if (r == 0 && s == 0)
                     {
-                        Pick(c.shou_pos_list.First(b => b != right));
+                        Stage.Pick(c.shou_pos_list.First(b => b != right));
                         Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                         Assert.Equal("doudong", c.qiche.GetComponent<Animator>().LastTrigger);
                         Assert.Contains("bad", AudioSource.Played);
                         Assert.Equal(c.luxian_list_Now[0].position, c.qiche.position);
                     }
-                    Pick(right);
+                    Stage.Pick(right);
                     Assert.True(Stage.Until(() => Vector3.Distance(c.qiche.position, next.position) < 1));
                 }
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -143,16 +143,16 @@ public class D2Tests
                 var right = bottom_up[int.Parse(said.Substring(9)) - 1];
                 if (q == 0)
                 {
-                    Pick(c.shou_pos_list.First(b => b != right));
+                    Stage.Pick(c.shou_pos_list.First(b => b != right));
                     Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
                     Assert.Equal("false", c.xiaoqu_bance_Anim.LastTrigger);
                     Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.True(Stage.Until(() => c.bingjilin.activeSelf));
                 Assert.Equal("true", c.xiaoqu_bance_Anim.LastTrigger);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -174,25 +174,5 @@ public class D2Tests
         Assert.True(Stage.Until(() => !mask.activeSelf && navi.enabled));
         var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
         Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
-    }
-
-    /// Moves the cursor right until it is on the target, then clicks it.
-    static void Pick(Transform target)
-    {
-        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
-        Assert.True(Player.Focus()?.transform.IsChildOf(target) == true, "the cursor can't reach " + target.name);
-        Key(KeyCode.Return);
-    }
-
-    static void Key(KeyCode k)
-    {
-        Input.Press(k);
-        Engine.Run(0.1f);
-    }
-
-    static void Won()
-    {
-        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-        Assert.Empty(Engine.Errors);
     }
 }

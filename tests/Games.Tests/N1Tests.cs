@@ -14,22 +14,22 @@ public class N1Tests
             var c = Object.FindObjectOfType<OTT_Bangmangzhaoshuitong_1_0.BMZST_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var sum = c.qipao_UI.GetComponentInChildren<Text>().text.TrimEnd('=').Split('+').Sum(int.Parse).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == sum);
                 for (int wrong = 1; q == 0 && wrong <= 4; wrong++)
                 {
                     var other = c.shou_pos_list.First(b => b != right);
-                    Pick(other);
-                    Ready(c.zhezhaoPanel, 0);
+                    Stage.Pick(other);
+                    Stage.Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal(wrong, AudioSource.Played.Count(n => n == "bad"));
                     Assert.Equal(wrong == 4, AudioSource.Played.Contains("error_2"));
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.Equal(sum, c.daan_Text.text);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -42,21 +42,21 @@ public class N1Tests
             var c = Object.FindObjectOfType<OTT_Bangmangzhaoshiwu_1_0.BMZSW_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var n = c.qipao_UI.transform.GetChild(0).GetComponentsInChildren<Image>().Sum(i => int.Parse(i.sprite.name.Substring(9)));
                 var right = c.shou_pos_list.First(b => b.GetChild(1).GetComponent<Image>().sprite.name == "xiangjiao" + n);
                 if (q == 0)
                 {
                     var other = c.shou_pos_list.First(b => b != right);
-                    Pick(other);
-                    Ready(c.zhezhaoPanel, 0);
+                    Stage.Pick(other);
+                    Stage.Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal("false", c.hou_anim.LastTrigger);
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.Equal(n.ToString(), c.qipao_UI.GetComponentInChildren<Text>().text);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -69,21 +69,21 @@ public class N1Tests
             var c = Object.FindObjectOfType<OTT_Caifengmi_1_0.CFM_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var n = c.daan_Text.text;
                 var right = c.shou_pos_list.First(b => Label(b).Split('+').Sum(int.Parse).ToString() == n);
                 if (q == 0)
                 {
                     var other = c.shou_pos_list.First(b => b != right);
-                    Pick(other);
-                    Ready(c.zhezhaoPanel, 0);
+                    Stage.Pick(other);
+                    Stage.Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal("bad", AudioSource.Played.Last());
                     Assert.Equal(n, c.daan_Text.text);
                 }
-                Pick(right);
+                Stage.Pick(right);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -97,21 +97,21 @@ public class N1Tests
             System.Func<Transform, int> count = t => t.GetChild(0).Cast<Transform>().Count(x => x.gameObject.activeSelf);
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 var full = c.tigan_Group.GetChild(c.tigan_Group.GetChild(1).GetChild(1).gameObject.activeSelf ? 2 : 1);
                 var n = count(c.tigan_Group.GetChild(0)) - count(full);
                 var right = c.shou_pos_list.First(b => count(b) == n);
                 if (q == 0)
                 {
                     var other = c.shou_pos_list.First(b => b != right);
-                    Pick(other);
-                    Ready(c.zhezhaoPanel, 0);
+                    Stage.Pick(other);
+                    Stage.Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal("bad", AudioSource.Played.Last());
                 }
-                Pick(right);
+                Stage.Pick(right);
             }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -139,7 +139,7 @@ public class N1Tests
     {
         for (int q = 0; q < 5; q++)
         {
-            Ready(c.zhezhaoPanel, q);
+            Stage.Ready(c.zhezhaoPanel, q);
             var t = ((Transform)c.tigan_parent).Cast<Transform>().Select(x => x.GetComponent<Text>().text).ToArray();
             int a = int.Parse(t[0]), b = int.Parse(t[2]);
             var n = (t[1] == "+" ? a + b : a - b).ToString();
@@ -149,15 +149,15 @@ public class N1Tests
             if (q == 0)
             {
                 var other = options.First(x => x != right);
-                Pick(other);
-                Ready(c.zhezhaoPanel, 0);
+                Stage.Pick(other);
+                Stage.Ready(c.zhezhaoPanel, 0);
                 Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                 Assert.Equal("bad", AudioSource.Played.Last());
             }
-            Pick(right);
+            Stage.Pick(right);
             Assert.True(Stage.Until(() => c.daan_Text.text == n && right.parent.GetComponent<Image>().enabled));
         }
-        Won();
+        Stage.Won();
     }
 
     [Fact]
@@ -170,22 +170,22 @@ public class N1Tests
             for (int q = 0; q < 5; q++)
                 for (int k = 1; k <= 4; k++)
                 {
-                    Ready(c.zhezhaoPanel, q);
+                    Stage.Ready(c.zhezhaoPanel, q);
                     Assert.True(c.paodao_Group.GetChild(k).GetChild(1).GetChild(0).gameObject.activeSelf);
                     var n = int.Parse(c.paodao_Group.GetComponentInChildren<Text>().text) + k;
                     var right = c.shou_pos_list.First(b => Label(b) == n.ToString());
                     if (q == 0 && k == 1)
                     {
                         var other = c.shou_pos_list.First(b => Label(b) == (n + 1).ToString());
-                        Pick(other);
-                        Ready(c.zhezhaoPanel, 0);
+                        Stage.Pick(other);
+                        Stage.Ready(c.zhezhaoPanel, 0);
                         Assert.Equal("doudong", c.dongwu_group.GetChild(int.Parse(other.parent.name)).GetComponent<Animator>().LastTrigger);
                         Assert.Equal("zaishishi", AudioSource.Played.Last());
                         Assert.True(c.paodao_Group.GetChild(1).GetChild(1).GetChild(0).gameObject.activeSelf);
                     }
-                    Pick(right);
+                    Stage.Pick(right);
                 }
-            Won();
+            Stage.Won();
         }
     }
 
@@ -198,51 +198,24 @@ public class N1Tests
             var c = Object.FindObjectOfType<OTT_Shuziwanjuche_1_0.SZWJC_Controller>();
             for (int q = 0; q < 5; q++)
             {
-                Ready(c.zhezhaoPanel, q);
+                Stage.Ready(c.zhezhaoPanel, q);
                 System.Func<Text, int> sign = h => h.text == "+" ? 1 : -1;
                 var n = (int.Parse(c.left_text.text) + sign(c.left_hao) * int.Parse(c.middle_text.text) + sign(c.right_hao) * int.Parse(c.right_text.text)).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == n);
                 if (q == 0)
                 {
                     var other = c.shou_pos_list.First(b => b != right);
-                    Pick(other);
-                    Ready(c.zhezhaoPanel, 0);
+                    Stage.Pick(other);
+                    Stage.Ready(c.zhezhaoPanel, 0);
                     Assert.Equal("doudong", other.GetComponent<Animator>().LastTrigger);
                     Assert.Equal("?", c.daan_Text.text);
                 }
-                Pick(right);
+                Stage.Pick(right);
                 Assert.Equal(n, c.daan_Text.text);
             }
-            Won();
+            Stage.Won();
         }
     }
 
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
-
-    /// Waits for the question to take input, with q stars done.
-    static void Ready(GameObject mask, int q)
-    {
-        Assert.True(Stage.Until(() => !mask.activeSelf));
-        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
-        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
-    }
-
-    /// Moves the cursor right until it is on the target, then clicks it.
-    static void Pick(Transform target)
-    {
-        for (int i = 0; i < 6 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
-        Key(KeyCode.Return);
-    }
-
-    static void Key(KeyCode k)
-    {
-        Input.Press(k);
-        Engine.Run(0.1f);
-    }
-
-    static void Won()
-    {
-        Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
-        Assert.Empty(Engine.Errors);
-    }
 }

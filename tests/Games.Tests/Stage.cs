@@ -61,6 +61,36 @@ public class Stage : IDisposable
         Engine.Run(0.5f);
     }
 
+    /// A key of the remote, then a tenth of a second.
+    public static void Key(KeyCode k)
+    {
+        Input.Press(k);
+        Engine.Run(0.1f);
+    }
+
+    /// Moves the cursor right until it is on the target, then clicks it.
+    public static void Pick(Transform target)
+    {
+        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        Assert.True(Player.Focus()?.transform.IsChildOf(target) == true, "the cursor can't reach " + target.name);
+        Key(KeyCode.Return);
+    }
+
+    /// Waits for the question to take input, with q stars done.
+    public static void Ready(GameObject mask, int q)
+    {
+        Assert.True(Until(() => !mask.activeSelf));
+        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
+        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
+    }
+
+    /// The win screen, and no script error on the way.
+    public static void Won()
+    {
+        Assert.True(Until(() => Popup("GameReplayPanel").activeSelf));
+        Assert.Empty(Engine.Errors);
+    }
+
     /// The remote's arrows toward the object until the cursor is on it, then OK.
     public static void Click(Transform t)
     {
