@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using OTTUtils_1_0;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using YL_Maxiaocongchuangguan_1_0;
@@ -191,16 +190,9 @@ public class N3Tests
     }
 
     static MultiInputHelper Mih => (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
-    static GameObject Under => EventSystem.RaycastTop(Mih.GetPos());
     static bool Shown(string popup) => Stage.Popup(popup).activeSelf;
     static void Ready(Func<bool> ready) => Assert.True(Stage.Until(() => ready() && Mih._cursor.gameObject.activeSelf));
 
     /// Moves the cursor right until it is over t, then presses OK.
-    static void Click(Transform t)
-    {
-        for (int i = 0; i < 20 && !(Under && Under.transform.IsChildOf(t)); i++) { Input.Press(KeyCode.RightArrow); Engine.Run(0.1f); }
-        Assert.True(Under.transform.IsChildOf(t));
-        Input.Press(KeyCode.Return);
-        Engine.Run(0.1f);
-    }
+    static void Click(Transform t) => Stage.Pick(t, 20);
 }

@@ -69,9 +69,9 @@ public class Stage : IDisposable
     }
 
     /// Moves the cursor right until it is on the target, then clicks it.
-    public static void Pick(Transform target)
+    public static void Pick(Transform target, int tries = 8)
     {
-        for (int i = 0; i < 8 && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
+        for (int i = 0; i < tries && Player.Focus()?.transform.IsChildOf(target) != true; i++) Key(KeyCode.RightArrow);
         Assert.True(Player.Focus()?.transform.IsChildOf(target) == true, "the cursor can't reach " + target.name);
         Key(KeyCode.Return);
     }

@@ -1,7 +1,6 @@
 using System.Linq;
 using OTTUtils_1_0;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -280,19 +279,7 @@ static class W1
     public static void WaitForInput() => Assert.True(Stage.Until(() => Rmn.enabled));
 
     /// Moves the cursor right until it is over the target, then clicks it.
-    public static void Click(Transform target)
-    {
-        var mih = (MultiInputHelper)WisGlobal3.WisGet("MultiInputHelper");
-        System.Func<bool> over = () => EventSystem.RaycastTop(mih.GetPos())?.transform.IsChildOf(target) == true;
-        for (int i = 0; i < 10 && !over(); i++)
-        {
-            Input.Press(KeyCode.RightArrow);
-            Engine.Run(0.1f);
-        }
-        Assert.True(over());
-        Input.Press(KeyCode.Return);
-        Engine.Run(0.1f);
-    }
+    public static void Click(Transform target) => Stage.Pick(target, 10);
 
     public static void WaitForWin() => Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
 }
