@@ -126,7 +126,7 @@ public static partial class Scenes
         }).ToArray();
         c.anim = N3Anim(N3World("chong").transform);
         c.texiao = Build.Node(canvas, "texiao", active: false);
-        c.shou_pos_list = c.operationArr.ToList();
+        c.shou_pos_list = Enumerable.Range(0, 3).Select(i => Build.Node(canvas, "shou_pos" + i, -400 + 400 * i, -350)).ToList();
         c.rowMajorNavi = N3Navi(canvas, c.operationArr);
     }
 

@@ -177,6 +177,7 @@ public static partial class Scenes
             return layout;
         }).ToArray();
         g.m_GoldPar = new GameObject("GoldPar").transform;
+        Build.Camera(null, "Main Camera").tag = "MainCamera";
         g.m_GoldObj = Build.Prefab(() =>
         {
             var gold = Build.Node(null, "Gold", 0, 0, 1, 1);
@@ -184,7 +185,9 @@ public static partial class Scenes
             var looks = Build.Node(gold, "looks");
             for (int i = 0; i < 5; i++)
                 Build.Node(looks, "look" + i, active: false);
-            Build.Add<OTTpinyin_Wajinkuang_1_0.MJK_Gold>(gold).m_ShowText = Build.Text(gold, "Text", "", 0, 0, 1, 1);
+            var label = Build.Add<Canvas>(Build.Node(gold, "Canvas", 0, 0, 1, 1));
+            label.renderMode = RenderMode.WorldSpace;
+            Build.Add<OTTpinyin_Wajinkuang_1_0.MJK_Gold>(gold).m_ShowText = Build.Text(label.transform, "Text", "", 0, 0, 1, 1);
             return gold.gameObject;
         });
     }

@@ -109,13 +109,13 @@ namespace UnityEngine.UI
     public class RectMask2D : UIBehaviour { }
     public class LayoutElement : UIBehaviour { public float preferredWidth, preferredHeight; public bool ignoreLayout; }
     public abstract class LayoutGroup : UIBehaviour { }
-    /// Lays its active children out in a row centred on it, each as wide as its rect, spacing apart.
+    /// Lays its active children (not those waiting to be destroyed) out in a row centred on it, each as wide as its rect, spacing apart.
     public class HorizontalLayoutGroup : LayoutGroup
     {
         public float spacing;
         void LateUpdate()
         {
-            var cs = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).OfType<RectTransform>().ToList();
+            var cs = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && !Engine.s_to_destroy.Contains(c.gameObject)).OfType<RectTransform>().ToList();
             float x = -(cs.Sum(c => c.sizeDelta.x) + spacing * (cs.Count - 1)) / 2;
             foreach (var c in cs) { c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, 0); x += c.sizeDelta.x + spacing; }
         }

@@ -34,6 +34,7 @@ public class N3Tests
     {
         var pit = c.pitArr.Single(p => p.gameObject.activeSelf);
         var sum = (pit.childCount * pit.GetComponentInChildren<YL_PlantTheSeed_1_0.SeedAttribute>().seedNumber).ToString();
+        Assert.True(Player.Focus().transform.IsChildOf(c.operationArr.OrderBy(o => o.position.x).First()), "the cursor starts at the leftmost place");
         if (q == 0)
         {
             Click(c.operationArr.First(o => o.GetComponentInChildren<Text>().text != sum));

@@ -240,32 +240,38 @@ public class W1Tests
             var g = Object.FindObjectOfType<OTT_FaSheHuoJian_1_0.GameLogic>();
             System.Func<int[], int> missing = b => b[0] == 0 ? b[1] + b[2] : b[0] - b[1] - b[2];
             System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+            bool wronged = false;
             for (int q = 0; q < 5; q++)
             {
-                for (int tries = q == 0 ? 2 : 1; tries > 0; tries--)
+                for (int t = 0, tries = 1; t < tries; t++)
                 {
                     W1.WaitForInput();
                     var blanks = g._blanks.Cast<Transform>().ToList();
-                    var b = blanks.Select(t => int.TryParse(t.GetComponentInChildren<Text>().text, out var v) ? v : 0).ToArray();
-                    int f = blanks.FindIndex(t => t.GetComponentInChildren<FrameFocus>().Show);
-                    var first = g._options.Cast<Transform>().Select(o => int.Parse(o.GetComponentInChildren<Text>().text))
-                        .First(v => { var c = (int[])b.Clone(); c[f] = v; return missing(c) >= 1 && missing(c) <= 10; });
+                    var b = blanks.Select(x => int.TryParse(x.GetComponentInChildren<Text>().text, out var v) ? v : 0).ToArray();
+                    int f = blanks.FindIndex(x => x.GetComponentInChildren<FrameFocus>().Show);
+                    var values = g._options.Cast<Transform>().Select(o => int.Parse(o.GetComponentInChildren<Text>().text)).ToList();
+                    System.Func<int, bool> fits = v => { var c = (int[])b.Clone(); c[f] = v; return missing(c) >= 1 && missing(c) <= 10; };
+                    // One wrong answer, on the first equation whose place 1 or 2 holds a fitting number: the retry picks it there.
+                    if (!wronged && values.Take(2).Any(fits)) (tries, wronged) = (2, true);
+                    int first = (t == 1 ? values.Take(2) : values).First(fits);
                     W1.Click(option(first));
                     W1.WaitForInput();
+                    Assert.Equal(first.ToString(), blanks[f].GetComponentInChildren<Text>().text);
                     b[f] = first;
                     int second = missing(b);
-                    if (tries == 2)
+                    if (t + 1 < tries)
                     {
                         W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != second.ToString()));
                         W1.WaitForInput();
                         Assert.Equal("wrong", AudioSource.Played.Last());
-                        Assert.True(W1.Stars < 1);
+                        Assert.True(W1.Stars < q + 1);
                     }
                     else
                         W1.Click(option(second));
                 }
                 Assert.True(Stage.Until(() => W1.Stars == q + 1));
             }
+            Assert.True(wronged);
             W1.WaitForWin();
         }
     }
