@@ -1,6 +1,7 @@
 // The player's scene-building helpers: what the Unity editor's scene files would hold, made in
 // code. UI positions are screen pixels from the middle of the screen; art is blank.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,6 +71,30 @@ static class Build
         if (parent != null) go.transform.SetParent(parent, false);
         go.transform.localPosition = new Vector3(0, 0, -10);
         return go.AddComponent<Camera>();
+    }
+
+    /// A progress bar of five stars, each with its done and current marks.
+    public static JinDuTiao_Controller Stars(Transform canvas, string name = "JinDuTiao")
+    {
+        var bar = Add<JinDuTiao_Controller>(Node(canvas, name, 0, 480, 600, 80));
+        bar.jindu_dian = Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
+        for (int i = 0; i < 5; i++)
+        {
+            var star = Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
+            Image(star, "done", active: false);
+            Image(star, "current", active: false);
+        }
+        return bar;
+    }
+
+    /// The full-screen mask (zhezhaoPanel) that a game shows while it takes no input.
+    public static GameObject Mask(Transform canvas) => Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
+
+    /// Every AudioClip field of c whose name starts with prefix: a clip of that length named after the rest.
+    public static void Clips(object c, string prefix = "_clip_", float seconds = 1)
+    {
+        foreach (var f in c.GetType().GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith(prefix)))
+            f.SetValue(c, Clip(f.Name.Substring(prefix.Length), seconds));
     }
 
     /// A prefab asset: made outside the scene, copied by Instantiate.

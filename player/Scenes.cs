@@ -44,16 +44,8 @@ public static partial class Scenes
         Build.Camera(ott);
 
         var canvas1 = Build.Canvas("Canvas1", 50, ott);
-        var jdt = Build.Node(canvas1, "Jindutiao_Parent", 0, 480, 600, 80);
-        var pb = Build.Add<JinDuTiao_Controller>(jdt);
-        pb.jindu_dian = Build.Node(jdt, "jindu_dian", 0, 0, 600, 80);
-        for (int i = 0; i < 5; i++)
-        {
-            var star = Build.Node(pb.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
-            Build.Image(star, "done", active: false);
-            Build.Image(star, "current", active: false);
-        }
-        pb._audio = Build.Audio(jdt);
+        var pb = Build.Stars(canvas1, "Jindutiao_Parent");
+        pb._audio = Build.Audio(pb.transform);
         pb._clip_tan = Build.Clip("tan", 0.5f);
         Build.Button(canvas1, "playagain", 860, 440, 120, 120, active: false);
         var adaptors = Build.Node(canvas1, "Adaptors", 700, 440, active: false);

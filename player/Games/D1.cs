@@ -25,8 +25,7 @@ public static partial class Scenes
         var c = new GameObject(typeof(T).Name).AddComponent<T>();
         foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
             f.SetValue(c, Build.Audio(c.transform));
-        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith("_clip_")))
-            f.SetValue(c, Build.Clip(f.Name.Substring(6), 1));
+        Build.Clips(c);
         typeof(T).GetField("rowMajorNavi").SetValue(c, Build.Add<RowMajorNavi>(canvas));
         return c;
     }
@@ -62,8 +61,6 @@ public static partial class Scenes
         return (che, Build.Node(canvas, "che_start_pos", -500, 150), Build.Node(canvas, "che_end_pos", 1200, 150));
     }
 
-    static GameObject D1Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
-
     static void BYG()
     {
         var canvas = Build.Canvas("Canvas", 0);
@@ -74,7 +71,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void HSWJC()
@@ -92,7 +89,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void YSDZ()
@@ -103,7 +100,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 260);
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void MLDFZ()
@@ -134,7 +131,7 @@ public static partial class Scenes
         c._clip_tigan_list = D1Clips(Enumerable.Range(0, 5).Select(i => "tigan" + i));
         c.qian_index_list = new List<int> { 0, 1, 2 };
         c.hou_index_list = new List<int> { 3, 4, 5 };
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void SZWWJ()
@@ -168,6 +165,6 @@ public static partial class Scenes
         c.true_wawa_start_pos = Build.Node(canvas, "true_wawa_start_pos", -700, 350);
         c.wawa_down = Build.Image(canvas, "wawa_down", -700, 350, 200, 200, false).gameObject;
         Build.Text(c.wawa_down.transform, "Text", "", 0, 0, 100);
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 }

@@ -30,7 +30,7 @@ public static partial class Scenes
         c.shou_pos_list = D1Cards(c.xuanxiang_Group, c);
         c.gaizi_pos = Build.Node(canvas, "gaizi_pos", 600, 300);
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void SGMZ()
@@ -56,7 +56,7 @@ public static partial class Scenes
             c.shou_pos_list.Add(sign.transform);
             Build.Image(c.texiao.transform, "texiao" + i, 0, 0, 500, 250, false);
         }
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void XCXZ()
@@ -85,7 +85,7 @@ public static partial class Scenes
             Build.Add<Animator>(Build.Image(b.transform, "tuxing", 0, 0, 160, 160).transform);
             c.shou_pos_list.Add(b.transform);
         }
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     /// CSTX's four direction buttons (1 up, 2 down, 3 left, 4 right) and five routes of steps.
@@ -119,7 +119,7 @@ public static partial class Scenes
             c.shou_pos_list.Add(b.transform);
         }
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 800, 600, false).gameObject;
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void BJLFMJ()
@@ -141,6 +141,6 @@ public static partial class Scenes
         }
         c.bingjilin = Build.Image(canvas, "bingjilin", 400, 0, 400, 400, false).gameObject;
         c.xiaoqu_bance_Anim = Build.Add<Animator>(Build.Image(canvas, "xiaoqu", 400, -300, 300, 300).transform);
-        c.zhezhaoPanel = D1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 }

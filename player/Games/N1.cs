@@ -25,8 +25,7 @@ public static partial class Scenes
     {
         var c = new GameObject(typeof(T).Name).AddComponent<T>();
         typeof(T).GetField("_audio").SetValue(c, Build.Audio(c.transform));
-        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith("_clip_")))
-            f.SetValue(c, Build.Clip(f.Name.Substring(6), 1));
+        Build.Clips(c);
         return c;
     }
 
@@ -49,8 +48,6 @@ public static partial class Scenes
         return buttons;
     }
 
-    static GameObject N1Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
-
     static void BMZST()
     {
         var canvas = Build.Canvas("Canvas", 0);
@@ -63,7 +60,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void CFM()
@@ -77,7 +74,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     /// JianYiJian and JiaYiJia: five equations "a,op,b,=," (the fifth part is the answer's box,
@@ -94,7 +91,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c, true);
         c.rowMajorNavi = ((Transform)c.xuanxiang_Group).GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void BMZSW()
@@ -117,7 +114,7 @@ public static partial class Scenes
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
         foreach (var b in c.shou_pos_list) { Build.Image(b, "kuang", 0, 0, 220, 180); Build.Image(b, "xiangjiao", 0, 0, 200, 160); }
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     /// Five food items in a row under a new "food" node.
@@ -145,7 +142,7 @@ public static partial class Scenes
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 3, c);
         foreach (var b in c.shou_pos_list) N1Food(b);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void SZWJC()
@@ -168,7 +165,7 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -300, 1200, 220);
         c.shou_pos_list = N1Options(c.xuanxiang_Group, 4, c, true);
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void SPZB()
@@ -195,6 +192,6 @@ public static partial class Scenes
         }
         c.texiao = Build.Image(canvas, "texiao", 0, 0, 600, 600, false).gameObject;
         c.rowMajorNavi = c.xuanxiang_Group.GetComponent<RowMajorNavi>();
-        c.zhezhaoPanel = N1Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 }

@@ -1,5 +1,6 @@
 // Batch N2: the scenes of the games started by Navigator.Set("dialog_ok", ...), built in code.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using OTTUtils_1_0;
@@ -33,7 +34,7 @@ public static partial class Scenes
             g.shou_pos_list.Add(b.transform);
         }
         g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -60,7 +61,7 @@ public static partial class Scenes
             Build.Text(N2Part.Option(slot, "shuzi", 0, 0, g, navi).transform, "Text");
             g.shou_pos_list.Add(slot);
         }
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -92,7 +93,7 @@ public static partial class Scenes
             N2Part.Option(slot, "qian", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -112,7 +113,7 @@ public static partial class Scenes
             Build.Image(b.transform, "tu", 0, 60, 100, 60);
             g.shou_pos_list.Add(b.transform);
         }
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -135,7 +136,7 @@ public static partial class Scenes
             Build.Text(b.transform, "Text", "", 0, 0, 200);
             g.shou_pos_list.Add(b.transform);
         }
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -169,7 +170,7 @@ public static partial class Scenes
         g.ma_ui_Drag = Build.Node(Build.Node(canvas, "ma_slot", 0, -350, 150, 150), "ma_ui_Drag", 0, 0, 150, 150);
         Build.Text(g.ma_ui_Drag, "Text", "", 0, 0, 150);
         Build.Add<DQQ_Drag>(g.ma_ui_Drag).bcd_controller = g;
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -194,8 +195,8 @@ public static partial class Scenes
             N2Part.Option(slot, "tu", 0, 0, g, navi);
             g.shou_pos_list.Add(slot);
         }
-        g.jindulanController = N2Part.Stars(canvas);
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.jindulanController = Build.Stars(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 
@@ -236,8 +237,8 @@ public static partial class Scenes
         next.onClick.AddPersistentListener(g, "NextBtnClick");
         g.nextBtn = next.gameObject;
         g.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
-        g.jindulanController = N2Part.Stars(canvas);
-        g.zhezhaoPanel = N2Part.Mask(canvas);
+        g.jindulanController = Build.Stars(canvas);
+        g.zhezhaoPanel = Build.Mask(canvas);
         g.rowMajorNavi = navi;
     }
 }
@@ -253,9 +254,9 @@ static class N2Part
         var c = new GameObject(typeof(T).Name).AddComponent<T>();
         navi = Build.Add<RowMajorNavi>(c.transform);
         navi._targets = new List<Transform>();
-        foreach (var f in typeof(T).GetFields())
-            if (f.FieldType == typeof(AudioSource)) f.SetValue(c, Build.Audio(c.transform));
-            else if (f.FieldType == typeof(AudioClip)) f.SetValue(c, Build.Clip(f.Name.Replace("_clip_", ""), 1));
+        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
+            f.SetValue(c, Build.Audio(c.transform));
+        Build.Clips(c);
         return c;
     }
 
@@ -268,20 +269,4 @@ static class N2Part
         navi._targets.Add(b.transform);
         return b;
     }
-
-    /// The scene's own progress bar: five stars, each with its done and current marks.
-    public static JinDuTiao_Controller Stars(Transform canvas)
-    {
-        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "JinDuTiao", 0, 480, 600, 80));
-        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
-        for (int i = 0; i < 5; i++)
-        {
-            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
-            Build.Image(star, "done", active: false);
-            Build.Image(star, "current", active: false);
-        }
-        return bar;
-    }
-
-    public static GameObject Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
 }

@@ -36,24 +36,6 @@ public static partial class Scenes
         if (parent != null) go.transform.SetParent(parent, false);
         return go;
     }
-    /// Sets each field _clip_NAME of c to a 1 s clip NAME.
-    static void N3Clips(object c, params string[] names)
-    {
-        foreach (var n in names) c.GetType().GetField("_clip_" + n).SetValue(c, Build.Clip(n, 1));
-    }
-    /// A scene's own five-star progress bar.
-    static JinDuTiao_Controller N3Stars(Transform canvas)
-    {
-        var bar = Build.Add<JinDuTiao_Controller>(Build.Node(canvas, "jindulan", 0, 480, 600, 80));
-        bar.jindu_dian = Build.Node(bar.transform, "jindu_dian", 0, 0, 600, 80);
-        for (int i = 0; i < 5; i++)
-        {
-            var star = Build.Node(bar.jindu_dian, "star" + i, -200 + 100 * i, 0, 80, 80);
-            Build.Image(star, "done", active: false);
-            Build.Image(star, "current", active: false);
-        }
-        return bar;
-    }
     /// Three option buttons under group (option i, child 0 the Button with an Animator, its child 0 a Text), calling method(button).
     static List<Transform> N3Options(Transform group, MonoBehaviour c, string method)
     {
@@ -68,7 +50,6 @@ public static partial class Scenes
         }
         return buttons;
     }
-    static GameObject N3Mask(Transform canvas) => Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
 
     static void MXCCG()
     {
@@ -89,10 +70,10 @@ public static partial class Scenes
         c.startPos = N3World("startPos").transform;
         c.endPos = N3World("endPos").transform;
         c._audio = Build.Audio(c.transform);
-        N3Clips(c, "kecha", "good", "bad", "shoot", "kaishimen", "zou", "zaishishi", "sou", "youhou");
+        Build.Clips(c);
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void PlantTheSeed()
@@ -179,12 +160,12 @@ public static partial class Scenes
         }
         c._shijian_clip_list = Enumerable.Range(1, 12).Select(n => Build.Clip(n + "_shi", 1)).ToList();
         c._audio = Build.Audio(c.transform);
-        N3Clips(c, "dudu", "zhengque", "kecha", "zuizhong_zhengque", "bing", "ber", "dianliu", "guangdang");
+        Build.Clips(c);
         c.youxiang_obj = N3World("youxiang");
         N3Anim(c.youxiang_obj.transform);
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void Xiaoxiaojianyanyuan()
@@ -213,11 +194,11 @@ public static partial class Scenes
         c.xuanxiang_Group = Build.Node(canvas, "xuanxiang_Group", 0, -350, 1200, 200);
         var buttons = N3Options(c.xuanxiang_Group, c, "BtnClick");
         c._audio = Build.Audio(c.transform);
-        N3Clips(c, "kecha", "good", "bad", "zhenbang", "zaishishi", "chuansongdai", "shaushua");
-        c.jindulanController = N3Stars(canvas);
+        Build.Clips(c);
+        c.jindulanController = Build.Stars(canvas);
         c.shou_pos_list = buttons;
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void Yuzhoushijianzhan()
@@ -240,11 +221,11 @@ public static partial class Scenes
             if (i == 2) buttons.Add(null);
         }
         c._audio = Build.Audio(c.transform);
-        N3Clips(c, "ber", "kecha", "good", "bad", "da", "zhenbang", "zaishishi");
-        c.jindulanController = N3Stars(canvas);
+        Build.Clips(c);
+        c.jindulanController = Build.Stars(canvas);
         c.shou_pos_list = buttons.Take(1).ToList();
         c.rowMajorNavi = N3Navi(canvas, buttons.ToArray());
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void ZhaiGuoZi()
@@ -324,11 +305,11 @@ public static partial class Scenes
             targets.Add(b.transform);
         }
         c._audio = Build.Audio(c.transform);
-        N3Clips(c, "kecha", "good", "bad", "zaishishi", "zhenbang", "ber", "da", "guanchouti", "ding");
+        Build.Clips(c);
         c.texiao = Build.Node(canvas, "texiao", active: false).gameObject;
         c.shou_pos_list = targets.Take(1).ToList();
         c.rowMajorNavi = N3Navi(canvas, targets.ToArray());
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 
     static void Zizhucanting()
@@ -361,10 +342,10 @@ public static partial class Scenes
         c.big_panzi_sprite_list = Enumerable.Range(0, 6).Select(i => new Sprite("big_panzi" + i)).ToList();
         c.small_panzi_sprite_list = Enumerable.Range(0, 6).Select(i => new Sprite("small_panzi" + i)).ToList();
         c._clip_list = new List<AudioClip> { Build.Clip("zaishishi", 1), Build.Clip("zhenbang", 1) };
-        N3Clips(c, "good", "bad", "kecha", "chuansongdai");
+        Build.Clips(c);
         c.maxiaocong_anim = N3Anim(N3World("maxiaocong").transform);
         c.rowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "RowMajorNavi"));
         c.rowMajorNavi._targets = new List<Transform>();
-        c.zhezhaoPanel = N3Mask(canvas);
+        c.zhezhaoPanel = Build.Mask(canvas);
     }
 }

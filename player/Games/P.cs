@@ -18,20 +18,13 @@ public static partial class Scenes
         Engine.RegisterResource("PinyinCamera/PY03/Prefabs/OYCAMERA_M3.prefab", PinyinCamera);
     }
 
-    /// Every AudioClip field of c whose name starts with prefix: a clip of that length named after the rest.
-    static void PClips(object c, string prefix, float seconds = 1)
-    {
-        foreach (var f in c.GetType().GetFields().Where(f => f.FieldType == typeof(AudioClip) && f.Name.StartsWith(prefix)))
-            f.SetValue(c, Build.Clip(f.Name.Substring(prefix.Length), seconds));
-    }
-
     static void Zhuawawa()
     {
         var canvas = Build.Canvas("Canvas", 0);
         var c = Build.Add<PY_Zhuawawa_1_0.ZWW_Controller>(Build.Node(canvas, "ZWW_Controller"));
         c._audio = Build.Audio(c.transform);
         c._audioAgain = Build.Audio(Build.Node(c.transform, "audioAgain"));
-        PClips(c, "_clip_");
+        Build.Clips(c);
         c.wawa_sprite_list = Enumerable.Range(1, 5).Select(i => new Sprite("wawa" + i)).ToList();
         c.xiaoqu_anim = Build.Add<Animator>(Build.Image(canvas, "xiaoqu", -750, -100, 300, 400).transform);
         c.zhuashou_up_pos = Build.Node(canvas, "zhuashou_up_pos", 0, 380);
@@ -69,7 +62,7 @@ public static partial class Scenes
         c.wawa_luoxia_start_pos = Build.Node(canvas, "wawa_luoxia_start_pos", 0, 380);
         c.wawa_luoxia_end_pos = Build.Node(canvas, "wawa_luoxia_end_pos", 700, -400);
         c.wawa_luoxia = Build.Image(canvas, "wawa_luoxia", 0, 380, 200, 200, false).transform;
-        c.zhezhaoPanel = Build.Image(canvas, "zhezhaoPanel", 0, 0, 1920, 1080).gameObject;
+        c.zhezhaoPanel = Build.Mask(canvas);
         c.rowMajorNavi = Build.Add<RowMajorNavi>(Build.Node(canvas, "rmn"));
     }
 
@@ -78,7 +71,7 @@ public static partial class Scenes
         var canvas = Build.Canvas("Canvas", 0);
         var g = Build.Add<OTT_PICKPINENUTS_1_0.JSZ_GameLogic>(Build.Node(canvas, "JSZ_GameLogic"));
         g.audioSource = Build.Audio(g.transform);
-        PClips(g, "clip_");
+        Build.Clips(g, "clip_");
         g.doublePlayer = Build.Add<OTT_PICKPINENUTS_1_0.JSZ_DoublePlayers>(Build.Node(canvas, "DoublePlayers"));
         g.doublePlayer.rowMajorNavi = Build.Add<RowMajorNavi>(g.doublePlayer.transform);
         g.item = Build.Prefab(() =>
@@ -110,7 +103,7 @@ public static partial class Scenes
         var canvas = Build.Canvas("OYCAMERA_M3", 0);
         var g = Build.Add<OTTpinyin_PinyinCamera_1_0.OYCAMERA_GameLogic>(Build.Node(canvas, "GameLogic"));
         Build.Audio(g.transform);
-        PClips(g, "m_Au_");
+        Build.Clips(g, "m_Au_");
         g.m_Text = Build.Text(canvas, "Text", "", 0, 200);
         g.m_HzText = Build.Text(canvas, "HzText", "", 0, 300);
         g.m_JinduSlider = Build.Add<Slider>(Build.Node(canvas, "JinduSlider", 0, 480, 800, 40));
@@ -152,7 +145,7 @@ public static partial class Scenes
         var canvas = Build.Canvas("Canvas", 0);
         var g = Build.Add<OTTpinyin_Wajinkuang_1_0.WJK_GameLogic>(new GameObject("GameLogic").transform);
         Build.Audio(g.transform);
-        PClips(g, "m_Au_");
+        Build.Clips(g, "m_Au_");
         g.m_NPCAudio = Build.Audio(new GameObject("NPC").transform);
         g.m_AnimaNPC = Build.Add<Animator>(g.m_NPCAudio.transform);
         g.m_TarText = Build.Text(canvas, "TarText", "", 0, 450);
@@ -199,7 +192,7 @@ public static partial class Scenes
         var canvas = Build.Canvas("Canvas", 0);
         var g = Build.Add<OTT_PQ_1_0.PQ_GameLogic>(Build.Node(canvas, "PQ_GameLogic"));
         g.audioSource = Build.Audio(g.transform);
-        PClips(g, "clip_", 0.5f);
+        Build.Clips(g, "clip_", 0.5f);
         var bg = Build.Add<OTT_PQ_1_0.PQ_MoveBG1>(Build.Image(canvas, "bg", 0, 0, 3840, 1080).transform);
         bg.speed_Move = 100;
         g.moveBG1 = new[] { bg };
