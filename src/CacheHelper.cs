@@ -151,12 +151,7 @@ public static class CacheHelper
             .Last()
             .Select(e =>
             {
-                var data = e as NetworkHelper.ResponseData;
-                if (data.status_code != 200)
-                {
-                    LogResponseData("DownloadAsset " + asset, data);
-                    throw new Exception("DownloadAsset " + asset + ": " + data.status_code);
-                }
+                var data = Ok("DownloadAsset " + asset, e);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, data.data);
                 return path;
@@ -173,10 +168,7 @@ public static class CacheHelper
         {
             on_qrcode(QRCode((string)json["url"]));
             var login_id = (string)json["login_id"];
-            return Observable.Interval(TimeSpan.FromSeconds(1))
-                .SelectMany(_ => Post("login_poll", new { login_id = login_id }))
-                .Where(poll => poll["session_token"].Type == JTokenType.String)
-                .Take(1)
+            return Poll("login_poll", new { login_id = login_id }, poll => poll["session_token"].Type == JTokenType.String)
                 .Select(poll =>
                 {
                     s_session_token = (string)poll["session_token"];
@@ -211,10 +203,7 @@ public static class CacheHelper
         {
             on_order(JsonMapper_1_0.JsonMapper.ToObject<JsonMapper_1_0.JsonData>(json.ToString()));
             var order_serial = (string)json["order_serial"];
-            return Observable.Interval(TimeSpan.FromSeconds(1))
-                .SelectMany(_ => Post("order_status", new { session_token = s_session_token, order_serial = order_serial }))
-                .Where(status => (bool)status["paid"])
-                .Take(1)
+            return Poll("order_status", new { session_token = s_session_token, order_serial = order_serial }, status => (bool)status["paid"])
                 .Select(_ => Unit.Default);
         });
     }
@@ -262,16 +251,29 @@ public static class CacheHelper
         var req = NetworkHelper.CreateRequest(c_backend_url + api, "POST");
         return NetworkHelper.GetResponse(req, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body)), "application/json", true)
             .Last()
-            .Select(e =>
-            {
-                var data = e as NetworkHelper.ResponseData;
-                if (data.status_code != 200)
-                {
-                    LogResponseData(api, data);
-                    throw new Exception(api + ": " + data.status_code);
-                }
-                return JObject.Parse(Encoding.UTF8.GetString(data.data));
-            });
+            .Select(e => JObject.Parse(Encoding.UTF8.GetString(Ok(api, e).data)));
+    }
+
+    /// <summary>
+    /// Posts body to api once a second until done holds for the reply; emits that reply.
+    /// </summary>
+    private static IObservable<JObject> Poll(string api, object body, Func<JObject, bool> done)
+    {
+        return Observable.Interval(TimeSpan.FromSeconds(1)).SelectMany(_ => Post(api, body)).Where(done).Take(1);
+    }
+
+    /// <summary>
+    /// The last event of a response as its data; a status other than 200 is logged and thrown.
+    /// </summary>
+    private static NetworkHelper.ResponseData Ok(string name, NetworkHelper.ResponseEvent e)
+    {
+        var data = e as NetworkHelper.ResponseData;
+        if (data.status_code != 200)
+        {
+            LogResponseData(name, data);
+            throw new Exception(name + ": " + data.status_code);
+        }
+        return data;
     }
 
     private static IObservable<T> Start<T>(IObservable<T> source)
