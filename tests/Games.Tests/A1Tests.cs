@@ -73,19 +73,9 @@ public class A1Tests
             {
                 Assert.True(Stage.Until(() => g.rmn.enabled && g.content.gameObject.activeSelf));
                 int sum = int.Parse(g.num0.text) + (g.op0.text == "+" ? 1 : -1) * int.Parse(g.num1.text) + (g.op1.text == "+" ? 1 : -1) * int.Parse(g.num2.text);
-                int right = Labels(g.content).IndexOf(sum.ToString()), col = 0;
-                if (round == 0)
-                {
-                    var asked = g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text;
-                    col = Move(col, (right + 1) % 3);
-                    Press(KeyCode.Return);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(Stage.Until(() => g.rmn.enabled && g.content.gameObject.activeSelf));
-                    Assert.Equal(asked, g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text);
-                }
-                Move(col, right);
-                Press(KeyCode.Return);
-                Assert.Equal("right", AudioSource.Played.Last());
+                var asked = g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text;
+                Answer(round, Labels(g.content).IndexOf(sum.ToString()), () => g.rmn.enabled && g.content.gameObject.activeSelf,
+                    () => Assert.Equal(asked, g.num0.text + g.op0.text + g.num1.text + g.op1.text + g.num2.text));
                 Assert.Equal(sum.ToString(), g.answer.text);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
@@ -104,18 +94,8 @@ public class A1Tests
             {
                 Assert.True(Stage.Until(() => g.rmn.enabled));
                 var said = AudioSource.Played.Last(g.ops.Contains);
-                int right = Labels(g.content).IndexOf(said), col = 0;
-                if (round == 0)
-                {
-                    col = Move(col, (right + 1) % 3);
-                    Press(KeyCode.Return);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(Stage.Until(() => g.content.GetChild(0).GetComponent<Button>().interactable));
-                    Assert.Equal(right, Labels(g.content).IndexOf(said));
-                }
-                Move(col, right);
-                Press(KeyCode.Return);
-                Assert.Equal("right", AudioSource.Played.Last());
+                int right = Labels(g.content).IndexOf(said);
+                Answer(round, right, () => g.content.GetChild(0).GetComponent<Button>().interactable, () => Assert.Equal(right, Labels(g.content).IndexOf(said)));
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
@@ -133,18 +113,8 @@ public class A1Tests
             {
                 Assert.True(Stage.Until(() => g.rmn.enabled));
                 var shown = g.sps.Single(s => s.activeSelf).name;
-                int right = Labels(g.content).FindIndex(l => shown.EndsWith("_" + l)), col = 0;
-                if (round == 0)
-                {
-                    col = Move(col, (right + 1) % 3);
-                    Press(KeyCode.Return);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(Stage.Until(() => g.content.GetChild(0).GetComponent<Button>().interactable));
-                    Assert.Equal(shown, g.sps.Single(s => s.activeSelf).name);
-                }
-                Move(col, right);
-                Press(KeyCode.Return);
-                Assert.Equal("right", AudioSource.Played.Last());
+                Answer(round, Labels(g.content).FindIndex(l => shown.EndsWith("_" + l)), () => g.content.GetChild(0).GetComponent<Button>().interactable,
+                    () => Assert.Equal(shown, g.sps.Single(s => s.activeSelf).name));
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
@@ -164,18 +134,8 @@ public class A1Tests
                 Assert.True(Stage.Until(() => g.rmn.enabled && option0.interactable));
                 var said = AudioSource.Played.Last(n => g.sps.Any(s => s.name == n));
                 var pictures = Enumerable.Range(0, 3).Select(i => g.content.GetChild(i).GetComponent<Image>().sprite.name).ToList();
-                int right = pictures.IndexOf(said), col = 0;
-                if (round == 0)
-                {
-                    col = Move(col, (right + 1) % 3);
-                    Press(KeyCode.Return);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(Stage.Until(() => option0.interactable));
-                    Assert.Equal(said, g.content.GetChild(right).GetComponent<Image>().sprite.name);
-                }
-                Move(col, right);
-                Press(KeyCode.Return);
-                Assert.Equal("right", AudioSource.Played.Last());
+                int right = pictures.IndexOf(said);
+                Answer(round, right, () => option0.interactable, () => Assert.Equal(said, g.content.GetChild(right).GetComponent<Image>().sprite.name));
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
@@ -183,6 +143,24 @@ public class A1Tests
     }
 
     static System.Collections.Generic.List<string> Labels(Transform t) => Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponentInChildren<Text>().text).ToList();
+
+    /// Picks column right of a row of three. On round 0 the next column first: "wrong" is heard,
+    /// and once again() holds the question is kept (kept() asserts it).
+    static void Answer(int round, int right, System.Func<bool> again, System.Action kept)
+    {
+        int col = 0;
+        if (round == 0)
+        {
+            col = Move(col, (right + 1) % 3);
+            Press(KeyCode.Return);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(Stage.Until(again));
+            kept();
+        }
+        Move(col, right);
+        Press(KeyCode.Return);
+        Assert.Equal("right", AudioSource.Played.Last());
+    }
 
     /// Moves the cursor along a row from one column to another.
     static int Move(int from, int to)

@@ -7,124 +7,74 @@ using Xunit;
 public class D1Tests
 {
     [Fact]
-    public void Banyungong_LoadsTheSpokenNumbersCard_FourWrongPicksBringTheHelp()
+    public void Banyungong_LoadsTheSpokenNumbersCard_FourWrongPicksBringTheHelp() => Stage.Play<OTT_Banyungong_1_0.BYG_Controller>(57, (c, q) =>
     {
-        using (var stage = new Stage())
-        {
-            Stage.Launch(57);
-            var c = Object.FindObjectOfType<OTT_Banyungong_1_0.BYG_Controller>();
-            for (int q = 0; q < 5; q++)
-            {
-                Stage.Ready(c.zhezhaoPanel, q);
-                var said = AudioSource.Played.Last(n => n.All(char.IsDigit));
-                var right = c.shou_pos_list.First(b => Label(b) == said);
-                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 4);
-                Stage.Pick(right);
-            }
-            Stage.Won();
-        }
-    }
+        var said = AudioSource.Played.Last(n => n.All(char.IsDigit));
+        var right = c.shou_pos_list.First(b => Label(b) == said);
+        if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 4);
+        Stage.Pick(right);
+    });
 
     [Fact]
-    public void Huishouwanjuche_AnswersFiveCarryAndBorrowSums()
+    public void Huishouwanjuche_AnswersFiveCarryAndBorrowSums() => Stage.Play<OTT_Huishouwanjuche_1_0.HSWJC_Controller>(58, (c, q) =>
     {
-        using (var stage = new Stage())
-        {
-            Stage.Launch(58);
-            var c = Object.FindObjectOfType<OTT_Huishouwanjuche_1_0.HSWJC_Controller>();
-            for (int q = 0; q < 5; q++)
-            {
-                Stage.Ready(c.zhezhaoPanel, q);
-                var sum = Label(c.che_Image).TrimEnd('=');
-                var ab = sum.Split('+', '-').Select(int.Parse).ToArray();
-                var answer = (sum.Contains('+') ? ab[0] + ab[1] : ab[0] - ab[1]).ToString();
-                var right = c.shou_pos_list.First(b => Label(b) == answer);
-                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
-                Assert.Equal(sum + "=", Label(c.che_Image));
-                Stage.Pick(right);
-                Assert.True(Stage.Until(() => c.daan_text.text == answer));
-            }
-            Stage.Won();
-        }
-    }
+        var sum = Label(c.che_Image).TrimEnd('=');
+        var ab = sum.Split('+', '-').Select(int.Parse).ToArray();
+        var answer = (sum.Contains('+') ? ab[0] + ab[1] : ab[0] - ab[1]).ToString();
+        var right = c.shou_pos_list.First(b => Label(b) == answer);
+        if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
+        Assert.Equal(sum + "=", Label(c.che_Image));
+        Stage.Pick(right);
+        Assert.True(Stage.Until(() => c.daan_text.text == answer));
+    });
 
     [Fact]
-    public void Yunshidazhan_LoadsTheDifferenceOfFiveBoards()
+    public void Yunshidazhan_LoadsTheDifferenceOfFiveBoards() => Stage.Play<OTT_Yunshidazhan_1_0.YSDZ_Controller>(61, (c, q) =>
     {
-        using (var stage = new Stage())
-        {
-            Stage.Launch(61);
-            var c = Object.FindObjectOfType<OTT_Yunshidazhan_1_0.YSDZ_Controller>();
-            for (int q = 0; q < 5; q++)
-            {
-                Stage.Ready(c.zhezhaoPanel, q);
-                var board = Label(c.che_Image);
-                var lr = board.TrimEnd('=', '?').Split('-').Select(int.Parse).ToArray();
-                var answer = (lr[0] - lr[1]).ToString();
-                var right = c.shou_pos_list.First(b => Label(b) == answer);
-                if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
-                Assert.Equal(board, Label(c.che_Image));
-                Stage.Pick(right);
-                Assert.True(Stage.Until(() => Label(c.che_Image) == board.TrimEnd('?') + answer));
-            }
-            Stage.Won();
-        }
-    }
+        var board = Label(c.che_Image);
+        var lr = board.TrimEnd('=', '?').Split('-').Select(int.Parse).ToArray();
+        var answer = (lr[0] - lr[1]).ToString();
+        var right = c.shou_pos_list.First(b => Label(b) == answer);
+        if (q == 0) Wrong(c.shou_pos_list.First(b => b != right), c.zhezhaoPanel, 1);
+        Assert.Equal(board, Label(c.che_Image));
+        Stage.Pick(right);
+        Assert.True(Stage.Until(() => Label(c.che_Image) == board.TrimEnd('?') + answer));
+    });
 
     [Fact]
-    public void Miludefangzi_FindsTheHouseOfFiveClues()
+    public void Miludefangzi_FindsTheHouseOfFiveClues() => Stage.Play<OTT_Miludefangzi_1_0.MLDFZ_Controller>(59, (c, q) =>
     {
-        using (var stage = new Stage())
+        var clue = c.tigan_image.GetChild(0);
+        var house = clue.GetChild(0).GetComponent<Image>().sprite.name;
+        var lit = c.shou_pos_list.Where(s => s.GetComponent<Image>().enabled).ToList();
+        Assert.Equal(3, lit.Count);
+        var right = lit.Single(s => s.GetChild(0).GetComponent<Image>().sprite.name == house);
+        if (q == 0)
         {
-            Stage.Launch(59);
-            var c = Object.FindObjectOfType<OTT_Miludefangzi_1_0.MLDFZ_Controller>();
-            var clue = c.tigan_image.GetChild(0);
-            for (int q = 0; q < 5; q++)
-            {
-                Stage.Ready(c.zhezhaoPanel, q);
-                var house = clue.GetChild(0).GetComponent<Image>().sprite.name;
-                var lit = c.shou_pos_list.Where(s => s.GetComponent<Image>().enabled).ToList();
-                Assert.Equal(3, lit.Count);
-                var right = lit.Single(s => s.GetChild(0).GetComponent<Image>().sprite.name == house);
-                if (q == 0)
-                {
-                    Stage.Pick(lit.First(s => s != right));
-                    Assert.True(Stage.Until(() => clue.GetComponent<Animator>().LastTrigger == "doudong" && !c.zhezhaoPanel.activeSelf));
-                    Assert.Equal(house, clue.GetChild(0).GetComponent<Image>().sprite.name);
-                }
-                Stage.Pick(right);
-                Assert.True(Stage.Until(() => right.GetChild(0).gameObject.activeSelf));
-            }
-            Stage.Won();
+            Stage.Pick(lit.First(s => s != right));
+            Assert.True(Stage.Until(() => clue.GetComponent<Animator>().LastTrigger == "doudong" && !c.zhezhaoPanel.activeSelf));
+            Assert.Equal(house, clue.GetChild(0).GetComponent<Image>().sprite.name);
         }
-    }
+        Stage.Pick(right);
+        Assert.True(Stage.Until(() => right.GetChild(0).gameObject.activeSelf));
+    });
 
     [Fact]
-    public void Shuzziwawaji_ClawsTheDifferenceFiveTimes()
+    public void Shuzziwawaji_ClawsTheDifferenceFiveTimes() => Stage.Play<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>(60, (c, q) =>
     {
-        using (var stage = new Stage())
+        var answer = (int.Parse(c.jiashu_text.text) - int.Parse(c.beijiashu_text.text)).ToString();
+        var right = c.shou_pos_list.First(b => Label(b) == answer);
+        if (q == 0)
         {
-            Stage.Launch(60);
-            var c = Object.FindObjectOfType<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>();
-            for (int q = 0; q < 5; q++)
-            {
-                Stage.Ready(c.zhezhaoPanel, q);
-                var answer = (int.Parse(c.jiashu_text.text) - int.Parse(c.beijiashu_text.text)).ToString();
-                var right = c.shou_pos_list.First(b => Label(b) == answer);
-                if (q == 0)
-                {
-                    Stage.Pick(c.shou_pos_list.First(b => b != right));
-                    Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
-                    Assert.Contains("bad", AudioSource.Played);
-                    Assert.Equal("false", c._ma_anim.LastTrigger);
-                    Assert.Equal("?", c.he_text.text);
-                }
-                Stage.Pick(right);
-                Assert.True(Stage.Until(() => c.he_text.text == answer));
-            }
-            Stage.Won();
+            Stage.Pick(c.shou_pos_list.First(b => b != right));
+            Assert.True(Stage.Until(() => !c.zhezhaoPanel.activeSelf));
+            Assert.Contains("bad", AudioSource.Played);
+            Assert.Equal("false", c._ma_anim.LastTrigger);
+            Assert.Equal("?", c.he_text.text);
         }
-    }
+        Stage.Pick(right);
+        Assert.True(Stage.Until(() => c.he_text.text == answer));
+    });
 
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 

@@ -16,7 +16,7 @@ public class D2Tests
             {
                 Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
                 var sum = Label(c.che_Image).TrimEnd('=', '?');
-                var answer = Eval(sum).ToString();
+                var answer = Stage.Eval(sum).ToString();
                 var right = c.shou_pos_list.First(b => Label(b) == answer);
                 if (q == 0)
                 {
@@ -49,7 +49,7 @@ public class D2Tests
             {
                 Ready(c.zhezhaoPanel, c.rowMajorNavi, q);
                 var number = Label(c.liandao_daan.transform);
-                var right = c.shou_pos_list.First(b => Eval(Label(b)).ToString() == number);
+                var right = c.shou_pos_list.First(b => Stage.Eval(Label(b)).ToString() == number);
                 if (q == 0)
                 {
                     Stage.Pick(c.shou_pos_list.First(b => b != right));
@@ -158,21 +158,10 @@ public class D2Tests
 
     static string Label(Transform b) => b.GetComponentInChildren<Text>(true).text;
 
-    /// Left to right, as "3+5-2" reads.
-    static int Eval(string sum)
-    {
-        var n = sum.Split('+', '-').Select(int.Parse).ToArray();
-        var ops = sum.Where(ch => ch == '+' || ch == '-').ToArray();
-        int v = n[0];
-        for (int i = 0; i < ops.Length; i++) v += ops[i] == '+' ? n[i + 1] : -n[i + 1];
-        return v;
-    }
-
     /// Waits for the question to take input, with q stars done.
     static void Ready(GameObject mask, Behaviour navi, int q)
     {
         Assert.True(Stage.Until(() => !mask.activeSelf && navi.enabled));
-        var stars = ((JinDuTiao_Controller)OTTUtils_1_0.WisGlobal3.WisGet("progressbar")).jindu_dian;
-        Assert.Equal(q, stars.Cast<Transform>().Count(s => s.GetChild(0).gameObject.activeSelf));
+        Stage.Ready(mask, q);
     }
 }

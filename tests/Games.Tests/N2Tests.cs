@@ -102,7 +102,7 @@ public class N2Tests
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                 Assert.Equal(i, Bar.index);
                 var want = int.Parse(g.daan_Text.text);
-                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text) == want) == right);
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Stage.Eval(t.GetComponentInChildren<Text>().text) == want) == right);
                 for (int k = 1; i == 0 && k <= 4; k++)
                 {
                     Click(Pick(false));
@@ -127,7 +127,7 @@ public class N2Tests
             {
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                 Assert.Equal(i, Bar.index);
-                var want = Eval(g.tigan_parent.transform.GetChild(0).GetComponent<Text>().text).ToString();
+                var want = Stage.Eval(g.tigan_parent.transform.GetChild(0).GetComponent<Text>().text).ToString();
                 Transform Pick(bool right) => g.shou_pos_list.First(t => (t.GetComponentInChildren<Text>().text == want) == right);
                 if (i == 0)
                 {
@@ -155,7 +155,7 @@ public class N2Tests
                 Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                 Assert.Equal(i, Bar.index);
                 var want = g.daan_Text.text;
-                Transform Pick(bool right) => g.shou_pos_list.First(t => (Eval(t.GetComponentInChildren<Text>().text).ToString() == want) == right);
+                Transform Pick(bool right) => g.shou_pos_list.First(t => (Stage.Eval(t.GetComponentInChildren<Text>().text).ToString() == want) == right);
                 if (i == 0)
                 {
                     Click(Pick(false));
@@ -236,8 +236,6 @@ public class N2Tests
             Assert.Empty(Engine.Errors);
         }
     }
-
-    static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
 
     /// Launches the game, then lets the loading screen of the jump before it finish too.
     static T Play<T>(int id) where T : UnityEngine.Object

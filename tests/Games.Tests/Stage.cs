@@ -91,6 +91,23 @@ public class Stage : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
+    /// Launches the game by its tile, then five questions: each waits for the game's zhezhaoPanel
+    /// to lift with q stars done and is answered by round(game, q); then the win screen.
+    public static void Play<T>(int id, Action<T, int> round) where T : UnityEngine.Object
+    {
+        using (new Stage())
+        {
+            Launch(id);
+            var c = UnityEngine.Object.FindObjectOfType<T>();
+            for (int q = 0; q < 5; q++)
+            {
+                Ready(((dynamic)c).zhezhaoPanel, q);
+                round(c, q);
+            }
+            Won();
+        }
+    }
+
     /// The remote's arrows toward the object until the cursor is on it, then OK.
     public static void Click(Transform t)
     {
@@ -103,6 +120,8 @@ public class Stage : IDisposable
         Assert.True(Player.Focus() != null && Player.Focus().transform.IsChildOf(t), "the cursor can't reach " + t.name);
         Press(KeyCode.Return);
     }
+    /// The value of a sum such as "3+5-2=", read left to right.
+    public static int Eval(string sum) => Convert.ToInt32(new System.Data.DataTable().Compute(sum.TrimEnd('='), null));
     public static bool Until(Func<bool> cond, float seconds = 60) => Engine.RunUntil(cond, seconds);
     public bool Logged(string part) => Lines.Any(l => l.Contains(part));
     public static GameObject Popup(string name) => OTTUtils_1_0.WisGlobal3.WisGet(name) as GameObject;

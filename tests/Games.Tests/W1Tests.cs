@@ -7,229 +7,141 @@ using Xunit;
 public class W1Tests
 {
     [Fact]
-    public void FenXiangWanJu_PicksTheMissingPart_AWrongOneShakesAndStays()
+    public void FenXiangWanJu_PicksTheMissingPart_AWrongOneShakesAndStays() => W1.Play<OTT_FenXiangWanJu_1_0.GameLogic>(29, (g, q) =>
     {
-        using (var stage = new Stage())
+        int missing = int.Parse(g._total.text) - g._left.Cast<Transform>().Count(b => b.localScale.x > 0.5f);
+        var options = g._options.Cast<Transform>().ToList();
+        if (q == 0)
         {
-            Stage.Launch(29);
-            var g = Object.FindObjectOfType<OTT_FenXiangWanJu_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                int missing = int.Parse(g._total.text) - g._left.Cast<Transform>().Count(b => b.localScale.x > 0.5f);
-                var options = g._options.Cast<Transform>().ToList();
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name != "blocks" + missing));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                    Assert.True(options.All(o => o));
-                }
-                W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name != "blocks" + missing));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
+            Assert.True(options.All(o => o));
         }
-    }
+        W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
+    });
 
     [Fact]
-    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakes_TheFourthBringsHelp()
+    public void JiNianPin_PicksTheGiftCostingTheWalletsTotal_AWrongOneShakes_TheFourthBringsHelp() => W1.Play<OTT_JiNianPin_1_0.GameLogic>(31, (g, q) =>
     {
-        using (var stage = new Stage())
+        var sum = g._wallet.Cast<Transform>().Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
+        var options = g._options.Cast<Transform>().ToList();
+        if (q == 0)
         {
-            Stage.Launch(31);
-            var g = Object.FindObjectOfType<OTT_JiNianPin_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
+            for (int wrong = 1; wrong <= 4; wrong++)
             {
-                W1.WaitForInput();
-                var sum = g._wallet.Cast<Transform>().Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
-                var options = g._options.Cast<Transform>().ToList();
-                if (q == 0)
-                {
-                    for (int wrong = 1; wrong <= 4; wrong++)
-                    {
-                        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
-                        Engine.Run(2.5f);
-                        Assert.Equal(wrong < 4 ? "wrong" : "error_31", AudioSource.Played.Last());
-                    }
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
+                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+                Engine.Run(2.5f);
+                Assert.Equal(wrong < 4 ? "wrong" : "error_31", AudioSource.Played.Last());
             }
-            W1.WaitForWin();
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
+    });
 
     [Fact]
-    public void HuanRanYiXinDeZhong_ReadsTheClock_AWrongTimeShakesAndStays()
+    public void HuanRanYiXinDeZhong_ReadsTheClock_AWrongTimeShakesAndStays() => W1.Play<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>(30, (g, q) =>
     {
-        using (var stage = new Stage())
+        System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
+        int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
+        var time = $"{(h == 0 ? 12 : h):d2}:{m:d2}";
+        var options = g._options.Cast<Transform>().ToList();
+        if (q == 0)
         {
-            Stage.Launch(30);
-            var g = Object.FindObjectOfType<OTT_HuanRanYiXinDeZhong_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
-                int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
-                var time = $"{(h == 0 ? 12 : h):d2}:{m:d2}";
-                var options = g._options.Cast<Transform>().ToList();
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != time));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == time));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != time));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == time));
+    });
 
     [Fact]
-    public void CeLiangZhongLiang_BalancesTheScale_AWrongPickTiltsItAndStays()
+    public void CeLiangZhongLiang_BalancesTheScale_AWrongPickTiltsItAndStays() => W1.Play<OTT_CeLiangZhongLiang_1_0.GameLogic>(26, (g, q) =>
     {
-        using (var stage = new Stage())
+        System.Func<Transform, int> weight = items => items.childCount * int.Parse(items.GetChild(0).GetComponent<Image>().sprite.name.Substring(1));
+        int left = weight(g._tray[0].GetChild(0).GetChild(0));
+        var options = g._options.Cast<Transform>().ToList();
+        if (q == 0)
         {
-            Stage.Launch(26);
-            var g = Object.FindObjectOfType<OTT_CeLiangZhongLiang_1_0.GameLogic>();
-            System.Func<Transform, int> weight = items => items.childCount * int.Parse(items.GetChild(0).GetComponent<Image>().sprite.name.Substring(1));
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                int left = weight(g._tray[0].GetChild(0).GetChild(0));
-                var options = g._options.Cast<Transform>().ToList();
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => weight(o.GetChild(0)) != left));
-                    Engine.Run(1);
-                    Assert.NotEqual(0, g._lever.localEulerAngles.z);
-                    Engine.Run(2);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.Equal(0, W1.Stars);
-                }
-                W1.Click(options.First(o => weight(o.GetChild(0)) == left));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => weight(o.GetChild(0)) != left));
+            Engine.Run(1);
+            Assert.NotEqual(0, g._lever.localEulerAngles.z);
+            Engine.Run(2);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.Equal(0, W1.Stars);
         }
-    }
+        W1.Click(options.First(o => weight(o.GetChild(0)) == left));
+    });
 
     [Fact]
-    public void ZhengLiCeLiangGongJu_PacksTheNamedKindOfTool_AWrongOneShakesAndStays()
+    public void ZhengLiCeLiangGongJu_PacksTheNamedKindOfTool_AWrongOneShakesAndStays() => W1.Play<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>(34, (g, q) =>
     {
-        using (var stage = new Stage())
+        var kind = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
+        var options = g._options.Cast<Transform>().ToList();
+        System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name.StartsWith(kind);
+        if (q == 0)
         {
-            Stage.Launch(34);
-            var g = Object.FindObjectOfType<OTT_OTT_ZhengLiCeLiangGongJu_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var kind = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
-                var options = g._options.Cast<Transform>().ToList();
-                System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name.StartsWith(kind);
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => !right(o)));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(options.First(right));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => !right(o)));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(options.First(right));
+    });
 
     [Fact]
-    public void JuYuanTongXingZheng_PicksTheSpokenObject_AWrongOneShakesAndStays()
+    public void JuYuanTongXingZheng_PicksTheSpokenObject_AWrongOneShakesAndStays() => W1.Play<OTT_JuYuanTongXingZheng_1_0.GameLogic>(32, (g, q) =>
     {
-        using (var stage = new Stage())
+        var obj = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
+        var options = g._options.Cast<Transform>().ToList();
+        System.Func<Transform, bool> right = o => o.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name == obj;
+        if (q == 0)
         {
-            Stage.Launch(32);
-            var g = Object.FindObjectOfType<OTT_JuYuanTongXingZheng_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var obj = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
-                var options = g._options.Cast<Transform>().ToList();
-                System.Func<Transform, bool> right = o => o.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name == obj;
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => !right(o)));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(options.First(right));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => !right(o)));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(options.First(right));
+    });
 
     [Fact]
-    public void Menpai_FillsTheNeighbourNumbers_AWrongPairShakesAndStays()
+    public void Menpai_FillsTheNeighbourNumbers_AWrongPairShakesAndStays() => W1.Play<OTT_Menpai_1_0.Menpai_Controller>(33, (g, q) =>
     {
-        using (var stage = new Stage())
+        int n = int.Parse(g._houses.GetChild(1).GetComponentInChildren<Text>().text);
+        System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
+        if (q == 0)
         {
-            Stage.Launch(33);
-            var g = Object.FindObjectOfType<OTT_Menpai_1_0.Menpai_Controller>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                int n = int.Parse(g._houses.GetChild(1).GetComponentInChildren<Text>().text);
-                System.Func<int, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v.ToString());
-                if (q == 0)
-                {
-                    W1.Click(option(n - 1));
-                    W1.WaitForInput();
-                    W1.Click(g._options.Cast<Transform>().First(o => System.Math.Abs(int.Parse(o.GetComponentInChildren<Text>().text) - n) != 1));
-                    W1.WaitForInput();
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.Equal(0, W1.Stars);
-                }
-                W1.Click(option(n + 1));
-                W1.WaitForInput();
-                W1.Click(option(n - 1));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(option(n - 1));
+            W1.WaitForInput();
+            W1.Click(g._options.Cast<Transform>().First(o => System.Math.Abs(int.Parse(o.GetComponentInChildren<Text>().text) - n) != 1));
+            W1.WaitForInput();
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.Equal(0, W1.Stars);
         }
-    }
+        W1.Click(option(n + 1));
+        W1.WaitForInput();
+        W1.Click(option(n - 1));
+    });
 
     [Fact]
-    public void DaWuTai_FillsTheMarkedEquation_AWrongTileShakesAndStays()
+    public void DaWuTai_FillsTheMarkedEquation_AWrongTileShakesAndStays() => W1.Play<OTT_DaWuTai_1_0.GameLogic>(27, (g, q) =>
     {
-        using (var stage = new Stage())
+        var blank = g._blanks.Cast<Transform>().Single(b => b.GetComponentInChildren<FrameFocus>().Show);
+        var ab = blank.GetComponentInChildren<Text>().text.Split(' ');
+        var options = g._options.Cast<Transform>().ToList();
+        System.Func<Transform, bool> right = o => o.GetComponentsInChildren<Text>().Select(t => t.text).Take(2).SequenceEqual(new[] { ab[0], ab[2] });
+        if (q == 0)
         {
-            Stage.Launch(27);
-            var g = Object.FindObjectOfType<OTT_DaWuTai_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var blank = g._blanks.Cast<Transform>().Single(b => b.GetComponentInChildren<FrameFocus>().Show);
-                var ab = blank.GetComponentInChildren<Text>().text.Split(' ');
-                var options = g._options.Cast<Transform>().ToList();
-                System.Func<Transform, bool> right = o => o.GetComponentsInChildren<Text>().Select(t => t.text).Take(2).SequenceEqual(new[] { ab[0], ab[2] });
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => !right(o)));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(blank.GetComponentInChildren<FrameFocus>().Show);
-                }
-                W1.Click(options.First(right));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => !right(o)));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(blank.GetComponentInChildren<FrameFocus>().Show);
         }
-    }
+        W1.Click(options.First(right));
+    });
 
     [Fact]
     public void FaSheHuoJian_FillsBothBlanks_AWrongSumShakesAndStays()
@@ -288,4 +200,22 @@ static class W1
     public static void Click(Transform target) => Stage.Pick(target, 10);
 
     public static void WaitForWin() => Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+
+    /// Launches the game by its tile, then five questions: each waits for input, is answered by
+    /// round(game, q) and earns its star; then the win screen.
+    public static void Play<T>(int id, System.Action<T, int> round) where T : Object
+    {
+        using (new Stage())
+        {
+            Stage.Launch(id);
+            var g = Object.FindObjectOfType<T>();
+            for (int q = 0; q < 5; q++)
+            {
+                WaitForInput();
+                round(g, q);
+                Assert.True(Stage.Until(() => Stars == q + 1));
+            }
+            WaitForWin();
+        }
+    }
 }

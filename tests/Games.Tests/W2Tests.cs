@@ -7,171 +7,105 @@ using Xunit;
 public class W2Tests
 {
     [Fact]
-    public void XingZhuangXiaoGuai_PicksTheNamedShape_AWrongOneShakesAndStays()
+    public void XingZhuangXiaoGuai_PicksTheNamedShape_AWrongOneShakesAndStays() => W1.Play<OTT_XingZhuangXiaoGuai_1_0.GameLogic>(40, (g, q) =>
     {
-        using (var stage = new Stage())
+        var shape = AudioSource.Played.Last(c => c.StartsWith("shape_")).Substring(6);
+        var options = g._options.Cast<Transform>().ToList();
+        System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name == shape;
+        if (q == 0)
         {
-            Stage.Launch(40);
-            var g = Object.FindObjectOfType<OTT_XingZhuangXiaoGuai_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var shape = AudioSource.Played.Last(c => c.StartsWith("shape_")).Substring(6);
-                var options = g._options.Cast<Transform>().ToList();
-                System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name == shape;
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => !right(o)));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.Equal(0, W1.Stars);
-                }
-                W1.Click(options.First(right));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => !right(o)));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.Equal(0, W1.Stars);
         }
-    }
+        W1.Click(options.First(right));
+    });
 
     [Fact]
-    public void ZhaoZuoWei_FindsTheTicketsSeat_TheFourthWrongSeatBringsHelp()
+    public void ZhaoZuoWei_FindsTheTicketsSeat_TheFourthWrongSeatBringsHelp() => W1.Play<OTT_ZhaoZuoWei_1_0.GameLogic>(42, (g, q) =>
     {
-        using (var stage = new Stage())
-        {
-            Stage.Launch(42);
-            var g = Object.FindObjectOfType<OTT_ZhaoZuoWei_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
+        var rs = g._ticket.GetComponentInChildren<Text>().text.Split(' ');
+        int seat = (int.Parse(rs[0]) - 1) * 3 + int.Parse(rs[2]) - 1;
+        if (q == 0)
+            for (int wrong = 1; wrong <= 4; wrong++)
             {
+                Stage.Click(g._options.GetChild((seat + wrong) % 6));
+                Engine.Run(2);
+                Assert.Equal(wrong < 4 ? "wrong" : "error_42", AudioSource.Played.Last());
                 W1.WaitForInput();
-                var rs = g._ticket.GetComponentInChildren<Text>().text.Split(' ');
-                int seat = (int.Parse(rs[0]) - 1) * 3 + int.Parse(rs[2]) - 1;
-                if (q == 0)
-                    for (int wrong = 1; wrong <= 4; wrong++)
-                    {
-                        Stage.Click(g._options.GetChild((seat + wrong) % 6));
-                        Engine.Run(2);
-                        Assert.Equal(wrong < 4 ? "wrong" : "error_42", AudioSource.Played.Last());
-                        W1.WaitForInput();
-                    }
-                Stage.Click(g._options.GetChild(seat));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
             }
-            W1.WaitForWin();
-        }
-    }
+        Stage.Click(g._options.GetChild(seat));
+    });
 
     [Fact]
-    public void ShangChe_SeatsEachPassengerByTheClue_AWrongSeatStays()
+    public void ShangChe_SeatsEachPassengerByTheClue_AWrongSeatStays() => W1.Play<OTT_ShangChe_1_0.GameLogic>(35, (g, q) =>
     {
-        using (var stage = new Stage())
+        var seats = g._options.Cast<Transform>().ToList();
+        var clue = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_');
+        var by = seats.Single(s => s.GetChild(0).GetComponentsInChildren<Animator>().Any(a => a.name == clue[2])).localPosition;
+        var dir = clue[1] == "right" ? Vector3.right : clue[1] == "left" ? Vector3.left : Vector3.up;
+        var seat = seats.OrderBy(s => (s.localPosition - by).magnitude).First(s => Vector3.Dot((s.localPosition - by).normalized, dir) > 0.9f);
+        if (q == 0)
         {
-            Stage.Launch(35);
-            var g = Object.FindObjectOfType<OTT_ShangChe_1_0.GameLogic>();
-            var seats = g._options.Cast<Transform>().ToList();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var clue = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_');
-                var by = seats.Single(s => s.GetChild(0).GetComponentsInChildren<Animator>().Any(a => a.name == clue[2])).localPosition;
-                var dir = clue[1] == "right" ? Vector3.right : clue[1] == "left" ? Vector3.left : Vector3.up;
-                var seat = seats.OrderBy(s => (s.localPosition - by).magnitude).First(s => Vector3.Dot((s.localPosition - by).normalized, dir) > 0.9f);
-                if (q == 0)
-                {
-                    Stage.Click(seats.First(s => s != seat && s.GetChild(0).childCount == 0));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                Stage.Click(seat);
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            Stage.Click(seats.First(s => s != seat && s.GetChild(0).childCount == 0));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        Stage.Click(seat);
+    });
 
     [Fact]
-    public void WanJuWangGuo_PutsTheToyOnTheSpokenSide_AWrongSideShakesAndStays()
+    public void WanJuWangGuo_PutsTheToyOnTheSpokenSide_AWrongSideShakesAndStays() => W1.Play<OTT_WanJuWangGuo_1_0.GameLogic>(38, (g, q) =>
     {
-        using (var stage = new Stage())
+        var slots = new[] { g._options.GetChild(0), g._options.GetChild(2) }.OrderBy(s => s.position.x).ToList();
+        var side = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_')[2] == "left" ? 0 : 1;
+        if (q == 0)
         {
-            Stage.Launch(38);
-            var g = Object.FindObjectOfType<OTT_WanJuWangGuo_1_0.GameLogic>();
-            var slots = new[] { g._options.GetChild(0), g._options.GetChild(2) }.OrderBy(s => s.position.x).ToList();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var side = AudioSource.Played.Last(c => c.StartsWith("quest_")).Split('_')[2] == "left" ? 0 : 1;
-                if (q == 0)
-                {
-                    W1.Click(slots[1 - side]);
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(slots[side]);
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(slots[1 - side]);
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(slots[side]);
+    });
 
     [Fact]
-    public void Quchunyou_PicksTheLargerOrSmallerNumber_AWrongOneShakesAndStays()
+    public void Quchunyou_PicksTheLargerOrSmallerNumber_AWrongOneShakesAndStays() => W1.Play<YL_Quchunyou_1_0.QCY_Controller_OTT>(44, (g, q) =>
     {
-        using (var stage = new Stage())
+        var nums = g.xuanxiang_Group.GetComponentsInChildren<Text>().Select(t => int.Parse(t.text)).ToList();
+        int right = (nums[0] > nums[1]) == (AudioSource.Played.Last(c => c == "larger" || c == "smaller") == "larger") ? 0 : 1;
+        if (q == 0)
         {
-            Stage.Launch(44);
-            var g = Object.FindObjectOfType<YL_Quchunyou_1_0.QCY_Controller_OTT>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var nums = g.xuanxiang_Group.GetComponentsInChildren<Text>().Select(t => int.Parse(t.text)).ToList();
-                int right = (nums[0] > nums[1]) == (AudioSource.Played.Last(c => c == "larger" || c == "smaller") == "larger") ? 0 : 1;
-                if (q == 0)
-                {
-                    W1.Click(g.xiaodongwu_Parent.GetChild(1 - right));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(g.xiaodongwu_Parent.GetChild(right));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(g.xiaodongwu_Parent.GetChild(1 - right));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(g.xiaodongwu_Parent.GetChild(right));
+    });
 
     [Fact]
-    public void ShiJianMaoMaoChong_ReadsTheHourThenTheMinute_AWrongHourShakesAndStays()
+    public void ShiJianMaoMaoChong_ReadsTheHourThenTheMinute_AWrongHourShakesAndStays() => W1.Play<OTT_ShiJianMaoMaoChong_1_0.GameLogic>(36, (g, q) =>
     {
-        using (var stage = new Stage())
+        System.Func<string, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v);
+        System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
+        int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
+        var hour = (h == 0 ? 12 : h).ToString("d2");
+        if (q == 0)
         {
-            Stage.Launch(36);
-            var g = Object.FindObjectOfType<OTT_ShiJianMaoMaoChong_1_0.GameLogic>();
-            System.Func<string, Transform> option = v => g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text == v);
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                System.Func<int, float> turned = i => (720 - g._clock.GetChild(i).localEulerAngles.z) % 360;
-                int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
-                var hour = (h == 0 ? 12 : h).ToString("d2");
-                if (q == 0)
-                {
-                    W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != hour));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    W1.WaitForInput();
-                    Assert.Equal("", g._blanks.GetChild(0).GetComponentInChildren<Text>().text);
-                }
-                W1.Click(option(hour));
-                Assert.True(Stage.Until(() => g._blanks.GetChild(0).GetComponentInChildren<Text>().text == hour));
-                W1.WaitForInput();
-                W1.Click(option(m.ToString("d2")));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(g._options.Cast<Transform>().First(o => o.GetComponentInChildren<Text>().text != hour));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            W1.WaitForInput();
+            Assert.Equal("", g._blanks.GetChild(0).GetComponentInChildren<Text>().text);
         }
-    }
+        W1.Click(option(hour));
+        Assert.True(Stage.Until(() => g._blanks.GetChild(0).GetComponentInChildren<Text>().text == hour));
+        W1.WaitForInput();
+        W1.Click(option(m.ToString("d2")));
+    });
 
     [Fact]
     public void ZhengQueZuoZi_OpensEachCardWithItsNarrationAndComesBack()
@@ -267,28 +201,17 @@ public class W2Tests
     }
 
     [Fact]
-    public void SongGeiMaMaDeHua_BuysWhatTheCoinsPayFor_AWrongPriceShakesAndStays()
+    public void SongGeiMaMaDeHua_BuysWhatTheCoinsPayFor_AWrongPriceShakesAndStays() => W1.Play<OTT_SongGeiMaMaDeHua_1_0.GameLogic>(37, (g, q) =>
     {
-        using (var stage = new Stage())
+        var sum = g._cashes.Cast<Transform>().Skip(1).Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
+        var options = g._options.Cast<Transform>().ToList();
+        if (q == 0)
         {
-            Stage.Launch(37);
-            var g = Object.FindObjectOfType<OTT_SongGeiMaMaDeHua_1_0.GameLogic>();
-            for (int q = 0; q < 5; q++)
-            {
-                W1.WaitForInput();
-                var sum = g._cashes.Cast<Transform>().Skip(1).Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
-                var options = g._options.Cast<Transform>().ToList();
-                if (q == 0)
-                {
-                    W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
-                    Engine.Run(1);
-                    Assert.Equal("wrong", AudioSource.Played.Last());
-                    Assert.True(W1.Stars < 1);
-                }
-                W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
-                Assert.True(Stage.Until(() => W1.Stars == q + 1));
-            }
-            W1.WaitForWin();
+            W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(W1.Stars < 1);
         }
-    }
+        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
+    });
 }
