@@ -108,20 +108,24 @@ namespace UnityEngine.UI
     public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
     public class RectMask2D : UIBehaviour { }
     public class LayoutElement : UIBehaviour { public float preferredWidth, preferredHeight; public bool ignoreLayout; }
-    public abstract class LayoutGroup : UIBehaviour { }
-    /// Lays its active children (not those waiting to be destroyed) out in a row centred on it, each as wide as its rect, spacing apart.
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        /// The children it lays out: the active ones, not those waiting to be destroyed.
+        protected List<Transform> Children() => transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && !Engine.s_to_destroy.Contains(c.gameObject)).ToList();
+    }
+    /// Lays its children out in a row centred on it, each as wide as its rect, spacing apart.
     public class HorizontalLayoutGroup : LayoutGroup
     {
         public float spacing;
         void LateUpdate()
         {
-            var cs = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && !Engine.s_to_destroy.Contains(c.gameObject)).OfType<RectTransform>().ToList();
+            var cs = Children().OfType<RectTransform>().ToList();
             float x = -(cs.Sum(c => c.sizeDelta.x) + spacing * (cs.Count - 1)) / 2;
             foreach (var c in cs) { c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, 0); x += c.sizeDelta.x + spacing; }
         }
     }
     public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
-    /// Lays its active children out in rows of constraintCount cells from the top, each frame;
+    /// Lays its children out in rows of constraintCount cells from the top, each frame;
     /// with a ContentSizeFitter beside it, its height fits the rows.
     public class GridLayoutGroup : LayoutGroup
     {
@@ -131,7 +135,7 @@ namespace UnityEngine.UI
         public int constraintCount = 2;
         void LateUpdate()
         {
-            var children = transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && !Engine.s_to_destroy.Contains(c.gameObject)).ToList();
+            var children = Children();
             int cols = Math.Max(constraintCount, 1);
             if (constraint == Constraint.FixedRowCount) cols = Math.Max((children.Count + cols - 1) / cols, 1);
             for (int i = 0; i < children.Count; i++)
