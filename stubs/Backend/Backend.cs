@@ -151,9 +151,7 @@ namespace StandIn
                 Save();
             }
         }
-        public static IEnumerable<Order> Orders { get { lock (s_lock) return s_state.orders.Values.ToList(); } }
 
-        public static Account GetAccount(int account_id) { lock (s_lock) return s_state.accounts.TryGetValue(account_id, out var a) ? a : null; }
 
         static void Save()
         {

@@ -25,7 +25,6 @@ namespace DG.Tweening
     }
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum PathType { Linear, CatmullRom, CubicBezier }
 
     public static class DOTween
     {
@@ -67,12 +66,6 @@ namespace DG.Tweening
         public static int Kill(object targetOrId, bool complete = false)
         {
             var list = s_tweens.FindAll(t => Matches(t, targetOrId));
-            foreach (var t in list) t.Kill(complete);
-            return list.Count;
-        }
-        public static int KillAll(bool complete = false)
-        {
-            var list = s_tweens.FindAll(t => t._active && t._parent == null);
             foreach (var t in list) t.Kill(complete);
             return list.Count;
         }
@@ -366,9 +359,7 @@ namespace DG.Tweening
             return s.Add(0, t, null, true);
         }
         public static Sequence AppendInterval(this Sequence s, float interval) { s._duration += Math.Max(0, interval); return s; }
-        public static Sequence PrependInterval(this Sequence s, float interval) => s.Shift(Math.Max(0, interval));
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s.Add(s._duration, null, callback);
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => s.Add(atPosition, null, callback);
     }
 
     public static class TweenExtensions
@@ -397,11 +388,6 @@ namespace DG.Tweening
         }
         public static bool IsActive(this Tween t) => t != null && t._active;
         public static bool IsPlaying(this Tween t) => t != null && t._active && t._playing && !t._complete;
-        public static float Duration(this Tween t, bool includeLoops = true) =>
-            !includeLoops ? t._duration : t._loops < 0 ? float.PositiveInfinity : t._duration * t._loops;
-        public static float Elapsed(this Tween t, bool includeLoops = true) => includeLoops ? t._pos : t._pos - t._loop * t._duration;
-        /// For coroutines: waits until the tween completes or is killed.
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 
     public static class ShortcutExtensions

@@ -249,7 +249,6 @@ namespace UniRx
                 _changes.OnNext(value);
             }
         }
-        public void SetValueAndForceNotify(T value) { _value = value; _changes.OnNext(value); }
         public IDisposable Subscribe(IObserver<T> o) => Rx.StartWith(_changes, _value).Subscribe(o);
         public override string ToString() => _value?.ToString();
     }

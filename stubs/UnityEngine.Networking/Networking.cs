@@ -101,7 +101,6 @@ namespace UnityEngine.Networking
             Engine.After(0, serve);
             return op;
         }
-        public void Abort() { isNetworkError = true; error = "Request aborted"; }
         public void Dispose() { }
     }
 
@@ -160,7 +159,6 @@ namespace UnityEngine.Networking
     public class DownloadHandlerTexture : DownloadHandlerBuffer
     {
         public Texture2D texture { get { var t = new Texture2D(1, 1); t.LoadImage(data); return t; } }
-        public static Texture2D GetContent(UnityWebRequest r) => ((DownloadHandlerTexture)r.downloadHandler).texture;
     }
     public static class UnityWebRequestTexture
     {

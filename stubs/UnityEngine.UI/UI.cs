@@ -13,44 +13,27 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
-        public Material material;
-        public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
-        public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) => color = c;
         public virtual void SetNativeSize() { }
-        public void SetAllDirty() { }
     }
     public abstract class MaskableGraphic : Graphic { public bool maskable = true; }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
         public Type type;
-        public FillMethod fillMethod;
         public float fillAmount = 1;
-        public bool preserveAspect, fillClockwise = true;
-        public int fillOrigin;
     }
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public class Font : Object { }
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public Font font;
         public int fontSize = 14;
-        public TextAnchor alignment;
-        public bool supportRichText = true;
-        public float preferredWidth => m_Text.Length * fontSize;
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
@@ -95,19 +78,8 @@ namespace UnityEngine.UI
     }
     public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
 
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true;
-        public Vector2 normalizedPosition { get; set; }
-        public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition = new Vector2(value, normalizedPosition.y); }
-        public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition = new Vector2(normalizedPosition.x, value); }
-        public Vector2 velocity { get; set; }
-        public void StopMovement() => velocity = Vector2.zero;
-    }
     public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
     public class RectMask2D : UIBehaviour { }
-    public class LayoutElement : UIBehaviour { public float preferredWidth, preferredHeight; public bool ignoreLayout; }
     public abstract class LayoutGroup : UIBehaviour
     {
         /// The children it lays out: the active ones, not those waiting to be destroyed.
@@ -124,7 +96,6 @@ namespace UnityEngine.UI
             foreach (var c in cs) { c.anchoredPosition = new Vector2(x + c.sizeDelta.x * c.pivot.x, 0); x += c.sizeDelta.x + spacing; }
         }
     }
-    public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
     /// Lays its children out in rows of constraintCount cells from the top, each frame;
     /// with a ContentSizeFitter beside it, its height fits the rows.
     public class GridLayoutGroup : LayoutGroup
@@ -145,9 +116,6 @@ namespace UnityEngine.UI
         }
     }
     public class ContentSizeFitter : UIBehaviour { }
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { }
-    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
 }
 
 namespace UnityEngine.EventSystems
@@ -167,14 +135,11 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData e); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData e); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData e); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData e); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData e); }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem es) { currentInputModule = es != null ? es.GetComponent<BaseInputModule>() : null; }
         public BaseInputModule currentInputModule { get; }
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() => used = true;
     }
@@ -190,20 +155,15 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerDrag { get; set; }
         public GameObject rawPointerPress { get; set; }
-        public int clickCount { get; set; }
-        public int pointerId { get; set; } = -1;
         public bool dragging { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public Camera pressEventCamera => null;
         public Camera enterEventCamera => null;
     }
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     /// The pointer's source: the real mouse (Input) unless an input override replaces it.
@@ -279,12 +239,9 @@ namespace UnityEngine.EventSystems
         static readonly List<EventSystem> s_systems = new List<EventSystem>();
         public static EventSystem current => s_systems.LastOrDefault(s => s);
         public bool sendNavigationEvents = true;
-        public int pixelDragThreshold = 10;
         public GameObject currentSelectedGameObject { get; private set; }
-        public GameObject firstSelectedGameObject;
         public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
         public void SetSelectedGameObject(GameObject go, BaseEventData d) => currentSelectedGameObject = go;
-        public bool IsPointerOverGameObject() => RaycastTop(GetComponent<BaseInputModule>()?.input.mousePosition ?? Vector2.zero) != null;
         void OnEnable() { s_systems.Remove(this); s_systems.Add(this); }
         void OnDisable() => s_systems.Remove(this);
         void Update()

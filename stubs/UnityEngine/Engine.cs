@@ -420,8 +420,6 @@ namespace UnityEngine
         }
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float _seconds; public WaitForSeconds(float s) { _seconds = s; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -453,7 +451,6 @@ namespace UnityEngine
         internal Action _poll;
         public bool isDone { get { if (!_done) _poll?.Invoke(); return _done; } }
         public float progress => _done ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Finish() { _done = true; completed?.Invoke(this); }

@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         /// What the Unity scene wires in the inspector: target.method() or target.method(arg).
         public void AddPersistentListener(Object target, string method) => _persistent.Add((target, method, null, false));
         public void AddPersistentListener(Object target, string method, object arg) => _persistent.Add((target, method, arg, true));
-        public int GetPersistentEventCount() => _persistent.Count;
         internal UnityEventBase CloneWith(Func<object, object> map)
         {
             var e = (UnityEventBase)Activator.CreateInstance(GetType(), true);

@@ -20,7 +20,6 @@ namespace UnityEngine
         public int channels => 1;
         public int samples => (int)(_length * frequency);
         public static AudioClip Create(string name, int samples, int channels, int frequency, bool stream) => new AudioClip(name, samples / (float)frequency);
-        public bool LoadAudioData() => true;
     }
 
     public class AudioSource : MonoBehaviour
@@ -31,7 +30,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float volume = 1, pitch = 1;
         float _start = -1, _paused_at = -1;
         bool _playing;
@@ -52,7 +50,6 @@ namespace UnityEngine
         }
         public void Stop() { _playing = false; }
         public void Pause() { if (isPlaying) { _paused_at = Time.time - _start; _playing = false; } }
-        public void UnPause() { if (_paused_at >= 0) { _start = Time.time - _paused_at; _paused_at = -1; _playing = true; } }
         public bool isPlaying => _playing && clip != null && (loop || Time.time < _start + clip.length - 1e-4f);
         public float time { get => isPlaying ? (Time.time - _start) % Math.Max(clip.length, 1e-4f) : 0; set => _start = Time.time - value; }
     }
@@ -69,30 +66,22 @@ namespace UnityEngine
         public string LastTrigger { get; private set; }
         public string State { get; private set; }
         public float speed { get; set; } = 1;
-        public RuntimeAnimatorController runtimeAnimatorController;
         public void SetTrigger(string n) { LastTrigger = n; _params[n] = true; }
-        public void ResetTrigger(string n) { _params.Remove(n); }
         public void SetBool(string n, bool v) => _params[n] = v;
         public bool GetBool(string n) => _params.TryGetValue(n, out var v) && v is bool b && b;
         public void SetInteger(string n, int v) => _params[n] = v;
-        public int GetInteger(string n) => _params.TryGetValue(n, out var v) && v is int i ? i : 0;
         public void SetFloat(string n, float v) => _params[n] = v;
         public float GetFloat(string n) => _params.TryGetValue(n, out var v) && v is float f ? f : 0;
         public void Play(string state, int layer = -1, float t = 0) => State = state;
         public void Play(string state) => State = state;
-        public void Rebind() { _params.Clear(); State = null; LastTrigger = null; }
     }
-    public class RuntimeAnimatorController : Object { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     /// An orthographic camera looking down +z.
     public class Camera : MonoBehaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 5.4f;
         public float depth;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera") && c.isActiveAndEnabled);
         float Unit => 2 * orthographicSize / Screen.height;
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -109,9 +98,6 @@ namespace UnityEngine
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting;
-        public float planeDistance = 100;
-        public string sortingLayerName = "Default";
     }
     public class CanvasGroup : MonoBehaviour
     {
@@ -123,11 +109,7 @@ namespace UnityEngine
     {
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public class Texture2D : Texture
     {
@@ -135,7 +117,6 @@ namespace UnityEngine
         public Texture2D(int w, int h) { width = w; height = h; _pixels = new Color32[w * h]; }
         public Texture2D(int w, int h, TextureFormat f, bool mip) : this(w, h) { }
         public void SetPixels32(Color32[] c) => _pixels = (Color32[])c.Clone();
-        public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
         public void SetPixels(Color[] c) => _pixels = c.Select(x => (Color32)x).ToArray();
         public Color[] GetPixels() => _pixels.Select(x => (Color)x).ToArray();
         public Color[] GetPixels(int x, int y, int w, int h)
@@ -144,8 +125,6 @@ namespace UnityEngine
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) c[j * w + i] = _pixels[(y + j) * width + x + i];
             return c;
         }
-        public Color GetPixel(int x, int y) => _pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) => _pixels[y * width + x] = c;
         public void Apply() { }
         /// Takes a PNG's size from its header (the pixels stay blank).
         public bool LoadImage(byte[] data)
@@ -159,7 +138,6 @@ namespace UnityEngine
             }
             return true;
         }
-        public byte[] EncodeToPNG() => new byte[0];
     }
     public class Sprite : Object
     {
@@ -177,7 +155,6 @@ namespace UnityEngine
         public string text => Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF');
         public byte[] bytes => _bytes;
     }
-    public class Material : Object { public Color color { get; set; } = Color.white; }
 
     /// A zip file of assets; an asset is found by its path or by its file name. What the zip
     /// lacks is looked up in the resources the player registered under the asset's name.
@@ -210,7 +187,6 @@ namespace UnityEngine
         }
         public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in s_loaded.Values) b._destroyed = true; s_loaded.Clear(); }
         public void Unload(bool unloadAllLoadedObjects) { s_loaded.Remove(_path); _destroyed = true; }
-        public string[] GetAllAssetNames() => _entries.Keys.ToArray();
         public bool Contains(string name) => Key(name) != null;
         string Key(string name) => _entries.ContainsKey(name) ? name
             : _entries.Keys.FirstOrDefault(k => k.EndsWith("/" + name, StringComparison.OrdinalIgnoreCase) || Path.GetFileNameWithoutExtension(k).Equals(name, StringComparison.OrdinalIgnoreCase));
@@ -253,9 +229,6 @@ namespace UnityEngine.U2D
         readonly Dictionary<string, Sprite> _sprites = new Dictionary<string, Sprite>();
         public SpriteAtlas() { }
         public SpriteAtlas(string name, IEnumerable<string> sprites) { this.name = name; foreach (var s in sprites) _sprites[s] = new Sprite(s); }
-        public int spriteCount => _sprites.Count;
-        public Sprite GetSprite(string name) => _sprites.TryGetValue(name, out var s) ? s : null;
-        public int GetSprites(Sprite[] sprites) { var all = _sprites.Values.ToArray(); Array.Copy(all, sprites, Math.Min(all.Length, sprites.Length)); return all.Length; }
     }
     public static class SpriteAtlasManager
     {
@@ -268,14 +241,8 @@ namespace UnityEngine.U2D
 
 namespace UnityEngine.Video
 {
-    public class VideoPlayer : MonoBehaviour
-    {
-        public string url;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-    }
+    /// WisGlobal3 imports this namespace and calls nothing in it.
+    public class VideoPlayer : MonoBehaviour { }
 }
 
 namespace UnityEngine.Serialization

@@ -17,8 +17,6 @@ namespace UnityEngine
         internal bool _destroyed;
         string _name = "";
         public virtual string name { get => _name; set => _name = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
@@ -97,7 +95,6 @@ namespace UnityEngine
         public bool activeSelf => _active;
         public bool activeInHierarchy => !_destroyed && !_is_asset && _active && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
         public Scene scene => SceneManagement.SceneManager.GetActiveScene();
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -174,9 +171,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
         internal void DestroyTree()
         {
@@ -253,8 +247,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() => Engine.s_invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string method) => Engine.s_invokes.RemoveAll(i => i.owner == this && i.method == method);
-        public bool IsInvoking(string method) => Engine.s_invokes.Any(i => i.owner == this && i.method == method);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -301,16 +293,7 @@ namespace UnityEngine
         public int childCount => _children.Count;
         public Transform GetChild(int i) => _children[i];
         public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-        public void SetSiblingIndex(int i)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Mathf.Clamp(i, 0, _parent._children.Count), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in _children.ToList()) c.SetParent(null); }
         /// A path of child names, inactive children included.
         public Transform Find(string path)
         {
@@ -365,15 +348,12 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public void Translate(Vector3 d) => position += rotation * d;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Translate(Vector3 d, Space space) { if (space == Space.World) position += d; else Translate(d); }
         public void Rotate(Vector3 euler) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
         internal override void DestroyComponent() => gameObject.DestroyTree();
     }
@@ -400,7 +380,6 @@ namespace UnityEngine
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
         public Vector2 offsetMin { get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); set { } }
         public Vector2 offsetMax { get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); set { } }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) { if (axis == Axis.Horizontal) m_SizeDelta.x = size; else m_SizeDelta.y = size; }
         public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;
@@ -409,7 +388,6 @@ namespace UnityEngine
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-        public enum Axis { Horizontal, Vertical }
     }
 
     public static class RectTransformUtility

@@ -15,11 +15,6 @@ namespace UnityEngine
         public static float time => (float)(s_frames * (double)Engine.DeltaTime);
         public static float deltaTime => Engine.DeltaTime * timeScale;
         public static float unscaledDeltaTime => Engine.DeltaTime;
-        public static float unscaledTime => time;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = Engine.DeltaTime;
-        public static float timeSinceLevelLoad => time;
-        public static float realtimeSinceStartup => time;
         public static float timeScale { get; set; } = 1;
         internal static void Advance() => s_frames++;
         internal static void Reset() { s_frames = 0; timeScale = 1; }
@@ -56,12 +51,9 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) => s_held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => s_up.Contains(k);
-        public static bool anyKey => s_held.Count > 0;
-        public static bool anyKeyDown => s_down.Count > 0;
         public static bool GetMouseButton(int b) => false;
         public static bool GetMouseButtonDown(int b) => false;
         public static bool GetMouseButtonUp(int b) => false;
-        public static float GetAxis(string name) => 0;
         public static float GetAxisRaw(string name) => 0;
         public static bool GetButtonDown(string name) => false;
         public static int touchCount => 0;
@@ -84,25 +76,18 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object m) => Engine.Output("log: " + m);
         public static void Log(object m, Object context) => Log(m);
-        public static void LogFormat(string f, params object[] a) => Log(string.Format(f, a));
         public static void LogWarning(object m) => Engine.Output("warning: " + m);
         public static void LogWarning(object m, Object context) => LogWarning(m);
-        public static void LogWarningFormat(string f, params object[] a) => LogWarning(string.Format(f, a));
         public static void LogError(object m) => Engine.Output("error: " + m);
         public static void LogError(object m, Object context) => LogError(m);
-        public static void LogErrorFormat(string f, params object[] a) => LogError(string.Format(f, a));
         public static void LogException(Exception e) => Engine.Output("exception: " + e);
         public static void LogException(Exception e, Object context) => LogException(e);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
         public static void Assert(bool c, object m = null) { if (!c) LogError("Assertion failed " + m); }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40 }
 
     public static class Application
     {
@@ -110,23 +95,11 @@ namespace UnityEngine
         /// Where the caches live; the player and the tests set it.
         public static string DataRoot { get => s_root; set { s_root = value; } }
         public static string temporaryCachePath => Dir("cache");
-        public static string persistentDataPath => Dir("data");
-        public static string streamingAssetsPath => Dir("streaming");
-        public static string dataPath => Dir("app");
         static string Dir(string n) { var d = Path.Combine(s_root, n); Directory.CreateDirectory(d); return d; }
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static bool isFocused => true;
         public static string version => "1.0.2";
-        public static string identifier => "com.stand.in";
         public static string productName => "OTT4";
-        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
-        public static void OpenURL(string url) => Engine.Output("open url: " + url);
         public static void Quit()
         {
             if (Engine.QuitRequested) return;
@@ -158,7 +131,6 @@ namespace UnityEngine
         public static string GetString(string k, string d = "") => s_prefs.TryGetValue(k, out var v) && v is string s ? s : d;
         public static bool HasKey(string k) => s_prefs.ContainsKey(k);
         public static void DeleteKey(string k) => s_prefs.Remove(k);
-        public static void DeleteAll() => s_prefs.Clear();
         public static void Save()
         {
             if (File == null) return;
@@ -177,7 +149,6 @@ namespace UnityEngine
             return o as T;
         }
         public static Object Load(string path, Type t) => Engine.LoadResource(path);
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class Random
@@ -187,18 +158,13 @@ namespace UnityEngine
         public static int Range(int min, int max) => max <= min ? min : s_rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)s_rng.NextDouble() * (max - min);
         public static float value => (float)s_rng.NextDouble();
-        public static Vector2 insideUnitCircle { get { var a = value * 2 * Mathf.PI; var r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
     }
 
     public static class Screen
     {
         public static int width => 1920;
         public static int height => 1080;
-        public static float dpi => 96;
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
     }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class SystemInfo
     {

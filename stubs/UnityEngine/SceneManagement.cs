@@ -9,9 +9,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
-        public int buildIndex => -1;
-        public GameObject[] GetRootGameObjects() => Engine.Live().Where(g => g.transform.parent == null && !g._dont_destroy).ToArray();
     }
     public static class SceneManager
     {
