@@ -47,14 +47,7 @@ public class W1Tests
         int m = Mathf.RoundToInt(turned(1) / 6) % 60, h = (int)(turned(0) / 30 + 0.01f);
         var time = $"{(h == 0 ? 12 : h):d2}:{m:d2}";
         var options = g._options.Cast<Transform>().ToList();
-        if (q == 0)
-        {
-            W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != time));
-            Engine.Run(1);
-            Assert.Equal("wrong", AudioSource.Played.Last());
-            Assert.True(W1.Stars < 1);
-        }
-        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == time));
+        W1.Answer(options, o => o.GetComponentInChildren<Text>().text == time, q);
     });
 
     [Fact]
@@ -81,14 +74,7 @@ public class W1Tests
         var kind = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
         var options = g._options.Cast<Transform>().ToList();
         System.Func<Transform, bool> right = o => o.GetChild(0).GetComponent<Image>().sprite.name.StartsWith(kind);
-        if (q == 0)
-        {
-            W1.Click(options.First(o => !right(o)));
-            Engine.Run(1);
-            Assert.Equal("wrong", AudioSource.Played.Last());
-            Assert.True(W1.Stars < 1);
-        }
-        W1.Click(options.First(right));
+        W1.Answer(options, right, q);
     });
 
     [Fact]
@@ -97,14 +83,7 @@ public class W1Tests
         var obj = AudioSource.Played.Last(c => c.StartsWith("quest_")).Substring(6);
         var options = g._options.Cast<Transform>().ToList();
         System.Func<Transform, bool> right = o => o.GetChild(0).GetChild(0).GetComponent<Image>().sprite.name == obj;
-        if (q == 0)
-        {
-            W1.Click(options.First(o => !right(o)));
-            Engine.Run(1);
-            Assert.Equal("wrong", AudioSource.Played.Last());
-            Assert.True(W1.Stars < 1);
-        }
-        W1.Click(options.First(right));
+        W1.Answer(options, right, q);
     });
 
     [Fact]
@@ -198,6 +177,19 @@ static class W1
 
     /// Moves the cursor right until it is over the target, then clicks it.
     public static void Click(Transform target) => Stage.Pick(target, 10);
+
+    /// On the first question a wrong option first: "wrong" is heard and no star is earned; then the right one.
+    public static void Answer(System.Collections.Generic.List<Transform> options, System.Func<Transform, bool> right, int q)
+    {
+        if (q == 0)
+        {
+            Click(options.First(o => !right(o)));
+            Engine.Run(1);
+            Assert.Equal("wrong", AudioSource.Played.Last());
+            Assert.True(Stars < 1);
+        }
+        Click(options.First(right));
+    }
 
     public static void WaitForWin() => Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
 

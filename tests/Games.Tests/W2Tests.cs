@@ -205,13 +205,6 @@ public class W2Tests
     {
         var sum = g._cashes.Cast<Transform>().Skip(1).Sum(c => int.Parse(c.GetChild(0).GetComponent<Image>().sprite.name.Substring(4))).ToString();
         var options = g._options.Cast<Transform>().ToList();
-        if (q == 0)
-        {
-            W1.Click(options.First(o => o.GetComponentInChildren<Text>().text != sum));
-            Engine.Run(1);
-            Assert.Equal("wrong", AudioSource.Played.Last());
-            Assert.True(W1.Stars < 1);
-        }
-        W1.Click(options.First(o => o.GetComponentInChildren<Text>().text == sum));
+        W1.Answer(options, o => o.GetComponentInChildren<Text>().text == sum, q);
     });
 }
