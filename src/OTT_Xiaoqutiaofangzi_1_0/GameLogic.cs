@@ -55,7 +55,8 @@ namespace OTT_Xiaoqutiaofangzi_1_0
                 // before pre_end+5, on the board's 7 squares. With pre_end 0 this gives squares
                 // 1..4, and with pre_end 3 it gives 0..6. The current square is then removed so
                 // every hop moves.
-                var range = new HashSet<int>(Enumerable.Range(Mathf.Max(0, pre_end - 5), Mathf.Min(pre_end + 5, 7) - Mathf.Max(0, pre_end - 5)));
+                var start = Mathf.Max(0, pre_end - 5);
+                var range = new HashSet<int>(Enumerable.Range(start, Mathf.Min(pre_end + 5, 7) - start));
                 range.ExceptWith(new[] { pre_end });
                 var end = range.OrderBy(_ => UnityEngine.Random.value).Take(1).ToList()[0];
 
