@@ -157,7 +157,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
                     rowMajorNavi._targets.Add(shou_pos_list[i].transform);
                 }
                 rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("replay").transform);
-                rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_double").transform);
+                rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_single").transform);
                 rowMajorNavi._auto_navi_rows = 2;
                 rowMajorNavi.Reload();
                 rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
@@ -203,8 +203,8 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
                 rowMajorNavi._targets.Add(shou_pos_list[i].transform);
             }
             rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("replay").transform);
-            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Toggle>("playmode_single").transform);
-            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Toggle>("playmode_double").transform);
+            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_single").transform);
+            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_double").transform);
             rowMajorNavi._auto_navi_rows = 2;
             rowMajorNavi.Reload();
         }
@@ -569,6 +569,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
         Navigator.Register("progressbar").Do("DoClearAll");
         erweima_Panel.transform.gameObject.SetActive(false);
         _person_model = Person_Model.Single_Model;
+        _can_revive_op = Can_Recive_Op.No;
         
         Navigator.Register("progressbar").Do("DoShowStar", 0);
         InitData();
@@ -613,6 +614,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
         PushButtons();
         // A null op means the phone has scanned the code. Any other op is the name of the route
         // that was picked.
+        _ews._simple_handler.RemoveAllListeners();
         _ews._simple_handler.AddListener((op) =>
         {
             if (op == null)
@@ -734,7 +736,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
         public void OnMessaged(string v)
         {
             // Only one route choice is taken per round. The gate closes below and reopens only
-            // when DoTrue finishes a route or double mode is entered again.
+            // when DoTrue finishes a route, double mode is entered again or the phone scans.
             if (_can_revive_op==Can_Recive_Op.Yes)
             {
                 for (int i = 0; i < xianlu_sprite_list.Count; i++)
@@ -773,7 +775,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
                 rowMajorNavi._targets.Add(shou_pos_list[i].transform);
             }
             rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("replay").transform);
-            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_double").transform);
+            rowMajorNavi._targets.Add(Navigator.Get<UnityEngine.UI.Button>("playmode_single").transform);
             rowMajorNavi._auto_navi_rows = 2;
             rowMajorNavi.Reload();
             
@@ -791,5 +793,6 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
             // phone becomes entry 0.
             random_index_list_Now.Clear();
             ti_index = 0;
+            _can_revive_op = Can_Recive_Op.Yes;
         }
 }
