@@ -667,6 +667,7 @@ namespace TorvoTo
             Navigator.Register("progressbar").Do("DoClearAll");//进度条初始化
             erweima_Panel.transform.gameObject.SetActive(false);
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             // Generates a fresh set of 5 answers and restarts the progress bar before the first
             // question.
@@ -707,6 +708,7 @@ namespace TorvoTo
 
             PushButtons();//先读题目按钮
 
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener(op => {
                 if (op == null)
                 {
@@ -868,6 +870,8 @@ namespace TorvoTo
             parentPanel.transform.gameObject.SetActive(true);//打开家长界面，关闭按钮标记
 
             ti_index = 0;
+            random_int_list.Clear();
+            _can_revive_op = Can_Recive_Op.Yes;
             Navigator.Register("progressbar").Do("DoShowStar", ti_index);
             rowMajorNavi.enabled = false;
             PushButtons();
