@@ -104,7 +104,7 @@ namespace OTT_Zizhilajixiang_1_0
             Navigator.Get<Button>("playmode_quitDoubleModeNO").onClick.AddListener(() => {
                 Navigator.Get("playmode_quitDoubleModePanel").gameObject.SetActive(false);
                 // Restores the navigation set that was active before the quit dialog opened. That
-                // is the QR screen if it is showing, otherwise the three lids plus the double-mode
+                // is the QR screen if it is showing, otherwise the three lids plus the single-mode
                 // button.
                 if (erweima_Panel.gameObject.activeSelf)
                 {
@@ -124,7 +124,7 @@ namespace OTT_Zizhilajixiang_1_0
                     {
                         rowMajorNavi._targets.Add(shou_pos_list[i].transform);
                     }
-                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_double").transform);
+                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_single").transform);
                     rowMajorNavi._auto_navi_rows = 2;
                     rowMajorNavi.Reload();
                     rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
@@ -421,6 +421,7 @@ namespace OTT_Zizhilajixiang_1_0
             Navigator.Register("progressbar").Do("DoClearAll");
             erweima_Panel.transform.gameObject.SetActive(false);
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             ti_index = 0;
             InitData();
@@ -453,6 +454,7 @@ namespace OTT_Zizhilajixiang_1_0
             PushButtons();
             // A null op signals a completed scan; any other value is a style choice sent from the
             // phone.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((string op) => {
                 if (op == null)
                 {
@@ -540,7 +542,7 @@ namespace OTT_Zizhilajixiang_1_0
         {
             
                 // Only one phone choice is accepted per round. It is closed below and reopened in
-                // DoTrue after a correct answer, or on entering double mode.
+                // DoTrue after a correct answer, on entering double mode, or on a scan.
                 if (_can_revive_op == Can_Recive_Op.Yes)
                 {
                     // The bin and lid lists are indexed in parallel, so entry i of each must be
@@ -586,6 +588,7 @@ namespace OTT_Zizhilajixiang_1_0
             rowMajorNavi.enabled = false;
             parentPanel.transform.gameObject.SetActive(true);
             PushButtons();
+            _can_revive_op = Can_Recive_Op.Yes;
         }
     }
 }
