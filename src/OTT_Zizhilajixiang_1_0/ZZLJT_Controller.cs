@@ -372,6 +372,8 @@ namespace OTT_Zizhilajixiang_1_0
         public void AgainBtnClick()
         {
             StopAllCoroutines();
+            zhezhaoPanel.SetActive(false);
+            rowMajorNavi.enabled = true;
             ti_index = 0;
             InitData();
             InitView();
