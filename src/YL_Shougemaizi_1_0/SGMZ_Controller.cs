@@ -471,6 +471,7 @@ namespace YL_Shougemaizi_1_0
             Navigator.Register("progressbar").Do("DoClearAll");
             erweima_Panel.transform.gameObject.SetActive(false);
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
 
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             InitData();
@@ -505,6 +506,7 @@ namespace YL_Shougemaizi_1_0
             Debug.Log(tigan_str);
             // The handler receives null when the QR code has been scanned, and the parent's
             // message text otherwise.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((op) => {
 
                 if (op == null)
@@ -580,7 +582,7 @@ namespace YL_Shougemaizi_1_0
         public void OnMessaged(string v)
         {
             // The gate accepts one number per round. It is reopened when DoTrue finishes a round
-            // in double mode, or by DoubleBtnClick.
+            // in double mode, or by DoubleBtnClick or OnScanSucceed.
             if (_can_revive_op == Can_Recive_Op.Yes)
             {
                 parentPanel.transform.gameObject.SetActive(false);
@@ -614,6 +616,7 @@ namespace YL_Shougemaizi_1_0
             rowMajorNavi.enabled = false;
             parentPanel.transform.gameObject.SetActive(true);
             Navigator.Register("playmode").Do("PushEvent", tigan_str);
+            _can_revive_op = Can_Recive_Op.Yes;
         }
 
         public Can_Recive_Op _can_revive_op;
