@@ -542,6 +542,7 @@ namespace YL_Xiaochouxiazi_1_0
             erweima_Panel.transform.gameObject.SetActive(false);
 
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             AgainBtnClick();
 
@@ -581,7 +582,8 @@ namespace YL_Xiaochouxiazi_1_0
             PushButtons();
 
             // A null op means the phone has just scanned the QR code; any other op is the shape
-            // the parent chose. A listener is added on every call of this method.
+            // the parent chose.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((op) => {
                 if (op == null)
                 {
@@ -679,7 +681,7 @@ namespace YL_Xiaochouxiazi_1_0
         public void OnMessaged(string v)
         {
             // Only one choice is accepted per round. The flag is set to No below and back to Yes
-            // when the round ends in DoTrue or when double mode starts.
+            // when the round ends in DoTrue, when double mode starts or when the phone scans.
             if (_can_revive_op == Can_Recive_Op.Yes)
             {
                 int tempNumber = 0;
@@ -700,7 +702,7 @@ namespace YL_Xiaochouxiazi_1_0
                 Debug.Log(v);
                 StartCoroutine(Double_Model_Init());
                 _can_revive_op = Can_Recive_Op.No;
-                tuxing_Group.gameObject.SetActive(true);
+                tuxing_Group.gameObject.SetActive(false);
                 parentPanel.transform.gameObject.SetActive(false);
 
             }
@@ -735,6 +737,7 @@ namespace YL_Xiaochouxiazi_1_0
             ti_index = 0;
             random_index_list.Clear();
             tuxing_Group.gameObject.SetActive(false);
+            _can_revive_op = Can_Recive_Op.Yes;
 
         }
 
