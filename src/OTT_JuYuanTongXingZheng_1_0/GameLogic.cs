@@ -92,7 +92,8 @@ namespace OTT_JuYuanTongXingZheng_1_0
         CanSwitch = () => _state == State.WaitAsk || _state == State.Wait,
         OnCancel = () => {
           SyncRMN();
-          _rmn.SetPos(_options.GetChild(0));
+          if (_state == State.Wait)
+            _rmn.SetPos(_options.GetChild(0));
         },
         OnSingle = () => {
           _player_mode = PlayerMode.Single;
