@@ -91,7 +91,8 @@ namespace OTT_Menpai_1_0
                         // Text that does not parse as an int is dropped. A parsed value is ignored
                         // by Answer unless the state is Wait.
                         int v = int.Parse(s);
-                        Answer(v);
+                        if (_answers.Contains(v))
+                            Answer(v);
                     }
                     catch (System.Exception) { }
                 }
