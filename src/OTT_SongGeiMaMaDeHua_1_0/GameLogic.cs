@@ -67,7 +67,8 @@ namespace OTT_SongGeiMaMaDeHua_1_0
                 OnCancel = () =>
                 {
                     SyncRMN();
-                    _rmn.SetPos(_options.GetChild(0));
+                    if (_state == State.Wait)
+                        _rmn.SetPos(_options.GetChild(0));
                 },
                 OnSingle = () =>
                 {
