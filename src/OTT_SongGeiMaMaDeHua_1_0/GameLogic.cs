@@ -293,7 +293,7 @@ namespace OTT_SongGeiMaMaDeHua_1_0
             {
                 SyncViews();
                 SyncRMN();
-                _audio_source.PlayOneShot(_ae_ber);
+                _audio_source.PlayOneShot(_ae_right);
                 seq.Append(_options.GetChild(index).DOScale(0, 0.3f).SetEase(Ease.InBack));
                 seq.Join(_options.GetChild(index).GetChild(0).DOScale(0, 0.3f).SetEase(Ease.InBack));
                 seq.Join(_options.GetChild(index).GetChild(1).DOScale(0, 0.3f).SetEase(Ease.InBack));
