@@ -380,10 +380,11 @@ namespace OTT_SongGeiMaMaDeHua_1_0
 
         void SyncRMN()
         {
-            // Navigation targets exist only in Wait; in any other state the list stays empty and
-            // navigation is switched off.
+            // Navigation targets exist only in Wait, and the mode switch also while waiting for the
+            // parent's choice; in any other state the list stays empty and navigation is switched
+            // off.
             _rmn._targets.Clear();
-            if (_state == State.Wait)
+            if (_state == State.Wait || _state == State.WaitAsk)
             {
                 //// setting ////
                 foreach (Transform x in _player_mode_switch._transforms)
@@ -391,9 +392,12 @@ namespace OTT_SongGeiMaMaDeHua_1_0
                     _rmn._targets.Add(x);
                 }
                 //// ans ////
-                foreach (Transform x in _options)
+                if (_state == State.Wait)
                 {
-                    _rmn._targets.Add(x);
+                    foreach (Transform x in _options)
+                    {
+                        _rmn._targets.Add(x);
+                    }
                 }
             }
             _rmn.SuperAutoNavi(10f);
