@@ -19,6 +19,7 @@ public class W1Tests
             Assert.True(W1.Stars < 1);
             Assert.True(options.All(o => o));
         }
+        Assert.True(W1.Rmn._targets.All(t => t), "the cursor keeps a destroyed option");
         W1.Click(options.First(o => o.GetChild(0).GetComponent<Image>().sprite.name == "blocks" + missing));
     });
 
