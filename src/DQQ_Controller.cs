@@ -274,6 +274,7 @@ public class DQQ_Controller : MonoBehaviour
         Navigator.Register("progressbar").Do("DoClearAll");
         // Stops any pending round sequence so that it cannot act on the freshly drawn data.
         StopAllCoroutines();
+        coroutine_lock = false;
         ti_index = 0;
         InitData();
         InitView();

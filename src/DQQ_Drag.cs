@@ -105,6 +105,7 @@ public class DQQ_Drag : MonoBehaviour
                     {
                         
                         bcd_controller.HaveTrue();
+                        is_youxiao = false;
                         TweenMove(transform, new Vector3(oldParent.position.x, oldParent.position.y, 0), 0.5f);
                         transform.parent = oldParent ;
                     }
@@ -124,6 +125,7 @@ public class DQQ_Drag : MonoBehaviour
                     {
 
                         bcd_controller.HaveTrue();
+                        is_youxiao = false;
                         TweenMove(transform, new Vector3(oldParent.position.x, oldParent.position.y, 0), 0.5f);
                         transform.parent = oldParent;
                     }

@@ -162,6 +162,10 @@ public class N2Tests
                     Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
                     Assert.Equal(new[] { "bad", "zaishishi" }, AudioSource.Played.TakeLast(2));
                     Assert.Equal("false", g.drag_Ma.GetComponentInChildren<Animator>().LastTrigger);
+                    Click(Pick(true));
+                    g.AgainBtnClick();
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled));
+                    want = g.daan_Text.text;
                 }
                 Click(Pick(true));
             }
