@@ -406,8 +406,8 @@ public class ZPY_Controller : MonoBehaviour
         ti_index++;
         if (ti_index < 5)
         {
-            isPlayTime = true;
             NextBtnClick();
+            isPlayTime = true;
         }
         else
         {
@@ -459,6 +459,7 @@ public class ZPY_Controller : MonoBehaviour
         ti_index = 0;
         InitData();
         InitView();
+        StartCoroutine(DelayChuTi());
     }
     public void NextBtnClick()
     {

@@ -224,7 +224,13 @@ public class N2Tests
                 int mid = Shown(g.shuzi_yinying_Parent, g.yinying_Group.GetChild(1));
                 if (i == 0)
                 {
+                    Click(Piece(mid - 1));
+                    g.AgainBtnClick();
+                    Assert.True(Stage.Until(() => g.rowMajorNavi.enabled && !g.zhezhaoPanel.activeSelf));
+                    Engine.Run(0.5f);
+                    mid = Shown(g.shuzi_yinying_Parent, g.yinying_Group.GetChild(1));
                     Click(Piece(mid + 1));
+                    Assert.Equal(1, g.yinying_Group.GetChild(0).GetChild(0).childCount);
                     Click(Piece(mid - 1));
                     Assert.True(Stage.Until(() => g.rowMajorNavi.enabled && !g.zhezhaoPanel.activeSelf));
                     Engine.Run(0.1f);
@@ -237,6 +243,7 @@ public class N2Tests
                 Click(Piece(mid + 1));
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.DoesNotContain(0f.ToString("0.00"), g.sequence_list.Skip(1));
             Assert.Empty(Engine.Errors);
         }
     }
