@@ -347,6 +347,7 @@ namespace YL_Xiuguandao_1_0
             }
             List<int> copy_list = new List<int>();
             copy_list = numList.OrderBy(r => UnityEngine.Random.value).ToList();
+            daan_index_list = copy_list;
 
 
             for (int i = 0; i < 5; i++)
@@ -383,6 +384,7 @@ namespace YL_Xiuguandao_1_0
                 guandao_list_obj.transform.GetChild(i).gameObject.SetActive(false);
             }
             ti_index = 0;
+            InitView();
             youxiang_obj.GetComponent<Animator>().Play("yl_4_youxiang_idle");
         }
     }

@@ -74,6 +74,12 @@ public class N3Tests
             Assert.Single(c.tigan_list_obj.GetComponentsInChildren<Text>());
         }
         Click(clocks.First(o => face(o) == hour));
+        if (q == 4)
+        {
+            Assert.True(Stage.Until(() => c.ti_index == 5));
+            c.AgainClick();
+            Assert.Equal(c.daan_index + " 时", c.tigan_list_obj.transform.GetChild(0).GetComponentInChildren<Text>(true).text);
+        }
     });
 
     [Fact]
