@@ -69,6 +69,7 @@ namespace YL_Xiaoxiaojianyanyuan_1_0
 
         public bool OnReStart()
         {
+            ti_index = 0;
             InitData();
             InitView();
             StartCoroutine(DelayShiBie());

@@ -95,6 +95,12 @@ public class N3Tests
             Assert.Equal(0, c.ti_index);
         }
         Click(options.First(o => o.GetComponentInChildren<Text>().text == toys));
+        if (q == 4)
+        {
+            Assert.True(Stage.Until(() => c.ti_index == 5));
+            c.OnReStart();
+            Assert.Equal(0, c.jindulanController.index);
+        }
     }, c => c.jindulanController.index);
 
     [Fact]
