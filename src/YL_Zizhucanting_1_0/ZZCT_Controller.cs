@@ -451,6 +451,7 @@ namespace YL_Zizhucanting_1_0
 
         IEnumerator ClickTrue()
         {
+            audio_again_btn.interactable = false;
             canzhuoParent.transform.GetChild(random_int_list[ti_index]).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().sprite = small_panzi_sprite_list[int_sprite_list[ti_index]];
             canzhuoParent.transform.GetChild(random_int_list[ti_index]).GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().SetNativeSize();
             
@@ -644,6 +645,8 @@ namespace YL_Zizhucanting_1_0
 
             // The tray returns to its start position for the new round.
             canpanParent.transform.position = canpanStartPos.position;
+            canpanParent.gameObject.SetActive(true);
+            maxiaocong_anim.gameObject.SetActive(true);
             RandomSprite();
             StartGameBtnClick();
         }
@@ -716,6 +719,8 @@ namespace YL_Zizhucanting_1_0
 
 
             canpanParent.transform.position = canpanStartPos.position;
+            canpanParent.gameObject.SetActive(true);
+            maxiaocong_anim.gameObject.SetActive(true);
             
             RandomSprite();
             StartGameBtnClick();

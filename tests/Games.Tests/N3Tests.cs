@@ -182,6 +182,12 @@ public class N3Tests
             Assert.Equal(0, c.ti_index);
         }
         Click(plate);
+        if (q == 4)
+        {
+            Assert.True(Stage.Until(() => !c.canpanParent.gameObject.activeSelf));
+            c.AgainBtnClick();
+            Assert.True(c.canpanParent.gameObject.activeSelf && c.maxiaocong_anim.gameObject.activeSelf);
+        }
     });
 
     /// Launches game id and plays its five rounds: waits until ready, answers round q with round(c, q), sees
