@@ -97,6 +97,10 @@ namespace OTT_Xiaoqucunqianguan_1_0
         /// </summary>
         public void InitData()
         {
+            if (ti_index > 0)
+            {
+                return;
+            }
             random_index_list_Now.Clear();
             List<int> indexlist = new List<int>();
             for (int i = 0; i < 7; i++)
@@ -104,8 +108,8 @@ namespace OTT_Xiaoqucunqianguan_1_0
                 indexlist.Add(i);
             }
 
-            // A fresh shuffle of 0..6 is made before every round and ti_index reads one entry from
-            // it, so the same value can be asked in more than one round.
+            // One shuffle of 0..6 serves the five rounds and ti_index reads one entry from it, so
+            // each round asks a different value.
             random_index_list_Now = indexlist.OrderBy(r => UnityEngine.Random.value).ToList();
         }
 
