@@ -76,7 +76,7 @@ namespace OTT_Zhaixigua_1_0
 
             int left_number = 0;
             int right_number = 0;
-            if (daan_index < 10)
+            if (daan_index <= 10)
             {
                 // The left number runs from 1 to answer−1, so both addends stay at least 1. For
                 // example, an answer of 7 gives 1–6 plus 6–1.
@@ -86,8 +86,7 @@ namespace OTT_Zhaixigua_1_0
             else
             {
                 // Unity's integer Random.Range excludes its maximum, so an answer of 15 gives a
-                // left number from 10 to 14 and a right number from 1 to 5. When the answer is 10,
-                // Range(10, 10) returns 10 and the right number is 0.
+                // left number from 10 to 14 and a right number from 1 to 5.
                 left_number = UnityEngine.Random.Range(10, daan_index);
                 right_number = daan_index - left_number;
             }
