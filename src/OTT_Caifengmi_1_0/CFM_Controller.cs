@@ -78,7 +78,7 @@ namespace OTT_Caifengmi_1_0
 
             int num_1;
             int num_2;
-            if (daan_index < 10)
+            if (daan_index <= 10)
             {
                 // Both addends are at least 1, e.g. 7 may become "3+4".
                 num_1 = UnityEngine.Random.Range(1, daan_index);
@@ -86,9 +86,8 @@ namespace OTT_Caifengmi_1_0
             }
             else
             {
-                // Targets of 10 and up always use a first addend of at least 10, e.g. 14 becomes
-                // "10+4" to "13+1". For 10 the range is empty, so Range returns 10 and gives
-                // "10+0".
+                // Targets above 10 always use a first addend of at least 10, e.g. 14 becomes
+                // "10+4" to "13+1".
                 num_1 = UnityEngine.Random.Range(10, daan_index);
                 num_2 = daan_index - num_1;
             }
@@ -118,7 +117,7 @@ namespace OTT_Caifengmi_1_0
                 int num = shu_S3[i];
                 int num_0;
                 int num_02;
-                if (num < 10)
+                if (num <= 10)
                 {
                     num_0 = UnityEngine.Random.Range(1, num);
                     num_02 = num - num_0;
@@ -198,6 +197,7 @@ namespace OTT_Caifengmi_1_0
             }
             else
             {
+                Navigator.Register("progressbar").Do("DoShowStar", ti_index);
                 Navigator.Do("answer", () =>
                  {
                      StartCoroutine(DelayNext());
