@@ -98,7 +98,7 @@ namespace OTT_Chitanglidexiaoyazi_1_0
                 dic.RemoveAt(0);
                 var ans = pick.op;
                 var list = new HashSet<string>();
-                for (var j = 0; j < 3; j++)
+                for (var j = 0; list.Count < 3; j++)
                 {
                     // sum is 0..10 and x is 0..sum, so both operands and results stay within
                     // 0..10; e.g. sum 7, x 3 gives "3+4=7" or "7-4=3".
@@ -115,8 +115,8 @@ namespace OTT_Chitanglidexiaoyazi_1_0
                         exp = $"{sum}-{y}={x}";
                     }
                     // An expression equal to the answer string is dropped, and the HashSet also
-                    // drops repeats, so fewer than three distractors can survive; Take(2) below
-                    // may then yield one or none, leaving a round with only one or two options.
+                    // drops repeats; drawing goes on until three distractors survive, so Take(2)
+                    // below always gives every round three options.
                     if (ans != exp) list.Add(exp);
                 }
                 random.Push(new Data

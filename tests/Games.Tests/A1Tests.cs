@@ -103,6 +103,26 @@ public class A1Tests
     }
 
     [Fact]
+    public void Chitanglidexiaoyazi_ARoundWhoseDrawnDistractorsRepeat_StillOffersThreeEquations()
+    {
+        using (var stage = new Stage())
+        {
+            Random.InitState(657); // the fourth round draws a distractor that repeats
+            Stage.Launch(46);
+            var g = Object.FindObjectOfType<OTT_Chitanglidexiaoyazi_1_0.GameLogic>();
+            for (int round = 0; round < 5; round++)
+            {
+                Assert.True(Stage.Until(() => g.rmn.enabled));
+                Assert.Equal(3, Labels(g.content).Distinct().Count());
+                Move(0, Labels(g.content).IndexOf(AudioSource.Played.Last(g.ops.Contains)));
+                Press(KeyCode.Return);
+            }
+            Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
+            Assert.False(stage.Logged("exception:"));
+        }
+    }
+
+    [Fact]
     public void Changduanliangyiliang_PicksTheLengthOfThePicture_AWrongTryKeepsTheQuestion()
     {
         using (var stage = new Stage())
