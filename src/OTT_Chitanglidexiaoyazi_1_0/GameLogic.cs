@@ -185,6 +185,7 @@ namespace OTT_Chitanglidexiaoyazi_1_0
             if (isright)
             {
                 SetNavi(false);
+                Navigator.Get<Button>("replay").interactable = false;
                 await right.WaitPlay();
                 // The stack is empty after the fifth pop, so this ends the quiz instead of asking
                 // again.

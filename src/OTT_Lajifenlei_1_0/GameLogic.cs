@@ -113,6 +113,7 @@ namespace OTT_Lajifenlei_1_0
             if (isright)
             {
                 SetNavi(false);
+                Navigator.Get<Button>("replay").interactable = false;
                 right.Play();
                 // Keep the start position so the button can return to its slot after flying into
                 // the mouth and can be reused next round.

@@ -110,6 +110,7 @@ namespace OTT_Yiqilaizhongshu_1_0
             if (isright)
             {
                 SetNavi(false);
+                Navigator.Get<Button>("replay").interactable = false;
                 await AwaitExtensions.WaitPlay(right);
                 // The tree flies to the chosen picture and the planted copy appears there. The
                 // tree is then reset and hidden, so the next Ask can reuse it.

@@ -96,6 +96,7 @@ public class A1Tests
                 var said = AudioSource.Played.Last(g.ops.Contains);
                 int right = Labels(g.content).IndexOf(said);
                 Answer(round, right, () => g.content.GetChild(0).GetComponent<Button>().interactable, () => Assert.Equal(right, Labels(g.content).IndexOf(said)));
+                if (round == 0) ReplayRefused(g.content.GetChild(0).GetComponent<Button>(), g.aus);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
@@ -156,6 +157,7 @@ public class A1Tests
                 var pictures = Enumerable.Range(0, 3).Select(i => g.content.GetChild(i).GetComponent<Image>().sprite.name).ToList();
                 int right = pictures.IndexOf(said);
                 Answer(round, right, () => option0.interactable, () => Assert.Equal(said, g.content.GetChild(right).GetComponent<Image>().sprite.name));
+                if (round == 0) ReplayRefused(option0, g.aus);
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
             Assert.False(stage.Logged("exception:"));
@@ -180,6 +182,15 @@ public class A1Tests
         Move(col, right);
         Press(KeyCode.Return);
         Assert.Equal("right", AudioSource.Played.Last());
+    }
+
+    /// Replay clicked while the right answer's feedback runs is refused: the options open only
+    /// once the next question's clip has played.
+    internal static void ReplayRefused(Button option, System.Collections.Generic.List<AudioSource> clips)
+    {
+        ((Button)OTTUtils_1_0.WisGlobal3.WisGet("replay")).OnPointerClick(null);
+        Assert.True(Stage.Until(() => option.interactable));
+        Assert.DoesNotContain(clips, a => a.isPlaying);
     }
 
     /// Moves the cursor along a row from one column to another.

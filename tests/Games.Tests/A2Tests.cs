@@ -26,6 +26,7 @@ public class A2Tests
                 }
                 Stage.Click(picture);
                 Assert.Equal("right", AudioSource.Played.Last());
+                if (round == 0) A1Tests.ReplayRefused(option0, g.aus);
                 Assert.True(Stage.Until(() => picture.GetChild(0).gameObject.activeSelf));
             }
             Assert.True(Stage.Until(() => Stage.Popup("GameReplayPanel").activeSelf));
