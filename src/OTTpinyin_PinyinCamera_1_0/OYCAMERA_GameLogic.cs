@@ -339,8 +339,8 @@ namespace OTTpinyin_PinyinCamera_1_0
                 m_ButtonTexts[i].text = ButtonsName[i];
             }
 
-            DoPlayReTarAudio();
             CanTouch = true;
+            DoPlayReTarAudio();
 
             //设置指向器导航位置
             m_RowMajorNavi.SetPos(m_RowMajorNavi._targets[0].transform);

@@ -75,6 +75,14 @@ public class PTests
             var g = Object.FindObjectOfType<OTTpinyin_PinyinCamera_1_0.OYCAMERA_GameLogic>();
             for (int round = 0; round < 3; round++)
             {
+                if (round == 1)
+                {
+                    // OK as the question shows, before its clip has had its second: not judged
+                    Assert.True(Stage.Until(() => g.m_Text.text.Contains("_")));
+                    int played = AudioSource.Played.Count;
+                    Stage.Key(KeyCode.Return);
+                    Assert.DoesNotContain(AudioSource.Played.Skip(played), n => n is "Good" or "Bad");
+                }
                 Assert.True(Stage.Until(() => g.CanTouch && g.m_Text.text.Contains("_")));
                 var (shown, heard) = (g.m_Text.text, AudioSource.Played.Last());
                 var right = g.ButtonsObjs.Single(b => shown.Replace("_", Label(b.transform)) == heard).transform;
