@@ -97,9 +97,8 @@ public class JSZ_GameLogic : MonoBehaviour
             xuhao_str = string.Format("{0:d2}", int.Parse(param.Substring(1)));
             m_AuPath = "PY" + xuhao_str;
 
-            // lessonNum is fixed, so ReadJson always reads the M3 entry. The param only picks the
-            // audio folder.
-            lessonNum = "M3";
+            // ReadJson reads the entry of the lesson that the param names, as the audio folder.
+            lessonNum = Navigator.Param;
             if (lessonNum==null)
             {
                 lessonNum = "M3";

@@ -535,9 +535,9 @@ namespace OTTpinyin_Wajinkuang_1_0
         
         public void DoGetJson()
         {
-            // The entry is always read under key "M3", whatever Navigator.Param is. A missing key
-            // throws KeyNotFoundException.
-            string jsonkey = "M3";
+            // The entry is read under the lesson that Navigator.Param names, "M3" without one, as
+            // in Start. A missing key throws KeyNotFoundException.
+            string jsonkey = Navigator.Param == null ? "M3" : Navigator.Param;
             TextAsset datajson = Tools.LoadResourceByPath<TextAsset>(Navigator.ResPrefix + "Data_OTTPY_WJK.json");
 
             Dictionary<string, Data_WJK> data_MJKs = JsonMapper.ToObject<Dictionary<string, Data_WJK>>(datajson.text);
