@@ -26,6 +26,7 @@ namespace OTT_PICKPINENUTS_1_0
             // Replay stays disabled until the game logic first unlocks the nuts.
             btn_AudioAgain.GetComponent<Button>().interactable = false;
 
+            btn_AudioAgain.onClick.RemoveAllListeners();
             btn_AudioAgain.onClick.AddListener(() =>
             {
                 PlayAgain(this, EventArgs.Empty);

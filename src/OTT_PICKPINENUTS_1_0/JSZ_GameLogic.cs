@@ -553,11 +553,12 @@ public class JSZ_GameLogic : MonoBehaviour
         IEnumerator DelayPlayCur()
         {
             // Replays whatever clip the source holds, which after OnPlayGame or a wrong pick is
-            // clip_Cur. Replay stays disabled for clip_Cur's length.
+            // clip_Cur. Replay stays disabled for clip_Cur's length, and after it if a pick has
+            // begun meanwhile.
             audioSource.Play();
             doublePlayer.btn_AudioAgain.interactable = false;
             yield return new WaitForSeconds(clip_Cur.length);
-            doublePlayer.btn_AudioAgain.interactable = true;
+            doublePlayer.btn_AudioAgain.interactable = isStartAnswer;
         }
         IEnumerator DelayNext()
         {

@@ -56,12 +56,12 @@ namespace OTTpinyin_Wajinkuang_1_0
         public void DoSway()
         {
             Sequence mySequence = DOTween.Sequence();
-            // Every step targets the position read when the sequence is built, so the nugget ends
-            // 0.1 to the right of where it started.
+            // Every step targets the position read when the sequence is built, and the last one
+            // is that position, so the nugget ends where it started.
             mySequence.Append(transform.DOMove(transform.position + Vector3.left * 0.1f, 0.1f));
             mySequence.Append(transform.DOMove(transform.position + Vector3.right * 0.1f, 0.1f));
             mySequence.Append(transform.DOMove(transform.position + Vector3.left * 0.1f, 0.1f));
-            mySequence.Append(transform.DOMove(transform.position + Vector3.right * 0.1f, 0.1f));
+            mySequence.Append(transform.DOMove(transform.position, 0.1f));
         }
     }
 

@@ -341,6 +341,7 @@ namespace PY_Zhuawawa_1_0
         zhuashou_ui.GetChild(0).GetComponent<Image>().sprite = click_wawa_sprite;
         zhuashou_ui.GetChild(0).GetComponent<Image>().SetNativeSize();
         rowMajorNavi.enabled = false;
+        zhezhaoPanel.SetActive(true);
 
         if (_obj.transform.name == true_index.ToString())
         {
