@@ -58,8 +58,7 @@ namespace OTT_Chitanglidexiaoyazi_1_0
             // it.
             rmn.enabled=false;
             PrepareData();
-            // Confirming the error dialog starts a fresh Ask, which pops the next question rather
-            // than repeating the failed one.
+            // The start dialog's confirmation asks the first question.
             Navigator.Set("dialog_ok", () => Ask().WrapErrors());
             Navigator.Register("replay");
             audioAgainBtn = Navigator.Get<Button>("replay");//重播按钮

@@ -191,8 +191,8 @@ namespace OTT_Woshuonizhao_1_0
             }
             else
             {
-                // The fourth wrong pick in one question opens the error dialog. Its ok callback
-                // asks a new question by popping the next round.
+                // The fourth wrong pick in one question plays the help; after it the same question
+                // takes input again.
                 if (record.FindAll(e => !e).Count > 3)
                 {
                     SetNavi(false);
