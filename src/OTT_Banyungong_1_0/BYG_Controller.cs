@@ -535,6 +535,7 @@ namespace OTT_Banyungong_1_0
 
             erweima_Panel.transform.gameObject.SetActive(false);
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             ti_index = 0;
             Navigator.Register("progressbar").Do("DoClearAll");
             Navigator.Register("progressbar").Do("DoShowStar", ti_index);
@@ -585,6 +586,7 @@ namespace OTT_Banyungong_1_0
 
             // A null op from the server means the phone has scanned the code; any other value is
             // the number the parent sent.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener(op =>
             {
                 if (op == null)
