@@ -439,6 +439,7 @@ namespace OTT_Huishouwanjuche_1_0
         public void SingleBtnClick()
         {
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             parentPanel.transform.gameObject.SetActive(false);
             rowMajorNavi.enabled = false;
             rowMajorNavi._targets.Clear();
@@ -499,6 +500,7 @@ namespace OTT_Huishouwanjuche_1_0
             PushButtons();
 
             // The server reports a scan with a null op and a car choice with the car's name.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((string op) =>
             {
                 if (op == null)

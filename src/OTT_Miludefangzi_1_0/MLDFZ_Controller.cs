@@ -598,6 +598,7 @@ namespace OTT_Miludefangzi_1_0
 
             PushButtons();
 
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener(op =>
             {
                 // A null op is the scan event. Any other value is the name of the house chosen on

@@ -610,6 +610,7 @@ namespace OTT_Shuzziwawaji_1_0
             // Switching back to single-player hides the QR code and restarts the round from
             // problem zero.
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             AgainBtnClick();
         }
@@ -637,6 +638,7 @@ namespace OTT_Shuzziwawaji_1_0
             PushButtons();
             // A null op means the phone has scanned the QR code. Any other op is the name of a
             // picked button. This listener is added each time this method runs.
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((op) =>
             {
                 if (op == null)

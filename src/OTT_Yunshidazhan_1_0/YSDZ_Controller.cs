@@ -398,6 +398,7 @@ namespace OTT_Yunshidazhan_1_0
             Navigator.Register("progressbar").Do("DoClearAll");
             erweima_Panel.transform.gameObject.SetActive(false);
             _person_model = Person_Model.Single_Model;
+            _can_revive_op = Can_Recive_Op.No;
             Navigator.Register("progressbar").Do("DoShowStar", 0);
             InitData();
             InitView();
@@ -434,6 +435,7 @@ namespace OTT_Yunshidazhan_1_0
             _text_ip.text = strings[_ip_index];
 
             Navigator.Register("playmode").Do("PushEvent", tigan_str);
+            _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener(op =>
             {
                 // A null message is treated as the QR scan; any other message is a question.
