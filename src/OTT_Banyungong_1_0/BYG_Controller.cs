@@ -510,10 +510,12 @@ namespace OTT_Banyungong_1_0
         public void AgainBtnClick()
         {
             StopAllCoroutines();
+            texiao.SetActive(false);
 
             ti_index = 0;
             InitData();
             InitView();
+            StartCoroutine(DelayAudioChuTi());
         }
 
         /// <summary>

@@ -397,9 +397,11 @@ namespace OTT_Huishouwanjuche_1_0
             // Coroutines are stopped first so that a pending DoTrue cannot advance ti_index or
             // start the next question after the reset.
             StopAllCoroutines();
+            texiao.SetActive(false);
             ti_index = 0;
             InitData();
             InitView();
+            StartCoroutine(DelayAudioChuTi());
         }
 
         public void LaBaBtnClick()

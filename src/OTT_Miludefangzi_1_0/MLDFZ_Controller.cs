@@ -473,9 +473,14 @@ namespace OTT_Miludefangzi_1_0
             // Stops pending coroutines so that a running DelayAudioChuTi or DoTrue cannot move the
             // round on after the reset.
             StopAllCoroutines();
+            for (int i = 0; i < texiao.transform.childCount; i++)
+            {
+                texiao.transform.GetChild(i).gameObject.SetActive(false);
+            }
             ti_index = 0;
             InitData();
             InitView();
+            StartCoroutine(DelayAudioChuTi());
         }
 
         /// <summary>

@@ -351,9 +351,11 @@ namespace OTT_Yunshidazhan_1_0
             // Stops any pending DoTrue or DoFalse so an old answer cannot advance the count after
             // the reset.
             StopAllCoroutines();
+            texiao.SetActive(false);
             ti_index = 0;
             InitData();
             InitView();
+            StartCoroutine(DelayAudioChuTi());
         }
         public void LaBaBtnClick()
         {

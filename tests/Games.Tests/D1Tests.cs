@@ -16,6 +16,10 @@ public class D1Tests
     });
 
     [Fact]
+    public void Banyungong_AgainDuringTheTruckRideAsksTheNewNumber() => Again<OTT_Banyungong_1_0.BYG_Controller>(57, c => c.shou_pos_list.First(b => Label(b) == c.daan_index.ToString()),
+        c => Assert.Equal(c.daan_index.ToString(), AudioSource.Played.Last(n => n.All(char.IsDigit))));
+
+    [Fact]
     public void Huishouwanjuche_AnswersFiveCarryAndBorrowSums() => Stage.Play<OTT_Huishouwanjuche_1_0.HSWJC_Controller>(58, (c, q) =>
     {
         var sum = Label(c.che_Image).TrimEnd('=');
@@ -29,6 +33,9 @@ public class D1Tests
     });
 
     [Fact]
+    public void Huishouwanjuche_AgainDuringTheCarRideStartsOver() => Again<OTT_Huishouwanjuche_1_0.HSWJC_Controller>(58, c => c.shou_pos_list.First(b => Label(b) == c.daan_index.ToString()));
+
+    [Fact]
     public void Yunshidazhan_LoadsTheDifferenceOfFiveBoards() => Stage.Play<OTT_Yunshidazhan_1_0.YSDZ_Controller>(61, (c, q) =>
     {
         var board = Label(c.che_Image);
@@ -40,6 +47,9 @@ public class D1Tests
         Stage.Pick(right);
         Assert.True(Stage.Until(() => Label(c.che_Image) == board.TrimEnd('?') + answer));
     });
+
+    [Fact]
+    public void Yunshidazhan_AgainDuringTheTruckRideStartsOver() => Again<OTT_Yunshidazhan_1_0.YSDZ_Controller>(61, c => c.shou_pos_list.First(b => Label(b) == c.daan_index.ToString()));
 
     [Fact]
     public void Miludefangzi_FindsTheHouseOfFiveClues() => Stage.Play<OTT_Miludefangzi_1_0.MLDFZ_Controller>(59, (c, q) =>
@@ -60,6 +70,10 @@ public class D1Tests
     });
 
     [Fact]
+    public void Miludefangzi_AgainDuringTheFoundHouseGivesTheNewClue() => Again<OTT_Miludefangzi_1_0.MLDFZ_Controller>(59,
+        c => c.shou_pos_list.First(s => s.GetComponent<Image>().enabled && s.GetChild(0).GetComponent<Image>().sprite == c.daan_sprite));
+
+    [Fact]
     public void Shuzziwawaji_ClawsTheDifferenceFiveTimes() => Stage.Play<OTT_Shuzziwawaji_1_0.SZWWJ_Controller>(60, (c, q) =>
     {
         var answer = (int.Parse(c.jiashu_text.text) - int.Parse(c.beijiashu_text.text)).ToString();
@@ -75,6 +89,25 @@ public class D1Tests
         Stage.Pick(right);
         Assert.True(Stage.Until(() => c.he_text.text == answer));
     });
+
+    /// Again pressed while the first right pick's feedback runs: the round starts over, takes
+    /// input again (after check) and its new first question can be answered.
+    static void Again<T>(int id, System.Func<T, Transform> right, System.Action<T> check = null) where T : MonoBehaviour
+    {
+        using (new Stage())
+        {
+            Stage.Launch(id);
+            var c = Object.FindObjectOfType<T>();
+            var mask = (GameObject)((dynamic)c).zhezhaoPanel;
+            Stage.Ready(mask, 0);
+            Stage.Pick(right(c));
+            ((dynamic)c).AgainBtnClick();
+            Stage.Ready(mask, 0);
+            check?.Invoke(c);
+            Stage.Pick(right(c));
+            Stage.Ready(mask, 1);
+        }
+    }
 
     static string Label(Transform b) => b.GetComponentInChildren<Text>().text;
 
