@@ -776,7 +776,7 @@ namespace OTT_Miludefangzi_1_0
             rowMajorNavi._targets.Clear();
             for (int i = 0; i < 3; i++)
             {
-                rowMajorNavi._targets.Add(shou_pos_list[random_index_list_Now[i]]);
+                rowMajorNavi._targets.Add(shou_pos_list[xuanxiang_index_list_Now[i]]);
             }
 
             rowMajorNavi._targets.Add(Navigator.Get<Button>("replay").transform);
