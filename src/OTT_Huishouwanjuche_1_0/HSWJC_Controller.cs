@@ -118,7 +118,7 @@ namespace OTT_Huishouwanjuche_1_0
                 SingleBtnClick();
             });
             // NO restores the cursor targets. If the QR screen is still showing, its targets come
-            // back; otherwise the targets are the three choices plus the double-mode button.
+            // back; otherwise the targets are the three choices plus the single-mode button.
             Navigator.Get<Button>("playmode_quitDoubleModeNO").onClick.AddListener(() =>
             {
                 Navigator.Get("playmode_quitDoubleModePanel").gameObject.SetActive(false);
@@ -138,7 +138,7 @@ namespace OTT_Huishouwanjuche_1_0
                     {
                         rowMajorNavi._targets.Add(shou_pos_list[i].transform);
                     }
-                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_double").transform);
+                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_single").transform);
                     rowMajorNavi._auto_navi_rows = 2;
                     rowMajorNavi.Reload();
                     rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
@@ -195,7 +195,7 @@ namespace OTT_Huishouwanjuche_1_0
                 // The second addend is drawn above the answer's units digit so that the units
                 // carry past ten. Example: answer 13 draws a from 4 to 9, and a = 7 gives b = 6,
                 // shown as 6+7=.
-                daan_index = UnityEngine.Random.Range(11, 20);
+                daan_index = UnityEngine.Random.Range(11, 19);
                 int a = UnityEngine.Random.Range(daan_index % 10 + 1, 10);
                 int b = daan_index - a;
                 left_index = b;
@@ -576,7 +576,7 @@ namespace OTT_Huishouwanjuche_1_0
         {
             var config = new EmbeddedWebServer.ButtonsConfig();
             config.style = "b4x6";
-            config.buttons = new EmbeddedWebServer.ButtonInfo[5];
+            config.buttons = new EmbeddedWebServer.ButtonInfo[4];
             for (int i = 0; i < 4; i++)
             {
                 config.buttons[i] = new EmbeddedWebServer.ButtonInfo();

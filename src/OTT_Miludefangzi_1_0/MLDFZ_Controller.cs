@@ -121,7 +121,8 @@ namespace OTT_Miludefangzi_1_0
 
             double_toggle.onClick.AddListener(() =>
             {
-                StopCoroutine(DelayAudioAgain());
+                if (_co_audio_again != null)
+                    StopCoroutine(_co_audio_again);
                 _audioAgain.Stop();
                 audio_again_btn.interactable = true;
                 rowMajorNavi.enabled = true;
@@ -176,7 +177,7 @@ namespace OTT_Miludefangzi_1_0
                     }
 
                     rowMajorNavi._targets.Add(Navigator.Get<Button>("replay").transform);
-                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_double").transform);
+                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_single").transform);
                     rowMajorNavi._auto_navi_rows = 3;
                     rowMajorNavi.Reload();
                     rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
@@ -491,7 +492,7 @@ namespace OTT_Miludefangzi_1_0
             audio_again_btn.interactable = false;
             rowMajorNavi.enabled = false;
             zhezhaoPanel.SetActive(true);
-            StartCoroutine(DelayAudioAgain());
+            _co_audio_again = StartCoroutine(DelayAudioAgain());
         }
 
         IEnumerator DelayAudioAgain()
@@ -794,5 +795,6 @@ namespace OTT_Miludefangzi_1_0
         public List<int> _cands = new List<int>();
         public string[] _path_blocks;
         public AudioSource _audio;
+        private Coroutine _co_audio_again;
     }
 }

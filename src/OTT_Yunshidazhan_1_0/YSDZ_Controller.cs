@@ -113,7 +113,7 @@ namespace OTT_Yunshidazhan_1_0
             {
                 Navigator.Get("playmode_quitDoubleModePanel").gameObject.SetActive(false);
                 // Navigation returns to whatever screen was under the dialog: the QR panel, or the
-                // three options plus the double button.
+                // three options plus the single button.
                 if (erweima_Panel.gameObject.activeSelf)
                 {
                     rowMajorNavi._targets.Clear();
@@ -130,7 +130,7 @@ namespace OTT_Yunshidazhan_1_0
                     {
                         rowMajorNavi._targets.Add(shou_pos_list[index].transform);
                     }
-                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_double").transform);
+                    rowMajorNavi._targets.Add(Navigator.Get<Button>("playmode_single").transform);
                     rowMajorNavi._auto_navi_rows = 2;
                     rowMajorNavi.Reload();
                     rowMajorNavi.SetPos(rowMajorNavi._targets[0].transform);
