@@ -637,7 +637,7 @@ namespace OTT_Shuzziwawaji_1_0
             Debug.Log(_ip_index+"__默认ip是第几个");
             PushButtons();
             // A null op means the phone has scanned the QR code. Any other op is the name of a
-            // picked button. This listener is added each time this method runs.
+            // picked button.
             _ews._simple_handler.RemoveAllListeners();
             _ews._simple_handler.AddListener((op) =>
             {

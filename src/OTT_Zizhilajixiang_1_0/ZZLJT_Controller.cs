@@ -372,11 +372,11 @@ namespace OTT_Zizhilajixiang_1_0
         public void AgainBtnClick()
         {
             StopAllCoroutines();
-            zhezhaoPanel.SetActive(false);
-            rowMajorNavi.enabled = true;
+            texiao.SetActive(false);
             ti_index = 0;
             InitData();
             InitView();
+            StartCoroutine(DelayAudioChuTi());
         }
         public void LaBaBtnClick()
         {

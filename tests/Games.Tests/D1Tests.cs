@@ -92,7 +92,7 @@ public class D1Tests
 
     /// Again pressed while the first right pick's feedback runs: the round starts over, takes
     /// input again (after check) and its new first question can be answered.
-    static void Again<T>(int id, System.Func<T, Transform> right, System.Action<T> check = null) where T : MonoBehaviour
+    internal static void Again<T>(int id, System.Func<T, Transform> right, System.Action<T> check = null) where T : MonoBehaviour
     {
         using (new Stage())
         {

@@ -39,6 +39,10 @@ public class D2Tests
     }
 
     [Fact]
+    public void Zizhilajixiang_AgainDuringTheOpenLidStartsOver() => D1Tests.Again<OTT_Zizhilajixiang_1_0.ZZLJT_Controller>(62,
+        c => c.shou_pos_list.First(b => Label(b) == Stage.Eval(Label(c.che_Image).TrimEnd('=', '?')).ToString()));
+
+    [Fact]
     public void Shougemaizi_HarvestsThePlotOfFiveSums()
     {
         using (var stage = new Stage())
