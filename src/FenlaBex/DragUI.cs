@@ -72,7 +72,7 @@ namespace FenlaBex
 		{
 			// Disabled while dragging so releasing doesn't click; re-enabled a frame after pointer
 			// up.
-			if(this.GetComponent<UnityEngine.UI.Button>() != null)
+			if(canDrag && !Input.GetMouseButton(1) && this.GetComponent<UnityEngine.UI.Button>() != null)
 			{
 				this.GetComponent<UnityEngine.UI.Button>().interactable = false;
 			}
@@ -90,9 +90,9 @@ namespace FenlaBex
 				Vector3 pow=Camera.main.ScreenToWorldPoint(scret);
 				localPointerPosition = (Vector2)this.transform.parent.GetComponent<RectTransform>().InverseTransformPoint(pow);
 			}
-			else if(canvas.renderMode == RenderMode.ScreenSpaceOverlay)
+			else
 			{
-				RectTransformUtility.ScreenPointToLocalPointInRectangle(this.transform.parent.GetComponent<RectTransform>(), PointerPosition, null, out localPointerPosition);
+				RectTransformUtility.ScreenPointToLocalPointInRectangle(this.transform.parent.GetComponent<RectTransform>(), PointerPosition, canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera, out localPointerPosition);
 			}
 
 			// An out-of-bounds move is skipped, not clamped, so the element stays at its last

@@ -104,6 +104,36 @@ public class UtilitiesTests
             Assert.NotEqual(start, rt.anchoredPosition);
             Engine.Run(0.5f);
             Assert.Equal(start, rt.anchoredPosition);
+
+            // With dragging off the button stays clickable.
+            drag.canDrag = false;
+            drag.OnPointerDown(d);
+            drag.OnDrag(d);
+            drag.OnPointerUp(d);
+            Engine.Frame();
+            Assert.True(drag.GetComponent<Button>().interactable);
+        }
+    }
+
+    [Fact]
+    public void DragUI_OnACanvasSeenThroughACamera_TheContentFollowsThePointer()
+    {
+        using (new Stage())
+        {
+            var drag = Boot<DragUI>();
+            var rt = drag.imgRect;
+            var start = rt.anchoredPosition;
+            // The camera sees the canvas's pixels one to one.
+            var canvas = drag.GetComponentInParent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.worldCamera = Camera.main;
+            canvas.worldCamera.orthographicSize = 540;
+            canvas.worldCamera.transform.position = new Vector3(960, 540, -10);
+            var d = new PointerEventData(EventSystem.current) { position = start + new Vector2(980, 550) };
+            drag.OnPointerDown(d);
+            d.position += new Vector2(300, 200);
+            drag.OnDrag(d);
+            Assert.Equal(start + new Vector2(300, 200), rt.anchoredPosition);
         }
     }
 
