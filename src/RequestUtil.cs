@@ -34,7 +34,7 @@ public class RequestUtil
         string str = "";
         foreach(var key in keyValuePairs.Keys)
         {
-            str += key + "=" + keyValuePairs[key] + "&";
+            str += key + "=" + UnityWebRequest.EscapeURL(keyValuePairs[key]) + "&";
         }
 
         if (str.Length > 0)

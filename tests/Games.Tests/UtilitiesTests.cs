@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using FenlaBex;
 using OTTUtils_1_0;
 using PinyinDB_1_0;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
@@ -30,6 +33,10 @@ public class UtilitiesTests
             var info = RequestUtil.ParseText<CacheHelper.AccountInfo>(req);
             Assert.Equal(777, info.account_id);
             Assert.True(info.is_paid);
+
+            var form = RequestUtil.PostRequestFormAsync(CacheHelper.c_backend_url + "account_info", new { a = "1&b=2", c = "x+y z" }).Result;
+            var fields = Encoding.UTF8.GetString(form.uploadHandler.data).Split('&').Select(f => f.Split('=')).ToDictionary(f => f[0], f => UnityWebRequest.UnEscapeURL(f[1]));
+            Assert.Equal(new Dictionary<string, string> { ["a"] = "1&b=2", ["c"] = "x+y z" }, fields);
 
             var image = RequestUtil.DownloadImage(CacheHelper.c_backend_url + "images/star.png");
             Assert.True(Stage.Until(() => image.IsCompleted));
