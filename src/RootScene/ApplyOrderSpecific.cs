@@ -87,6 +87,10 @@ namespace RootScene
                             {
                                 Debug.Log("网络不好，获取用户数据失败，稍后再试");
                             });
+                    }, err =>
+                    {
+                        btn_29.GetComponent<Button>().enabled = true;
+                        btn_69.GetComponent<Button>().enabled = true;
                     }).AddTo(DestroyOnDisable.Create(this.transform));
 
                     break;
@@ -120,6 +124,10 @@ namespace RootScene
                                     {
                                         Debug.Log("网络不好，获取用户数据失败，稍后再试");
                                     });
+                        }, err =>
+                        {
+                            btn_29.GetComponent<Button>().enabled = true;
+                            btn_69.GetComponent<Button>().enabled = true;
                         }).AddTo(DestroyOnDisable.Create(this.transform));
                     }
 
@@ -157,6 +165,10 @@ namespace RootScene
                                 {
                                     Debug.Log("网络不好，获取用户数据失败，稍后再试");
                                 });
+                    }, err =>
+                    {
+                        btn_29.GetComponent<Button>().enabled = true;
+                        btn_69.GetComponent<Button>().enabled = true;
                     }).AddTo(DestroyOnDisable.Create(this.transform));
                     }
                     break;

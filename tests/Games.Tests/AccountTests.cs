@@ -74,7 +74,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Shop_WeChatPlatformsShowTheOrdersQRCodes_AndAFailedOrderLeavesItsButtonOff()
+    public void Shop_WeChatPlatformsShowTheOrdersQRCodes_AndAFailedOrderGivesItsButtonBack()
     {
         using (new Stage())
         {
@@ -94,7 +94,7 @@ public class AccountTests
             Stage.Click(home._toolbar.shop.transform);
             Stage.Click(home.aoMI.btn_69.transform);
             Engine.Run(2);
-            Assert.False(home.aoMI.btn_69.enabled);
+            Assert.True(home.aoMI.btn_69.enabled);
             Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.method == "CreateOrderMi");
         }
     }
