@@ -414,6 +414,7 @@ public class RootScene : MonoBehaviour
 			try
 			{
 				promotion_prefab = s_promotion_bundle.LoadAsset<GameObject>("promotion.prefab");
+				if (promotion_prefab == null) throw new Exception("No promotion.prefab in the promotion bundle");
 			}
 			catch (Exception e)
 			{

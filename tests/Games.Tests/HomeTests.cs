@@ -202,6 +202,17 @@ public class HomeTests
     }
 
     [Fact]
+    public void APromotionBundleWithoutItsPrefab_TheDefaultPromotionShows()
+    {
+        using (new Stage())
+        {
+            CacheHelper.s_promotion = Path.Combine(Stage.Dir, "promotion.ab");
+            using (System.IO.Compression.ZipFile.Open(CacheHelper.s_promotion, System.IO.Compression.ZipArchiveMode.Create)) { }
+            Home();
+        }
+    }
+
+    [Fact]
     public void PopupStack_BackHidesTheTopUnlessItPreventsBack_ThenShowsTheDefault()
     {
         using (new Stage())
