@@ -75,7 +75,7 @@ public static class DownloadManager{
         List<IObservable<DownloadEvent>> tasks = new List<IObservable<DownloadEvent>>();
 
         int index = 0;
-        Subject<DownloadMultiEvent> s = new Subject<DownloadMultiEvent>();
+        ReplaySubject<DownloadMultiEvent> s = new ReplaySubject<DownloadMultiEvent>();
         foreach(var asset in assets){
             // Copied per loop pass so each lambda writes to its own slot in cur and total.
             int _index = index;

@@ -231,6 +231,12 @@ namespace UniRx
         public AsyncSubject() : base(new RxSubjects.AsyncSubject<T>()) { }
     }
 
+    /// Keeps every value and the end, for subscribers early or late.
+    public class ReplaySubject<T> : Subject<T>
+    {
+        public ReplaySubject() : base(new RxSubjects.ReplaySubject<T>()) { }
+    }
+
     /// A value that notifies its subscribers at once and on every change.
     [Serializable]
     public class ReactiveProperty<T> : IObservable<T>

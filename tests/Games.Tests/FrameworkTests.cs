@@ -86,6 +86,9 @@ public class FrameworkTests
             Assert.Equal(progress.Last().progress[0], progress.Last().progress[1]);
             Assert.Equal(assets.Select(a => Path.Combine(Application.temporaryCachePath, a)), events.Last().paths);
             Assert.Same(DownloadManager.Download(assets[0]), DownloadManager.Download(assets[0]));
+            string[] none = null;
+            DownloadManager.DownloadMulti(new string[0]).Subscribe(e => none = e.paths);
+            Assert.Empty(none);
 
             StandIn.Backend.RefuseDownloads = true;
             Exception error = null;
