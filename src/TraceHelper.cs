@@ -164,7 +164,7 @@ public static class TraceHelper
 
             // The account id in param takes priority, but it must be a boxed int or the cast
             // throws. The catch below then drops the trace.
-            if(tags == "page_login" && param.ContainsKey("account_id"))
+            if(tags == "login" && param.ContainsKey("account_id"))
             {
                 trace.user_type = 0;
                 trace.user_id = (int)param["account_id"];
