@@ -43,7 +43,7 @@ public class AccountTests
             Assert.False(NeedLogin(home, 2));
             Assert.Equal("go_buy", AudioSource.Played.Last());
             Assert.False(Find(home, "扫码登录").gameObject.activeSelf);
-            Assert.True(Stage.Until(() => { TraceHelper.Flush(); return StandIn.Backend.Traces.Any(t => t.Contains("\"user_id\":" + id + ",\"tags\":\"login\"")); }));
+            Assert.Contains(AndroidJavaObject.Calls, c => c.method == "Login" && (string)c.args[1] == id.ToString());
         }
     }
 
