@@ -126,7 +126,7 @@ public class RequestUtil
 
     public static async Task<Texture2D> DownloadImage(string MediaUrl)
     {
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
         UnityWebRequestAsyncOperation operation = request.SendWebRequest();
         // Yields each frame until the operation completes.
         while (!operation.isDone)

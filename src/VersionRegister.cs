@@ -62,5 +62,6 @@ public static class VersionRegister
             Application.Quit();
         }
         Debug.Log(webRequest.responseCode+ "......................");
+        webRequest.Dispose();
     }
 }

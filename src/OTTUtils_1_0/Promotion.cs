@@ -273,7 +273,7 @@ namespace OTTUtils_1_0
 							Debug.LogError("网络不好，登录失败，稍后再试");
 							PopupManager.HidePopup(popup_transform, "error");
 						}
-					);
+					).AddTo(DestroyOnDisable.Create(popup_transform));
 			}
 			else if (idx == "ad2")
 			{

@@ -330,6 +330,7 @@ namespace RootScene
 
 
             }
+            request.Dispose();
         }
 
 
