@@ -97,7 +97,7 @@ namespace OTT_Chitanglidexiaoyazi_1_0
                 dic.RemoveAt(0);
                 var ans = pick.op;
                 var list = new HashSet<string>();
-                for (var j = 0; list.Count < 3; j++)
+                while (list.Count < 3)
                 {
                     // sum is 0..10 and x is 0..sum, so both operands and results stay within
                     // 0..10; e.g. sum 7, x 3 gives "3+4=7" or "7-4=3".

@@ -537,7 +537,7 @@ namespace OTTpinyin_Wajinkuang_1_0
         {
             // The entry is read under the lesson that Navigator.Param names, "M3" without one, as
             // in Start. A missing key throws KeyNotFoundException.
-            string jsonkey = Navigator.Param == null ? "M3" : Navigator.Param;
+            string jsonkey = Navigator.Param ?? "M3";
             TextAsset datajson = Tools.LoadResourceByPath<TextAsset>(Navigator.ResPrefix + "Data_OTTPY_WJK.json");
 
             Dictionary<string, Data_WJK> data_MJKs = JsonMapper.ToObject<Dictionary<string, Data_WJK>>(datajson.text);
