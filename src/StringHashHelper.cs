@@ -5,18 +5,18 @@ internal sealed class StringHashHelper
     /// </summary>
     internal static uint ComputeStringHash(string s)
     {
-        uint num = 0U;
+        uint hash = 0U;
         if (s != null)
         {
-            num = 2166136261U;
+            hash = 2166136261U;
 
             for (int i = 0; i < s.Length; i++)
             {
                 // The uint multiply wraps modulo 2^32, which the hash relies on.
-                num = (uint)((s[i] ^ num) * 16777619U);
+                hash = (s[i] ^ hash) * 16777619U;
             }
         }
 
-        return num;
+        return hash;
     }
 }
