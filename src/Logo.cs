@@ -111,7 +111,7 @@ public class Logo : MonoBehaviour {
                 if (dms.progress != null) {
                     // Example: progress 30 of 120 gives a fill of 0.25, which picks tip index 1 of
                     // 5.
-                    _slider.fillAmount = (float)dms.progress[0] / (float)dms.progress[1];
+                    _slider.fillAmount = (float)dms.progress[0] / dms.progress[1];
                     // The clamp keeps a fill of exactly 1 from indexing past the last tip.
                     jiazai_text.text = _texts[Mathf.Clamp(Mathf.FloorToInt(_slider.fillAmount * _texts.Length), 0, _texts.Length - 1)];
                 }

@@ -102,7 +102,7 @@ public static class Navigator
                     {
                         // The final event has a null progress, so it repeats the last ratio
                         // instead of resetting it.
-                        buf[1] = (float)dme.progress[0] / (float)dme.progress[1];
+                        buf[1] = (float)dme.progress[0] / dme.progress[1];
                     }
                     return buf[1];
                 }).DoOnCompleted(() => {
