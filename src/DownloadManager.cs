@@ -31,7 +31,6 @@ public static class DownloadManager{
         IObservable<DownloadEvent> task;
         lock(s_dict)
         {
-            task = null;
             s_dict.TryGetValue(asset, out task);
             if (task != null) return task;
             bs = new BehaviorSubject<DownloadEvent>(new DownloadEvent(){
