@@ -135,7 +135,7 @@ public class Logo : MonoBehaviour {
             .AddTo(this);
  
 
-        var promotion = CacheHelper.CheckNewVersion().ObserveOnMainThread().Subscribe(tq => {
+        CacheHelper.CheckNewVersion().ObserveOnMainThread().Subscribe(tq => {
             if (tq != null) {
                 has_new_version = true;
                 genxin_tishi_text.text = tq;
