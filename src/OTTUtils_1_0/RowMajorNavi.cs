@@ -317,17 +317,17 @@ namespace OTTUtils_1_0 {
 			for (var row = 0; row < _items.Count; row++)
 			{
 				// Rows wrap, so the first row's up neighbour is the last row and vice versa.
-				var left_items = _items[(row + _items.Count - 1) % _items.Count];
-				var right_items = _items[(row + 1) % _items.Count];
+				var up_items = _items[(row + _items.Count - 1) % _items.Count];
+				var down_items = _items[(row + 1) % _items.Count];
 				foreach (var it in _items[row])
 				{
-					var dx_ls = left_items
+					var dx_ups = up_items
 						.Select(b => Mathf.Abs(it.pos.x - b.pos.x)).ToArray();
-					var dx_rs = right_items
+					var dx_downs = down_items
 						.Select(b => Mathf.Abs(it.pos.x - b.pos.x)).ToArray();
 
-					it.up = ArgMin(dx_ls);
-					it.down = ArgMin(dx_rs);
+					it.up = ArgMin(dx_ups);
+					it.down = ArgMin(dx_downs);
 				}
 			}
 		}
@@ -338,19 +338,19 @@ namespace OTTUtils_1_0 {
 		public static int ArgMin<T>(IEnumerable<T> l)
 			where T : System.IComparable
 		{
-			var min_n1 = l.First();
-			var min_i1 = 0;
+			var min_n = l.First();
+			var min_i = 0;
 			var i = 0;
 			foreach (var n in l)
 			{
-				if (min_n1.CompareTo(n) > 0)
+				if (min_n.CompareTo(n) > 0)
 				{
-					min_n1 = n;
-					min_i1 = i;
+					min_n = n;
+					min_i = i;
 				}
 				i++;
 			}
-			return min_i1;
+			return min_i;
 		}
 
 		struct Pair
@@ -404,13 +404,13 @@ namespace OTTUtils_1_0 {
 			if (_items.Count > 0)
 			{
 				var i = -1;
-				var ddd = new[] { 
+				var key_sets = new[] { 
 					MultiInputHelper.UP_KEYS, MultiInputHelper.DOWN_KEYS,
 					MultiInputHelper.PREV_KEYS, MultiInputHelper.NEXT_KEYS,
 				};
 				for (var q = 0; q < 4; q++)
 				{
-					foreach (var key in ddd[q])
+					foreach (var key in key_sets[q])
 					{
 						if (Input.GetKeyDown(key))
 						{
