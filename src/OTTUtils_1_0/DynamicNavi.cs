@@ -132,10 +132,10 @@ namespace OTTUtils_1_0
 
             if (_items.Count > 0)
             {
-                int labs_op = -1;
+                int dir = -1;
                 // Left and right use PREV_KEYS and NEXT_KEYS, which also hold up and down keys. Up
                 // and down are tested first, so those keys never reach rows 2 and 3.
-                KeyCode[][] labs = new KeyCode[][]
+                KeyCode[][] key_sets = new KeyCode[][]
                 {
                     MultiInputHelper.UP_KEYS,
                     MultiInputHelper.DOWN_KEYS,
@@ -144,19 +144,19 @@ namespace OTTUtils_1_0
                 };
                 for (int i = 0; i < 4; ++i)
                 {
-                    foreach (var key in labs[i])
+                    foreach (var key in key_sets[i])
                     {
                         if (Input.GetKeyDown(key))
                         {
-                            labs_op = i;
+                            dir = i;
                             break;
                         }
                     }
-                    if (labs_op != -1)
+                    if (dir != -1)
                         break;
                 }
 
-                if (labs_op != -1)
+                if (dir != -1)
                 {
                     _cur_index = Mathf.Min(Mathf.Max(_cur_index, 0), _items.Count - 1);
                     var pos0 = MultiInputHelper.GetScreenPos(_items[_cur_index].target);
@@ -168,8 +168,8 @@ namespace OTTUtils_1_0
 
                             // Dot is the distance ahead along the direction. Cross is the sideways
                             // offset, taken as absolute.
-                            float dotprod = c_vec[labs_op, 0] * (pos1.x - pos0.x) + c_vec[labs_op, 1] * (pos1.y - pos0.y);
-                            float crossprod = c_vec[labs_op, 1] * (pos1.x - pos0.x) - c_vec[labs_op, 0] * (pos1.y - pos0.y);
+                            float dotprod = c_vec[dir, 0] * (pos1.x - pos0.x) + c_vec[dir, 1] * (pos1.y - pos0.y);
+                            float crossprod = c_vec[dir, 1] * (pos1.x - pos0.x) - c_vec[dir, 0] * (pos1.y - pos0.y);
                             crossprod = Mathf.Abs(crossprod);
                             // x below zero means the target is not ahead enough for its offset. y
                             // is the cost, and the lowest wins. With ratio 0.8, forward 100 and
