@@ -69,7 +69,7 @@ namespace OTTUtils_1_0 {
                     Navigator.Set("dialog_ok", value);
                     break;
                 case "PlayerModeSwitch":
-                    ((value as PlayerModeSwitch)._transforms) = (new Transform[] { });
+                    (value as PlayerModeSwitch)._transforms = new Transform[] { };
                     break;
                 default:
                     return WisGlobal3.WisSet(key, value);
