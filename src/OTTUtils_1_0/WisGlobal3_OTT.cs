@@ -128,14 +128,14 @@ namespace OTTUtils_1_0 {
 				}
 
 			} else if (key == "PlayAudio") {
-				AudioSource comp = GetComponent<AudioSource>();
+				AudioSource audio_source = GetComponent<AudioSource>();
 				AudioClip ac = arg as AudioClip;
 				// The returned observable plays the clip on subscribe and emits only after the
 				// clip length has passed, so callers can wait for the end.
 				return Observable.ReturnUnit()
 					.Do(_ => {
-						comp.clip = ac;
-						comp.Play();
+						audio_source.clip = ac;
+						audio_source.Play();
 					})
 					.Delay(TimeSpan.FromSeconds(ac.length));
 
