@@ -86,9 +86,9 @@ namespace FenlaBex
 			{
 				// The camera's negated local z serves as depth, projecting onto the plane at that
 				// distance.
-				Vector3 scret=new Vector3(PointerPosition.x,PointerPosition.y,-Camera.main.transform.localPosition.z);
-				Vector3 pow=Camera.main.ScreenToWorldPoint(scret);
-				localPointerPosition = (Vector2)this.transform.parent.GetComponent<RectTransform>().InverseTransformPoint(pow);
+				Vector3 screenPoint=new Vector3(PointerPosition.x,PointerPosition.y,-Camera.main.transform.localPosition.z);
+				Vector3 worldPoint=Camera.main.ScreenToWorldPoint(screenPoint);
+				localPointerPosition = (Vector2)this.transform.parent.GetComponent<RectTransform>().InverseTransformPoint(worldPoint);
 			}
 			else
 			{
