@@ -88,7 +88,7 @@ namespace FenlaBex
 				// distance.
 				Vector3 screenPoint=new Vector3(PointerPosition.x,PointerPosition.y,-Camera.main.transform.localPosition.z);
 				Vector3 worldPoint=Camera.main.ScreenToWorldPoint(screenPoint);
-				localPointerPosition = (Vector2)this.transform.parent.GetComponent<RectTransform>().InverseTransformPoint(worldPoint);
+				localPointerPosition = this.transform.parent.GetComponent<RectTransform>().InverseTransformPoint(worldPoint);
 			}
 			else
 			{
