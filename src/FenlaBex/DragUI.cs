@@ -116,9 +116,8 @@ namespace FenlaBex
 			bool xToRight   = pos.x > content.x;
 			bool yToUp      = pos.y > content.y;
 			bool yToDown    = pos.y < -content.y;
-			bool judgment   = xToLeft || xToRight ||  yToUp || yToDown;
 
-			return judgment;
+			return xToLeft || xToRight ||  yToUp || yToDown;
 		}
 
 		public void                             OnPointerUp(PointerEventData eventData)
