@@ -424,8 +424,8 @@ public class RootScene : MonoBehaviour
 			}
 		}
 
-		var obj = GameObject.Instantiate(promotion_prefab, transform.Find("subviews"), false);
-		_promotion = obj.GetComponent<Promotion>();
+		var promotion_go = GameObject.Instantiate(promotion_prefab, transform.Find("subviews"), false);
+		_promotion = promotion_go.GetComponent<Promotion>();
 		#endregion
     }
 
