@@ -197,15 +197,15 @@ public static class Navigator
     }
 
     public static GameObject Get(string key){
-        var obj = WisGlobal3.WisGet(key);
-        if(obj is GameObject) return obj as GameObject;
-        else return (obj as Component).gameObject;
+        var go_or_comp = WisGlobal3.WisGet(key);
+        if(go_or_comp is GameObject) return go_or_comp as GameObject;
+        else return (go_or_comp as Component).gameObject;
     }
     public static T Get<T>(string key){
-        var obj = WisGlobal3.WisGet(key);
-        if(obj is T) return (T)obj;
-        else if(obj is GameObject) return (obj as GameObject).GetComponent<T>();
-        else return (obj as Component).gameObject.GetComponent<T>();
+        var go_or_comp = WisGlobal3.WisGet(key);
+        if(go_or_comp is T) return (T)go_or_comp;
+        else if(go_or_comp is GameObject) return (go_or_comp as GameObject).GetComponent<T>();
+        else return (go_or_comp as Component).gameObject.GetComponent<T>();
     }
     public static void Set(string key, object value)
     {
