@@ -86,8 +86,7 @@ public class RequestUtil
         // UTC+8 the start is 08:00, and 08:01:30 on that day gives 90. Fractions of a second are
         // truncated.
         System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
-        long t = (long)(time - startTime).TotalSeconds;
-        return t;
+        return (long)(time - startTime).TotalSeconds;
     }
 
     public static string UnicodeToString(string srcText)
