@@ -31,18 +31,18 @@ public class RequestUtil
         // an empty body.
         Dictionary<string,string> keyValuePairs = JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data??new Dictionary<string,string>()));
 
-        string str = "";
+        string formBody = "";
         foreach(var key in keyValuePairs.Keys)
         {
-            str += key + "=" + UnityWebRequest.EscapeURL(keyValuePairs[key]) + "&";
+            formBody += key + "=" + UnityWebRequest.EscapeURL(keyValuePairs[key]) + "&";
         }
 
-        if (str.Length > 0)
+        if (formBody.Length > 0)
         {
             // Drops the trailing '&', e.g. {a:1,b:2} becomes "a=1&b=2".
-            str=str.Substring(0,str.Length-1);
+            formBody=formBody.Substring(0,formBody.Length-1);
         }
-        byte[] postData = Encoding.UTF8.GetBytes(str);
+        byte[] postData = Encoding.UTF8.GetBytes(formBody);
         UnityWebRequest webRequest = new UnityWebRequest(url, "POST");
         webRequest.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         webRequest.uploadHandler = new UploadHandlerRaw(postData);
