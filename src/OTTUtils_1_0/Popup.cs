@@ -10,7 +10,7 @@ namespace OTTUtils_1_0
     public class Popup : MonoBehaviour, IPopup
     {
         [System.Serializable]
-        public class UnityEvent_bool : UnityEvent<string>
+        public class UnityEvent_string : UnityEvent<string>
         {
         }
 
@@ -18,7 +18,7 @@ namespace OTTUtils_1_0
         public bool _preventBack = false;
         public Transform _defaultButton = null;
         public UnityEvent _onShow;
-        public UnityEvent_bool _onHide;
+        public UnityEvent_string _onHide;
 
         public void OnShow()
         {
