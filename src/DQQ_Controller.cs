@@ -91,18 +91,18 @@ public class DQQ_Controller : MonoBehaviour
             int i = UnityEngine.Random.Range(daan_index, 6);
             int j = i - daan_index;
             left_qiuqian.GetChild(0).GetComponent<Text>().text = i.ToString() + "-" + j.ToString() + "=";
-            List<int> test = new List<int>();
+            List<int> other_values = new List<int>();
             for (int i1 = 0; i1 < 6; i1++)
             {
-                test.Add(i1);
+                other_values.Add(i1);
             }
             // The other swing draws its result from the remaining five values, so only one swing
             // ever equals the card.
-            test.Remove(daan_index);
-            List<int> test11 = test.OrderBy(r => UnityEngine.Random.value).ToList();
-            int i2 = UnityEngine.Random.Range(test11[0], 6);
-            int j2 = i2 - test11[0];
-            right_qiuqian.GetChild(0).GetComponent<Text>().text = i2.ToString() + "-" + j2.ToString() + "=";
+            other_values.Remove(daan_index);
+            List<int> shuffled_values = other_values.OrderBy(r => UnityEngine.Random.value).ToList();
+            int other_i = UnityEngine.Random.Range(shuffled_values[0], 6);
+            int other_j = other_i - shuffled_values[0];
+            right_qiuqian.GetChild(0).GetComponent<Text>().text = other_i.ToString() + "-" + other_j.ToString() + "=";
 
         }
         else//右边
@@ -111,16 +111,16 @@ public class DQQ_Controller : MonoBehaviour
             int i = UnityEngine.Random.Range(daan_index, 6);
             int j = i - daan_index;
             right_qiuqian.GetChild(0).GetComponent<Text>().text = i.ToString() + "-" + j.ToString() + "=";
-            List<int> test = new List<int>();
+            List<int> other_values = new List<int>();
             for (int i1 = 0; i1 < 6; i1++)
             {
-                test.Add(i1);
+                other_values.Add(i1);
             }
-            test.Remove(daan_index);
-            List<int> test11 = test.OrderBy(r => UnityEngine.Random.value).ToList();
-            int i2 = UnityEngine.Random.Range(test11[0], 6);
-            int j2 = i2 - test11[0];
-            left_qiuqian.GetChild(0).GetComponent<Text>().text = i2.ToString() + "-" + j2.ToString() + "=";
+            other_values.Remove(daan_index);
+            List<int> shuffled_values = other_values.OrderBy(r => UnityEngine.Random.value).ToList();
+            int other_i = UnityEngine.Random.Range(shuffled_values[0], 6);
+            int other_j = other_i - shuffled_values[0];
+            left_qiuqian.GetChild(0).GetComponent<Text>().text = other_i.ToString() + "-" + other_j.ToString() + "=";
         }
         left_Ma.SetActive(false);
         right_Ma.SetActive(false);
