@@ -115,21 +115,21 @@ public class ZZJJ_Controller : MonoBehaviour
         // Distractors use the same two forms as the answer.
         for (int k = 0; k < 3; k++)
         {
-            int num44 = tiaoshu_index_list3[k];
+            int ganrao_index = tiaoshu_index_list3[k];
 
             if (UnityEngine.Random.Range(0, 2) == 0)
             {
-                int j = UnityEngine.Random.Range(0, 11 - num44);
-                int k111 = UnityEngine.Random.Range(0, j + num44 + 1);
-                int l = num44 + j - k111;
+                int j = UnityEngine.Random.Range(0, 11 - ganrao_index);
+                int jiashu = UnityEngine.Random.Range(0, j + ganrao_index + 1);
+                int l = ganrao_index + j - jiashu;
 
-                xuanxiang_index_list.Add(l.ToString() + "+" + k111.ToString() + "-" + j.ToString() + "=");
+                xuanxiang_index_list.Add(l.ToString() + "+" + jiashu.ToString() + "-" + j.ToString() + "=");
             }
             else
             {
-                int m = UnityEngine.Random.Range(0, num44 + 1);
-                int n = UnityEngine.Random.Range(num44 - m, 11);
-                int o = n - num44 + m;
+                int m = UnityEngine.Random.Range(0, ganrao_index + 1);
+                int n = UnityEngine.Random.Range(ganrao_index - m, 11);
+                int o = n - ganrao_index + m;
 
                 xuanxiang_index_list.Add(n.ToString() + "-" + o.ToString() + "+" + m.ToString() + "=");
             }
