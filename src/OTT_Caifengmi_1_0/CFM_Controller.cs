@@ -114,31 +114,31 @@ namespace OTT_Caifengmi_1_0
             }
             for (int i = 0; i < 3; i++)
             {
-                int num = shu_S3[i];
-                int num_0;
-                int num_02;
-                if (num <= 10)
+                int wrong_sum = shu_S3[i];
+                int wrong_num_1;
+                int wrong_num_2;
+                if (wrong_sum <= 10)
                 {
-                    num_0 = UnityEngine.Random.Range(1, num);
-                    num_02 = num - num_0;
+                    wrong_num_1 = UnityEngine.Random.Range(1, wrong_sum);
+                    wrong_num_2 = wrong_sum - wrong_num_1;
                 }
                 else
                 {
-                    num_0 = UnityEngine.Random.Range(10, num);
-                    num_02 = num - num_0;
+                    wrong_num_1 = UnityEngine.Random.Range(10, wrong_sum);
+                    wrong_num_2 = wrong_sum - wrong_num_1;
                 }
-                xuanxiang_index_list.Add(num_0.ToString() + "+" + num_02.ToString());
+                xuanxiang_index_list.Add(wrong_num_1.ToString() + "+" + wrong_num_2.ToString());
             }
 
-            List<string> aaa = new List<string>();
+            List<string> xuanxiang_linshi = new List<string>();
             for (int i = 0; i < 4; i++)
             {
-                aaa.Add(xuanxiang_index_list[i]);
+                xuanxiang_linshi.Add(xuanxiang_index_list[i]);
             }
             xuanxiang_index_list.Clear();
             // Shuffle so the correct option lands on a random one of the four buttons, which must
             // exist.
-            xuanxiang_index_list = aaa.OrderBy(r => UnityEngine.Random.value).ToList();
+            xuanxiang_index_list = xuanxiang_linshi.OrderBy(r => UnityEngine.Random.value).ToList();
 
             for (int i = 0; i < 4; i++)
             {
