@@ -107,13 +107,13 @@ namespace OTT_Zhaixigua_1_0
             number_other.Remove(daan_index);
             List<int> shuffled_other = new List<int>();
             shuffled_other = number_other.OrderBy(r => UnityEngine.Random.value).ToList();
-            List<int> tt = new List<int>();
+            List<int> choices = new List<int>();
             for (int i = 0; i < 3; i++)
             {
-                tt.Add(shuffled_other[i]);
+                choices.Add(shuffled_other[i]);
             }
-            tt.Add(daan_index);
-            xuanxiang_index_list = tt.OrderBy(r => UnityEngine.Random.value).ToList();
+            choices.Add(daan_index);
+            xuanxiang_index_list = choices.OrderBy(r => UnityEngine.Random.value).ToList();
 
             for (int i = 0; i < 4; i++)
             {
