@@ -99,17 +99,17 @@ namespace OTT_Fenxiangshiwu_1_0
                 // The answer is removed before shuffling, so the two wrong choices differ from it
                 // and from each other, and all three stay within 1 to 5.
                 list.Remove(daan_index);
-                var insert2 = new List<int>();
-                insert2 = list.OrderBy(r => UnityEngine.Random.value).ToList();
-                List<int> n = new List<int>();
+                var shuffled = new List<int>();
+                shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
+                List<int> choices = new List<int>();
                 for (int i = 0; i < 2; i++)
                 {
-                    n.Add(insert2[i]);
+                    choices.Add(shuffled[i]);
                 }
-                n.Add(daan_index);
+                choices.Add(daan_index);
                 // The answer's slot is reshuffled each round, so it never sits in a fixed position
                 // among the three choices.
-                xuanxiang_index_list = new List<int>(n.OrderBy(r => UnityEngine.Random.value));
+                xuanxiang_index_list = new List<int>(choices.OrderBy(r => UnityEngine.Random.value));
 
                 for (int i = 0; i < middle_index; i++)
                 {
@@ -131,17 +131,17 @@ namespace OTT_Fenxiangshiwu_1_0
                 }
                 list.Remove(daan_index);
 
-                var insert2 = new List<int>();
-                insert2 = list.OrderBy(r => UnityEngine.Random.value).ToList();
+                var shuffled = new List<int>();
+                shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
 
 
-                List<int> n = new List<int>();
+                List<int> choices = new List<int>();
                 for (int i = 0; i < 2; i++)
                 {
-                    n.Add(insert2[i]);
+                    choices.Add(shuffled[i]);
                 }
-                n.Add(daan_index);
-                  xuanxiang_index_list = new List<int>(n.OrderBy(r => UnityEngine.Random.value));
+                choices.Add(daan_index);
+                  xuanxiang_index_list = new List<int>(choices.OrderBy(r => UnityEngine.Random.value));
 
                 for (int i = 0; i < middle_index; i++)
                 {
