@@ -128,14 +128,14 @@ public class SJFC_Controller : MonoBehaviour
             random_index_list_Now.Add(i);
         }
         
-        List<int> random_nowLis = new List<int>();
+        List<int> keng_list = new List<int>();
         for (int i = 0; i < 6; i++)
         {
-            random_nowLis.Add(i);
+            keng_list.Add(i);
         }
         // Shuffled order of the six slots. The first three entries are the holes, and also the
         // order in which BtnClick fills them.
-        random_keng_list_Now = random_nowLis.OrderBy(r => UnityEngine.Random.value).ToList();
+        random_keng_list_Now = keng_list.OrderBy(r => UnityEngine.Random.value).ToList();
     }
 
     public void InitView()
@@ -390,10 +390,10 @@ public class SJFC_Controller : MonoBehaviour
     /// </summary>
     public void TweenMove(Transform trans, Vector3 v3, float _time)
     {
-        Tweener _drone1Tween0 = trans.DOMove(v3, _time);
-        _drone1Tween0.SetEase(Ease.InQuad);
-        _drone1Tween0.SetLoops(1);
-        _drone1Tween0.onComplete = () =>
+        Tweener tweener = trans.DOMove(v3, _time);
+        tweener.SetEase(Ease.InQuad);
+        tweener.SetLoops(1);
+        tweener.onComplete = () =>
         {
 
         };
