@@ -118,9 +118,9 @@ public class ZPY_Controller : MonoBehaviour
 
         // Range excludes 9, so the start is 1 to 8 and values run from 1 to 10. _shuzi_obj_list is
         // indexed by value - 1, so it needs ten entries. A start of 4 gives 4, 5, 6.
-        int random_radom = UnityEngine.Random.Range(1, 9);
+        int begin_shu = UnityEngine.Random.Range(1, 9);
 
-        for (int i = random_radom; i < random_radom + 3; i++)
+        for (int i = begin_shu; i < begin_shu + 3; i++)
         {
             tigan_index_list.Add(i);
         }
@@ -130,14 +130,14 @@ public class ZPY_Controller : MonoBehaviour
 
         if (shuangOrdan_index == 0)
         {
-            List<int> random_nowLis = new List<int>();
+            List<int> shuzi_list = new List<int>();
             for (int i = 1; i < 11; i++)
             {
-                random_nowLis.Add(i);
+                shuzi_list.Add(i);
             }
-            random_nowLis.Remove(tigan_index_list[1]);
+            shuzi_list.Remove(tigan_index_list[1]);
             List<int> _list_Random = new List<int>();
-            _list_Random = random_nowLis.OrderBy(r => UnityEngine.Random.value).ToList();
+            _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<int> _list_Random_Add = new List<int>();
 
@@ -151,18 +151,18 @@ public class ZPY_Controller : MonoBehaviour
         }
         else
         {
-            List<int> random_nowLis = new List<int>();
+            List<int> shuzi_list = new List<int>();
             for (int i = 1; i < 11; i++)
             {
-                random_nowLis.Add(i);
+                shuzi_list.Add(i);
             }
             // The answers are removed before shuffling so the two distractors never duplicate
             // them, though the middle number can still appear. For 4, 5, 6 the answers are 4 and
             // 6, plus two of 1, 2, 3, 5, 7, 8, 9 and 10.
-            random_nowLis.Remove(tigan_index_list[0]);
-            random_nowLis.Remove(tigan_index_list[2]);
+            shuzi_list.Remove(tigan_index_list[0]);
+            shuzi_list.Remove(tigan_index_list[2]);
             List<int> _list_Random = new List<int>();
-            _list_Random = random_nowLis.OrderBy(r => UnityEngine.Random.value).ToList();
+            _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<int> _list_Random_Add = new List<int>();
 
