@@ -63,14 +63,14 @@ namespace OTT_Bangmangzhaoshiwu_1_0 {
 		/// </summary>
 		public void InitData() {
 			daan_index_list.Clear();
-			List<int> _tt_new = new List<int>();
+			List<int> _daan_list = new List<int>();
 			// The answers are 2, 3, 4, 5 plus a second 5, shuffled. That is exactly five entries,
 			// one per round, so 5 is asked twice.
 			for (int i = 2; i < 6; i++) {
-				_tt_new.Add(i);
+				_daan_list.Add(i);
 			}
-			_tt_new.Add(5);
-			daan_index_list = _tt_new.OrderBy(r => Random.value).ToList();
+			_daan_list.Add(5);
+			daan_index_list = _daan_list.OrderBy(r => Random.value).ToList();
 		}
 		public void InitView() {
 			daan_index = daan_index_list[ti_index];
@@ -208,8 +208,8 @@ namespace OTT_Bangmangzhaoshiwu_1_0 {
 		}
 		public void BtnClick(GameObject _obj) {
 			rowMajorNavi.enabled = false;
-			int _tt_index = int.Parse(_obj.transform.name);
-			if (_tt_index == daan_index) {
+			int _xuanze_index = int.Parse(_obj.transform.name);
+			if (_xuanze_index == daan_index) {
 				StartCoroutine(DoTrue(_obj));
 			} else {
 				StartCoroutine(DoFalse(_obj));

@@ -64,13 +64,13 @@ namespace OTT_Bangmangzhaoshuitong_1_0 {
 		/// </summary>
 		public void InitData() {
 			daan_index_list.Clear();
-			List<int> _tt_new = new List<int>();
+			List<int> _daan_list = new List<int>();
 			// Answers are 1 to 9, shuffled, and each round takes the next one. The nine entries
 			// cover the five rounds with no repeat.
 			for (int i = 1; i < 10; i++) {
-				_tt_new.Add(i);
+				_daan_list.Add(i);
 			}
-			daan_index_list = _tt_new.OrderBy(r => Random.value).ToList();
+			daan_index_list = _daan_list.OrderBy(r => Random.value).ToList();
 		}
 		public void InitView() {
 			daan_Text.text = "?";
@@ -195,8 +195,8 @@ namespace OTT_Bangmangzhaoshuitong_1_0 {
 			zhezhaoPanel.SetActive(true);
 			rowMajorNavi.enabled = false;
 			// Parses the choice's label text and throws if it is not a number.
-			int _tt_index = int.Parse(_obj.transform.GetChild(0).GetComponent<Text>().text);
-			if(_tt_index == daan_index) {
+			int _xuanze_index = int.Parse(_obj.transform.GetChild(0).GetComponent<Text>().text);
+			if(_xuanze_index == daan_index) {
 				StartCoroutine(DoTrue(_obj));
 			} else {
 				StartCoroutine(DoFalse(_obj));
