@@ -115,9 +115,9 @@ namespace YL_PlantTheSeed_1_0
             //排序
             for (int i = 0; i < operationArr.Length - 1; i++)
             {//给前面两个排序
-                int num = UnityEngine.Random.Range(0, operationArr.Length - i);
-                Vector3 v3 = operationArr[num].position;
-                operationArr[num].position = operationArr[operationArr.Length - 1 - i].position;
+                int randomIndex = UnityEngine.Random.Range(0, operationArr.Length - i);
+                Vector3 v3 = operationArr[randomIndex].position;
+                operationArr[randomIndex].position = operationArr[operationArr.Length - 1 - i].position;
                 operationArr[operationArr.Length - 1 - i].position = v3;
             }
             // The wrong-answer count is per round.
