@@ -34,13 +34,13 @@ namespace YL_ZhaiGuoZi_1_0
             for (int i = 0; i < numFruit; i++)
             {
                 Transform clone = Instantiate(transform.GetChild(0));
-                int num = Random.Range(0, fruitList.Count - i);
-                clone.SetParent(fruitList[num]);//父节点
+                int randomIndex = Random.Range(0, fruitList.Count - i);
+                clone.SetParent(fruitList[randomIndex]);//父节点
                 clone.localPosition = Vector3.zero;
                 clone.localScale = Vector3.one;
                 clone.gameObject.SetActive(true);
-                Transform _t = fruitList[num];
-                fruitList[num] = fruitList[fruitList.Count - 1 - i];//置换位置，保证不重复
+                Transform _t = fruitList[randomIndex];
+                fruitList[randomIndex] = fruitList[fruitList.Count - 1 - i];//置换位置，保证不重复
                 fruitList[fruitList.Count - 1 - i] = _t;
             }
         }
@@ -78,10 +78,10 @@ namespace YL_ZhaiGuoZi_1_0
             }
         }
         
-        IEnumerator PlayOtherAudio(bool isbool)
+        IEnumerator PlayOtherAudio(bool isRight)
         {
             yield return new WaitForSeconds(1.0f);
-            if (isbool)
+            if (isRight)
             {//点对了
                 gameCtrl.rowMajorNavi.enabled = false;
                 //播放数字声
