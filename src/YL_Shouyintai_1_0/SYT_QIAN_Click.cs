@@ -5,19 +5,19 @@ namespace YL_Shouyintai_1_0 {
     /// </summary>
     public class SYT_QIAN_Click : UnityEngine.MonoBehaviour
     {
-        private SYT_Controller sqrmb_Controller;
+        private SYT_Controller syt_Controller;
         // Start is called before the first frame update
         void Start()
         {
-            sqrmb_Controller = UnityEngine.GameObject.Find("Canvas_Main").GetComponent<SYT_Controller>();
+            syt_Controller = UnityEngine.GameObject.Find("Canvas_Main").GetComponent<SYT_Controller>();
         }
 
         public void BtnClick()
         {
-            sqrmb_Controller._audio.clip = sqrmb_Controller._clip_da;
-            sqrmb_Controller._audio.Play();
-            sqrmb_Controller.qian_clik--;
-            sqrmb_Controller.qian_index-=int.Parse(transform.name);
+            syt_Controller._audio.clip = syt_Controller._clip_da;
+            syt_Controller._audio.Play();
+            syt_Controller.qian_clik--;
+            syt_Controller.qian_index-=int.Parse(transform.name);
             gameObject.SetActive(false);
         }
     }
