@@ -117,8 +117,8 @@ namespace YL_Xiaoxiaojianyanyuan_1_0
             {
                 gameObjects.Add(prefab_obj_list[i]);
             }
-            List<GameObject> newgame = new List<GameObject>();
-            newgame = gameObjects.OrderBy(r => Random.value).ToList();
+            List<GameObject> shuffledObjects = new List<GameObject>();
+            shuffledObjects = gameObjects.OrderBy(r => Random.value).ToList();
             int index = 0;
             prefab_obj_list_Now.Clear();
             // Each count-4 round takes the next of the four shuffled prefabs, so with exactly
@@ -128,7 +128,7 @@ namespace YL_Xiaoxiaojianyanyuan_1_0
             {
                 if (daan_int_list[i]==4)
                 {
-                    prefab_obj_list_Now.Add(newgame[index]);
+                    prefab_obj_list_Now.Add(shuffledObjects[index]);
                     index++;
                 }
                 else
