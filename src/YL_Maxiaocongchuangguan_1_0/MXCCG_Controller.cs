@@ -134,28 +134,28 @@ namespace YL_Maxiaocongchuangguan_1_0
             daan_text.text = "?";
 
             //随机选项 并乱序
-            List<int> testList = new List<int>();
+            List<int> numList = new List<int>();
             // Distractors come from 1 to 19 with the answer removed, so all three options are
             // distinct.
             for (int i = 1; i < 20; i++)
             {
-                testList.Add(i);
+                numList.Add(i);
             }
-            testList.Remove(daan_index);
+            numList.Remove(daan_index);
 
-            List<int> testList2 = new List<int>();
-            testList2 = testList.OrderBy(r => UnityEngine.Random.value).ToList();
-            List<int> testList3 = new List<int>();
+            List<int> shuffledList = new List<int>();
+            shuffledList = numList.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> optionList = new List<int>();
             for (int i = 0; i < 2; i++)
             {
-                testList3.Add(testList2[i]);
+                optionList.Add(shuffledList[i]);
             }
-            testList3.Add(daan_index);
-            List<int> testList4 = new List<int>();
-            testList4 = testList3.OrderBy(r => UnityEngine.Random.value).ToList();
+            optionList.Add(daan_index);
+            List<int> shuffledOptions = new List<int>();
+            shuffledOptions = optionList.OrderBy(r => UnityEngine.Random.value).ToList();
             for (int i = 0; i < 3; i++)
             {
-                xuanxiang_group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = testList4[i].ToString();
+                xuanxiang_group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = shuffledOptions[i].ToString();
             }
             Navigator.Register("progressbar").Do("DoShowStar",ti_index);
 
