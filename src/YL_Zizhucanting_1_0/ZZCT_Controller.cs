@@ -235,12 +235,12 @@ namespace YL_Zizhucanting_1_0
         /// <param name="_time"></param>
         public void TweenMove(Transform trans, Vector3 v3, float _time)
         {
-            var xiaoma_tween = trans.DOMove(v3, _time);
-            xiaoma_tween.SetEase(Ease.Linear);
+            var tweener = trans.DOMove(v3, _time);
+            tweener.SetEase(Ease.Linear);
             // Single linear pass. The callers wait the same duration before continuing, so the
             // wait and the tween must stay in step.
-            xiaoma_tween.SetLoops(1);
-            xiaoma_tween.onComplete = (() =>
+            tweener.SetLoops(1);
+            tweener.onComplete = (() =>
             {
             });
         }
