@@ -119,8 +119,7 @@ public class FKGSC_Controller : MonoBehaviour
             next_shu_list1.Add(i);
         }
         next_shu_list1.Remove(daan_index);
-        List<int> next_shu_list2 = new List<int>();
-        next_shu_list2 = next_shu_list1.OrderBy(r => UnityEngine.Random.value).ToList();
+        List<int> next_shu_list2 = next_shu_list1.OrderBy(r => UnityEngine.Random.value).ToList();
         List<int> next_shu_list3 = new List<int>();
         for (int i = 0; i < 2; i++)
         {

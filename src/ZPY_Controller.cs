@@ -136,8 +136,7 @@ public class ZPY_Controller : MonoBehaviour
                 shuzi_list.Add(i);
             }
             shuzi_list.Remove(tigan_index_list[1]);
-            List<int> _list_Random = new List<int>();
-            _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<int> _list_Random_Add = new List<int>();
 
@@ -161,8 +160,7 @@ public class ZPY_Controller : MonoBehaviour
             // 6, plus two of 1, 2, 3, 5, 7, 8, 9 and 10.
             shuzi_list.Remove(tigan_index_list[0]);
             shuzi_list.Remove(tigan_index_list[2]);
-            List<int> _list_Random = new List<int>();
-            _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> _list_Random = shuzi_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<int> _list_Random_Add = new List<int>();
 

@@ -103,8 +103,7 @@ public class ZZJJ_Controller : MonoBehaviour
         // different values, and no distractor string can equal daan_str.
         tiaoshu_index_list1.Remove(daan_index);
 
-        List<int> tiaoshu_index_list2 = new List<int>();
-        tiaoshu_index_list2 = tiaoshu_index_list1.OrderBy(r => UnityEngine.Random.value).ToList();
+        List<int> tiaoshu_index_list2 = tiaoshu_index_list1.OrderBy(r => UnityEngine.Random.value).ToList();
 
         List<int> tiaoshu_index_list3 = new List<int>();                                                           //取中奖数组(打乱后)的全部数数组
         for (int m = 0; m < 3; m++)
@@ -156,9 +155,8 @@ public class ZZJJ_Controller : MonoBehaviour
 
     public void InitView()
     {
-        List<Sprite> sprite_tu_list1 = new List<Sprite>();
         // sprite_tu_list needs at least four sprites.
-        sprite_tu_list1 = sprite_tu_list.OrderBy(r => UnityEngine.Random.value).ToList();
+        List<Sprite> sprite_tu_list1 = sprite_tu_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
         for (int i = 0; i < 4; i++)
         {

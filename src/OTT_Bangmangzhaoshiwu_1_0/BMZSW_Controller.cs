@@ -104,8 +104,7 @@ namespace OTT_Bangmangzhaoshiwu_1_0 {
 			// The wrong choices come from 1 to 5 minus the answer: four candidates, of which two
 			// are kept.
 			_xuanxiang_zhushu_list.Remove(daan_index);
-			List<int> _xuanxiang_zhushu_list_rd = new List<int>();
-			_xuanxiang_zhushu_list_rd = _xuanxiang_zhushu_list.OrderBy(r => Random.value).ToList();
+			List<int> _xuanxiang_zhushu_list_rd = _xuanxiang_zhushu_list.OrderBy(r => Random.value).ToList();
 
 			List<int> _xuanxiang_zhushu_list_new = new List<int>();
 			for (int i = 0; i < 2; i++) {

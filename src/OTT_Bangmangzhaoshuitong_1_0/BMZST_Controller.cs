@@ -88,8 +88,7 @@ namespace OTT_Bangmangzhaoshuitong_1_0 {
 			// The wrong choices come from 0 to 9 minus the answer, so the four values are always
 			// distinct. Three of the nine leftovers are taken.
 			_xuanxiang_zhushu_list.Remove(daan_index);
-			List<int> _xuanxiang_zhushu_list_rd = new List<int>();
-			_xuanxiang_zhushu_list_rd = _xuanxiang_zhushu_list.OrderBy(r => Random.value).ToList();
+			List<int> _xuanxiang_zhushu_list_rd = _xuanxiang_zhushu_list.OrderBy(r => Random.value).ToList();
 
 			List<int> _xuanxiang_zhushu_list_new = new List<int>();
 			for (int i = 0; i < 3; i++) {

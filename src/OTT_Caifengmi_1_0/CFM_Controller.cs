@@ -105,8 +105,7 @@ namespace OTT_Caifengmi_1_0
             // sum equals the target, which the string comparison in BtnClick relies on.
             shu_S.Remove(daan_index);
 
-            List<int> shu_S2 = new List<int>();
-            shu_S2 = shu_S.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> shu_S2 = shu_S.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> shu_S3 = new List<int>();
             for (int i = 0; i < 3; i++)
             {

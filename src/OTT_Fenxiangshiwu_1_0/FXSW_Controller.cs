@@ -99,8 +99,7 @@ namespace OTT_Fenxiangshiwu_1_0
                 // The answer is removed before shuffling, so the two wrong choices differ from it
                 // and from each other, and all three stay within 1 to 5.
                 list.Remove(daan_index);
-                var shuffled = new List<int>();
-                shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
+                var shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
                 List<int> choices = new List<int>();
                 for (int i = 0; i < 2; i++)
                 {
@@ -131,8 +130,7 @@ namespace OTT_Fenxiangshiwu_1_0
                 }
                 list.Remove(daan_index);
 
-                var shuffled = new List<int>();
-                shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
+                var shuffled = list.OrderBy(r => UnityEngine.Random.value).ToList();
 
 
                 List<int> choices = new List<int>();

@@ -102,8 +102,7 @@ namespace OTT_Jianyijian_1_0
             // differ. For example, answer 12 leaves 20 candidates, the shuffle might pick 4 and
             // 19, and the shown order could be 19, 12, 4.
             linshi_1.Remove(daan_index);
-            List<int> linshi_a = new List<int>();
-            linshi_a = linshi_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> linshi_a = linshi_1.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int>linshi_2=new List<int>();
             for (int j = 0; j < 2; j++)
             {

@@ -102,8 +102,7 @@ namespace OTT_Jiayijia_1_0
             // it and from each other. For example, answer 7 leaves 20 values, the shuffle might
             // take 15 and 3, and the final shuffle could show 3, 7, 15.
             linshi_1.Remove(daan_index);
-            List<int> linshi_a = new List<int>();
-            linshi_a = linshi_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> linshi_a = linshi_1.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int>linshi_2=new List<int>();
             for (int j = 0; j < 2; j++)
             {

@@ -211,9 +211,8 @@ namespace OTT_Shuziwanjuche_1_0
             //选项中去掉答案
             index_list_1.Remove(daan_index);
             //选项打乱 前三个为选项
-            List<int> index_temp_1 = new List<int>();
             //选项打乱
-            index_temp_1 = index_list_1.OrderBy(r => Random.value).ToList();
+            List<int> index_temp_1 = index_list_1.OrderBy(r => Random.value).ToList();
             // The nine remaining numbers are shuffled and the first three become wrong choices, so
             // the four choices never repeat.
             List<int> index_temp_2 = new List<int>();

@@ -177,8 +177,7 @@ namespace OTT_Xiaoqucunqianguan_1_0
                 list_old.Remove(daan_sprite);
             }
 
-            List<Sprite> list = new List<Sprite>();
-            list = list_old.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<Sprite> list = list_old.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<Sprite> list_temp = new List<Sprite>();
             for (int i = 0; i < 2; i++)

@@ -105,8 +105,7 @@ namespace OTT_Zhaixigua_1_0
             // Removing the answer leaves 19 distinct numbers, so the three distractors never
             // repeat the answer or each other.
             number_other.Remove(daan_index);
-            List<int> shuffled_other = new List<int>();
-            shuffled_other = number_other.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> shuffled_other = number_other.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> choices = new List<int>();
             for (int i = 0; i < 3; i++)
             {

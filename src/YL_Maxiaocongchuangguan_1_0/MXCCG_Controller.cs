@@ -143,16 +143,14 @@ namespace YL_Maxiaocongchuangguan_1_0
             }
             numList.Remove(daan_index);
 
-            List<int> shuffledList = new List<int>();
-            shuffledList = numList.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> shuffledList = numList.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> optionList = new List<int>();
             for (int i = 0; i < 2; i++)
             {
                 optionList.Add(shuffledList[i]);
             }
             optionList.Add(daan_index);
-            List<int> shuffledOptions = new List<int>();
-            shuffledOptions = optionList.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> shuffledOptions = optionList.OrderBy(r => UnityEngine.Random.value).ToList();
             for (int i = 0; i < 3; i++)
             {
                 xuanxiang_group.GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = shuffledOptions[i].ToString();

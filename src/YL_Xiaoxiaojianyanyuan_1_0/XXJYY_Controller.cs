@@ -117,8 +117,7 @@ namespace YL_Xiaoxiaojianyanyuan_1_0
             {
                 gameObjects.Add(prefab_obj_list[i]);
             }
-            List<GameObject> shuffledObjects = new List<GameObject>();
-            shuffledObjects = gameObjects.OrderBy(r => Random.value).ToList();
+            List<GameObject> shuffledObjects = gameObjects.OrderBy(r => Random.value).ToList();
             int index = 0;
             prefab_obj_list_Now.Clear();
             // Each count-4 round takes the next of the four shuffled prefabs, so with exactly
@@ -184,8 +183,7 @@ namespace YL_Xiaoxiaojianyanyuan_1_0
             // Example: answer 2 leaves {1,3,4}; keeping {4,1} and shuffling could show 1, 4, 2.
             ints.Remove(daan_int_list[ti_index]);
 
-            List<int> ints2 = new List<int>();
-            ints2 = ints.OrderBy(r => Random.value).ToList();
+            List<int> ints2 = ints.OrderBy(r => Random.value).ToList();
             List<int> ints3 = new List<int>();
             for (int i = 0; i < 2; i++)
             {

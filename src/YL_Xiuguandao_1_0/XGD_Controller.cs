@@ -114,8 +114,7 @@ namespace YL_Xiuguandao_1_0
             // The answer is removed before the shuffle, so the two decoys differ from it and from
             // each other: three distinct hours.
             numList.Remove(daan_index);
-            List<int> copy_list = new List<int>();
-            copy_list = numList.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> copy_list = numList.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> choose_list = new List<int>();
 
             for (int i = 0; i < 2; i++)
@@ -345,8 +344,7 @@ namespace YL_Xiuguandao_1_0
             {
                 numList.Add(i);
             }
-            List<int> copy_list = new List<int>();
-            copy_list = numList.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> copy_list = numList.OrderBy(r => UnityEngine.Random.value).ToList();
             daan_index_list = copy_list;
 
 

@@ -422,8 +422,7 @@ namespace YL_Zizhucanting_1_0
             // The target dish is taken out of the pool so none of the four fillers duplicates it.
             // This needs at least five big sprites.
             temp_sprite_random_list.Remove(temp_sprite_random_list[int_sprite_list[ti_index]]);
-            List<Sprite> sprite_list_all = new List<Sprite>();
-            sprite_list_all=temp_sprite_random_list.OrderBy(r => Random.value).ToList();
+            List<Sprite> sprite_list_all=temp_sprite_random_list.OrderBy(r => Random.value).ToList();
             List<Sprite> temp_sprite_list = new List<Sprite>();
             
             for (int i = 0; i < 4; i++)
