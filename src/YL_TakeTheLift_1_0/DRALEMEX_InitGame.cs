@@ -51,11 +51,11 @@ namespace YL_TakeTheLift_1_0
             Init();
             // The first number's bubble starts only when the dialog is confirmed; the buttons stay
             // disabled until then.
-            Navigator.Set("dialog_ok", (Action)(() => 
+            Navigator.Set("dialog_ok", () => 
             {
                 rowMajorNavi.enabled = false;
                 StartCoroutine(ShowBubble());
-            }));
+            });
         }
 
         public bool Init()
@@ -177,10 +177,10 @@ namespace YL_TakeTheLift_1_0
             {
                 showNumber.gameObject.SetActive(false);
                 showNumber.transform.parent.parent.gameObject.SetActive(false);
-                Navigator.Do("answer", (Action)(() =>
+                Navigator.Do("answer", () =>
                 {
                     StartCoroutine(DelayNext());
-                }));
+                });
             }
             else
             {
@@ -210,13 +210,13 @@ namespace YL_TakeTheLift_1_0
             yield return new WaitForSeconds(1);
             if (false_click > 3)//直接引出
             {
-                Navigator.Do("error", (Action)(() => 
+                Navigator.Do("error", () => 
                 {
                     ShowOrHideLiftButton(false);
                     ShowOrHideLiftButton(true);
                     rowMajorNavi.enabled = true;
                     Debug.Log("error au end");
-                }));
+                });
             }
             else
             {
