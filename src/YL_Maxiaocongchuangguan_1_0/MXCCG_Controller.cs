@@ -59,7 +59,7 @@ namespace YL_Maxiaocongchuangguan_1_0
         // Start is called before the first frame update
         void Start()
         {
-            Navigator.Do("AttachCursorNavi", this.rowMajorNavi, (Action)null);
+            Navigator.Do("AttachCursorNavi", rowMajorNavi, null);
 
             Navigator.Register("progressbar").Do("DoClearAll");
             Navigator.Register("progressbar").Do("DoShowStar",ti_index);
