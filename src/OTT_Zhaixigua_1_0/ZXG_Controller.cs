@@ -69,7 +69,7 @@ namespace OTT_Zhaixigua_1_0
             }
             xigua.SetActive(false);
             xigua.transform.position = xigua_start_pos.position;
-            (kache_Parent).transform.position = kache_start_pos.position;
+            kache_Parent.transform.position = kache_start_pos.position;
 
             // The answer runs from 2 to 20 because the upper bound is exclusive.
             daan_index = UnityEngine.Random.Range(2, 21);
@@ -144,7 +144,7 @@ namespace OTT_Zhaixigua_1_0
         }
         IEnumerator DoTrue(GameObject _obj)
         {
-            (rowMajorNavi).enabled = false;
+            rowMajorNavi.enabled = false;
             zhezhaoPanel.SetActive(true);
             daan_Text.gameObject.SetActive(false);
             // Toggling the text off and on restarts its Animator for the reveal.
@@ -161,7 +161,7 @@ namespace OTT_Zhaixigua_1_0
             xigua.SetActive(true);
             TweenMove(xigua.transform, xigua_end_pos.position);
             yield return new WaitForSeconds(0.5f);
-            TweenMove((kache_Parent).transform, kache_end_pos.position, 1);
+            TweenMove(kache_Parent.transform, kache_end_pos.position, 1);
             _audio.clip = _clip_kache;
             _audio.Play();
             // This wait matches the 1-second truck tween, so the truck sound stops on arrival.
@@ -227,7 +227,7 @@ namespace OTT_Zhaixigua_1_0
         }
         public void BtnClick(GameObject _obj)
         {
-            ( rowMajorNavi).enabled = false;
+            rowMajorNavi.enabled = false;
             if (int.Parse(_obj.transform.name) == daan_index)
             {
                 StartCoroutine(DoTrue(_obj));
