@@ -159,13 +159,13 @@ namespace YL_TakeTheLift_1_0
 
 
 
-            ShortcutExtensions.DOMove(player.transform, pos_inBox, 2f);
+            player.transform.DOMove(pos_inBox, 2f);
             // The walk state lasts as long as the 2-second move and scale tweens, then is set back
             // to 0.
             player.GetComponent<Animator>().SetInteger("walk", 51);
             // Shrinks from the 0.7 scale set in Init. Init restores both the scale and the sorting
             // order.
-            ShortcutExtensions.DOScale(player.transform, 0.4f, 2f);
+            player.transform.DOScale(0.4f, 2f);
             yield return new WaitForSeconds(2f);
             player.GetComponent<Animator>().SetInteger("walk", 0);
             player.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = 5;
@@ -230,8 +230,8 @@ namespace YL_TakeTheLift_1_0
 
         private void OpenCloseLiftDoor(Transform clickObj, float _x)
         {
-            ShortcutExtensions.DOLocalMove(clickObj.GetChild(0), new Vector3(-_x, clickObj.GetChild(0).localPosition.y, clickObj.GetChild(0).localPosition.z), 1).SetEase(Ease.InOutCirc);
-            ShortcutExtensions.DOLocalMove(clickObj.GetChild(1), new Vector3(_x, clickObj.GetChild(1).localPosition.y, clickObj.GetChild(1).localPosition.z), 1).SetEase(Ease.InOutCirc);
+            clickObj.GetChild(0).DOLocalMove(new Vector3(-_x, clickObj.GetChild(0).localPosition.y, clickObj.GetChild(0).localPosition.z), 1).SetEase(Ease.InOutCirc);
+            clickObj.GetChild(1).DOLocalMove(new Vector3(_x, clickObj.GetChild(1).localPosition.y, clickObj.GetChild(1).localPosition.z), 1).SetEase(Ease.InOutCirc);
         }
         #endregion
         /// <summary>
