@@ -127,17 +127,17 @@ public class GameLogic : MonoBehaviour {
         // together after the blanks, not joined with the last blank.
         s.AppendInterval(0.0f);
         foreach (var c in _cands1) {
-            Transform val = Instantiate(_prefab_option, _options, false)
+            Transform option = Instantiate(_prefab_option, _options, false)
                 .transform;
             int v = c;
-            val.GetComponentInChildren<Text>().text = $"{v}";
-            val.GetComponentInChildren<Button>().onClick.AddListener(() => {
+            option.GetComponentInChildren<Text>().text = $"{v}";
+            option.GetComponentInChildren<Button>().onClick.AddListener(() => {
                 if (!ShouldUsePhone()) {
                     Answer(v);
                 }
             });
-            val.localScale = Vector3.zero;
-            s.Join(val.DOScale(1.0f, 0.3f).SetEase(Ease.OutBack));
+            option.localScale = Vector3.zero;
+            s.Join(option.DOScale(1.0f, 0.3f).SetEase(Ease.OutBack));
         }
         s.AppendCallback(() => {
             Wait(true);
@@ -161,11 +161,11 @@ public class GameLogic : MonoBehaviour {
         }
         _options.RemoveAllChildren();
         foreach (var c in _cands1) {
-            Transform val = Instantiate(_prefab_option, _options, false)
+            Transform option = Instantiate(_prefab_option, _options, false)
                 .transform;
             int v = c;
-            val.GetComponentInChildren<Text>().text = $"{v}";
-            val.GetComponentInChildren<Button>().onClick.AddListener(() => {
+            option.GetComponentInChildren<Text>().text = $"{v}";
+            option.GetComponentInChildren<Button>().onClick.AddListener(() => {
                 if (!ShouldUsePhone()) {
                     Answer(v);
                 }
@@ -268,17 +268,17 @@ public class GameLogic : MonoBehaviour {
                 Sequence options_seq = DOTween.Sequence();
                 _options.RemoveAllChildren();
                 foreach (var c in _cands2) {
-                    Transform val = Instantiate(_prefab_option, _options, false)
+                    Transform option = Instantiate(_prefab_option, _options, false)
                         .transform;
                     int v = c;
-                    val.GetComponentInChildren<Text>().text = $"{v}";
-                    val.GetComponentInChildren<Button>().onClick.AddListener(() => {
+                    option.GetComponentInChildren<Text>().text = $"{v}";
+                    option.GetComponentInChildren<Button>().onClick.AddListener(() => {
                         if (!ShouldUsePhone()) {
                             Answer(v);
                         }
                     });
-                    val.localScale = Vector3.zero;
-                    options_seq.Join(val.DOScale(1.0f, 0.3f).SetEase(Ease.OutBack));
+                    option.localScale = Vector3.zero;
+                    options_seq.Join(option.DOScale(1.0f, 0.3f).SetEase(Ease.OutBack));
                 }
                 options_seq.AppendCallback(() => {
                     // In two-player mode the first answer came from the phone and the second is
