@@ -338,9 +338,9 @@ namespace OTT_CeLiangZhongLiang_1_0
         /// </summary>
         void SetOptionState(bool isCanClick)
         {
-            foreach (Button component in _options.GetComponentsInChildren<Button>())
+            foreach (Button button in _options.GetComponentsInChildren<Button>())
             {
-                component.enabled = isCanClick;
+                button.enabled = isCanClick;
             }
         }
     }
