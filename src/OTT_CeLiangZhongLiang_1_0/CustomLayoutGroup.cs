@@ -17,7 +17,7 @@ public class CustomLayoutGroup : MonoBehaviour
     public void Arrange()
     {
         var count = transform.childCount;
-        int[] layout = new int[0];
+        int[] layout;
         if (count <= 3)
         {
             layout = new int[] {count};
