@@ -218,10 +218,10 @@ namespace OTT_FenXiangWanJu_1_0
                     _wrong_count = 0;
                     bf.AppendCallback(() =>
                     {
-                        WisGlobal2.WisDo("help", null, (System.Action<object>)((object o) =>
+                        WisGlobal2.WisDo("help", null, (object o) =>
                         {
                             Wait();
-                        }));
+                        });
                     });
                 }
                 else

@@ -238,9 +238,9 @@ namespace OTT_HuanRanYiXinDeZhong_1_0
                     _wrong_count = 0;
                     bf.AppendCallback(() =>
                     {
-                        WisGlobal2.WisDo("help", null, (System.Action<object>)((object o) => {
+                        WisGlobal2.WisDo("help", null, (object o) => {
                             Wait();
-                        }));
+                        });
                     });
                 }
                 else

@@ -285,7 +285,7 @@ namespace OTT_ZhaoZuoWei_1_0
 	            _rmn.SuperAutoNavi();
 	        }
 
-	        ((MonoBehaviour)_rmn).enabled = _state == State.Wait;
+	        _rmn.enabled = _state == State.Wait;
 	    }
 	}
 }
