@@ -54,7 +54,7 @@ namespace YL_Quchunyou_1_0
         private int _progress = 0;
 
         // controller progress
-        private bool _quest = false;
+        private bool _ask_larger = false;
         private HashSet<int> _actors_left;
         private int _wrong_count = 0;
         List<int> _nums = new List<int>();
@@ -96,7 +96,7 @@ namespace YL_Quchunyou_1_0
 
                 // Wait(false) keeps the cursor where it was after the replay.
                 DOTween.Sequence()
-                       .Append(Tools.DOPlayAudio(this._audio_source, this._quest ? _audio_larger : _audio_smaller, 1f))
+                       .Append(Tools.DOPlayAudio(this._audio_source, this._ask_larger ? _audio_larger : _audio_smaller, 1f))
                        .AppendCallback(() => Wait(false));
             });
 
@@ -119,12 +119,12 @@ namespace YL_Quchunyou_1_0
         private void Ask()
         {
             _state = State.Ask;
-            _quest = Random.value > 0.5f;
+            _ask_larger = Random.value > 0.5f;
 
             // The two numbers are always distinct, so there is never a tie. For example, with [7,
             // 15] and "larger", _right_index is 1.
             _nums = Enumerable.Range(1, 20).OrderBy(x => Random.value).Take(2).ToList();
-            if (_quest) _right_index = _nums[0] > _nums[1] ? 0 : 1;
+            if (_ask_larger) _right_index = _nums[0] > _nums[1] ? 0 : 1;
             else _right_index = _nums[0] < _nums[1] ? 0 : 1;
 
             // At least two animals must remain each round. Five rounds remove five, so the list
@@ -154,7 +154,7 @@ namespace YL_Quchunyou_1_0
             this._button_ask_again.interactable = false;
 
             DOTween.Sequence()
-                   .Append(Tools.DOPlayAudio(_audio_source, _quest ? _audio_larger : _audio_smaller, 1f))
+                   .Append(Tools.DOPlayAudio(_audio_source, _ask_larger ? _audio_larger : _audio_smaller, 1f))
                    .AppendCallback(() => Wait(true));
         }
 
