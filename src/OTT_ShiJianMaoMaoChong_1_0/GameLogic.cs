@@ -165,8 +165,8 @@ namespace OTT_ShiJianMaoMaoChong_1_0 {
             SyncViews();
 
             _train.localPosition = _train_pos_bak;
-            foreach (var i in _train.GetComponentsInChildren<Animator>())
-                i.enabled = false;
+            foreach (var an in _train.GetComponentsInChildren<Animator>())
+                an.enabled = false;
 
             var seq = DOTween.Sequence();
 
