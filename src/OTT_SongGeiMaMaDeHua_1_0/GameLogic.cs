@@ -418,9 +418,9 @@ namespace OTT_SongGeiMaMaDeHua_1_0
 
         void PushButtons()
         {
-            var tmp = new EmbeddedWebServer.ButtonsConfig();
-            tmp.style = "b4x6";
-            tmp.buttons = Enumerable.Range(0, _prefab_models.Length).Select(i =>
+            var cfg = new EmbeddedWebServer.ButtonsConfig();
+            cfg.style = "b4x6";
+            cfg.buttons = Enumerable.Range(0, _prefab_models.Length).Select(i =>
                 new EmbeddedWebServer.ButtonInfo
                 {
                     type = "image",
@@ -428,7 +428,7 @@ namespace OTT_SongGeiMaMaDeHua_1_0
                     op = i.ToString()
                 })
                 .ToArray();
-            _ews.pushEvent(JsonMapper_1_0.JsonMapper.ToJson(tmp));
+            _ews.pushEvent(JsonMapper_1_0.JsonMapper.ToJson(cfg));
         }
 
         enum PlayerMode
