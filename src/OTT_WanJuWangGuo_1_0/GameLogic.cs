@@ -132,11 +132,11 @@ namespace OTT_WanJuWangGuo_1_0
                 var opt = _options.GetChild(i);
                 var bg = opt.GetChild(0);
                 var childBtn = bg.GetComponent<Button>();
-                var child = childBtn.GetComponent<Image>();
+                var image = childBtn.GetComponent<Image>();
                 // Slots start fully transparent and fade in together over 0.4 seconds.
-                child.color = new Color(1, 1, 1, 0);
+                image.color = new Color(1, 1, 1, 0);
                 opt.GetChild(1).RemoveAllChildren();
-                seq.Join(child.DOFade(1, .4f));
+                seq.Join(image.DOFade(1, .4f));
             }
 
             _button_ask_again.interactable = false;
