@@ -196,13 +196,13 @@ namespace OTT_DaWuTai_1_0 {
             for (int i = 0; i < _cands [_quest].Count; i++) {
                 Transform cand = Instantiate (_prefab_option, _options, false).transform;
                 var texts = cand.GetComponentsInChildren<Text> ();
-                var score = _cands [_quest] [i];
-                texts [0].text = score [0].ToString ();
-                texts [1].text = score [1].ToString ();
-                texts [2].text = (score [0] + score [1]).ToString ();
+                var addends = _cands [_quest] [i];
+                texts [0].text = addends [0].ToString ();
+                texts [1].text = addends [1].ToString ();
+                texts [2].text = (addends [0] + addends [1]).ToString ();
                 // The right tile is found by comparing both addends, not the sum, so a tile like 3
                 // + 4 is wrong for 2 + 5 even though both show 7.
-                if (score [0] == _next_quest [_quest] [0] && score [1] == _next_quest [_quest] [1]) {
+                if (addends [0] == _next_quest [_quest] [0] && addends [1] == _next_quest [_quest] [1]) {
                     _right_index = i;
                 }
                 // Copies the loop variable so each button passes its own index rather than the
