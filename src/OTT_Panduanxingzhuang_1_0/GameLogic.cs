@@ -35,7 +35,7 @@ namespace OTT_Panduanxingzhuang_1_0 {
 		void Start() {
 			Navigator.Do("AttachCursorNavi", rmn);
 			mih = Navigator.Get<MultiInputHelper>("MultiInputHelper");
-			PrepareDate();
+			PrepareData();
 			// Closing the dialog sets ASK, which pops the next Data; the first round starts here
 			// rather than in Start.
 			Navigator.Set("dialog_ok", () => state.Value = State.ASK);
@@ -59,7 +59,7 @@ namespace OTT_Panduanxingzhuang_1_0 {
 			}
 		}
 
-		void PrepareDate() {
+		void PrepareData() {
 			dic = new List<Data>();
 			dic.Add(new Data(cfx, cfxsps, true));
 			dic.Add(new Data(cfx, zfxsps, false));
@@ -168,7 +168,7 @@ namespace OTT_Panduanxingzhuang_1_0 {
 			public bool isright;
 			public Data(AudioSource _au, List<GameObject> _sps, bool _isright) {
 				au = _au;
-				// One random sprite is fixed per Data when PrepareDate builds the list, so every
+				// One random sprite is fixed per Data when PrepareData builds the list, so every
 				// round that draws the same pair shows the same picture.
 				sp = _sps.OrderBy(e => UnityEngine.Random.value).ToList()[0];
 				isright = _isright;

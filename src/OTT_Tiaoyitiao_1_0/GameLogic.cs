@@ -53,7 +53,7 @@ namespace OTT_Tiaoyitiao_1_0
             Navigator.Do("AttachCursorNavi",rmn);
             mih = Navigator.Get<MultiInputHelper>("MultiInputHelper");
             rmn.enabled     = false;
-            PrepareDate();
+            PrepareData();
             Navigator.Set("dialog_ok", () =>
             {
                 Ask().WrapErrors();
@@ -63,7 +63,7 @@ namespace OTT_Tiaoyitiao_1_0
             rmn.Reload();
         }
 
-        void PrepareDate()
+        void PrepareData()
         {
             random = new Stack<Data>();
             for (int i = 0; i < 5; i++)

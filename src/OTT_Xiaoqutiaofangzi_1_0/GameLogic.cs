@@ -42,10 +42,10 @@ namespace OTT_Xiaoqutiaofangzi_1_0
             Navigator.Set("dialog_ok", () => Ask().WrapErrors());
             rmn._targets = content.FindChildren<Transform>();
             rmn.Reload();
-            PrepareDate();
+            PrepareData();
         }
 
-        void PrepareDate()
+        void PrepareData()
         {
             var pre_end = 0;
             var ls = new List<Data>();

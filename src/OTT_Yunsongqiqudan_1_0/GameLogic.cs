@@ -54,7 +54,7 @@ namespace OTT_Yunsongqiqudan_1_0
 
 
             Navigator.Set("dialog_ok", () => Ask().WrapErrors());
-            PrepareDate();
+            PrepareData();
         }
 
         async Task Ask()
@@ -152,7 +152,7 @@ namespace OTT_Yunsongqiqudan_1_0
                     // next train can drive in.
                     huoche.GetComponent<RectTransform>().anchoredPosition = new Vector2(1958, -63.9f);
                     huoche.gameObject.SetActive(true);
-                    // PrepareDate pushes exactly five trains.
+                    // PrepareData pushes exactly five trains.
                     if (ti_index < 5)
                     {
                         await Ask();
@@ -215,7 +215,7 @@ namespace OTT_Yunsongqiqudan_1_0
             rmn.SetPos(0, 0);
         }
 
-        private void PrepareDate()
+        private void PrepareData()
         {
             random = new Stack<Data>();
             for (int i = 0; i < 5; i++)
