@@ -94,17 +94,17 @@ namespace OTT_Shuzilankuang_1_0
                     .OrderBy(e => UnityEngine.Random.value)
                     .ToList();
 
-                var e1 = UnityEngine.Random.Range(0, 2);
+                var plus_first = UnityEngine.Random.Range(0, 2);
 
-                // Both operator orders give the same answer. With e1 == 1 the question reads "4 +
-                // 3 - 2", with e1 == 0 it reads "4 - 2 + 3", and both equal 5.
+                // Both operator orders give the same answer. With plus_first == 1 the question reads
+                // "4 + 3 - 2", with plus_first == 0 it reads "4 - 2 + 3", and both equal 5.
                 random.Push(new Data()
                 {
                     num0 = num0.ToString(),
-                    op0 = e1 == 0 ? "-" : "+",
-                    num1 = e1 == 0 ? num1.ToString() : num2.ToString(),
-                    op1 = e1 != 0 ? "-" : "+",
-                    num2 = e1 != 0 ? num1.ToString() : num2.ToString(),
+                    op0 = plus_first == 0 ? "-" : "+",
+                    num1 = plus_first == 0 ? num1.ToString() : num2.ToString(),
+                    op1 = plus_first != 0 ? "-" : "+",
+                    num2 = plus_first != 0 ? num1.ToString() : num2.ToString(),
                     answer = ans.ToString(),
                     options = new_ops
                 });
@@ -282,15 +282,15 @@ namespace OTT_Shuzilankuang_1_0
                 .OrderBy(e => UnityEngine.Random.value)
                 .ToList();
 
-            var e1 = UnityEngine.Random.Range(0, 2);
+            var plus_first = UnityEngine.Random.Range(0, 2);
             
             Ask(new Data()
             {
                 num0 = num0.ToString(),
-                op0 = e1 == 0 ? "-" : "+",
-                num1 = e1 == 0 ? num2.ToString() : num1.ToString(),
-                op1 = e1 != 0 ? "-" : "+",
-                num2 = e1 != 0 ? num2.ToString() : num1.ToString(),
+                op0 = plus_first == 0 ? "-" : "+",
+                num1 = plus_first == 0 ? num2.ToString() : num1.ToString(),
+                op1 = plus_first != 0 ? "-" : "+",
+                num2 = plus_first != 0 ? num2.ToString() : num1.ToString(),
                 answer = question.ToString(),
                 options = new_ops
             }).WrapErrors();
