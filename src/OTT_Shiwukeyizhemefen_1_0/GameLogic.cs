@@ -39,7 +39,7 @@ namespace OTT_Shiwukeyizhemefen_1_0
 			Navigator.Do("AttachCursorNavi", rmn);
 			Navigator.Register("progressbar").Do("DoClearAll");
 			// The dialog's OK action starts the first round.
-			Navigator.Set("dialog_ok", new System.Action(() => Ask().WrapErrors()));
+			Navigator.Set("dialog_ok", () => Ask().WrapErrors());
 			rmn.enabled = false;
 		}
 		List<bool> record_err = new List<bool>();
@@ -166,9 +166,9 @@ namespace OTT_Shiwukeyizhemefen_1_0
 				// finished round leads to the answer screen.
 				if(record.Count == 5)
 				{
-					Navigator.Do("answer", new System.Action(() => {
+					Navigator.Do("answer", () => {
 						Navigator.Next();
-					}));
+					});
 				}
 				else
 				{

@@ -110,7 +110,7 @@ namespace OTT_Xiaohouchixiangjiao_1_0
 			Navigator.Register("progressbar")
 				.Do("DoClearAll");
 
-            Navigator.Set("dialog_ok", (Action)delegate { state.Value = State.SINGLE; OnModeChanged(0); });
+            Navigator.Set("dialog_ok", delegate { state.Value = State.SINGLE; OnModeChanged(0); });
 
             Navigator.Register("playmode")
                 .Do("Bind", this)
@@ -351,9 +351,9 @@ namespace OTT_Xiaohouchixiangjiao_1_0
            // record grows by one per round, so five entries ends the game.
            if (record.Count == 5)
            {
-               Navigator.Do("answer", (Action)(() => {
+               Navigator.Do("answer", () => {
 					Navigator.Next();
-               }));
+               });
                return;
            }
 

@@ -41,7 +41,7 @@ namespace OTT_Yiqilaizhongshu_1_0
             rmn.enabled = false;
             Navigator.Register("progressbar").Do("DoClearAll");
             Navigator.Register("replay");
-            Navigator.Set("dialog_ok", new Action(()=>{Ask().WrapErrors();}));
+            Navigator.Set("dialog_ok", ()=>{Ask().WrapErrors();});
             PrepareData();
             // The order of this list sets the row-major cursor grid. Null entries leave those
             // cells empty.
