@@ -102,9 +102,7 @@ namespace OTT_Woshuonizhao_1_0
             };
 
             random = new Stack<Data>();
-            var temp = new List<Data>();
-
-            temp = data.OrderBy(e => Random.value).ToList();
+            var temp = data.OrderBy(e => Random.value).ToList();
             // Pushes all five rounds. The count must not exceed data.Count or the index runs past
             // the shuffled list.
             for (int i = 0; i < 5; i++)
