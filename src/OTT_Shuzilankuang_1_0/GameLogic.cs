@@ -135,8 +135,8 @@ namespace OTT_Shuzilankuang_1_0
             content.gameObject.SetActive(true);
             content.ChildrenForEach<Button>((e, i, a) =>
             {
-                var value = pick.options[i].ToString();
-                e.GetComponentInChildren<Text>().text = pick.options[i].ToString();
+                var value = pick.options[i];
+                e.GetComponentInChildren<Text>().text = pick.options[i];
                 // Listeners are replaced on every question so that an earlier question's handler
                 // never fires.
                 e.onClick.RemoveAllListeners();

@@ -115,12 +115,12 @@ namespace OTT_Tiaoyitiao_1_0
                 e.onClick.AddListener(() =>
                 {
                     answer.text = value;
-                    if (pick.answer != value.ToString())
+                    if (pick.answer != value)
                     {
                         e.GetComponent<Animator>().SetTrigger("wrong");
                     }
 
-                    DoResult(pick.answer == value.ToString()).WrapErrors();
+                    DoResult(pick.answer == value).WrapErrors();
                 });
             });
             // Waits one frame so the button changes settle before navigation is re-enabled and the
