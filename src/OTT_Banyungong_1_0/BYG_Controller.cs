@@ -297,10 +297,7 @@ namespace OTT_Banyungong_1_0
 
             orginList_suyuan.Remove(daan_index);
 
-            List<int> suyuan_list = new List<int>();
-
-
-            suyuan_list = orginList_suyuan.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> suyuan_list = orginList_suyuan.OrderBy(r => UnityEngine.Random.value).ToList();
 
             List<int> _xuanxiang = new List<int>();
             for (int i = 0; i < 2; i++)

@@ -242,8 +242,7 @@ namespace OTT_Huishouwanjuche_1_0
             // The answer is removed from 0..20 before shuffling. The two distractors therefore
             // differ from it and from each other, and the three choices never repeat.
             _index_List.Remove(daan_index);
-            List<int> _random_List = new List<int>();
-            _random_List = _index_List.OrderBy(r => Random.value).ToList(); ;
+            List<int> _random_List = _index_List.OrderBy(r => Random.value).ToList();
             List<int> end_list = new List<int>();
             for (int i = 0; i < 2; i++)
             {

@@ -295,8 +295,7 @@ namespace OTT_Shuzziwawaji_1_0
             
             temp_list.Remove(numHe);
             
-            List<int> _list = new List<int>();
-            _list = temp_list.OrderBy((r) => UnityEngine.Random.value).ToList();
+            List<int> _list = temp_list.OrderBy((r) => UnityEngine.Random.value).ToList();
 
             ti_random_index_list.Clear();
             for (int i = 0; i < 2; i++)

@@ -214,8 +214,7 @@ namespace OTT_Yunshidazhan_1_0
             // The correct answer is removed from 0..19 before distractors are drawn, so the three
             // options are always distinct.
             all_random_num.Remove(daan_index);
-            List<int> check_num = new List<int>();
-            check_num = all_random_num.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> check_num = all_random_num.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> samll_num = new List<int>();
             for (int i = 0; i < 2; i++)
             {

@@ -238,7 +238,6 @@ namespace OTT_Zizhilajixiang_1_0
             // distinct. The answer-check compares lid text, so exactly one lid can match.
             no_Daan_index_list.Remove(daan_index);
             List<int> xuanxiang_index_list;
-            xuanxiang_index_list = new List<int>();
             xuanxiang_index_list = no_Daan_index_list.OrderBy(r => UnityEngine.Random.value).ToList();
             List<int> xuanxiang_segment;
             xuanxiang_segment = new List<int>();

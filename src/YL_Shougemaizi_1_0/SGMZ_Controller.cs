@@ -245,8 +245,7 @@ namespace YL_Shougemaizi_1_0
             // removed and the three are still distinct.
             random_int_list.Remove(daan_index);
 
-            List<int> false_random_int_list = new List<int>();
-            false_random_int_list = random_int_list.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<int> false_random_int_list = random_int_list.OrderBy(r => UnityEngine.Random.value).ToList();
             for (int i = 0; i < 3; i++)
             {
                 int temp_int = false_random_int_list[i];

@@ -232,8 +232,7 @@ namespace YL_Xiaochouxiazi_1_0
 
             }
 
-            var newCands1 = new List<int>();
-            newCands1 = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            var newCands1 = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
 
             var newCands6 = new List<int>();
             for (int i = 0; i < 3; i++)
@@ -283,9 +282,7 @@ namespace YL_Xiaochouxiazi_1_0
             // it. This needs at least four sprites in total.
             new_list_1.Remove(_sprite_tigan_list[random_index_list[ti_index]]);
 
-            List<Sprite> new_list_2 = new List<Sprite>();
-
-            new_list_2 = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<Sprite> new_list_2 = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
 
 
             List<Sprite> new_list_3 = new List<Sprite>();
@@ -296,8 +293,7 @@ namespace YL_Xiaochouxiazi_1_0
             new_list_3.Add(_sprite_tigan_list[random_index_list[ti_index]]);
 
 
-            List<Sprite> new_list_4 = new List<Sprite>();
-            new_list_4 = new_list_3.OrderBy(r => UnityEngine.Random.value).ToList();
+            List<Sprite> new_list_4 = new_list_3.OrderBy(r => UnityEngine.Random.value).ToList();
 
 
             for (int i = 0; i < 4; i++)
