@@ -711,7 +711,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
                 // matches incoming text against xianlu_sprite_list names, so the sprite names must
                 // equal these ops. _cands needs at least five entries, each a valid index into
                 // _path_blocks.
-                buttonConfig.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0]+"";
+                buttonConfig.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0];
             }
             _ews.pushEvent(JsonMapper_1_0.JsonMapper.ToJson(buttonConfig));
         }

@@ -581,7 +581,7 @@ namespace OTT_Huishouwanjuche_1_0
                 config.buttons[i] = new EmbeddedWebServer.ButtonInfo();
                 config.buttons[i].type = "image";
                 config.buttons[i].url = string.Format("wanjuche/{0}", _path_blocks[_cands[i]]);
-                config.buttons[i].op = (_path_blocks[_cands[i]].Split('.'))[0].ToString();
+                config.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0];
             }
             _ews.pushEvent(JsonMapper.ToJson(config));
         }

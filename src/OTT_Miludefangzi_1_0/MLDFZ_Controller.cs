@@ -707,7 +707,7 @@ namespace OTT_Miludefangzi_1_0
                 // op is the file name before the first '.', for example "a.png" gives "a".
                 // OnMessaged compares it with fangzi_name_list, so those names must equal these
                 // stems.
-                bc.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0].ToString();
+                bc.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0];
             }
 
             _ews.pushEvent(JsonMapper.ToJson(bc));

@@ -714,7 +714,7 @@ namespace OTT_Shuzziwawaji_1_0
                 _conf.buttons[i].url = string.Format("wawaji/{0}", _path_blocks[_cands[i]]);
                 // op is the file name up to its first dot, for example "wawa3.png" gives "wawa3".
                 // OnMessaged compares it with the sprite names.
-                _conf.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0].ToString();
+                _conf.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0];
             }
             
             _ews.pushEvent(JsonMapper.ToJson(_conf));

@@ -517,7 +517,7 @@ namespace OTT_Zizhilajixiang_1_0
                 // OnMessaged compares incoming text with sprite names. An op here takes effect
                 // only if its file-name part, the text before the first '.', equals a bin sprite's
                 // name.
-                _bconfig.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0].ToString();
+                _bconfig.buttons[i].op = _path_blocks[_cands[i]].Split('.')[0];
             }
             _ews.pushEvent(JsonMapper.ToJson(_bconfig));
         }

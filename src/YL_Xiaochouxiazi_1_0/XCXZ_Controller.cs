@@ -653,7 +653,7 @@ namespace YL_Xiaochouxiazi_1_0
                 // The op sent back is the file name up to its first dot, e.g. "a.png" gives "a".
                 // OnMessaged matches it against sprite names, so file names and sprite names must
                 // agree.
-                cfg.buttons[k].op = _path_blocks[_cands[k]].Split('.')[0].ToString();
+                cfg.buttons[k].op = _path_blocks[_cands[k]].Split('.')[0];
             }
 
             _ews.pushEvent(JsonMapper.ToJson(cfg));
