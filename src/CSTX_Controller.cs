@@ -656,9 +656,7 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
         audio_again_btn.interactable = true;
         zhezhaoPanel.SetActive(false);
         rowMajorNavi.SetPos(shou_pos_list[0]);
-        float wait_time = 0.5f;
-        if (wait_time > 0)
-            yield return new WaitForSeconds(wait_time);
+        yield return new WaitForSeconds(0.5f);
         rowMajorNavi.enabled = true;
 
     }
