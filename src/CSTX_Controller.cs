@@ -247,10 +247,10 @@ public class CSTX_Controller : MonoBehaviour,PlayMode.DoubleMode
         index_list_Now.Clear();
         tigan_clip_list_Now.Clear();
 
-        // a must be 0 to 4. Any other value falls to default and leaves the Now lists empty, and
-        // the position read below needs at least one route point.
-        var a = random_index_list_Now[ti_index];
-        switch (a)
+        // luxian_index must be 0 to 4. Any other value falls to default and leaves the Now lists
+        // empty, and the position read below needs at least one route point.
+        var luxian_index = random_index_list_Now[ti_index];
+        switch (luxian_index)
         {
             case 0:
                 for (int i = 0; i < luxian_list1.Count; i++)
