@@ -425,15 +425,15 @@ namespace OTT_Yunshidazhan_1_0
             _person_model = Person_Model.Double_Model;
             _ip_index = PlayerPrefs.GetInt("IP_Index");
             Debug.Log(_ip_index + "__默认ip是第几个");
-            string[] strings = _ews.GetIPs();
+            string[] ips = _ews.GetIPs();
             // The stored index can point past the current IP list, for example 3 when only two
             // addresses exist. In that case it falls back to the first address.
-            if (_ip_index < 0 || _ip_index > strings.Length - 1)
+            if (_ip_index < 0 || _ip_index > ips.Length - 1)
             {
                 _ip_index = 0;
             }
-            _image_qrcode.texture = _ews.GetQRCode(strings[_ip_index]);
-            _text_ip.text = strings[_ip_index];
+            _image_qrcode.texture = _ews.GetQRCode(ips[_ip_index]);
+            _text_ip.text = ips[_ip_index];
 
             Navigator.Register("playmode").Do("PushEvent", tigan_str);
             _ews._simple_handler.RemoveAllListeners();
@@ -467,15 +467,15 @@ namespace OTT_Yunshidazhan_1_0
         }
         public void SwitchIpBtnClick()
         {
-            string[] strings = _ews.GetIPs();
+            string[] ips = _ews.GetIPs();
             _ip_index++;
             // Cycles through the addresses, wrapping from the last back to 0.
-            if (_ip_index > strings.Length - 1)
+            if (_ip_index > ips.Length - 1)
             {
                 _ip_index = 0;
             }
-            _image_qrcode.texture = _ews.GetQRCode(strings[_ip_index]);
-            _text_ip.text = strings[_ip_index];
+            _image_qrcode.texture = _ews.GetQRCode(ips[_ip_index]);
+            _text_ip.text = ips[_ip_index];
             Debug.Log("switch");
             // Saved so the next entry to two-player mode shows the address chosen here.
             PlayerPrefs.SetInt("IP_Index", _ip_index);
