@@ -232,23 +232,23 @@ namespace YL_Xiaochouxiazi_1_0
 
             }
 
-            var newCands1 = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
+            var random_tigan_index_list = new_list_1.OrderBy(r => UnityEngine.Random.value).ToList();
 
-            var newCands6 = new List<int>();
+            var tigan_index_list = new List<int>();
             for (int i = 0; i < 3; i++)
             {
-                newCands6.Add(newCands1[i]);
+                tigan_index_list.Add(random_tigan_index_list[i]);
             }
             // Indices 0 and 1 are always among the five round targets, and the final shuffle only
             // decides in which rounds they come up. With ten sprites, for example, the list could
             // end up as [7,1,4,0,9].
-            newCands6.Add(0);
-            newCands6.Add(1);
+            tigan_index_list.Add(0);
+            tigan_index_list.Add(1);
 
             random_index_list.Clear();
             // Holds exactly one target per round, and ti_index (0 to 4) reads from it. Double mode
             // clears this list and instead appends one entry per round from OnMessaged.
-            random_index_list = newCands6.OrderBy(r => UnityEngine.Random.value).ToList();
+            random_index_list = tigan_index_list.OrderBy(r => UnityEngine.Random.value).ToList();
 
 
         }
