@@ -61,7 +61,7 @@ namespace OTT_PQ_1_0
         private void OnEnable()
         {
             // When target_duan is 0, buttons 1 and 3 get the up_jiantou_sprite image.
-            if ((int)AppConfig.target_duan==0)
+            if (AppConfig.target_duan==Target_Duan.YiDong)
             {
                 btn_Arrows[1].GetComponent<Image>().sprite = up_jiantou_sprite;
                 btn_Arrows[3].GetComponent<Image>().sprite = up_jiantou_sprite;
