@@ -528,13 +528,13 @@ namespace OTT_PQ_1_0
         /// </summary>
         private void CheckAudioName(Dictionary<string, JsonData> dic)
         {
-            foreach (var item in dic.Keys)
+            foreach (var lesson in dic.Keys)
             {
-                foreach (var item2 in dic[item].list_AudioName)
+                foreach (var audioName in dic[lesson].list_AudioName)
                 {
-                    if (Tools.LoadResourceByPath<AudioClip>(Navigator.ResPrefix + "Audios/PQ/" + item2 + ".mp3") == null)
+                    if (Tools.LoadResourceByPath<AudioClip>(Navigator.ResPrefix + "Audios/PQ/" + audioName + ".mp3") == null)
                     {
-                        Debug.LogError(item + "  " + item2);
+                        Debug.LogError(lesson + "  " + audioName);
                     }
                 }
             }
