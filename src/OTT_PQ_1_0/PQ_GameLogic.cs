@@ -517,9 +517,8 @@ namespace OTT_PQ_1_0
             // The file maps lesson ids such as "M9" to their data. A lesson missing from the file
             // throws KeyNotFoundException.
             TextAsset ta =  Tools.LoadResourceByPath<TextAsset>(Navigator.ResPrefix + "data_XQ_PQ.json");
-            var d = ta.text;
 
-            Dictionary<string, JsonData> dic = JsonMapper.ToObject<Dictionary<string, JsonData>>(d);
+            Dictionary<string, JsonData> dic = JsonMapper.ToObject<Dictionary<string, JsonData>>(ta.text);
             jd = dic[lessonNum];
         }
 
