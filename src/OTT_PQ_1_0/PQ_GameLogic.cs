@@ -370,12 +370,12 @@ namespace OTT_PQ_1_0
         /// </summary>
         private void SetGBNumber(float num)
         {
-            moveSub1.number = num;
+            moveSub1.speed_Scale = num;
 
-            moveSub2.number = num;
+            moveSub2.speed_Scale = num;
             for (int i = 0; i < moveBG1.Length; i++)
             {
-                moveBG1[i].number = num;
+                moveBG1[i].speed_Scale = num;
             }
 
         }

@@ -12,7 +12,7 @@ namespace OTT_PQ_1_0
         public event Delegate_ChangeLetter Event_ChangeLetter;
 
         public float speed_Move;
-        internal float number = 1f;
+        internal float speed_Scale = 1f;
 
         private Vector3 pos_Start;
 
@@ -23,10 +23,10 @@ namespace OTT_PQ_1_0
 
         private void Update()
         {
-            transform.localPosition = new Vector3(transform.localPosition.x - (Time.deltaTime * speed_Move * number), pos_Start.y, pos_Start.z);
+            transform.localPosition = new Vector3(transform.localPosition.x - (Time.deltaTime * speed_Move * speed_Scale), pos_Start.y, pos_Start.z);
             if (transform.localPosition.x <= -1920)
             {
-                // The step here ignores number, and y/z are reset to 0 rather than to the start
+                // The step here ignores speed_Scale, and y/z are reset to 0 rather than to the start
                 // position.
                 transform.localPosition = new Vector3(1920 - (Time.deltaTime * speed_Move), 0, 0);
                 for (int i = 0; i < transform.GetChild(0).childCount; i++)
