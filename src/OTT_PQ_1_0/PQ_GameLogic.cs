@@ -284,7 +284,7 @@ namespace OTT_PQ_1_0
             Sequence seq = DOTween.Sequence();
             seq.AppendCallback(() =>
             {
-                SetGBNumber(0);
+                SetBGSpeedScale(0);
             });
             seq.AppendInterval(0.2f);
 
@@ -295,19 +295,19 @@ namespace OTT_PQ_1_0
             seq.AppendInterval(0.25f);
             seq.AppendCallback(() =>
             {
-                SetGBNumber(int.Parse(o.ToString()));
+                SetBGSpeedScale(int.Parse(o.ToString()));
             });
             seq.AppendInterval(0.65f);
             seq.AppendCallback(() =>
             {
-                SetGBNumber(0f);
+                SetBGSpeedScale(0f);
                 // Adding 0.1 per jump fills the slider after 10 right answers.
                 slider.value += 0.1f;
             });
             seq.AppendInterval(0.22f);
             seq.AppendCallback(() =>
             {
-                SetGBNumber(1f);
+                SetBGSpeedScale(1f);
             });
         }
 
@@ -368,7 +368,7 @@ namespace OTT_PQ_1_0
         /// <summary>
         /// Speed multiplier for every scrolling layer. 0 pauses them, 1 is normal speed.
         /// </summary>
-        private void SetGBNumber(float num)
+        private void SetBGSpeedScale(float num)
         {
             moveSub1.speed_Scale = num;
 
