@@ -166,7 +166,7 @@ public class JSZ_GameLogic : MonoBehaviour
                 clone.GetChild(0).GetComponent<Text>().text = textContent;
                 clone.GetComponent<Button>().onClick.AddListener(OnClickLetter);
 
-                SetFontSize(clone, textContent.Length);
+                SetNutSize(clone, textContent.Length);
                 cloneNutList.Add(clone);
             }
             SetGroup();
@@ -174,7 +174,7 @@ public class JSZ_GameLogic : MonoBehaviour
             SetNutState(false);
         }
 
-        private void SetFontSize(Transform clone,int letterLength)
+        private void SetNutSize(Transform clone,int letterLength)
         {
             // Sizes the nut by text length: 1 → 128×175, 2 → 174×238, 3 → 215×395. Other lengths
             // fall outside the array.
