@@ -259,12 +259,10 @@ namespace PY_Zhuawawa_1_0
         }
         xuhao_index_list_temp3.Add(true_index);
 
-        List<int> jinBiRandomIndexList = new List<int>();
-        jinBiRandomIndexList = xuhao_index_list_temp3.OrderBy(r => UnityEngine.Random.value).ToList();
+        List<int> jinBiRandomIndexList = xuhao_index_list_temp3.OrderBy(r => UnityEngine.Random.value).ToList();
         for (int i = 0; i < 4; i++)
         {
-            string tempStr = "";
-            tempStr = yunmu_str_list[jinBiRandomIndexList[i]] + yindiao_str_list[jinBiRandomIndexList[i]];
+            string tempStr = yunmu_str_list[jinBiRandomIndexList[i]] + yindiao_str_list[jinBiRandomIndexList[i]];
 
             jinbi_group.GetChild(0).GetChild(i).GetChild(0).GetChild(0).GetComponent<Text>().text = PinyinDB.PinyinToUnicode(tempStr);
             // The data index goes into the object name because the click handlers find the right
@@ -272,8 +270,7 @@ namespace PY_Zhuawawa_1_0
             jinbi_group.GetChild(0).GetChild(i).GetChild(0).name = jinBiRandomIndexList[i].ToString();
         }
 
-        List<int> wawaRandomIndexList = new List<int>();
-        wawaRandomIndexList = xuhao_index_list_temp3.OrderBy(r => UnityEngine.Random.value).ToList();
+        List<int> wawaRandomIndexList = xuhao_index_list_temp3.OrderBy(r => UnityEngine.Random.value).ToList();
         for (int i = 0; i < 4; i++)
         {
             wawa_group.GetChild(0).GetChild(i).GetChild(0).GetChild(0).GetChild(0).GetComponent<Text>().text = shengmu_str_list[wawaRandomIndexList[i]];
