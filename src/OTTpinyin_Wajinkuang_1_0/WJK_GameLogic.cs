@@ -270,8 +270,8 @@ namespace OTTpinyin_Wajinkuang_1_0
             }
             for (int i = 0; i < 5; i++)
             {
-                m_Golds.Add((Instantiate(m_GoldObj, ts[i].position, ts[i].rotation, m_GoldPar)as GameObject).GetComponent<MJK_Gold>());
-                (m_Golds[i]).transform.localScale = Vector3.one * 0.1f;
+                m_Golds.Add(Instantiate(m_GoldObj, ts[i].position, ts[i].rotation, m_GoldPar).GetComponent<MJK_Gold>());
+                m_Golds[i].transform.localScale = Vector3.one * 0.1f;
                 m_Golds[i].transform.DOScale(1, 0.5f).SetEase(Ease.OutBack);
             }
             List<string> strtems = new List<string>();
