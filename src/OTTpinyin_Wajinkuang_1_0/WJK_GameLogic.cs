@@ -275,7 +275,6 @@ namespace OTTpinyin_Wajinkuang_1_0
                 m_Golds[i].transform.DOScale(1, 0.5f).SetEase(Ease.OutBack);
             }
             List<string> strtems = new List<string>();
-            strtems.Clear();
             // A question that counts as an initial gets finals as choices, and any other question
             // gets initials. If the answer is not among the five, it replaces one at random, so it
             // appears exactly once.
