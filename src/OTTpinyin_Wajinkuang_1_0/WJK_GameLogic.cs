@@ -263,10 +263,10 @@ namespace OTTpinyin_Wajinkuang_1_0
             // Every GoldPoss layout needs at least five children. One layout is picked at random
             // for each round.
             Transform[] ts = new Transform[5];
-            int rposibe = Random.Range(0, GoldPoss.Length);
+            int layoutIndex = Random.Range(0, GoldPoss.Length);
             for (int i = 0; i < 5; i++)
             {
-                ts[i] = GoldPoss[rposibe].GetChild(i).transform;
+                ts[i] = GoldPoss[layoutIndex].GetChild(i).transform;
             }
             for (int i = 0; i < 5; i++)
             {
@@ -274,7 +274,7 @@ namespace OTTpinyin_Wajinkuang_1_0
                 m_Golds[i].transform.localScale = Vector3.one * 0.1f;
                 m_Golds[i].transform.DOScale(1, 0.5f).SetEase(Ease.OutBack);
             }
-            List<string> strtems = new List<string>();
+            List<string> goldNames = new List<string>();
             // A question that counts as an initial gets finals as choices, and any other question
             // gets initials. If the answer is not among the five, it replaces one at random, so it
             // appears exactly once.
@@ -282,23 +282,23 @@ namespace OTTpinyin_Wajinkuang_1_0
             {
                 for(int i=0;i<5;i++)
                 {
-                    strtems.Add(m_TarKu_YM[i]);
+                    goldNames.Add(m_TarKu_YM[i]);
                 }
-                if (!strtems.Contains(m_TargetBs[GetNowNum()]))
-                    strtems[Random.Range(0, 5)] = m_TargetBs[GetNowNum()];
+                if (!goldNames.Contains(m_TargetBs[GetNowNum()]))
+                    goldNames[Random.Range(0, 5)] = m_TargetBs[GetNowNum()];
             }
             else
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    strtems.Add(m_TarKU_SM[i]);
+                    goldNames.Add(m_TarKU_SM[i]);
                 }
-                if (!strtems.Contains(m_TargetBs[GetNowNum()]))
-                    strtems[Random.Range(0, 5)] = m_TargetBs[GetNowNum()];
+                if (!goldNames.Contains(m_TargetBs[GetNowNum()]))
+                    goldNames[Random.Range(0, 5)] = m_TargetBs[GetNowNum()];
             }
             for (int i=0;i<5;i++)
             {
-                m_Golds[i].SetIDName(strtems[i]);
+                m_Golds[i].SetIDName(goldNames[i]);
             }
             m_TarText.text = m_TargetAs[GetNowNum()];
             m_Zhuagou.m_NeedStr = m_TargetBs[GetNowNum()];
