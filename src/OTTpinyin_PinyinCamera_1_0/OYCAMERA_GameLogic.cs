@@ -533,19 +533,19 @@ namespace OTTpinyin_PinyinCamera_1_0
         /// </summary>
         public int GetArrIndes(string[] _List, string Tar)
         {
-            int _State = 0;
+            int _Index = 0;
             for (int i = 0; i < _List.Length; i++)
             {
                 if (Tar == _List[i])
                 {
-                    _State = i;
+                    _Index = i;
                 }
             }
-            return _State;
+            return _Index;
         }
         public int GetAnsIndex(string _Ans)
         {
-            int _State = 0;
+            int _Index = 0;
             if (NowTR == 0)
             {
 
@@ -553,7 +553,7 @@ namespace OTTpinyin_PinyinCamera_1_0
                 {
                     if (_Ans == m_Tar1Names[i])
                     {
-                        _State = i;
+                        _Index = i;
                     }
                 }
             }
@@ -564,11 +564,11 @@ namespace OTTpinyin_PinyinCamera_1_0
                 {
                     if (_Ans == m_Tar2Names[i])
                     {
-                        _State = i;
+                        _Index = i;
                     }
                 }
             }
-            return _State;
+            return _Index;
 
         }
         #endregion
