@@ -126,33 +126,33 @@ namespace PY_Zhuawawa_1_0
         yinpin_str_list.Clear();
         yinpin_clip_list.Clear();
         JsonData tempdata = JsonMapper.ToObject(Tools.LoadResourceByPath<TextAsset>(Navigator.ResPrefix + "data_zhuawawa.json").text);
-        string str = "";
+        string lesson_key = "";
         if (Navigator.Param == null)
         {
-            str = "M19";
+            lesson_key = "M19";
         }
         else
         {
-            str = Navigator.Param;
+            lesson_key = Navigator.Param;
         }
         // Drops the first character and pads the number to two digits, so "M7" gives "07". That
         // value names the audio folder used below.
-        xuhao_str = string.Format("{0:d2}", int.Parse(str.Substring(1)));
-        Debug.Log(tempdata[str].Count + "多少个数据");
-        for (int i = 0; i < tempdata[str].Count; i++)
+        xuhao_str = string.Format("{0:d2}", int.Parse(lesson_key.Substring(1)));
+        Debug.Log(tempdata[lesson_key].Count + "多少个数据");
+        for (int i = 0; i < tempdata[lesson_key].Count; i++)
         {
-            shengmu_str_list.Add((string)tempdata[str][i]["shengmu"]);
-            yunmu_str_list.Add((string)tempdata[str][i]["yunmu"]);
-            jiemu_str_list.Add((string)tempdata[str][i]["jiemu"]);
+            shengmu_str_list.Add((string)tempdata[lesson_key][i]["shengmu"]);
+            yunmu_str_list.Add((string)tempdata[lesson_key][i]["yunmu"]);
+            jiemu_str_list.Add((string)tempdata[lesson_key][i]["jiemu"]);
             // Read with ToString rather than a string cast, so a tone stored in the JSON as a
             // number is still read.
-            yindiao_str_list.Add(tempdata[str][i]["yindiao"].ToString());
-            pinyin_str_list.Add((string)tempdata[str][i]["pinyin"]);
-            hanzi_str_list.Add((string)tempdata[str][i]["hanzi"]);
-            yinpin_str_list.Add((string)tempdata[str][i]["yinpin"]);
+            yindiao_str_list.Add(tempdata[lesson_key][i]["yindiao"].ToString());
+            pinyin_str_list.Add((string)tempdata[lesson_key][i]["pinyin"]);
+            hanzi_str_list.Add((string)tempdata[lesson_key][i]["hanzi"]);
+            yinpin_str_list.Add((string)tempdata[lesson_key][i]["yinpin"]);
         }
 
-        for (int i = 0; i < tempdata[str].Count; i++)
+        for (int i = 0; i < tempdata[lesson_key].Count; i++)
         {
             yinpin_clip_list.Add(Tools.LoadResourceByPath<AudioClip>(Navigator.ResPrefix + "PY" + xuhao_str + "/Audios/zhuawawaAudio/" + yinpin_str_list[i] + ".mp3"));
         }
