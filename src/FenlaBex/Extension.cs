@@ -65,8 +65,9 @@ namespace FenlaBex.Extension
         }
 
         /// <summary>
-        /// Plays the source's clip; awaiting the result waits until it has stopped playing. Generic,
-        /// so that where RootScene is imported too its AwaitExtensions.WaitPlay is the one taken.
+        /// Plays the source's clip; awaiting the result waits until it has stopped playing. Where
+        /// RootScene is imported in the same scope, a call without a clip takes this one (the other
+        /// would need its default argument), so AwaitExtensions.WaitPlay is then called by name.
         /// </summary>
         public static IObservable<Unit> WaitPlay<T>(this T self) where T : AudioSource
         {
